@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Compass_Island : MonoBehaviour {
+	public Transform target;
+	
+	// Update is called once per frame
+	public void Update () 
+	{
+		// Without a target the needle stays where it was; target yaw maps to needle z.
+		if (target)
+		{
+			float new_rot = target.eulerAngles.y;
+			Vector3 bbb = transform.eulerAngles;
+			bbb.z = new_rot;
+			transform.eulerAngles = bbb;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using System.Collections;
+
+//Removes popup when the player is in Base or Town.
+[System.Serializable]
+public class HideWhenNoRepairKit : MonoBehaviour {
+	
+	public override IEnumerator Start () {
+		yield return null;
+		// Waits one frame first; the object is destroyed in base or town and stays on missions.
+		if(Player.IsInBaseOrTown()) GameObject.Destroy(gameObject);
+	}
+	public override void Main () {}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Hull : MonoBehaviour {
+
+	// Use this for initialization
+	public void Start () {
+		
+	}
+	
+	// Update is called once per frame
+	public void Update () {
+	
+	}
+}

@@ -1,0 +1,102 @@
+using UnityEngine; using System; using System.Collections; using System.Collections.Generic; using System.Linq; using System.IO; using System.Text; using UnityEngine.SceneManagement; using UnityEngine.Events; using System.Security.Cryptography; using UnityEngine.Purchasing;
+using Object = UnityEngine.Object;
+[Serializable]
+public class LockGameInput : MonoBehaviour
+{
+    public bool lockInputKeys;
+    public bool lockCamera;
+    [NonSerialized]
+    protected static int lockedInputKeysCounter;
+    [NonSerialized]
+    protected static int lockedCameraCounter;
+    [NonSerialized]
+    protected static bool unlockedByClick;
+    public LockGameInput()
+    {
+        this.lockInputKeys = true;
+        this.lockCamera = true;
+    }
+    static LockGameInput()
+    {
+    }
+    public static bool IsLockedInputKeys()
+    {
+        // Input counts as locked only while at least one enabled component holds the key lock and
+        // no click has lifted it; with a zero count the click flag has no effect.
+        bool flag = LockGameInput.lockedInputKeysCounter > 0;
+        if (flag)
+        {
+            flag = !LockGameInput.unlockedByClick;
+        }
+        return flag;
+    }
+    public static bool IsLockedCamera()
+    {
+        bool flag = LockGameInput.lockedCameraCounter > 0;
+        if (flag)
+        {
+            flag = !LockGameInput.unlockedByClick;
+        }
+        return flag;
+    }
+    public static void SetUnlockedByClick(bool unlocked)
+    {
+        LockGameInput.unlockedByClick = unlocked;
+    }
+    /// <summary>
+    /// Each enabled component adds one to each counter it locks, so overlapping components keep the
+    /// lock until the last one is disabled.
+    /// </summary>
+    public virtual void OnEnable()
+    {
+        bool flag = this.lockInputKeys;
+        while (flag)
+        {
+            LockGameInput.lockedInputKeysCounter++;
+            flag = false;
+        }
+        bool flag2 = this.lockCamera;
+        while (flag2)
+        {
+            LockGameInput.lockedCameraCounter++;
+            flag2 = false;
+        }
+    }
+    /// <summary>
+    /// Reads the current flags, so changing lockInputKeys or lockCamera while enabled makes this
+    /// decrement differ from the increment in OnEnable.
+    /// </summary>
+    public virtual void OnDisable()
+    {
+        bool flag = this.lockInputKeys;
+        while (flag)
+        {
+            LockGameInput.lockedInputKeysCounter--;
+            bool flag2 = LockGameInput.lockedInputKeysCounter < 0;
+            while (flag2)
+            {
+                // Clamped at zero so one unmatched disable cannot leave a negative count that
+                // would hide a later lock.
+                LockGameInput.lockedInputKeysCounter = 0;
+                Debug.LogError("lockedInputKeysCounter - Something wrong");
+                flag2 = false;
+            }
+            flag = false;
+        }
+        bool flag3 = this.lockCamera;
+        while (flag3)
+        {
+            LockGameInput.lockedCameraCounter--;
+            bool flag4 = LockGameInput.lockedCameraCounter < 0;
+            while (flag4)
+            {
+                LockGameInput.lockedCameraCounter = 0;
+                Debug.LogError("lockedCameraCounter - Something wrong");
+                flag4 = false;
+            }
+            flag3 = false;
+        }
+    }
+    public virtual void Main()
+    { }
+}

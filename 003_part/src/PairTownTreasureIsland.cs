@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PairTownTreasureIsland
+{
+	public int townId;
+	public int treasureIslandId;
+}

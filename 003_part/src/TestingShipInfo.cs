@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TestingShipInfo {
+	public string name;
+	public int typeID;
+	public bool add;
+}

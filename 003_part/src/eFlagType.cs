@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Flag shapes and states shown on forts.
+/// </summary>
+[System.Serializable]
+public enum eFlagType {
+
+	regular, damaged, triangle, doubleTriangle
+}

@@ -1,0 +1,65 @@
+using System;
+
+[System.Serializable]
+public enum eTask
+{
+	welcome,
+	/// <summary>
+	/// The unused entries stay in place so that every later task keeps its number. Rename them
+	/// rather than remove them.
+	/// </summary>
+	unused,
+	sailBackToMaracaibo,
+	sellAllCargo,
+	repairYourShip,
+	sailToCargo2,
+	recoverCargo2,
+	sailToTown2,
+	equipYourShip,
+	sailToPirateBase,
+	destroyPirateShip,
+	sailToYourBase,
+	
+	unused_activateFirstSkill,
+	
+	unused_smugglers,
+	moveFromWarehouse,
+	unused_newShip,
+	towns,
+	gold300,
+	nextMap,
+	level2,
+	skill,
+	abordage,
+	unused_ferryman,
+	unused_abordageFight,
+	base1,
+	base2,
+	map2,
+	attackTown,
+	base3,
+	map3,
+	base4,
+	map4,
+	base5,
+	base6,
+	map5,
+	base7,
+	map6,
+	base8,
+	base9,
+	map7,
+	base10,
+	base11,
+	endTutorial,
+	attackRandomTown,
+	map8,
+	base12,
+	map9,
+	base13,
+	map10,
+	base14,
+	endWIC,
+	unavailable,
+	technicalRequiredBrasilMap,
+}
