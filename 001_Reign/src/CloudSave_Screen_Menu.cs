@@ -109,8 +109,8 @@ public class CloudSave_Screen_Menu : CloudSave_Screen
 			return;
 		}
 
-		// runningCoroutine is cleared only after the type-specific handler, because both handlers
-		// read their result from it.
+		// Both handlers read their result from runningCoroutine; the load handler clears it before
+		// updating the buttons, so that an empty cloud can start the automatic export.
 		if(runningCoroutine.GetCoroutineType() == CloudSave_ServerCoroutine.CoroutineType.LoadGameSave) {
 			OnEndCoroutineLoad();
 		} else if(runningCoroutine.GetCoroutineType() == CloudSave_ServerCoroutine.CoroutineType.StoreGameSave) {
@@ -119,8 +119,8 @@ public class CloudSave_Screen_Menu : CloudSave_Screen
 			Debug.LogError("unknown coroutine");
 		}
 		
-		runningCoroutine.Destroy();
-		runningCoroutine = null;
+		coroutine.Destroy();
+		if(runningCoroutine == coroutine) runningCoroutine = null;
 	}
 
 	protected void	OnEndCoroutineLoad() 
@@ -134,6 +134,7 @@ public class CloudSave_Screen_Menu : CloudSave_Screen
 			CloudSave_Controller.Instance.OnReceivedCloudSave(this, cloudSave, true);
 		}
 		// Runs even when the load failed, so the buttons reflect the cached cloud save.
+		runningCoroutine = null;
 		UpdateAfterReceivedCloudSave();
 	}
 	protected void	OnEndCoroutineStore() 

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 [System.Serializable]
-public  class GameIAPShop_Callbacks : MonoBehaviour
+public  class GameIAPShop_Callbacks : IAPShopGameCallbacks
 {
 
 // Fill these materials in the Unity GUI via the prefab,
@@ -604,7 +604,7 @@ if (string.Equals(sku,sku_pirates_premium_customization,StringComparison.Ordinal
 else
 if (string.Equals(sku,sku_pirates_gift_giver,StringComparison.OrdinalIgnoreCase))
  {
- mat = iconGift;
+ mat = iconGiftGiver;
  }
 else
 if (string.Equals(sku,sku_pirates_clan_leader,StringComparison.OrdinalIgnoreCase))
@@ -635,6 +635,21 @@ else
 if (string.Equals(sku,sku_pirates_premium_houses,StringComparison.OrdinalIgnoreCase))
  {
  mat = iconBuildings;
+ }
+else
+if (string.Equals(sku,sku_pirates_starter_pack,StringComparison.OrdinalIgnoreCase))
+ {
+ mat = iconStarterPack;
+ }
+else
+if (string.Equals(sku,sku_pirates_advanced_pack,StringComparison.OrdinalIgnoreCase))
+ {
+ mat = iconAdvancedPack;
+ }
+else
+if (string.Equals(sku,sku_pirates_governor_pack,StringComparison.OrdinalIgnoreCase))
+ {
+ mat = iconGovernorPack;
  }
 else
   {

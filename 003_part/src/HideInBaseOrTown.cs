@@ -5,7 +5,7 @@ using System.Collections;
 [System.Serializable]
 public class HideInBaseOrTown : MonoBehaviour {
 	
-	public override IEnumerator Start () {
+	public new virtual IEnumerator Start () {
 		// Waits one frame so the check runs after other Start calls in the scene.
 		yield return null;
 		if(Player.IsInBaseOrTown()) gameObject.SetActive(false);

@@ -5,7 +5,7 @@ using System.Collections;
 [System.Serializable]
 public class HideOnMission : MonoBehaviour {
 	
-	public override IEnumerator Start () {
+	public new virtual IEnumerator Start () {
 		yield return null;
 		// Waits one frame first; the object stays only while in base or town.
 		if(!Player.IsInBaseOrTown()) GameObject.Destroy(gameObject);

@@ -5,7 +5,7 @@ using System.Collections;
 [System.Serializable]
 public class HideWhenNoRepairKit : MonoBehaviour {
 	
-	public override IEnumerator Start () {
+	public new virtual IEnumerator Start () {
 		yield return null;
 		// Waits one frame first; the object is destroyed in base or town and stays on missions.
 		if(Player.IsInBaseOrTown()) GameObject.Destroy(gameObject);

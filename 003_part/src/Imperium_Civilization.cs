@@ -317,7 +317,7 @@ public class Ship_Info : MonoBehaviour
 		ShipControl.GetShip().manifest.hold.Hide();
 		
 		var m = Player.GetPrevManifestInThisBase(ship.manifest, null);
-		while(!m.ship) m = Player.GetNextManifestInThisBase(m, null);
+		while(!m.ship) m = Player.GetPrevManifestInThisBase(m, null);
 		
 		ShipControl.SelectShip(m.ship);
 		

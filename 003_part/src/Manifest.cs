@@ -199,7 +199,7 @@ public class Manifest
 				if (uid == Player.manifest[i].uid)
 				{
 					uid = (int)(100000 + (Time.time + Random.Range(0f,1f)) * 10000);
-					i=0;
+					i=-1;
 				}
 					
 			}
@@ -655,7 +655,7 @@ public class Manifest
 		
 		// The custom colors block is optional. Without it, c stays at 15 and the next field is
 		// read as the uid.
-		if (s.Length >= 16 && s[15].Substring(0,2) == "cc")
+		if (s.Length >= 16 && s[15].StartsWith("cc"))
 		{						
 			int customColorsLength = UnityBuiltins.parseInt(s[15].Substring(2));
 			c++;
@@ -676,7 +676,7 @@ public class Manifest
 
 	
 		// If there is no "uid" field, a uid is made from Time.time alone.
-		if (s[c].Substring(0,3)=="uid")
+		if (s[c].StartsWith("uid"))
 		{
 			uid = UnityBuiltins.parseInt(s[c].Substring(3));			
 			c++;

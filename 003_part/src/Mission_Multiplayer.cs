@@ -471,7 +471,7 @@ public class Mission_Multiplayer : MonoBehaviour {
 	}
 	
 	public virtual void ExitFinishedRacing( bool ret ) {
-		StartCoroutine(Mission_UI.Instance().BackFromMissionToBase( (MultiplayerGame.instance.IsLocalPlayerVictory() ? eBackFromMulti.Win : eBackFromMulti.Lose ) ));
+		StartCoroutine(Mission_UI.Instance().BackFromMissionToBase( (MultiplayerGame.instance.IsLocalPlayerVictory() ? eBackFromMulti.Victory : eBackFromMulti.Defeat ) ));
 	}
 	
 	public virtual void StepRacingCheckpoint() {

@@ -128,7 +128,7 @@ public class Mission_Smuggler : MonoBehaviour
 		manifest.ship.SetColor(Mission.GetMilitaryColor(party));
 		
 		//clear cargo
-		for (eCargo i = eCargo.chainball; i < eCargo.total; i++)
+		for (eCargo i = eCargo.chainball; i < eCargo.num; i++)
 			manifest.hold.ClearCargo(i);
 		
 		//circle

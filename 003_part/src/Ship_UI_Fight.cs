@@ -1,4 +1,3 @@
-using ExtensionMethods;
 using System.Collections;
 using UnityEngine;
 
@@ -167,7 +166,7 @@ void Update(){
     if(falconetEnemy>0){
      time=Time.time+0.8f-GetBroadsideRatio(aShip, myShip)*0.2f;
      falconetEnemy--;
-     myShip.HitCrew(hit,false,myShip.party);
+     myShip.HitCrew(hit,false,aShip.party);
      state.text=Trl.Get("tEnemyFireFalconet")+" "+hit;
      }
     else{
@@ -175,7 +174,7 @@ void Update(){
     if(aShip.manifest.upgrade.Has(20))hit++;
     if(aShip.manifest.upgrade.Has(21))hit++;
     state.text=Trl.Get("tEnemyFire")+" "+hit;
-    myShip.HitCrew(hit,false,myShip.party);
+    myShip.HitCrew(hit,false,aShip.party);
      }
      
 
@@ -332,7 +331,7 @@ public   void StartFightMode(bool fromAI){
   if(aShip.manifest.upgrade.Has(22))falconetEnemy++;
   if(aShip.manifest.upgrade.Has(23))falconetEnemy++;
   UpdateText();
-  SoundManager.Play (fromAI ? eSoundFX.boarding_defend : eSoundFX.boarding_attack);
+  SoundManager.Play (fromAI ? eSoundFX.hooks_incoming : eSoundFX.throw_hooks);
   StartCoroutine (RandomFightSounds ());
 }
 
@@ -372,7 +371,7 @@ ShipData.GetTypeName(m.typeID);
 
 public   void  EndFightNow(){
    if (aShip && aShip.party == eParty.whiteFlag)
-     SoundManager.Play (eSoundFX.boarding_win, false);
+     { SoundManager.Play (eSoundFX.boarding_win, false); TaskManager.SolveAbordage(); }
    else if (myShip && myShip.party == eParty.whiteFlag)
      SoundManager.Play (eSoundFX.boarding_fail);
    else if (aShip && aShip.IsAlive() && myShip  && myShip.IsAlive())

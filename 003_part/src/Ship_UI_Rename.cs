@@ -15,10 +15,9 @@ using System;
 
 	void OnEnable()
 	{
-		// Taken before SetManifest replaces m, so this holds the name of the previously set
-		// manifest, or empty on the first enable.
-		startInputName = (m==null) ? string.Empty : m.myName;
 		SetManifest( ShipControl.GetShip().manifest );
+		// Taken after SetManifest, so this holds the name of the ship being renamed.
+		startInputName = (m==null) ? string.Empty : m.myName;
 	}
 
 	virtual public void SetManifest(Manifest mi)

@@ -12,6 +12,7 @@ public class ShowGameCondition : MonoBehaviour
 {
 	public GameObject conditionObject;
 	public string condition;
+	public string param;
 	public bool destroyIfNotShow;
 
 	public override void Awake()
@@ -28,6 +29,7 @@ public class ShowGameCondition : MonoBehaviour
 	public virtual void UpdateShow(bool fromAwake)
 	{
 		GameConditionResult result = new GameConditionResult();
+		result.param = param;
 		if (conditionObject)
 			conditionObject.SendMessage("GameCondition_" + condition, result);
 		if (!result.result && destroyIfNotShow)

@@ -435,6 +435,81 @@ public class SideQuestsManager : MonoBehaviour
 		showGiverTownOnMap = -1;
 	}
 
+	/// <summary>
+	/// Reads a line written by GetSaveString back into the static members: "0" for nothing, else
+	/// groups of three fields, "line,quest,day" for a solved quest, "r" + line + ",count,0" for a
+	/// replay count and a flag name + ",0,0". Returns false and changes nothing when the line is
+	/// malformed.
+	/// </summary>
+	public static bool LoadFromSaveString(string save)
+	{
+		Dictionary<int, SaveQuestInfo> solved = new Dictionary<int, SaveQuestInfo>();
+		Dictionary<int, int> replayed = new Dictionary<int, int>();
+		bool parole = false;
+		bool marque = false;
+		bool siege = false;
+		if (save == null)
+		{
+			return false;
+		}
+
+		if (save != "0")
+		{
+			string[] s = save.Split(',');
+			if (s.Length % 3 != 0)
+			{
+				return false;
+			}
+
+			for (int i = 0; i < s.Length; i += 3)
+			{
+				int key;
+				int value;
+				int day;
+				if (!int.TryParse(s[i + 1], out value) || !int.TryParse(s[i + 2], out day))
+				{
+					return false;
+				}
+
+				if (s[i] == "lockedPortugalParole")
+				{
+					parole = true;
+				}
+				else if (s[i] == "lockedPortugalMarque")
+				{
+					marque = true;
+				}
+				else if (s[i] == "disabledBaseSiege")
+				{
+					siege = true;
+				}
+				else if (s[i].StartsWith("r") && int.TryParse(s[i].Substring(1), out key))
+				{
+					replayed[key] = value;
+				}
+				else if (int.TryParse(s[i], out key))
+				{
+					SaveQuestInfo info = new SaveQuestInfo();
+					info.questUID = value;
+					info.finishedDay = day;
+					solved[key] = info;
+				}
+				else
+				{
+					return false;
+				}
+			}
+		}
+
+		solvedQuests = solved;
+		replayedQuestsCount = replayed;
+		lockedPortugalParole = parole;
+		lockedPortugalMarque = marque;
+		disabledBaseSiege = siege;
+		showGiverTownOnMap = -1;
+		return true;
+	}
+
 	public static void TestResetAllSolvedQuests()
 	{
 		solvedQuests.Clear();

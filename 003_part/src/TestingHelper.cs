@@ -162,11 +162,11 @@ public class TestingHelper : UnityEngine.MonoBehaviour
                 Trl.SetLanguage(localizations[i].languageCode);
                 // FindObjectsOfTypeAll also returns inactive objects, so hidden texts are
                 // retranslated too.
-                UnityEngine.Object[] texts = UnityEngine.Resources.FindObjectsOfTypeAll(typeof(oi));
+                UnityEngine.Object[] texts = UnityEngine.Resources.FindObjectsOfTypeAll(typeof(UILabel));
                 int textIndex = 0;
                 while (textIndex < texts.Length)
                 {
-                    oi text = (oi) texts[textIndex];
+                    UILabel text = (UILabel) texts[textIndex];
                     text.Translate();
                     textIndex++;
                 }

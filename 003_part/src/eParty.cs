@@ -4,6 +4,10 @@ using UnityEngine;
 /// </summary>
 [System.Serializable]
 public enum eParty {
+	/// <summary>
+	/// No party; it lies before player, so every party keeps its number.
+	/// </summary>
+	none = -1,
 	player, british, spain, french, denmark, netherland, portugal, usa, haiti, venezuela, colombia, mexico, panama, dominican, whiteFlag,
 	smugglers, freelancer, netPlayer1, netPlayer2, netPlayer3, netPlayer4, wic, pirate1, pirate2, pirate3, pirate4, pirate5, pirate6, pirate7,
 /// <summary>

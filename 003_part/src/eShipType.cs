@@ -3,6 +3,11 @@ using System;
 [System.Serializable]
 public enum eShipType
 {
+	/// <summary>
+	/// The player's own kind, before every class, so that cargo stays 0 and each class keeps the
+	/// number its type ids (class * 100 + variant) are built from.
+	/// </summary>
+	player = -1,
 	cargo,
 	sloop,
 	cutter,

@@ -16,6 +16,9 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static string pendingScene;
 
+        // The scenes the host composes, by name: loading one builds it once the objects not kept are gone.
+        public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+
         // Seconds per frame; Time follows it.
         public static float frameTime = 0.02f;
 
@@ -199,6 +202,11 @@ namespace UnityEngine
                 {
                     go.DestroyNow();
                 }
+            }
+            Action build;
+            if (scenes.TryGetValue(name, out build))
+            {
+                build();
             }
             int index = SceneLoader.SetLoaded(name);
             foreach (MonoBehaviour mb in Behaviours())

@@ -149,6 +149,7 @@ namespace UnityEngine
         }
 
         // Delivers a message to every MonoBehaviour on the object; true when one had the method.
+        // A receiver that returns an IEnumerator is started as a coroutine, as Unity does.
         public static bool Send(GameObject go, string name, object value)
         {
             bool received = false;
@@ -165,7 +166,11 @@ namespace UnityEngine
                     continue;
                 }
                 received = true;
-                Invoke(mb, method, value, true);
+                IEnumerator routine = Invoke(mb, method, value, true) as IEnumerator;
+                if (routine != null)
+                {
+                    mb.StartCoroutine(routine);
+                }
             }
             return received;
         }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Object (Unity's engine is not available here): names, instantiation,
 // destruction at the end of the frame, DontDestroyOnLoad, FindObject(s)OfType; a destroyed object
-// compares equal to null and is false as a bool, as in Unity.
+// compares equal to null and is false as a bool, as in Unity. An asset that Resources.Load gave is
+// not destroyed by Destroy or DestroyImmediate (only by DestroyImmediate with allowDestroyingAssets).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +17,8 @@ namespace UnityEngine
         string objectName = string.Empty;
         internal bool destroyed;
         internal bool keepOnLoad;
+        // Set on what Resources.Load made (a prefab's objects and components included).
+        internal bool isAsset;
 
         public Object()
         {
@@ -82,7 +85,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t)
         {
-            if (obj == null)
+            if (obj == null || IsAsset(obj))
             {
                 return;
             }
@@ -91,16 +94,27 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj)
         {
+            DestroyImmediate(obj, false);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        {
             if (obj == null)
             {
+                return;
+            }
+            if (IsAsset(obj) && !allowDestroyingAssets)
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.\nIf you really want to remove an asset use DestroyImmediate (theObject, true);");
                 return;
             }
             obj.DestroyNow();
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        static bool IsAsset(Object obj)
         {
-            DestroyImmediate(obj);
+            Component c = obj as Component;
+            return obj.isAsset || (c != null && c.gameObject != null && c.gameObject.isAsset);
         }
 
         internal virtual void DestroyNow()
@@ -182,6 +196,8 @@ namespace UnityEngine
             {
                 Object copy = (Object)original.MemberwiseClone();
                 copy.destroyed = false;
+                copy.isAsset = false;
+                copy.keepOnLoad = false;
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

@@ -177,6 +177,24 @@ namespace UnityEngine
             properties[name] = value;
         }
 
+        // Unity keeps an int property as a float.
+        public void SetInt(string name, int value)
+        {
+            properties[name] = (float)value;
+        }
+
+        // A texture's offset and scale (tiling) are kept beside it; unset they are (0,0) and (1,1).
+        public void SetTextureOffset(string name, Vector2 value)
+        {
+            properties[name + "_Offset"] = value;
+        }
+
+        public Vector2 GetTextureScale(string name)
+        {
+            object v;
+            return properties.TryGetValue(name + "_Scale", out v) && v is Vector2 ? (Vector2)v : new Vector2(1f, 1f);
+        }
+
     }
 
     public class Texture : Object

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources (Unity's engine is not available here): Load finds a file under
 // Resources/ beside the game by its path without extension, null where there is none. Text files
-// load as TextAsset; a .prefab text file lists the components its GameObject carries, one per line;
-// other art is an empty placeholder that loads as a blank object of its kind.
+// load as TextAsset; a .prefab text file lists the components its GameObject carries, one per line,
+// with child paths and values where it needs them (PrefabReader.cs); other art is an empty
+// placeholder that loads as a blank object of its kind. What Load gives is an asset: Destroy leaves it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +63,7 @@ namespace UnityEngine
                 {
                     asset = Create(file, kind);
                     asset.name = baseName;
+                    asset.isAsset = true;
                     loaded[file] = asset;
                 }
                 return asset;
@@ -77,24 +79,7 @@ namespace UnityEngine
             }
             if (kind == typeof(GameObject))
             {
-                var go = new GameObject(Path.GetFileNameWithoutExtension(file), true);
-                Engine.Unregister(go);
-                foreach (string line in File.ReadAllLines(file))
-                {
-                    string typeName = line.Trim();
-                    if (typeName.Length == 0)
-                    {
-                        continue;
-                    }
-                    Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(x => x != null);
-                    if (t == null)
-                    {
-                        Debug.LogError("The prefab " + file + " names a missing component: " + typeName);
-                        continue;
-                    }
-                    go.AddComponent(t);
-                }
-                return go;
+                return PrefabReader.Read(file);
             }
             return (Object)Activator.CreateInstance(kind);
         }

@@ -170,6 +170,9 @@ namespace SolleBex
 		public string 				name = "";
 		public List<ItemProperty>	properties = new List<ItemProperty>();
 		public List<ProjectItem>	childs = new List<ProjectItem>();
+		public string				cachedGiverTownName = "";
+		public string				cachedTargetTownName = "";
+		public string				cachedNextGiverTownName = "";
 		
 		public ProjectItem()
 		{
