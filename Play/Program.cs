@@ -1,15 +1,29 @@
 // The start: does the engine's part and no more. It creates the objects that start the game, with
-// the game's own start-up components, runs frames and prints the log.
+// the game's own start-up components, loads the first scene (the main menu, or the scene named as an
+// argument, as the editor can), runs frames and prints the log. An argument that is a number is the
+// count of frames.
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
     public static int Main(string[] args)
     {
-        int frames = args.Length > 0 ? int.Parse(args[0]) : 100;
+        int frames = 100;
+        string scene = LoadingLevel.levelMainMenu;
+        foreach (string arg in args)
+        {
+            if (!int.TryParse(arg, out frames))
+            {
+                scene = arg;
+                frames = 100;
+            }
+        }
         Engine.Reset();
+        Scenes.Register();
         Start();
+        SceneManager.LoadScene(scene);
         Debug.Log("Language: " + Trl.GetLanguage());
         Debug.Log("Target frame rate: " + Application.targetFrameRate);
         for (int i = 0; i < frames && !Application.quitRequested; i++)
@@ -21,26 +35,33 @@ public static class Program
         return 0;
     }
 
-    // The objects of the start-up scene, as the scene holds them.
+    // The objects of the start-up scene, as the scene holds them; all of them stay for the whole run.
     public static GameObject Start()
     {
         var app = new GameObject("App");
         app.AddComponent<DontDestroyOnLoad>();
         app.AddComponent<ApplicationSetup>();
         app.AddComponent<MUI_Init>();
+        app.AddComponent<CloudSave_GameInterface>();
         new GameObject("GameAnalytics").AddComponent<GameAnalytics>();
 
-        // The interface kit: its camera and input, its sound player, the Reign input service.
+        // The interface kit: its camera and input, the fade overlay, its sound player, the Reign
+        // input service.
         var mui = new GameObject("MUI");
         Camera camera = mui.AddComponent<Camera>();
         camera.orthographic = true;
         mui.transform.position = new Vector3(0, 0, -10);
         mui.AddComponent<MUI_Input>();
         mui.AddComponent<DontDestroyOnLoad>();
-        var sound = new GameObject("MUI_Sound");
+        GameObject fade = Scenes.Child(mui, "Fade");
+        fade.transform.localPosition = new Vector3(0, 0, 1);
+        MUI_Fade fader = fade.AddComponent<MUI_Fade>();
+        fader.screen = Scenes.Quad(fade, "Screen");
+        fader.text = Scenes.Text(fade, "Hint");
+        var sound = Scenes.Child(mui, "MUI_Sound");
         sound.AddComponent<AudioSource>();
         sound.AddComponent<MUI_Sound>().soundParam = new MUI_Sound.SoundParameters[0];
-        new GameObject("InputExService").AddComponent<InputExService>();
+        Scenes.Child(mui, "InputExService").AddComponent<InputExService>();
         return app;
     }
 }
