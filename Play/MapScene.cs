@@ -3,7 +3,7 @@
 // place's map position is its local x-y position: 40 units per degree, x from 98 degrees west, y from
 // 8 degrees north. chart = the sea chart (Player.maxMap) that shows it. The object is built inactive,
 // as the scene holds it: SceneBuilder.Start switches it on and off once, which wakes the Map and
-// fills its table of places.
+// fills its table of places. A click on a place (its box on the interface layer) sails there.
 using UnityEngine;
 
 public static partial class Scenes
@@ -201,6 +201,8 @@ public static partial class Scenes
 	{
 		GameObject place = new GameObject("Location_" + area);
 		place.transform.parent = map.transform;
+		place.layer = 5;
+		place.AddComponent<BoxCollider>();
 		place.transform.localPosition = new Vector3(x, y, 0);
 		Location l = place.AddComponent<Location>();
 		l.area = area;

@@ -13,6 +13,11 @@ public class LoadingLevel : MonoBehaviour
 	public static string levelMainMenu = "MainMenu";
 	[System.NonSerialized]
 	public static string levelGame = "Game";
+	/// <summary>
+	/// The treasure island, where the sailor walks and digs (TreasureIsland).
+	/// </summary>
+	[System.NonSerialized]
+	public static string levelTreasureIsland = "TreasureIsland";
 	private const float fadeTime = 1f;
 	private string level;
 

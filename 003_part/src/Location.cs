@@ -38,6 +38,10 @@ public class Location : MonoBehaviour
 	/// The name; empty for the mission areas, which take a made-up one (LocationNameGenerator).
 	/// </summary>
 	public string lName = string.Empty;
+	/// <summary>
+	/// Map units the fleet sails in a day.
+	/// </summary>
+	public float daySail = 80f;
 	private eParty originalParty;
 	private bool partyChanged;
 
@@ -87,5 +91,34 @@ public class Location : MonoBehaviour
 	public virtual void RestoreOriginalParty()
 	{
 		if (partyChanged) party = originalParty;
+	}
+
+	/// <summary>
+	/// A click on the place on the map sails the fleet there in peace.
+	/// </summary>
+	public virtual void Click()
+	{
+		Travel(false);
+	}
+
+	/// <summary>
+	/// Sails there to attack the town.
+	/// </summary>
+	public virtual void Attack()
+	{
+		Travel(type == eLoc.town);
+	}
+
+	/// <summary>
+	/// The trip takes a day per daySail map units from the place the player is at (at least one);
+	/// then the sea scene there loads, or the island's scene for a treasure island.
+	/// </summary>
+	protected virtual void Travel(bool attack)
+	{
+		float distance = (transform.localPosition - Map.GetLocationPos(Player.area)).magnitude;
+		Player.area = area;
+		Player.attackTown = attack;
+		Player.AddDays(Mathf.Max(1, Mathf.RoundToInt(distance / daySail)));
+		LoadingLevel.LoadLevel(type == eLoc.treasureIsland ? LoadingLevel.levelTreasureIsland : LoadingLevel.levelGame, true);
 	}
 }

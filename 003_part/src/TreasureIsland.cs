@@ -58,6 +58,7 @@ public class TreasureIsland : MonoBehaviour
 
 	public virtual void Start()
 	{
+		MUI_Fade.In(1f);
 		string text = HideTreasure();
 		windowQuest.ShowText(text, Trl.Get("tTreasureMapName"), (Material)null, false, false, (Boo.Lang.ICallable)null);
 	}
