@@ -33,6 +33,7 @@ public class Ship_UI_BuyMap : MonoBehaviour
             // in a different area.
             lastPort = Player.area;
             Player.RaiseChangesCounter();
+            UpdateButtons();
         }
     }
 

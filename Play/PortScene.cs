@@ -1,0 +1,299 @@
+// The port's part of the game scene (port.md §6): the windows of the port and the base, each closed
+// until its opener shows it, with the text lines and buttons the code reads; the HUD's buttons that
+// are the port's (buy a ship, the job, the side quest icons, the crew's pay); the mission board and
+// the side quests' manager; the base's houses. The building window is open at load once: its first
+// OnEnable registers it and closes it. Buttons whose click only shows or hides a window carry the
+// kit's click effect alone (the kit's show-hide part is not in the code).
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public static void PortWindows(GameObject hud, GameObject windows)
+    {
+        Ship_UI_Shop shop = CargoShop(windows);
+        BuyMap(windows);
+        BuyShip(windows, hud);
+        Rename(windows);
+        Upgrades(windows);
+        Payment(windows, hud);
+        GameObject mission = IndependentMission(windows);
+        ShipInfo(windows, mission);
+        Buildings(windows, shop, hud);
+        Politics(windows);
+
+        GameObject job = Effect(hud, "Job");
+        job.AddComponent<Job_Button>().jobButton = job;
+        GameObject quests = Child(windows, "SideQuestsManager");
+        SideQuestsManager sq = quests.AddComponent<SideQuestsManager>();
+        sq.questIngameIcons = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+            sq.questIngameIcons[i] = QuadButton(hud, "Quest" + i, quests, "OnClickSideQuest", i);
+        Child(windows, "MissionManagerNew").AddComponent<MissionManagerNew>();
+    }
+
+    // A button that is a picture of its own (its Renderer is the one the code changes).
+    static GameObject QuadButton(GameObject parent, string name, GameObject target, string function, int param)
+    {
+        GameObject b = Quad(parent, name).gameObject;
+        b.layer = 5;
+        b.AddComponent<BoxCollider>();
+        var call = b.AddComponent<MUI_click_CallFunction_Int>();
+        call.objectToCall = target;
+        call.functionToCall = function;
+        call.param = param;
+        return b;
+    }
+
+    // A text line whose owner tells it of new text (TextChanged, BreakNow): the kit's line breaker.
+    static TextMesh Lines(GameObject parent, string name)
+    {
+        TextMesh t = Text(parent, name);
+        t.gameObject.AddComponent<MUI_setup_LineBreak>();
+        return t;
+    }
+
+    // A closed window.
+    static GameObject Window(GameObject parent, string name)
+    {
+        GameObject w = Child(parent, name);
+        w.SetActive(false);
+        return w;
+    }
+
+    // A button with the kit's click effect (it takes SetEnabled and Click), calling the function
+    // when one is given.
+    static GameObject Effect(GameObject parent, string name, GameObject target = null, string function = null, int? param = null)
+    {
+        GameObject b;
+        if (function != null)
+            b = Button(parent, name, target, function, param);
+        else
+        {
+            b = Child(parent, name);
+            b.layer = 5;
+            b.AddComponent<BoxCollider>();
+        }
+        b.AddComponent<MeshRenderer>();
+        b.AddComponent<MUI_click_Effect>();
+        return b;
+    }
+
+    static Ship_UI_Shop CargoShop(GameObject windows)
+    {
+        GameObject w = Window(windows, "Ship_UI_Shop");
+        Ship_UI_Shop s = w.AddComponent<Ship_UI_Shop>();
+        s.shipAnchor = Child(w, "ShipCargo").transform;
+        s.otherAnchor = Child(w, "OtherCargo").transform;
+        s.shipText = Text(w, "ShipText");
+        s.otherText = Text(w, "OtherText");
+        s.infoText = Text(w, "Info");
+        s.amountText = Text(w, "Amount");
+        foreach (int n in new[] { 1, 10, 100 })
+            Button(w, "Amount" + n, w, "OnSetAmount", n);
+        s.buttonShop = Button(w, "Shop", w, "OnShop");
+        s.buttonWarehouse = Button(w, "Warehouse", w, "OnWarehouse");
+        s.buttonRepair = Button(w, "Repair", w, "OnRepair");
+        s.repairText = Text(s.buttonRepair, "Text");
+        s.buttonCannon = Button(w, "Cannon", w, "OnMountCannon");
+        s.cannonText = Text(s.buttonCannon, "Text");
+        return s;
+    }
+
+    static void BuyMap(GameObject windows)
+    {
+        GameObject w = Window(windows, "Ship_UI_BuyMap");
+        Ship_UI_BuyMap m = w.AddComponent<Ship_UI_BuyMap>();
+        m.status = Text(w, "Status");
+        m.price = Text(w, "Price");
+        m.button = new[] { Button(w, "Buy", w, "BuyMap") };
+    }
+
+    // Three offers, each with its description lines and its Buy button.
+    static void BuyShip(GameObject windows, GameObject hud)
+    {
+        GameObject w = Window(windows, "Ship_UI_BuyShip");
+        Ship_UI_BuyShip b = w.AddComponent<Ship_UI_BuyShip>();
+        b.shipSlot = new GameObject[3];
+        b.buttonBuy = new GameObject[3];
+        var texts = new TextMesh[12][];
+        for (int t = 0; t < 12; t++)
+            texts[t] = new TextMesh[3];
+        string[] names = { "Name", "Type", "Hull", "Sails", "Crew", "Cargo", "Speed", "Speed2", "DeadAngle", "Cannons", "Broadside", "Price" };
+        for (int i = 0; i < 3; i++)
+        {
+            b.shipSlot[i] = Child(w, "Slot" + i);
+            for (int t = 0; t < 12; t++)
+                texts[t][i] = Text(b.shipSlot[i], names[t]);
+            b.buttonBuy[i] = Effect(b.shipSlot[i], "Buy", w, "OnBuyShip", i);
+        }
+        b.textName = texts[0];
+        b.textType = texts[1];
+        b.textHull = texts[2];
+        b.textSails = texts[3];
+        b.textCrew = texts[4];
+        b.textCargo = texts[5];
+        b.textSpeed = texts[6];
+        b.textSpeed2 = texts[7];
+        b.textDeadAngle = texts[8];
+        b.textCannons = texts[9];
+        b.textBroadside = texts[10];
+        b.textPrice = texts[11];
+        b.buttonClose = Effect(w, "Close");
+        b.buttonOpenWindow = Effect(hud, "BuyShip");
+        b.buttonOpenWindow.AddComponent<BuyShipButton>();
+    }
+
+    static void Rename(GameObject windows)
+    {
+        GameObject w = Window(windows, "Ship_UI_Rename");
+        Ship_UI_Rename r = w.AddComponent<Ship_UI_Rename>();
+        r.infoText = Lines(w, "Info");
+        TextMesh input = Text(w, "Name");
+        input.gameObject.layer = 5;
+        input.gameObject.AddComponent<BoxCollider>();
+        r.inputName = input.gameObject.AddComponent<MUI_InputText>();
+        r.buttonRename = Effect(w, "Rename", w, "OnRename");
+        r.buttonClose = Effect(w, "Close");
+        Button(w, "Generate", w, "OnGenerateShipName");
+    }
+
+    // The upgrade list (its buttons' script is not in the code) and the description of one.
+    static void Upgrades(GameObject windows)
+    {
+        GameObject w = Window(windows, "Ship_UI_Upgrades");
+        Ship_UI_Upgrades u = w.AddComponent<Ship_UI_Upgrades>();
+        u.title = Text(w, "Title");
+        u.buttons = Child(w, "Buttons");
+        u.descriptionWindow = Child(w, "Description");
+        u.descriptionTitle = Text(u.descriptionWindow, "Title");
+        u.descriptionText = Lines(u.descriptionWindow, "Text");
+        u.upgradeButton = Button(u.descriptionWindow, "Upgrade", w, "UpgradeNow");
+        u.getGoldButton = Effect(u.descriptionWindow, "GetGold");
+        u.icon = Quad(u.descriptionWindow, "Icon");
+    }
+
+    // The crew's pay: the reminder button on the HUD, the pay window with pay and wait, and the
+    // box that tells of the unpaid crew.
+    static void Payment(GameObject windows, GameObject hud)
+    {
+        GameObject p = Child(hud, "Payment");
+        Ship_UI_Payment pay = p.AddComponent<Ship_UI_Payment>();
+        GameObject w = Window(windows, "PaymentWindow");
+        pay.textPay = Lines(w, "Text");
+        pay.buttonPay = Button(w, "Pay", p, "PaymentPay");
+        GameObject wait = Button(w, "Wait", p, "PaymentWait");
+        pay.textInfoButton = new[] { Text(pay.buttonPay, "Info"), Text(wait, "Info") };
+        pay.buttonPayOnMap = Button(hud, "PayCrew", p, "UpdatePaymentText");
+        pay.windowInfo = Window(windows, "PaymentInfo");
+        pay.textInfo = Text(pay.windowInfo, "Text");
+    }
+
+    static GameObject IndependentMission(GameObject windows)
+    {
+        GameObject w = Window(windows, "Ship_UI_IndependentMission");
+        Ship_UI_IndependentMission m = w.AddComponent<Ship_UI_IndependentMission>();
+        m.infoWindow = Child(w, "Info");
+        m.infoText = Text(m.infoWindow, "Text");
+        foreach (string type in new[] { "SafeTrade", "RiskyTrade", "Piracy" })
+        {
+            Button(w, type, w, "OnSendTo" + type);
+            Button(w, type + "Info", w, "OnShow" + type + "Info");
+        }
+        return w;
+    }
+
+    // The ship panel: the ship's lines, its cargo, next and previous, stay and sail, the repair
+    // button and the way to an independent mission.
+    static void ShipInfo(GameObject windows, GameObject mission)
+    {
+        GameObject w = Window(windows, "Ship_Info");
+        Ship_Info s = w.AddComponent<Ship_Info>();
+        s.nextButton = Button(w, "Next", w, "NextManifest");
+        s.prevButton = Button(w, "Prev", w, "PrevManifest");
+        s.cargoAnchor = Quad(w, "Cargo").transform;
+        s.title = Lines(w, "Title");
+        s.textType = Text(w, "Type");
+        s.weight = Text(w, "Weight");
+        s.text = Text(w, "Text");
+        s.text2 = Text(w, "Text2");
+        s.text3 = Text(w, "Text3");
+        s.text3b = Text(w, "Text3b");
+        s.text4 = Text(w, "Text4");
+        s.text4b = Text(w, "Text4b");
+        s.text5 = Text(w, "Text5");
+        s.text5b = Text(w, "Text5b");
+        s.textOpis = Lines(w, "Description");
+        s.textHelpDeadAngle = Lines(Child(w, "Help"), "DeadAngle");
+        s.stayButton = Button(w, "Stay", w, "StayInPort");
+        s.sailButton = Button(w, "Sail", w, "SetSail");
+        s.noCrewInfo = Text(w, "NoCrew").gameObject;
+        s.repairButton = Effect(w, "Repair");
+        s.windowIndependentMission = mission;
+        Button(w, "SendToMission", w, "OnClickSendShipToMission");
+    }
+
+    // The base: the overview with one button per building (named after it, with its level and
+    // production bars), the building window, the houses of the base.
+    static void Buildings(GameObject windows, Ship_UI_Shop shop, GameObject hud)
+    {
+        GameObject w = Window(windows, "Ship_UI_Buildings");
+        Ship_UI_Buildings b = w.AddComponent<Ship_UI_Buildings>();
+        b.colorDisabled = new Color(0.5f, 0.5f, 0.5f, 1f);
+        b.buildingButtons = new GameObject[(int)eBuilding.num];
+        for (int i = 0; i < b.buildingButtons.Length; i++)
+        {
+            GameObject button = Quad(w, ((eBuilding)i).ToString()).gameObject;
+            button.layer = 5;
+            button.AddComponent<BoxCollider>();
+            var call = button.AddComponent<MUI_click_CallFunction_SelfName>();
+            call.objectToCall = w;
+            call.functionToCall = "OnClickBuilding";
+            foreach (string bar in new[] { "ProgressEmpty", "Progress", "ProductionProgressEmpty", "ProductionProgress" })
+                Quad(button, bar);
+            b.buildingButtons[i] = button;
+        }
+
+        GameObject d = Child(windows, "Ship_UI_Building");
+        Ship_UI_Building u = d.AddComponent<Ship_UI_Building>();
+        u.bName = Text(d, "Name");
+        u.bDescr = Lines(d, "Description");
+        u.bPrice = Text(d, "Price");
+        u.bLevel = Text(d, "Level");
+        u.button = Button(d, "Build", d, "OnBuild");
+        u.buttonText = Text(u.button, "Text");
+        u.buttonDemolish = Button(d, "Demolish", d, "OnDemolish");
+        u.goldValue = Text(d, "Gold");
+        u.rubyValue = Text(d, "Rubies");
+        u.hideWindow = w;
+        u.windowShopPremium = Window(windows, "WindowShopPremium");
+        u.buttonOpenShop = Effect(hud, "CargoShop");
+        u.windowShopCargo = shop;
+        Button(d, "AutoMerchant", d, "OnSwitchToConfigAutoMerchant");
+        b.buildingWindow = u;
+
+        GameObject houses = Child(windows, "BaseHouses");
+        BuildingsManager m = houses.AddComponent<BuildingsManager>();
+        m.building = new GameObject[(int)eBuilding.num];
+        for (int i = 0; i < m.building.Length; i++)
+            m.building[i] = Child(houses, ((eBuilding)i).ToString());
+    }
+
+    // The letter of marque window and the flag window.
+    static void Politics(GameObject windows)
+    {
+        GameObject w = Window(windows, "ChooseParty");
+        ChooseParty p = w.AddComponent<ChooseParty>();
+        p.text = Lines(w, "Text");
+        p.buttonBuy = Button(w, "Buy", w, "BuyLetter");
+        p.buttonFree = Button(w, "Freelancer", w, "Freelancer");
+        p.flag = Quad(w, "Flag");
+
+        GameObject f = Window(windows, "ChooseFlag");
+        ChooseFlag c = f.AddComponent<ChooseFlag>();
+        c.flag = Quad(f, "Flag");
+        Button(f, "Own", f, "SetFlag", 0);
+        c.flags = new GameObject[22];
+        for (int i = 0; i < c.flags.Length; i++)
+            c.flags[i] = Button(f, "Flag" + i, f, "SetFlag", i + 1);
+    }
+}
