@@ -224,8 +224,9 @@ public static partial class Scenes
         s.text5b = Text(w, "Text5b");
         s.textOpis = Lines(w, "Description");
         s.textHelpDeadAngle = Lines(Child(w, "Help"), "DeadAngle");
-        s.stayButton = Button(w, "Stay", w, "StayInPort");
-        s.sailButton = Button(w, "Sail", w, "SetSail");
+        // The button shows the ship's state (in port, sailing); its click changes it.
+        s.stayButton = Button(w, "Stay", w, "SetSail");
+        s.sailButton = Button(w, "Sail", w, "StayInPort");
         s.noCrewInfo = Text(w, "NoCrew").gameObject;
         s.repairButton = Effect(w, "Repair");
         s.windowIndependentMission = mission;

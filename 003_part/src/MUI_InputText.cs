@@ -36,6 +36,9 @@ public class MUI_InputText : MonoBehaviour
 	{
 		textVal = newText ?? string.Empty;
 		cursor = Mathf.Clamp(cursorPos, 0, textVal.Length);
+		// A window may fill the field before the field's own Awake has run.
+		if (!textMesh)
+			textMesh = GetComponent<TextMesh>();
 		if (textMesh)
 		{
 			textMesh.text = textVal;

@@ -1,0 +1,326 @@
+// The port's jobs, run as the player does them: the game starts at sea near Maracaibo, the map
+// sails the fleet into a port, a window is opened as its opener shows it and its buttons are
+// clicked (the click MUI_Input delivers); then what the game holds is read back.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public abstract class PortGame : GameTest
+{
+    // Frames until the scene's fleet is in command and the scene has faded in.
+    protected static void Settle()
+    {
+        for (int i = 0; i < 400 && !(ShipControl.GetShip() && !MUI_Fade.IsFading() && Time.frameCount > 30); i++)
+            Engine.Frame();
+        Engine.Run(20);
+    }
+
+    // The start, then the map's trip to the area (the map opened, the place clicked).
+    protected static void SailTo(int area, string message = "Click")
+    {
+        if (!Object.FindObjectsOfType<SceneBuilder>().Any())
+        {
+            Program.Start();
+            Scenes.Register();
+            SceneManager.LoadScene(LoadingLevel.levelGame);
+            Settle();
+        }
+        SceneBuilder scene = Object.FindObjectsOfType<SceneBuilder>()[0];
+        scene.Map_UI.SetActive(true);
+        Map.GetLocation(area).gameObject.SendMessage(message);
+        for (int i = 0; i < 200 && scene; i++)
+            Engine.Frame();
+        Settle();
+    }
+
+    // A window of the scene, opened as its opener shows it.
+    protected static T Open<T>(string name) where T : Component
+    {
+        GameObject w = GameObject.Find("Windows").transform.Find(name).gameObject;
+        w.SetActive(true);
+        Engine.Frame();
+        return w.GetComponent<T>();
+    }
+
+    protected static void Click(GameObject button)
+    {
+        button.SendMessage("Click");
+        Engine.Frame();
+    }
+
+    protected static void Click(Component window, string button)
+    {
+        Click(window.transform.Find(button).gameObject);
+    }
+
+    // The message box shown now (empty when none), and its answer.
+    protected static string Message()
+    {
+        Mission_UI ui = Mission_UI.Instance();
+        return ui.messageBox.activeSelf ? ui.messageText.text : string.Empty;
+    }
+
+    // A text as one line (the kit's line breaker wraps it).
+    protected static string Flat(TextMesh t)
+    {
+        return t.text.Replace("\n", " ");
+    }
+
+    protected static void Answer(bool yes)
+    {
+        Mission_UI ui = Mission_UI.Instance();
+        Click(yes ? (ui.buttonOK.activeSelf ? ui.buttonOK : ui.buttonYes) : ui.buttonNo);
+    }
+}
+
+public class PortTests : PortGame
+{
+    // The icon of a good in the shop: the ship's side or the town's.
+    static GameObject Good(Component shop, eCargo c, string side)
+    {
+        return shop.GetComponentsInChildren<MUI_click_CallFunction_Int>()
+            .First(b => b.name == "Cargo_" + c && b.functionToCall == side).gameObject;
+    }
+
+    [Fact]
+    public void The_shop_sells_and_buys_the_towns_goods_and_repairs_the_ship()
+    {
+        SailTo(101);
+        Manifest ship = ShipControl.GetShip().manifest;
+        int held = ship.hold.GetCount(eCargo.sugar);
+        Player.SetGold(0);
+        var shop = Open<Ship_UI_Shop>("Ship_UI_Shop");
+        Click(shop, "Amount10");
+        Click(Good(shop, eCargo.sugar, "OnShipCargo"));
+        Assert.Equal(held - 10, ship.hold.GetCount(eCargo.sugar));
+        Assert.Equal(10 * Cargo.SellPrice((int)eCargo.sugar), Player.GetGold());
+
+        Player.SetGold(5 * Cargo.BuyPrice(eCargo.rum));
+        Click(Good(shop, eCargo.rum, "OnOtherCargo"));
+        Assert.Equal(5, ship.hold.GetCount(eCargo.rum));
+        Assert.Equal(0, Player.GetGold());
+        Assert.Contains(Trl.GetFormat("tShopBought", "5", (5 * Cargo.BuyPrice(eCargo.rum)).ToString()), shop.infoText.text);
+
+        ship.SetHull(ship.GetHull() - 10);
+        Player.SetGold(100);
+        Click(shop, "Amount1");
+        Click(shop, "Repair");
+        Assert.Equal(ShipData.GetHull(ship), ship.GetHull());
+        Assert.Equal(100 - 10 * Cargo.hullRepairPrice, Player.GetGold());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A_sea_map_and_a_ship_are_bought_in_port()
+    {
+        SailTo(101);
+        Player.SetGold(1500);
+        Player.maxMap = 2;
+        var maps = Open<Ship_UI_BuyMap>("Ship_UI_BuyMap");
+        Assert.Equal("Price 1000 coins", maps.price.text);
+        Click(maps, "Buy");
+        Assert.Equal(500, Player.GetGold());
+        Assert.Equal(3, Player.maxMap);
+        Assert.False(maps.button[0].activeSelf);
+        Assert.Equal(Trl.Get("tCantBuyMapInThisPort"), maps.status.text);
+
+        Player.SetGold(100000);
+        float reputation = Player.GetReputation(eParty.spain);
+        int ships = Player.GetNumberOfCreatedShipsInThisArea();
+        var shipyard = Open<Ship_UI_BuyShip>("Ship_UI_BuyShip");
+        Assert.All(shipyard.shipSlot, s => Assert.True(s.activeSelf));
+        int price = int.Parse(shipyard.textPrice[1].text);
+        string type = shipyard.textType[1].text;
+        Click(shipyard.buttonBuy[1]);
+        Assert.Equal(100000 - price, Player.GetGold());
+        Assert.Equal(ships + 1, Player.GetNumberOfCreatedShipsInThisArea());
+        Assert.Equal(type, ShipData.GetTypeName(Player.manifest.Last().typeID));
+        Assert.False(shipyard.shipSlot[1].activeSelf);
+        Assert.True(Player.GetReputation(eParty.spain) > reputation);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A_ship_is_renamed_and_upgraded()
+    {
+        SailTo(101);
+        Manifest ship = ShipControl.GetShip().manifest;
+        int price = ShipData.GetRenamePrice(ship.typeID);
+        Player.SetGold(price + 600);
+        var rename = Open<Ship_UI_Rename>("Ship_UI_Rename");
+        Assert.Equal(ship.myName, rename.inputName.text);
+        Click(rename.inputName.gameObject);
+        Input.Type("\b" + new string('\b', ship.myName.Length) + "Sea%Dragon*of the North");
+        Engine.Frame();
+        Click(rename, "Rename");
+        Assert.Equal("Sea Dragon of th", ship.myName);
+        Assert.Equal(600, Player.GetGold());
+
+        var upgrades = Open<Ship_UI_Upgrades>("Ship_UI_Upgrades");
+        upgrades.OpenDescripion((int)eUpgrade.hp1, 0, 500, null);
+        Assert.True(upgrades.upgradeButton.activeSelf);
+        Click(upgrades.upgradeButton);
+        Assert.True(ship.upgrade.Has((int)eUpgrade.hp1));
+        Assert.Equal(100, Player.GetGold());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void The_crew_is_paid_weekly_in_port_or_deserts()
+    {
+        SailTo(201);
+        Player.lastPaymentDay = Player.day - 20;
+        SailTo(101);
+        var pay = GameObject.Find("IngameUI/Payment").GetComponent<Ship_UI_Payment>();
+        Assert.True(pay.IsPaymentRequired());
+        int weeks = (Player.day - Player.lastPaymentDay) / 7;
+        int toPay = weeks * Player.GetCrewPayment();
+        Player.SetGold(toPay + 50);
+        float captain = Player.GetReputationCaptain();
+        Open<Transform>("PaymentWindow");
+        Click(pay.buttonPayOnMap);
+        Assert.Equal(Trl.Get("tCrewNeedPayment") + " " + toPay + " " + Trl.Get("tcoins"), Flat(pay.textPay));
+        int last = Player.lastPaymentDay;
+        Click(pay.buttonPay);
+        Assert.Equal(50, Player.GetGold());
+        Assert.Equal(System.Math.Min(last + weeks * 7, Player.day), Player.lastPaymentDay);
+        Assert.False(pay.IsPaymentRequired());
+        Assert.Equal(captain + 0.03f, Player.GetReputationCaptain(), 3);
+
+        Manifest ship = ShipControl.GetShip().manifest;
+        int crew = ship.GetCrew();
+        int hull = ship.GetHull();
+        ship.SetCrew(ShipData.GetMaintanenceCrew(ship.typeID) - 4);
+        crew = ship.GetCrew();
+        Click(GameObject.Find("Windows/PaymentWindow/Wait"));
+        Assert.Equal(crew - System.Math.Max(1, crew / 10), ship.GetCrew());
+        Assert.Equal(Player.day - 6, Player.lastPaymentDay);
+        Assert.Contains(Trl.Get("tSailorsDeserted"), pay.textInfo.text);
+        Assert.True(ship.GetHull() < hull);
+        Assert.Equal(captain - 0.03f, Player.GetReputationCaptain(), 3);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A_ship_sails_off_on_its_own_and_reports_its_earnings()
+    {
+        SailTo(101);
+        Player.CreateBoughtShip(601, string.Empty);
+        Manifest brig = Player.manifest.Last();
+        Engine.Frame();
+        ShipControl.SelectShip(brig.ship);
+        var info = Open<Ship_Info>("Ship_Info");
+        Click(info, "SendToMission");
+        var mission = GameObject.Find("Windows/Ship_UI_IndependentMission").GetComponent<Ship_UI_IndependentMission>();
+        Click(mission, "SafeTradeInfo");
+        int least = Player.GetIndependentMissionEarningsWeekly(brig, eIndependentMissionType.safeTrade, false);
+        Assert.Equal(Trl.GetFormat("tIndependentMissionSafeTradeDescr", least.ToString(), (2 * least).ToString()), mission.infoText.text);
+        Click(mission, "SafeTrade");
+        Assert.False(brig.ship);
+        Assert.Equal(Trl.Get("tShipSendToIndependentMissionInfo_SafeTrade"), Message());
+        Answer(true);
+
+        int gold = Player.GetGold();
+        int day = Player.day;
+        SailTo(162);
+        int weeks = (Player.day - day) / 7;
+        Assert.True(weeks > 0);
+        Assert.InRange(Player.GetGold() - gold, least * weeks, 2 * least * weeks);
+        for (int i = 0; i < 100 && Message().Length == 0; i++)
+            Engine.Frame();
+        Assert.Equal(Trl.GetFormat("tIndependentMissionEarnings", brig.myName, (Player.GetGold() - gold).ToString()), Message());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Base_buildings_are_built_upgraded_demolished_and_produce()
+    {
+        SailTo(201);
+        Player.maxBaseArea = 0;
+        SailTo(0);
+        Player.SetGold(10000);
+        var buildings = Open<Ship_UI_Buildings>("Ship_UI_Buildings");
+        Ship_UI_Building window = buildings.buildingWindow;
+        Click(buildings, "Tavern");
+        Assert.True(window.gameObject.activeSelf);
+        Assert.Equal(Trl.Get("tPrice") + " " + BData.BCost(eBuilding.Tavern), window.bPrice.text);
+        Click(window, "Build");
+        Manifest tavern = Player.GetBuildingManifestInThisBase(eBuilding.Tavern);
+        Assert.Equal(10000 - BData.BCost(eBuilding.Tavern), Player.GetGold());
+        Assert.False(window.gameObject.activeSelf);
+        Assert.True(buildings.gameObject.activeSelf);
+
+        Click(buildings, "Tavern");
+        Click(window, "Build");
+        Assert.Equal(2, tavern.b_level);
+        Assert.Equal(10000 - 3 * BData.BCost(eBuilding.Tavern), Player.GetGold());
+
+        Player.AddDays(7);
+        buildings.gameObject.SetActive(false);
+        Open<Ship_UI_Buildings>("Ship_UI_Buildings");
+        Assert.Equal(10000 - 3 * BData.BCost(eBuilding.Tavern) + BData.Production(tavern), Player.GetGold());
+        Engine.Run(60);
+        Assert.True(GameObject.Find("Windows/BaseHouses/Tavern"));
+
+        Click(buildings, "Tavern");
+        Click(window, "Demolish");
+        Assert.Equal(Trl.GetFormat("tDemolishConfirmMsg", BData.GetName(eBuilding.Tavern)), Message());
+        Answer(true);
+        Assert.Null(Player.GetBuildingManifestInThisBase(eBuilding.Tavern));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A_letter_of_marque_is_bought_and_returned_and_a_flag_chosen()
+    {
+        SailTo(101);
+        eParty nation = Map.GetLocation(101).party;
+        var politics = Open<ChooseParty>("ChooseParty");
+        Assert.True(politics.buttonBuy.activeSelf);
+        Player.SetGold(politics.cost);
+        Click(politics.buttonBuy);
+        Assert.Equal(0, Player.GetGold());
+        Assert.Equal(nation, Player.homeParty);
+        Assert.Same(Party.GetFlagMaterial(nation), politics.flag.material);
+        politics.gameObject.SetActive(false);
+        Open<ChooseParty>("ChooseParty");
+        Click(politics.buttonFree);
+        Assert.Equal(eParty.freelancer, Player.homeParty);
+
+        Player.maxBaseArea = 0;
+        var flags = Open<ChooseFlag>("ChooseFlag");
+        Click(flags, "Flag0");
+        Assert.Equal((int)eParty.pirate1, Player.GetMyFlag());
+        Assert.True(Flag.updateFlags);
+        Assert.Same(Resources.Load("Flags/pirate1"), flags.flag.material);
+        Click(flags, "Own");
+        Assert.Equal(0, Player.GetMyFlag());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void The_ship_panel_steps_through_the_ships_here_and_keeps_one_in_port()
+    {
+        SailTo(101);
+        Ship first = ShipControl.GetShip();
+        Player.CreateBoughtShip(601, string.Empty);
+        Engine.Frame();
+        var info = Open<Ship_Info>("Ship_Info");
+        Assert.True(info.nextButton.activeSelf);
+        Click(info.nextButton);
+        Ship second = ShipControl.GetShip();
+        Assert.NotSame(first, second);
+        Assert.Equal(second.manifest.myName, Flat(info.title));
+        Engine.Run(15);
+        Assert.StartsWith(ShipData.GetTypeName(second.manifest.typeID), GameObject.Find("IngameUI/PlayerHP/Text").GetComponent<TextMesh>().text);
+        Click(info.prevButton);
+        Assert.Same(first, ShipControl.GetShip());
+
+        Assert.True(info.sailButton.activeSelf);
+        Click(info.sailButton);
+        Assert.False(first.manifest.activeShip);
+        Assert.True(info.stayButton.activeSelf);
+        Assert.Empty(errors);
+    }
+}
