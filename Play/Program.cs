@@ -1,7 +1,7 @@
 // The start: does the engine's part and no more. It creates the objects that start the game, with
 // the game's own start-up components, loads the first scene (the main menu, or the scene named as an
 // argument, as the editor can), runs frames and prints the log. An argument that is a number is the
-// count of frames.
+// count of frames. At the end it lists the ships afloat, as the view would show them.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -31,6 +31,11 @@ public static class Program
             Engine.Frame();
         }
         Debug.Log("Ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s of game time");
+        // What the view would show of the sea: each ship afloat, the one in command marked.
+        foreach (Ship ship in UnityEngine.Object.FindObjectsOfType<Ship>())
+        {
+            Debug.Log((ship == ShipControl.GetShip() ? "In command: " : "Ship: ") + ship.manifest.myName + " (" + ShipData.GetTypeName(ship.manifest.typeID) + "), " + ship.party + ", at " + ship.transform.position + ", sails " + ship.sailState);
+        }
         Engine.Quit();
         return 0;
     }
