@@ -1,5 +1,5 @@
 // The start: does the engine's part and no more. It creates the objects that start the game, with
-// the game's own start-up components, loads the first scene (the main menu, or the scene named as an
+// the game's own start-up components, loads the first scene (the cloud save's, or the scene named as an
 // argument, as the editor can), runs frames and prints the log. An argument that is a number is the
 // count of frames.
 using System;
@@ -11,7 +11,7 @@ public static class Program
     public static int Main(string[] args)
     {
         int frames = 100;
-        string scene = LoadingLevel.levelMainMenu;
+        string scene = Scenes.cloudScene;
         foreach (string arg in args)
         {
             if (!int.TryParse(arg, out frames))

@@ -8,6 +8,7 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.scenes[LoadingLevel.levelMainMenu] = () => MainMenu();
+        Engine.scenes[cloudScene] = () => Cloud();
     }
 
     public static GameObject Child(GameObject parent, string name)
