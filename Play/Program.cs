@@ -14,10 +14,14 @@ public static class Program
         string scene = Scenes.cloudScene;
         foreach (string arg in args)
         {
-            if (!int.TryParse(arg, out frames))
+            int n;
+            if (int.TryParse(arg, out n))
+            {
+                frames = n;
+            }
+            else
             {
                 scene = arg;
-                frames = 100;
             }
         }
         Engine.Reset();
