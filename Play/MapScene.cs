@@ -1,9 +1,10 @@
 // The sea map of the game scene: the Map_UI object with its Map component and one Location child per
-// place (towns 100-199, bases 0-99, mission and sea areas from 201, treasure islands from 1000). A
+// place (towns 100-199, bases 0-99, mission and sea areas from 200, treasure islands from 1000). A
 // place's map position is its local x-y position: 40 units per degree, x from 98 degrees west, y from
 // 8 degrees north. chart = the sea chart (Player.maxMap) that shows it. The object is built inactive,
 // as the scene holds it: SceneBuilder.Start switches it on and off once, which wakes the Map and
-// fills its table of places.
+// fills its table of places. Area 200 is the sea near Maracaibo where a new game starts: it is
+// never shown, so no mission is made there (the tutorial's second mission must lie above 200).
 using UnityEngine;
 
 public static partial class Scenes
@@ -126,6 +127,7 @@ public static partial class Scenes
 		MapPlace(map, 15, eLoc.@base, eLocSize.small, eParty.whiteFlag, false, eTask.endTutorial, 1, "La Blanquilla", 1336, 154);
 		MapPlace(map, 16, eLoc.@base, eLocSize.small, eParty.whiteFlag, false, eTask.endTutorial, 6, "Beata", 1059, 384);
 		MapPlace(map, 17, eLoc.@base, eLocSize.small, eParty.whiteFlag, false, eTask.endTutorial, 7, "Cayman Brac", 728, 469);
+		MapPlace(map, 200, eLoc.mission, eLocSize.random, eParty.whiteFlag, false, eTask.unavailable, 0, "", 1064, 140);
 		MapPlace(map, 201, eLoc.mission, eLocSize.random, eParty.whiteFlag, false, eTask.welcome, 0, "", 1044, 160);
 		MapPlace(map, 202, eLoc.mission, eLocSize.random, eParty.whiteFlag, false, eTask.welcome, 0, "", 1140, 192);
 		MapPlace(map, 203, eLoc.mission, eLocSize.random, eParty.whiteFlag, false, eTask.welcome, 0, "", 1020, 180);
