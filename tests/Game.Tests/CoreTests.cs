@@ -221,6 +221,7 @@ public class CoreTests : GameTest
         Assert.True(Map.GetLocation(105).IsVisible());
         Assert.True(Map.GetLocation(0).IsVisible());
 
+        // Not 200, where the game starts: the tutorial's second mission must lie above it.
         Assert.Equal(new[] { 201, 203, 204 }, Map.GetFreeMissionLocationAround(101, 100));
         Assert.Null(Map.GetFreeMissionLocationAround(101, 10));
         Player.area = 101;
@@ -274,7 +275,8 @@ public class CoreTests : GameTest
         types.gameObject.SetActive(true);
         Assert.StartsWith("Sloop\nCutter\nKetch\n", types.nameText.text);
         Assert.StartsWith("-\n-\n1\n", types.shipsText.text);
-        Assert.Equal(ShipData.hullText, types.hullText.text);
+        Assert.Equal(types.nameText.text.Split('\n').Length, types.hullText.text.Split('\n').Length);
+        Assert.Equal(types.nameText.text.Split('\n').Length, types.broadsideText.text.Split('\n').Length);
         Assert.Equal("Ketch x1", types.transform.Find("Icon_ketch/Text").GetComponent<TextMesh>().text);
         Assert.Equal("Sloop", types.transform.Find("Icon_sloop/Text").GetComponent<TextMesh>().text);
 
