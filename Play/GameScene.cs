@@ -79,6 +79,7 @@ public static partial class Scenes
         HpBar(hud, "PlayerHP").playerShip = true;
         sc.enemyHPbar = HpBar(hud, "EnemyHP");
         sc.enemyHPbar.enemyShip = true;
+        Status(hud);
 
         // Time: the speed button (TimeManager on its renderer) and the pause button.
         Renderer speed = Quad(hud, "SpeedButton");
