@@ -12,9 +12,7 @@ public static partial class Scenes
         window.SetActive(false);
         GameIAPShop shop = window.AddComponent<GameIAPShop>();
         GameIAPShop_Callbacks c = window.AddComponent<GameIAPShop_Callbacks>();
-        var icons = new Material[16];
-        for (int i = 0; i < icons.Length; i++)
-            icons[i] = new Material(Shader.Find("Unlit/Transparent"));
+        Material[] icons = Materials(16);
         c.iconGold = icons[0];
         c.iconShip = icons[1];
         c.iconMap = icons[2];

@@ -1,10 +1,12 @@
-// The premium shop (online.md jobs 15-16): the window of the base's interface as Play composes it,
-// opened as its opener button opens it, rows bought with the row's Buy button.
+// The premium shop and the ads (online.md jobs 15-16): the shop window as Play composes it, opened
+// by activating it (what opens it in the scene is not in the source), rows bought with their Buy
+// buttons; the cloud's items and the ads' places through the game scene.
 using System;
 using System.Linq;
 using System.Text;
 using InAppPurchasing;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ShopTests : GameTest
@@ -49,6 +51,18 @@ public class ShopTests : GameTest
     {
         string iap = PlayerPrefs.GetString("Savegame").Split(';').First(e => e.StartsWith("iap=")).Substring(4);
         return iap.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(b => Encoding.UTF8.GetString(Convert.FromBase64String(b))).ToArray();
+    }
+
+    // The game as the start runs it, loaded into the game scene until ShipControl has taken command
+    // of the fleet.
+    static ShipControl InGame()
+    {
+        Program.Start();
+        Scenes.Register();
+        SceneManager.LoadScene(LoadingLevel.levelGame);
+        for (int i = 0; i < 200 && !(ShipControl.GetShip() && Time.frameCount > 20); i++)
+            Engine.Frame();
+        return ShipControl.Instance();
     }
 
     [Fact]
@@ -105,17 +119,22 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void Restored_and_prize_skus_from_the_cloud_are_given_and_logged()
+    public void Restored_and_prize_skus_from_the_cloud_are_given_in_port_and_logged()
     {
-        Shop();
-        int points = Player.GetSkillPoints();
+        Player.Init();
+        Player.task = 8;
+        Player.area = 101;
+        CloudSave_UserSession.add_sku_items = "sku_pirates_skill_point_5;(prize)SKU_PIRATES_RUBIN_10";
+        InGame();
+        Mission_UI ui = Mission_UI.Instance();
+        for (int i = 0; i < 300 && !ui.messageBox.activeSelf; i++)
+            Engine.Frame();
 
-        // As ShipControl.CheckAddItemsFromCloud hands each SKU to the shop.
-        shop.gameCallbacks.AddSkuFromOtherSource("sku_pirates_skill_point_5", "ADMIN_RESTORE");
-        shop.gameCallbacks.AddSkuFromOtherSource("SKU_PIRATES_RUBIN_10", "PRIZE");
-        Assert.Equal(points + 5, Player.GetSkillPoints());
+        Assert.Equal("Your tournament prize has arrived:\n5 skill points\n10 rubies", ui.messageText.text);
+        Assert.Equal(5, Player.GetSkillPoints());
         Assert.Equal(10, Player.GetRubyCount());
         Assert.Equal(new[] { "sku_pirates_skill_point_5|GOOGLE|ADMIN_RESTORE", "sku_pirates_rubin_10|GOOGLE|PRIZE" }, Log());
+        Assert.Equal("", CloudSave_UserSession.add_sku_items);
     }
 
     [Fact]
@@ -257,6 +276,45 @@ public class ShopTests : GameTest
         shop.gameCallbacks.AddSkuFromOtherSource("sku_pirates_cannon_9", "PRIZE");
         Assert.Single(Log());
         Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Without_reward_videos_the_emergency_ammo_and_the_free_upgrade_stay_hidden()
+    {
+        ShipControl sc = InGame();
+        Ship ship = ShipControl.GetShip();
+        // No balls or shells left and room in the hold: a video would offer emergency ammo.
+        Assert.Equal(0, ship.GetCargoCount(0) + ship.GetCargoCount(3));
+        Assert.True(ship.manifest.hold.GetFreeSpace() > 0);
+        ShipControl.UpdateUI();
+        Assert.False(sc.ammoText[0].gameObject.activeSelf);
+        Assert.True(sc.buttonAmmoDoubleBall.activeSelf);
+        sc.ammoText[0].transform.parent.SendMessage("Click");
+        Assert.False(Mission_UI.Instance().messageBox.activeSelf);
+
+        // The upgrades window with its free-upgrade button, the hull upgrade opened: cheap enough
+        // for a video.
+        GameObject w = new GameObject("Ship_UI_Upgrades");
+        w.SetActive(false);
+        Ship_UI_Upgrades u = w.AddComponent<Ship_UI_Upgrades>();
+        u.title = Scenes.Text(w, "Title");
+        u.buttons = Scenes.Child(w, "Buttons");
+        u.descriptionWindow = Scenes.Child(w, "Description");
+        u.descriptionTitle = Scenes.Text(u.descriptionWindow, "Title");
+        u.descriptionText = Scenes.Text(u.descriptionWindow, "Text");
+        u.upgradeButton = Scenes.Child(u.descriptionWindow, "Upgrade");
+        u.getGoldButton = Scenes.Child(u.descriptionWindow, "GetGold");
+        u.icon = Scenes.Quad(u.descriptionWindow, "Icon");
+        Renderer free = Scenes.Quad(u.descriptionWindow, "FreeForVideo");
+        ShowGameCondition show = free.gameObject.AddComponent<ShowGameCondition>();
+        show.conditionObject = w;
+        show.condition = "CanShowFreeUpgradeForVideo";
+        w.SetActive(true);
+        u.OpenDescripion((int)eUpgrade.hp1, 0, 500, free.material);
+        Assert.True(free.gameObject.activeInHierarchy);
+        Assert.False(free.enabled);
+        u.OnResultFreeUpgradeForVideoAd(true);
+        Assert.False(ship.manifest.upgrade.Has((int)eUpgrade.hp1));
     }
 
     [Fact]
