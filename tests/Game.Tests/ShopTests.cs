@@ -124,15 +124,15 @@ public class ShopTests : GameTest
         Player.Init();
         Player.task = 8;
         Player.area = 101;
-        CloudSave_UserSession.add_sku_items = "sku_pirates_skill_point_5;(prize)SKU_PIRATES_RUBIN_10";
+        CloudSave_UserSession.add_sku_items = "sku_pirates_skill_point_5;(prize)SKU_PIRATES_RUBIN_10;rubins=3";
         InGame();
         Mission_UI ui = Mission_UI.Instance();
         for (int i = 0; i < 300 && !ui.messageBox.activeSelf; i++)
             Engine.Frame();
 
-        Assert.Equal("Your tournament prize has arrived:\n5 skill points\n10 rubies", ui.messageText.text);
+        Assert.Equal("Your tournament prize has arrived:\n5 skill points\n10 rubies\nRubies: 3", ui.messageText.text);
         Assert.Equal(5, Player.GetSkillPoints());
-        Assert.Equal(10, Player.GetRubyCount());
+        Assert.Equal(13, Player.GetRubyCount());
         Assert.Equal(new[] { "sku_pirates_skill_point_5|GOOGLE|ADMIN_RESTORE", "sku_pirates_rubin_10|GOOGLE|PRIZE" }, Log());
         Assert.Equal("", CloudSave_UserSession.add_sku_items);
     }
