@@ -44,22 +44,6 @@ public static partial class Scenes
         return b;
     }
 
-    // A text line whose owner tells it of new text (TextChanged, BreakNow): the kit's line breaker.
-    static TextMesh Lines(GameObject parent, string name)
-    {
-        TextMesh t = Text(parent, name);
-        t.gameObject.AddComponent<MUI_setup_LineBreak>();
-        return t;
-    }
-
-    // A closed window.
-    static GameObject Window(GameObject parent, string name)
-    {
-        GameObject w = Child(parent, name);
-        w.SetActive(false);
-        return w;
-    }
-
     // A button with the kit's click effect (it takes SetEnabled and Click), calling the function
     // when one is given.
     static GameObject Effect(GameObject parent, string name, GameObject target = null, string function = null, int? param = null)
@@ -147,7 +131,7 @@ public static partial class Scenes
     {
         GameObject w = Window(windows, "Ship_UI_Rename");
         Ship_UI_Rename r = w.AddComponent<Ship_UI_Rename>();
-        r.infoText = Lines(w, "Info");
+        r.infoText = Line(w, "Info");
         TextMesh input = Text(w, "Name");
         input.gameObject.layer = 5;
         input.gameObject.AddComponent<BoxCollider>();
@@ -166,7 +150,7 @@ public static partial class Scenes
         u.buttons = Child(w, "Buttons");
         u.descriptionWindow = Child(w, "Description");
         u.descriptionTitle = Text(u.descriptionWindow, "Title");
-        u.descriptionText = Lines(u.descriptionWindow, "Text");
+        u.descriptionText = Line(u.descriptionWindow, "Text");
         u.upgradeButton = Button(u.descriptionWindow, "Upgrade", w, "UpgradeNow");
         u.getGoldButton = Effect(u.descriptionWindow, "GetGold");
         u.icon = Quad(u.descriptionWindow, "Icon");
@@ -179,7 +163,7 @@ public static partial class Scenes
         GameObject p = Child(hud, "Payment");
         Ship_UI_Payment pay = p.AddComponent<Ship_UI_Payment>();
         GameObject w = Window(windows, "PaymentWindow");
-        pay.textPay = Lines(w, "Text");
+        pay.textPay = Line(w, "Text");
         pay.buttonPay = Button(w, "Pay", p, "PaymentPay");
         GameObject wait = Button(w, "Wait", p, "PaymentWait");
         pay.textInfoButton = new[] { Text(pay.buttonPay, "Info"), Text(wait, "Info") };
@@ -211,7 +195,7 @@ public static partial class Scenes
         s.nextButton = Button(w, "Next", w, "NextManifest");
         s.prevButton = Button(w, "Prev", w, "PrevManifest");
         s.cargoAnchor = Quad(w, "Cargo").transform;
-        s.title = Lines(w, "Title");
+        s.title = Line(w, "Title");
         s.textType = Text(w, "Type");
         s.weight = Text(w, "Weight");
         s.text = Text(w, "Text");
@@ -222,8 +206,8 @@ public static partial class Scenes
         s.text4b = Text(w, "Text4b");
         s.text5 = Text(w, "Text5");
         s.text5b = Text(w, "Text5b");
-        s.textOpis = Lines(w, "Description");
-        s.textHelpDeadAngle = Lines(Child(w, "Help"), "DeadAngle");
+        s.textOpis = Line(w, "Description");
+        s.textHelpDeadAngle = Line(Child(w, "Help"), "DeadAngle");
         // The button shows the ship's state (in port, sailing); its click changes it.
         s.stayButton = Button(w, "Stay", w, "SetSail");
         s.sailButton = Button(w, "Sail", w, "StayInPort");
@@ -257,7 +241,7 @@ public static partial class Scenes
         GameObject d = Child(windows, "Ship_UI_Building");
         Ship_UI_Building u = d.AddComponent<Ship_UI_Building>();
         u.bName = Text(d, "Name");
-        u.bDescr = Lines(d, "Description");
+        u.bDescr = Line(d, "Description");
         u.bPrice = Text(d, "Price");
         u.bLevel = Text(d, "Level");
         u.button = Button(d, "Build", d, "OnBuild");
@@ -266,7 +250,7 @@ public static partial class Scenes
         u.goldValue = Text(d, "Gold");
         u.rubyValue = Text(d, "Rubies");
         u.hideWindow = w;
-        u.windowShopPremium = Window(windows, "WindowShopPremium");
+        u.windowShopPremium = windows.transform.Find("IAPShop").gameObject;
         u.buttonOpenShop = Effect(hud, "CargoShop");
         u.windowShopCargo = shop;
         Button(d, "AutoMerchant", d, "OnSwitchToConfigAutoMerchant");
@@ -284,7 +268,7 @@ public static partial class Scenes
     {
         GameObject w = Window(windows, "ChooseParty");
         ChooseParty p = w.AddComponent<ChooseParty>();
-        p.text = Lines(w, "Text");
+        p.text = Line(w, "Text");
         p.buttonBuy = Button(w, "Buy", w, "BuyLetter");
         p.buttonFree = Button(w, "Freelancer", w, "Freelancer");
         p.flag = Quad(w, "Flag");

@@ -8,6 +8,8 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.scenes[LoadingLevel.levelMainMenu] = () => MainMenu();
+        Engine.scenes[LoadingLevel.levelGame] = () => Game();
+        Engine.scenes[cloudScene] = () => Cloud();
         Engine.scenes[LoadingLevel.levelTreasureIsland] = () => TreasureIslandScene();
     }
 
