@@ -88,17 +88,19 @@ public class PortTests : PortGame
     {
         SailTo(101);
         Manifest ship = ShipControl.GetShip().manifest;
-        int held = ship.hold.GetCount(eCargo.sugar);
+        eCargo good = Enumerable.Range((int)eCargo.wood, 9).Select(i => (eCargo)i).First(c => ship.hold.GetCount(c) >= 10);
+        int held = ship.hold.GetCount(good);
         Player.SetGold(0);
         var shop = Open<Ship_UI_Shop>("Ship_UI_Shop");
         Click(shop, "Amount10");
-        Click(Good(shop, eCargo.sugar, "OnShipCargo"));
-        Assert.Equal(held - 10, ship.hold.GetCount(eCargo.sugar));
-        Assert.Equal(10 * Cargo.SellPrice((int)eCargo.sugar), Player.GetGold());
+        Click(Good(shop, good, "OnShipCargo"));
+        Assert.Equal(held - 10, ship.hold.GetCount(good));
+        Assert.Equal(10 * Cargo.SellPrice((int)good), Player.GetGold());
 
+        held = ship.hold.GetCount(eCargo.rum);
         Player.SetGold(5 * Cargo.BuyPrice(eCargo.rum));
         Click(Good(shop, eCargo.rum, "OnOtherCargo"));
-        Assert.Equal(5, ship.hold.GetCount(eCargo.rum));
+        Assert.Equal(held + 5, ship.hold.GetCount(eCargo.rum));
         Assert.Equal(0, Player.GetGold());
         Assert.Contains(Trl.GetFormat("tShopBought", "5", (5 * Cargo.BuyPrice(eCargo.rum)).ToString()), shop.infoText.text);
 
