@@ -29,6 +29,7 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
             sq.questIngameIcons[i] = QuadButton(hud, "Quest" + i, quests, "OnClickSideQuest", i);
         Child(windows, "MissionManagerNew").AddComponent<MissionManagerNew>();
+        QuestChoice(windows.transform.Find("Window_Quest").GetComponent<Window_Quest>());
     }
 
     // A button that is a picture of its own (its Renderer is the one the code changes).

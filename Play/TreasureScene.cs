@@ -67,9 +67,15 @@ public static partial class Scenes
         w.buttonYes = Button(go, "Yes", go, "OnAnswer", 1);
         w.buttonNo = Button(go, "No", go, "OnAnswer", 0);
         w.buttonCancel = Button(go, "Cancel", go, "OnAnswer", 0);
-        w.choice = Button(go, "Choice", go, "OnChoice", 0);
-        Text(w.choice, "Text");
+        QuestChoice(w);
         go.SetActive(false);
         return w;
+    }
+
+    // The template of the quest window's choice buttons (a side quest's custom choices).
+    static void QuestChoice(Window_Quest w)
+    {
+        w.choice = Button(w.gameObject, "Choice", w.gameObject, "OnChoice", 0);
+        Text(w.choice, "Text");
     }
 }

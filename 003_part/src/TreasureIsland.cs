@@ -4,7 +4,8 @@ using UnityEngine;
 /// The treasure island scene: a square island of islandSize x islandSize map cells, cellSize world
 /// units each, with cell (0,0) at this object's position. The sailor lands at start (the middle of
 /// the south shore). On start the treasure is hidden a few walks away (two plus the quest's
-/// TreasureDifficulty, each turning from the one before), laid out from the active quest's seed,
+/// TreasureDifficulty, each turning from the one before and going on to the shore, as the sailor
+/// walks), laid out from the active quest's seed,
 /// and the walks are shown as the treasure map in windowQuest. One dig: at the treasure's cell the
 /// quest is solved, anywhere else it fails; SideQuestsManager's windows then take the player back
 /// to sea, and without a treasure quest (or a failure dialog) the island itself does.
@@ -35,7 +36,6 @@ public class TreasureIsland : MonoBehaviour
 	private static Vector3[] directions = new Vector3[] { new Vector3(0, 0, 1), new Vector3(1, 0, 0), new Vector3(0, 0, -1), new Vector3(-1, 0, 0) };
 	[System.NonSerialized]
 	private static string[] directionNames = new string[] { "north", "east", "south", "west" };
-	private const int maxWalkSteps = 5;
 	public Window_Quest windowQuest;
 	public int islandSize = 16;
 	public float cellSize = 4f;
@@ -85,7 +85,8 @@ public class TreasureIsland : MonoBehaviour
 				d = Random.Range(0, directions.Length);
 				free = MoveTime(pos, directions[d]);
 			} while (free < 1 || directions[d] == lastDir || directions[d] == -lastDir);
-			int steps = Random.Range(1, Mathf.Min(free, maxWalkSteps) + 1);
+			// The sailor walks on to the shore (IslandSailor.Move), so a walk goes all the way.
+			int steps = free;
 			pos += directions[d] * steps;
 			lastDir = directions[d];
 			text += "\n" + Trl.GetFormat("tTreasureMapStep_" + directionNames[d], steps.ToString());
