@@ -67,6 +67,8 @@ public class Mission_UI : MonoBehaviour
 	private bool infoAutoHide;
 	private float infoHideTime;
 	private float mapTime;
+	private bool enemySeen;
+	private bool missionEnded;
 
 	private class Box
 	{
@@ -327,6 +329,22 @@ public class Mission_UI : MonoBehaviour
 	{
 		if (infoAutoHide && infoText && infoText.gameObject.activeSelf && Time.time >= infoHideTime)
 			infoText.gameObject.SetActive(false);
+
+		// The end of a fight that no mission script ends (the generated missions, a pirate base):
+		// once the enemies that came in this scene are gone, the victory is told and the map
+		// opens. Player.Victory is false where nothing was won here.
+		if (!missionEnded && !MultiplayerGame.instance && !Player.IsInBaseOrTown())
+		{
+			if (ShipsManager.IsEnemyShip(eParty.player))
+				enemySeen = true;
+			else if (enemySeen && IngameUI.IsVisible())
+			{
+				missionEnded = true;
+				if (Player.Victory())
+					Victory();
+				EnableMap();
+			}
+		}
 
 		// The map lock is looked at twice a second.
 		if (mapTime <= Time.time)
