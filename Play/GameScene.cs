@@ -101,13 +101,34 @@ public static partial class Scenes
         GameObject pause = Child(windows, "PauseWindow");
         pause.SetActive(false);
         pause.AddComponent<Pause>();
+        // The tutorial: the task window that a new task opens (its hint for each task), and the
+        // windows that it closes.
         TaskManager tasks = control.AddComponent<TaskManager>();
-        tasks.windowToOpen = new GameObject[0];
-        tasks.objectToHide = new GameObject[0];
+        GameObject taskWindow = Child(windows, "TaskWindow");
+        Quad(taskWindow, "HintSailBackToMaracaibo").gameObject.AddComponent<ShowWhenTask>().task = eTask.sailBackToMaracaibo;
+        taskWindow.SetActive(false);
+        tasks.windowToOpen = new GameObject[] { taskWindow };
+        tasks.objectToHide = new GameObject[] { sc.exitWarning, windows.transform.Find("Ship_UI_AI").gameObject };
+
+        Island(Root(roots, "Island"));
 
         foreach (GameObject root in roots)
             root.SetActive(true);
         return builder;
+    }
+
+    // The player's base island (only in an own base): the town centre the camera turns around, the
+    // fort and the lighthouse with one model per level.
+    static void Island(GameObject island)
+    {
+        island.transform.position = new Vector3(0, 0, 250);
+        island.AddComponent<HideNotInBase>();
+        Child(island, "TownCenter");
+        GameObject fort = Child(island, "Fort");
+        fort.AddComponent<BaseFort>().fort = new GameObject[] { Child(fort, "Fort1"), Child(fort, "Fort2"), Child(fort, "Fort3") };
+        GameObject lighthouse = Child(island, "Lighthouse");
+        lighthouse.AddComponent<BaseLighthouse>().lighthouse = new GameObject[] { Child(lighthouse, "Lighthouse1"), Child(lighthouse, "Lighthouse2"), Child(lighthouse, "Lighthouse3") };
+        island.AddComponent<SetCameraPivot>();
     }
 
     // The ambience table: 0 midday, 1 afternoon, 2 sunrise, 3 night, 4 sunset, 5 storm, 6 misty
@@ -231,11 +252,13 @@ public static partial class Scenes
         }
         sc.buttonAmmoBall = sc.ammoText[0].transform.parent.gameObject;
         sc.buttonAmmoDoubleBall = Button(sc.ammoWindow, "Double", control, "SetDouble");
+        // The traps and the rum, in both modes: their counters are extraText 0, 1 and 5.
+        GameObject extras = Child(hud, "Extras");
         sc.extraText = new TextMesh[7];
         string[] extra = { "ThrowBarrel", "ThrowOil", null, null, null, "UseRum", null };
         for (int i = 0; i < 7; i++)
-            sc.extraText[i] = Text(extra[i] != null ? Button(sc.fireUI, extra[i], control, extra[i]) : sc.fireUI, "Extra" + i);
-        sc.throwBarrelDirButton = Button(sc.fireUI, "ThrowDir", control, "SetThrowDir");
+            sc.extraText[i] = Text(extra[i] != null ? Button(extras, extra[i], control, extra[i]) : sc.fireUI, "Extra" + i);
+        sc.throwBarrelDirButton = Button(extras, "ThrowDir", control, "SetThrowDir");
         sc.throwBarrelDirIcons = new GameObject[] { Child(sc.throwBarrelDirButton, "Back"), Child(sc.throwBarrelDirButton, "Right"), Child(sc.throwBarrelDirButton, "Left") };
 
         sc.infoLuneta = Text(hud, "SpyglassInfo");
@@ -347,11 +370,12 @@ public static partial class Scenes
         line.text = new TextMesh[5];
         for (int i = 0; i < 5; i++)
             line.text[i] = Text(template, "Text" + i);
+        // An order button each, with its mark shown while that order stands (button[]).
         line.button = new GameObject[4];
         string[] orders = { "Stay", "Escape", "Attack", "Follow" };
         eAI[] ai = { eAI.stay, eAI.escape, eAI.attack, eAI.follow };
         for (int i = 0; i < 4; i++)
-            line.button[i] = Button(template, orders[i], template, "SetAIType", (int)ai[i]);
+            line.button[i] = Child(Button(template, orders[i], template, "SetAIType", (int)ai[i]), "Active");
         line.ammoButton = new GameObject[5];
         for (int i = 0; i < 5; i++)
             line.ammoButton[i] = Button(template, "Ammo" + i, template, "SetAmmo", i);

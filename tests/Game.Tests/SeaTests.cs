@@ -120,4 +120,177 @@ public class SeaTests : GameTest
         Assert.False(enemy);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void Barrels_oil_and_rum_need_their_skills_and_share_the_throw_cooldown()
+    {
+        Ship ship = AtSea(601);
+        ShipControl sc = ShipControl.Instance();
+        GameObject barrelButton = sc.extraText[0].transform.parent.gameObject;
+        GameObject oilButton = sc.extraText[1].transform.parent.gameObject;
+        ship.AddAmmo((int)eCargo.barrelTrap, 3);
+        ship.AddAmmo((int)eCargo.oil, 2);
+        ship.AddAmmo((int)eCargo.rum, 1);
+        Assert.False(sc.extraText[0].gameObject.activeSelf);
+        Assert.False(sc.extraText[1].gameObject.activeSelf);
+        Assert.True(sc.extraText[5].gameObject.activeSelf);
+        Player.upgrade.Add((int)eSkill.barrel1);
+        Player.upgrade.Add((int)eSkill.burningOil);
+        ShipControl.UpdateUI();
+        Assert.Equal("3", sc.extraText[0].text);
+        Assert.True(sc.throwBarrelDirButton.activeSelf);
+
+        Engine.Run(60);
+        Click(barrelButton);
+        Click(barrelButton);
+        Click(oilButton);
+        Assert.Equal(2, ship.GetCargoCount((int)eCargo.barrelTrap));
+        Assert.Equal(2, ship.GetCargoCount((int)eCargo.oil));
+        Assert.Single(ShipsManager.barrels);
+        Engine.Run(50);
+        Click(oilButton);
+        Assert.Equal(1, ship.GetCargoCount((int)eCargo.oil));
+        FireOnWater fire = Object.FindObjectsOfType<FireOnWater>()[0];
+        Ship enemy = Other(601, fire.transform.position + new Vector3(0, 0, -150), 0, eParty.pirate1, eAI.stay);
+        enemy.transform.position = fire.transform.position;
+        int sail = enemy.manifest.GetSail();
+        Engine.Run(150);
+        Assert.True(enemy.manifest.GetSail() < sail);
+
+        Click(sc.extraText[5].transform.parent.gameObject);
+        Assert.True(ship.UsesRum());
+        Assert.Equal(0, ship.GetCargoCount((int)eCargo.rum));
+        Assert.False(sc.extraText[5].gameObject.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void The_fleet_switches_ships_and_the_fleet_window_gives_orders_and_ammo()
+    {
+        Ship first = AtSea(601, 601);
+        ShipControl sc = ShipControl.Instance();
+        Ship second = ShipControl.GetShips()[1];
+        Click(sc.sailsRootObject.transform.Find("NextShip").gameObject);
+        Assert.Same(second, ShipControl.GetShip());
+
+        GameObject window = GameObject.Find("Windows").transform.Find("Ship_UI_AI").gameObject;
+        window.SetActive(true);
+        Ship_UI_AI_ShipLine[] lines = window.GetComponentsInChildren<Ship_UI_AI_ShipLine>();
+        Assert.Equal(2, lines.Length);
+        Ship_UI_AI_ShipLine line = lines[0];
+        Assert.Equal(first.manifest.myName, line.text[0].text);
+        Click(line.transform.Find("Attack").gameObject);
+        Assert.Equal(eAI.attack, first.GetComponent<ShipAI>().type);
+        Assert.Equal(eAI.attack, first.manifest.aiType);
+        Assert.True(line.button[2].activeSelf);
+        Assert.False(line.button[0].activeSelf);
+        Click(line.transform.Find("Ammo2").gameObject);
+        Assert.Equal(eCargo.crewball, first.GetBattery(batteryDirection.left).ammoType);
+        Click(line.transform.Find("Stay").gameObject);
+        Assert.Equal(eAI.stay, first.manifest.aiType);
+        Click(line.transform.Find("Center").gameObject);
+        Assert.Same(first, ShipControl.GetShip());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void The_spyglass_zooms_on_a_ship_and_shows_its_information()
+    {
+        Ship ship = AtSea(601);
+        ShipControl sc = ShipControl.Instance();
+        Ship enemy = Other(601, ship.transform.position + ship.transform.forward * 200, 0, eParty.pirate1, eAI.stay);
+        Click(sc.zoomOnOffScreen[0]);
+        Assert.True(CameraMovement.Spyglass());
+        Assert.True(sc.zoomOnOffScreen[1].activeSelf);
+        Assert.True(Vector3.Dot(CameraMovement.GetSpyglassDir(), ship.transform.forward) > 0.99f);
+        Engine.Run(80);
+        Assert.Contains(enemy.manifest.myName, sc.infoLuneta.text);
+        Assert.Contains("Distance 2", sc.infoLuneta.text);
+        Click(sc.zoomOnOffScreen[1]);
+        Assert.False(CameraMovement.Spyglass());
+        Assert.True(sc.zoomOnOffScreen[0].activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AI_ships_attack_and_fire_at_the_player_and_own_ships_follow()
+    {
+        Ship ship = AtSea(601, 601);
+        Ship follower = ShipControl.GetShips()[1];
+        Weather.SetWindDirection(Vector3.forward);
+        follower.gameObject.SendMessage("SetBehaviour", eAI.follow);
+        follower.transform.position = ship.transform.position + new Vector3(0, 0, -400);
+        Ship enemy = Other(601, ship.transform.position + new Vector3(90, 0, 0), 0, eParty.pirate1, eAI.attack);
+        float hull = ship.HullCondition(true) + ship.HullCondition(false);
+        Engine.Run(1000);
+        Assert.True(ship.HullCondition(true) + ship.HullCondition(false) < hull);
+        Assert.Equal(eShipMode.guns, enemy.mode);
+        Assert.True((follower.transform.position - ship.transform.position).magnitude < 390);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Boarding_is_offered_alongside_and_ends_with_the_enemy_striking_its_flag()
+    {
+        Ship ship = AtSea(601);
+        Player.upgrade.Add((int)eSkill.hooks);
+        Player.task = 21;
+        Ship_UI_Fight fight = Object.FindObjectsOfType<Ship_UI_Fight>()[0];
+        Ship enemy = Other(601, ship.transform.position + ship.transform.right * 15, 0, eParty.pirate1, eAI.stay);
+        enemy.manifest.SetCrew(ShipData.GetMinCrew(601) + 4);
+        Engine.Run(250);
+        Assert.True(fight.fightButton.activeSelf);
+        Click(fight.fightButton);
+        Assert.True(fight.fightScreen.activeSelf);
+        Assert.False(IngameUI.IsVisible());
+        for (int i = 0; i < 500 && enemy.party != eParty.whiteFlag; i++)
+        {
+            if (fight.fireButton[0].activeSelf)
+                fight.fireButton[0].SendMessage("Click");
+            Engine.Frame();
+        }
+        Assert.Equal(eParty.whiteFlag, enemy.party);
+        Engine.Run(100);
+        Assert.False(fight.fightScreen.activeSelf);
+        Assert.True(IngameUI.IsVisible());
+        // The won boarding counts for the tutorial's task 21, met back under way to port.
+        Player.area = 101;
+        Engine.Run(300);
+        Assert.Equal(24, Player.task);
+        Player.area = 200;
+
+        // A ghost ship (no crew) at x = 16: 16 % 5 = 1, gold.
+        int gold = Player.GetGold();
+        Ship ghost = Other(601, new Vector3(16, 0, ship.transform.position.z + 40), 0, eParty.pirate2, eAI.stay);
+        ship.transform.position = new Vector3(0, 0, ghost.transform.position.z);
+        ghost.manifest.crew = (EncodedInt)0;
+        Engine.Run(40);
+        Click(fight.fightButton);
+        Assert.Equal(gold + 200, Player.GetGold());
+        Assert.Equal(eParty.whiteFlag, ghost.party);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Game_speed_steps_x1_x3_and_pause_is_refused_during_a_fade()
+    {
+        AtSea();
+        TimeManager time = Object.FindObjectsOfType<TimeManager>()[0];
+        Engine.Run(200);
+        Click(time.transform.Find("Click").gameObject);
+        Assert.Equal(3f, Time.timeScale);
+        Assert.Same(time.x2, time.GetComponent<Renderer>().sharedMaterial);
+        Click(time.transform.Find("Click").gameObject);
+        Assert.Equal(1f, Time.timeScale);
+        GameObject pause = time.pauseButton.transform.Find("Click").gameObject;
+        MUI_Fade.In(1);
+        Click(pause);
+        Assert.Equal(1f, Time.timeScale);
+        Engine.Run(80);
+        Click(pause);
+        Assert.Equal(0f, Time.timeScale);
+        Click(pause);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(errors);
+    }
 }
