@@ -96,6 +96,11 @@ public static partial class Scenes
         // window, the boarding window, the fleet window, the pause window, the tutorial.
         var windows = Root(roots, "Windows");
         MissionUI(windows, sc);
+        // The premium shop window (its content is the shop's); ShipControl asks it about offers.
+        GameObject shop = Child(windows, "IAPShop");
+        shop.SetActive(false);
+        sc.iapShopScript = shop.AddComponent<GameIAPShop>();
+        sc.iapShopScript.gameCallbacks = shop.AddComponent<GameIAPShop_Callbacks>();
         Boarding(windows, hud);
         Fleet(windows);
         GameObject pause = Child(windows, "PauseWindow");
@@ -209,6 +214,7 @@ public static partial class Scenes
         ShipControl sc = control.AddComponent<ShipControl>();
         sc.exitWarning = Child(hud, "ExitWarning");
         sc.exitWarningText = Text(sc.exitWarning, "Text");
+        sc.exitWarningText.gameObject.AddComponent<MUI_setup_LineBreak>();
         Button(sc.exitWarning, "Yes", control, "ExitGameNow");
         sc.exitWarning.SetActive(false);
         Button(hud, "Exit", control, "ExitGame");

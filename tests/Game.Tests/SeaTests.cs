@@ -49,7 +49,7 @@ public class SeaTests : GameTest
         Assert.Same(Player.manifest[0], ship.manifest);
         Assert.Equal(Player.GetSpawnedShipsInThisArea(), ShipControl.GetShips());
         Assert.Equal(eColorSetupMaterial.sunrise_on_the_horizon, Weather.colorSetupMaterial);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -80,7 +80,7 @@ public class SeaTests : GameTest
         Click(sc.sailOffButton);
         Click(sc.sailOffBackButton);
         Assert.Equal(eSailState.none, ship.sailState);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -118,7 +118,7 @@ public class SeaTests : GameTest
         Assert.False(enemy.IsAlive());
         Engine.Run(600);
         Assert.False(enemy);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -161,7 +161,7 @@ public class SeaTests : GameTest
         Assert.True(ship.UsesRum());
         Assert.Equal(0, ship.GetCargoCount((int)eCargo.rum));
         Assert.False(sc.extraText[5].gameObject.activeSelf);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -190,7 +190,7 @@ public class SeaTests : GameTest
         Assert.Equal(eAI.stay, first.manifest.aiType);
         Click(line.transform.Find("Center").gameObject);
         Assert.Same(first, ShipControl.GetShip());
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -209,7 +209,7 @@ public class SeaTests : GameTest
         Click(sc.zoomOnOffScreen[1]);
         Assert.False(CameraMovement.Spyglass());
         Assert.True(sc.zoomOnOffScreen[0].activeSelf);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -226,7 +226,7 @@ public class SeaTests : GameTest
         Assert.True(ship.HullCondition(true) + ship.HullCondition(false) < hull);
         Assert.Equal(eShipMode.guns, enemy.mode);
         Assert.True((follower.transform.position - ship.transform.position).magnitude < 390);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -268,7 +268,7 @@ public class SeaTests : GameTest
         Click(fight.fightButton);
         Assert.Equal(gold + 200, Player.GetGold());
         Assert.Equal(eParty.whiteFlag, ghost.party);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
@@ -291,6 +291,132 @@ public class SeaTests : GameTest
         Assert.Equal(0f, Time.timeScale);
         Click(pause);
         Assert.Equal(1f, Time.timeScale);
-        Assert.Empty(errors);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    static void Travel(int area)
+    {
+        Player.area = area;
+        SceneManager.LoadScene(LoadingLevel.levelGame);
+        Engine.Run(250);
+    }
+
+    [Fact]
+    public void The_tutorial_advances_on_its_conditions_and_opens_its_window()
+    {
+        AtSea();
+        GameObject taskWindow = GameObject.Find("Windows").transform.Find("TaskWindow").gameObject;
+        Assert.Equal(1, Player.task);
+        Engine.Run(200);
+        Assert.Equal(2, Player.task);
+        Assert.True(taskWindow.activeSelf);
+        Assert.True(taskWindow.GetComponentInChildren<Renderer>().enabled);
+
+        Travel(101);
+        Assert.Equal(3, Player.task);
+        ShipControl.GetShip().manifest.hold.Clear();
+        Engine.Run(50);
+        Assert.Equal(4, Player.task);
+        Assert.Equal(304, ShipControl.GetShip().manifest.typeID);
+        Assert.Equal(Trl.Get("tFirstShipName"), ShipControl.GetShip().manifest.myName);
+        Assert.Single(Player.manifest);
+
+        // A town reached on task 16 solves the towns task: an intercept mission is given.
+        Player.task = 16;
+        Travel(101);
+        Assert.Equal(17, Player.task);
+        Assert.True(Player.GetMissionsNum() > 0);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void Exit_warns_at_sea_saves_and_loads_the_main_menu_and_leaves_port_at_once()
+    {
+        AtSea();
+        ShipControl sc = ShipControl.Instance();
+        Player.AddGold(77);
+        Click(GameObject.Find("IngameUI/Exit"));
+        Assert.True(sc.exitWarning.activeSelf);
+        Assert.Equal(Trl.Get("tExitWarning"), sc.exitWarningText.text);
+        Assert.Null(GameObject.Find("MainMenu"));
+        Click(sc.exitWarning.transform.Find("Yes").gameObject);
+        Engine.Run(3);
+        Assert.NotNull(GameObject.Find("MainMenu"));
+        Assert.False(Player.initialized);
+        Player.Init();
+        Assert.Equal(77, Player.GetGold());
+
+        Travel(101);
+        Click(GameObject.Find("IngameUI/Exit"));
+        Assert.False(ShipControl.Instance().exitWarning.activeSelf);
+        Engine.Run(3);
+        Assert.NotNull(GameObject.Find("MainMenu"));
+
+        Player.Init();
+        Travel(200);
+        ShipControl.Instance().gameObject.SendMessage("ClearSavegame");
+        Assert.Equal(0, Player.GetGold());
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void Night_ambience_weather_instruments_and_the_ship_rig()
+    {
+        Program.Start();
+        Scenes.Register();
+        Player.Init();
+        Player.hour = 0;
+        SceneManager.LoadScene(LoadingLevel.levelGame);
+        Engine.Run(30);
+        Ship ship = ShipControl.GetShip();
+        Assert.Equal(eColorSetupMaterial.cloudy_midnight, Weather.colorSetupMaterial);
+        Assert.True(Weather.dark);
+        Assert.True(ship.GetComponentInChildren<Latern>().GetComponent<Light>().enabled);
+        Assert.Null(GameObject.Find("Sky/SkyDome"));
+        Assert.Equal(Weather.sunDir, GameObject.Find("Sky/Sun").transform.forward);
+        ship.transform.Rotate(0, 30, 0);
+        Engine.Run(2);
+        Assert.Equal(30, GameObject.Find("IngameUI/Compass").transform.eulerAngles.z, 1);
+        Assert.Equal(Mathf.Repeat(-Weather.windAngle + 30 + 180, 360), GameObject.Find("IngameUI/WindArrow").transform.localEulerAngles.z, 1);
+        Assert.Equal(1f, MUI_Input.camera2ResolutionMul);
+
+        // The rig: ropes built, the stay sail (an upgrade this ship lacks) gone, the fore sail
+        // painted with the empty symbol.
+        Assert.NotNull(ship.transform.Find("Model/Rig/Ropes"));
+        Assert.Null(ship.transform.Find("Model/Rig/StaySail"));
+        Renderer fore = ship.GetAllPaintSailElements().Find(e => e.rig.name == "x" || e.rig.name == "ForeSail").rig.GetComponent<Renderer>();
+        Assert.Same(SailSymbolsData.Instance().materialEmptySymbolTexture, fore.material.GetTexture("_SymbolTex"));
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void An_own_base_shows_its_fort_by_level_and_the_open_world_its_area()
+    {
+        Program.Start();
+        Scenes.Register();
+        Player.Init();
+        Player.maxBaseArea = 0;
+        Manifest fort = new Manifest();
+        fort.Init(eManifest.building, (int)eBuilding.Fort);
+        fort.area = 0;
+        fort.b_level = 2;
+        Player.AddManifest(fort);
+        Travel(0);
+        GameObject island = GameObject.Find("Island");
+        Assert.NotNull(island);
+        BaseFort forts = island.GetComponentInChildren<BaseFort>();
+        Assert.False(forts.fort[0].activeSelf);
+        Assert.True(forts.fort[1].activeSelf);
+        Assert.All(island.GetComponentInChildren<BaseLighthouse>().lighthouse, l => Assert.False(l.activeSelf));
+        Assert.Same(island.transform.Find("TownCenter"), CameraMovement.town);
+
+        Player.openWorld = true;
+        Travel(201);
+        Assert.Null(GameObject.Find("Island"));
+        Assert.True(OpenWorld.Active());
+        Lighthouse_OpenWorld lights = OpenWorld.instance.GetComponent<Lighthouse_OpenWorld>();
+        Assert.True(lights.lighthouse[201 % 3].activeSelf);
+        Assert.False(lights.lighthouse[1].activeSelf);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 }
