@@ -419,4 +419,97 @@ public class SeaTests : GameTest
         Assert.False(lights.lighthouse[1].activeSelf);
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
+
+    [Fact]
+    public void Ambience_storms_only_on_the_rule_days_and_a_forced_setup_is_used_once()
+    {
+        Program.Start();
+        Scenes.Register();
+        Player.Init();
+        MUI_data.Set((int)eCheck.ShipChadle, true);
+        Player.day = 24;
+        Player.hour = 12;
+        Travel(200);
+        Assert.True(Weather.storm);
+        Assert.Equal(eColorSetupMaterial.dark_storm, Weather.colorSetupMaterial);
+        Player.day = 25;
+        Travel(201);
+        Assert.False(Weather.storm);
+        Assert.Equal(eColorSetupMaterial.rainy_midday, Weather.colorSetupMaterial);
+
+        SceneBuilder.forceNextLoadColorSetup = eColorSetupMaterial.red_sunset;
+        Travel(200);
+        Assert.Equal(eColorSetupMaterial.red_sunset, Weather.colorSetupMaterial);
+        Travel(201);
+        Assert.Equal(eColorSetupMaterial.rainy_midday, Weather.colorSetupMaterial);
+        SceneBuilder.forceNextLoadColorSetup = eColorSetupMaterial.num;
+        Travel(200);
+        Assert.Equal(eColorSetupMaterial.rainy_midday, Weather.colorSetupMaterial);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void A_generated_mission_ends_with_one_victory_when_its_enemies_are_gone()
+    {
+        AtSea(601);
+        Travel(101);
+        Mission mission = Player.GenerateMission(eMission.fight);
+        int gold = Player.GetGold();
+        Travel(mission.area);
+        Ship[] enemies = ShipsManager.GetAllShipsOfParty(mission.party);
+        Assert.NotEmpty(enemies);
+        Mission_UI ui = Mission_UI.Instance();
+        Engine.Run(100);
+        Assert.False(ui.messageBox.activeSelf);
+        foreach (Ship enemy in enemies)
+            enemy.HitHull(100000, eParty.player);
+        Engine.Run(600);
+        Assert.True(ui.messageBox.activeSelf);
+        Assert.Equal(Trl.Get("tMissionVictory"), ui.messageText.text);
+        Assert.Equal(gold + mission.reward, Player.GetGold());
+        Assert.Equal(0, Player.GetMissionsNum());
+        Click(ui.buttonOK);
+        Engine.Run(100);
+        Assert.False(ui.messageBox.activeSelf);
+        Assert.Equal(gold + mission.reward, Player.GetGold());
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void Battery_choice_falls_back_to_a_side_and_ghost_ships_give_their_outcome_by_place()
+    {
+        Ship ship = AtSea(601);
+        ShipControl sc = ShipControl.Instance();
+        Assert.False(sc.SetBattery(0, true));
+        sc.SetAmmo(2);
+        Assert.Equal(eCargo.ball, ship.GetBattery(batteryDirection.right).ammoType);
+        sc.ChangeShipMode(-1);
+        Assert.False(sc.SetBattery(2, false));
+        Assert.True(sc.SetBattery(2, true));
+        Assert.Equal(0, ShipControl.GetBatteryDir());
+
+        // |x| % 5: 0 empty (white flag, hold cleared), 2 disease (the ghost burns, five of our
+        // crew die), 3 pirates (its crew comes back and the fight starts).
+        Player.upgrade.Add((int)eSkill.hooks);
+        Ship_UI_Fight fight = Object.FindObjectsOfType<Ship_UI_Fight>()[0];
+        int crew = ship.manifest.GetCrew();
+        float[] places = { 20, 17, 13 };
+        Ship[] ghosts = new Ship[3];
+        for (int i = 0; i < 3; i++)
+        {
+            ship.transform.position = new Vector3(0, 0, 500 * (i + 1));
+            ghosts[i] = Other(601, new Vector3(places[i], 0, 500 * (i + 1)), 0, eParty.pirate2, eAI.stay);
+            ghosts[i].manifest.crew = (EncodedInt)0;
+            Engine.Run(260);
+            Click(fight.fightButton);
+            Mission_UI.Instance().OnMessageBoxAnswer(1);
+        }
+        Assert.Equal(eParty.whiteFlag, ghosts[0].party);
+        Assert.Equal(0, ghosts[0].manifest.hold.GetTotalWeight());
+        Assert.False(ghosts[1].IsAlive());
+        Assert.Equal(crew - 5, ship.manifest.GetCrew());
+        Assert.True(ghosts[2].manifest.GetCrew() > 0);
+        Assert.True(fight.fightScreen.activeSelf);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
 }
