@@ -337,7 +337,7 @@ public class SeaTests : GameTest
         Player.AddGold(77);
         Click(GameObject.Find("IngameUI/Exit"));
         Assert.True(sc.exitWarning.activeSelf);
-        Assert.Equal(Trl.Get("tExitWarning"), sc.exitWarningText.text);
+        Assert.Equal(Trl.Get("tExitWarning"), sc.exitWarningText.text.Replace("\n", " "));
         Assert.Null(GameObject.Find("MainMenu"));
         Click(sc.exitWarning.transform.Find("Yes").gameObject);
         Engine.Run(3);
