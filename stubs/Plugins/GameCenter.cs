@@ -50,15 +50,14 @@ public class GCScore
 }
 
 /// <summary>
-/// One leaderboard: the latest score of each player per time span and collection, and the signed-in
-/// player's value per time span and collection.
+/// One leaderboard: the latest score of each player per time span and collection, and the value
+/// given for the signed-in player per time span and collection ("timeSpan/collection").
 /// </summary>
 public class GCLeaderBoard
 {
     public string id;
-
-    readonly List<GCScore> scores = new List<GCScore>();
-    readonly Dictionary<string, int> currentPlayerRanks = new Dictionary<string, int>();
+    public List<GCScore> scores = new List<GCScore>();
+    public Dictionary<string, int> currentPlayerRanks = new Dictionary<string, int>();
 
     public GCLeaderBoard(string id)
     {
@@ -79,27 +78,9 @@ public class GCLeaderBoard
         scores.Add(score);
     }
 
-    /// <summary>The player's score for the time span and collection, or null.</summary>
-    public GCScore GetScore(string playerId, GCBoardTimeSpan timeSpan, GCCollectionType collection)
-    {
-        foreach (GCScore s in scores)
-        {
-            if (s.playerId == playerId && s.timeSpan == timeSpan && s.collection == collection)
-                return s;
-        }
-        return null;
-    }
-
     public void UpdateCurrentPlayerRank(int rank, GCBoardTimeSpan timeSpan, GCCollectionType collection)
     {
         currentPlayerRanks[timeSpan + "/" + collection] = rank;
-    }
-
-    /// <summary>The value last given to UpdateCurrentPlayerRank for the time span and collection, 0 if none.</summary>
-    public int GetCurrentPlayerRank(GCBoardTimeSpan timeSpan, GCCollectionType collection)
-    {
-        int rank;
-        return currentPlayerRanks.TryGetValue(timeSpan + "/" + collection, out rank) ? rank : 0;
     }
 }
 
@@ -198,7 +179,7 @@ public class OSXNativeSettings
 /// </summary>
 public static class OSX_CacheManager
 {
-    public const string CacheKey = "OSX_CacheManager_AchievementRequests";
+    const string CacheKey = "OSX_CacheManager_AchievementRequests";
 
     public static void SaveAchievmentRequest(string achievementId, float percent)
     {

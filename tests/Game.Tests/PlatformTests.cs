@@ -1,0 +1,188 @@
+// Platform services and the testing helper: the Game Center manager fed the results its native
+// side would send (that side is absent: the test plays it), the analytics opt-out at start.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class PlatformTests : GameTest
+{
+    public PlatformTests()
+    {
+        // The plugin's settings live in the plugin, outside what a restart resets.
+        OSXNativeSettings.Instance.RegistredAchievementsIds = new List<string> { "first_ship", "rich" };
+        OSXNativeSettings.Instance.UsePPForAchievements = true;
+    }
+
+    // A result of the native side, delivered to the callback it was registered with.
+    static void Native(string callback, bool result, string message)
+    {
+        MethodInfo m = typeof(OSXGameCenterManager).GetMethod(callback, BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.NotNull(m.GetCustomAttribute<AOT.MonoPInvokeCallbackAttribute>());
+        m.Invoke(m.IsStatic ? null : OSXGameCenterManager.Instance, new object[] { result, message });
+    }
+
+    // What the game logs while the action runs.
+    static List<string> Logged(System.Action action)
+    {
+        var log = new List<string>();
+        Application.LogCallback add = (text, stack, type) => log.Add(text);
+        Application.logMessageReceived += add;
+        action();
+        Application.logMessageReceived -= add;
+        return log;
+    }
+
+    static string Progress()
+    {
+        return string.Join(" ", OSXGameCenterManager.achievements.Select(a => a.id + "=" + a.progress));
+    }
+
+    [Fact]
+    public void Game_Center_manager_is_made_once_and_takes_the_native_results()
+    {
+        var events = new List<string>();
+        OSXGameCenterManager.OnAuthFinished += r => events.Add("auth " + r.IsSucceeded);
+        OSXGameCenterManager.OnUserInfoLoaded += r => events.Add("info " + r.message);
+        OSXGameCenterManager.OnAchievementsProgress += r => events.Add("progress " + r.info.id + " " + r.info.progress);
+        OSXGameCenterManager.OnPlayerScoreLoaded += r => events.Add("score " + r.loadedScore.score);
+
+        OSXGameCenterManager.init();
+        OSXGameCenterManager.init();
+        Engine.Run(200);
+        Assert.Single(Object.FindObjectsOfType<OSXGameCenterManager>());
+        Assert.Equal("first_ship=0 rich=0", Progress());
+        Assert.False(OSXGameCenterManager.IsPlayerAuthed);
+        Assert.Null(OSXGameCenterManager.player);
+        Assert.Empty(events);
+
+        Native("onAuthenticateLocalPlayer", true, "G:7,Anne,anne");
+        Native("onUserInfoLoaded", true, "G:7,http://127.0.0.1/anne.png,Red Anne,Anne Bonny");
+        Native("onAchievementProgressChanged", true, "rich,80");
+        Native("onAchievementProgressChanged", true, "rich,30");
+        Native("onLeaderBoardScore", true, "gold,gold_all,1500,2,0");
+
+        Assert.True(OSXGameCenterManager.IsPlayerAuthed);
+        Assert.Equal("Red Anne", OSXGameCenterManager.player.alias);
+        Assert.Same(OSXGameCenterManager.player, OSXGameCenterManager.GetPlayerById("G:7"));
+        Assert.Equal("first_ship=0 rich=30", Progress());
+        Assert.Equal(80f, OSXGameCenterManager.getAchievementProgress("rich"));
+        GCScore score = OSXGameCenterManager.GetLeaderBoard("gold").scores.Single();
+        Assert.Equal(("G:7", 1500, GCBoardTimeSpan.ALL_TIME), (score.playerId, score.score, score.timeSpan));
+        Assert.Equal(new[] { "auth True", "info G:7,http://127.0.0.1/anne.png,Red Anne,Anne Bonny", "progress rich 80", "progress rich 30", "score 1500" }, events);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Game_Center_failures_raise_their_events_and_sign_nobody_in()
+    {
+        var events = new List<string>();
+        OSXGameCenterManager.OnAuthFinished += r => events.Add("auth " + r.IsSucceeded);
+        OSXGameCenterManager.OnUserInfoLoaded += r => events.Add("info " + r.message);
+        OSXGameCenterManager.OnPlayerScoreLoaded += r => events.Add("score " + r.IsSucceeded + " " + (r.loadedScore == null));
+        OSXGameCenterManager.init();
+
+        Assert.Equal(new[] { "The player cancelled" }, Logged(() => Native("onAuthenticateLocalPlayer", false, "The player cancelled")));
+        Native("onUserInfoLoaded", false, "No such player");
+        Native("onLeaderBoardScore", false, "No board");
+        Native("onAchievementProgressChanged", false, "rich,90");
+        Assert.False(OSXGameCenterManager.IsPlayerAuthed);
+        Assert.Null(OSXGameCenterManager.player);
+        Assert.Empty(OSXGameCenterManager.players);
+        Assert.Null(OSXGameCenterManager.GetLeaderBoard("No board"));
+        Assert.Equal("first_ship=0 rich=0", Progress());
+        Assert.Equal(new[] { "auth False", "info No such player", "score False True" }, events);
+    }
+
+    [Fact]
+    public void A_score_list_ranks_only_the_signed_in_player_and_may_come_before_sign_in()
+    {
+        OSXGameCenterManager.init();
+        Native("onLeaderBoardScoreListLoaded", true, "gold,2,0,G:1,gold_all,900,G:7,gold_all,400");
+        GCLeaderBoard board = OSXGameCenterManager.GetLeaderBoard("gold");
+        Assert.Equal(new[] { "G:1 900", "G:7 400" }, board.scores.Select(s => s.playerId + " " + s.score));
+        Assert.Empty(board.currentPlayerRanks);
+
+        Native("onAuthenticateLocalPlayer", true, "G:7,Anne,anne");
+        Native("onLeaderBoardScoreListLoaded", true, "gold,2,0,G:1,gold_all,950,G:7,gold_all,400");
+        Assert.Equal(new[] { "G:1 950", "G:7 400" }, board.scores.Select(s => s.playerId + " " + s.score));
+        Assert.Equal(400, board.currentPlayerRanks["ALL_TIME/GLOBAL"]);
+        Assert.Same(board, OSXGameCenterManager.GetLeaderBoard("gold"));
+    }
+
+    [Fact]
+    public void Stored_achievement_progress_only_rises_until_it_is_reset()
+    {
+        OSXGameCenterManager.init();
+        OSXGameCenterManager.submitAchievement(50, "rich");
+        OSXGameCenterManager.submitAchievement(20, "rich");
+        Assert.Equal(50f, OSXGameCenterManager.getAchievementProgress("rich"));
+        OSXGameCenterManager.submitAchievement(100, "rich");
+        Assert.Equal(100f, OSXGameCenterManager.getAchievementProgress("rich"));
+        Assert.Equal(0f, OSXGameCenterManager.getAchievementProgress("unknown"));
+
+        OSXGameCenterManager.resetAchievements();
+        Assert.Equal(0f, OSXGameCenterManager.getAchievementProgress("rich"));
+
+        // Without the local store the progress the native side reported is read.
+        OSXNativeSettings.Instance.UsePPForAchievements = false;
+        Native("onAchievementProgressChanged", true, "secret_cove,40");
+        Assert.Equal(40f, OSXGameCenterManager.getAchievementProgress("secret_cove"));
+        Assert.Equal("first_ship=0 rich=0 secret_cove=40", Progress());
+        Assert.Equal(0f, OSXGameCenterManager.getAchievementProgress("unknown"));
+    }
+
+    [Fact]
+    public void Analytics_switched_off_removes_its_object_at_start_and_switched_on_keeps_it()
+    {
+        PlayerPrefs.SetInt("GoogleAnalyticsDisabled", 1);
+        Program.Start();
+        Engine.Run(2);
+        Assert.Null(GameObject.Find("GameAnalytics"));
+        Assert.Null(GameAnalytics.instance);
+        Assert.Empty(Logged(() =>
+        {
+            GameAnalytics.LogMissionStarted("Convoy");
+            GameAnalytics.LogApplicationExit();
+        }));
+        Engine.Quit();
+
+        Restart();
+        PlayerPrefs.SetInt("GoogleAnalyticsDisabled", 0);
+        Program.Start();
+        Engine.Run(2);
+        Assert.NotNull(GameObject.Find("GameAnalytics"));
+        Assert.Same(GameObject.Find("GameAnalytics").GetComponent<GameAnalytics>(), GameAnalytics.instance);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Analytics_are_on_unless_switched_off_and_only_one_object_stays()
+    {
+        Assert.True(GameAnalytics.AreEnabledAnalytics());
+        PlayerPrefs.SetInt("GoogleAnalyticsDisabled", 2);
+        Assert.False(GameAnalytics.AreEnabledAnalytics());
+        GameAnalytics.EnableAnalytics(true);
+        Assert.True(GameAnalytics.AreEnabledAnalytics());
+
+        GameAnalytics first = new GameObject("GameAnalytics").AddComponent<GameAnalytics>();
+        GameObject second = new GameObject("GameAnalytics2");
+        second.AddComponent<GameAnalytics>();
+        Engine.Run(1);
+        Assert.False(second);
+        Assert.Same(first, GameAnalytics.instance);
+
+        // Switched off while running, it stays until the next start, which removes it.
+        GameAnalytics.EnableAnalytics(false);
+        Assert.Equal(1, PlayerPrefs.GetInt("GoogleAnalyticsDisabled"));
+        Assert.Same(first, GameAnalytics.instance);
+        Engine.Quit();
+        Restart();
+        new GameObject("GameAnalytics").AddComponent<GameAnalytics>();
+        Engine.Run(1);
+        Assert.Null(GameAnalytics.instance);
+        GameAnalytics.EnableAnalytics(true);
+        Assert.Null(GameAnalytics.instance);
+    }
+}
