@@ -41,6 +41,7 @@ namespace UnityEngine
             Input.Reset();
             Resources.Reset();
             Application.Reset();
+            Screen.Reset();
             PlayerPrefs.Reload();
         }
 

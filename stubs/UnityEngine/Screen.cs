@@ -14,6 +14,13 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
         }
+
+        // A new start has the default size again.
+        internal static void Reset()
+        {
+            width = 1280;
+            height = 720;
+        }
     }
 
     public enum ScreenOrientation

@@ -1,5 +1,6 @@
-// Platform services and the testing helper: the Game Center manager fed the results its native
-// side would send (that side is absent: the test plays it), the analytics opt-out at start.
+// Platform services and the testing helper: the testing helper driven by the messages its buttons
+// send and by keys, the Game Center manager fed the results its native side would send (that side
+// is absent: the test plays it), the analytics opt-out at start.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -13,6 +14,91 @@ public class PlatformTests : GameTest
         // The plugin's settings live in the plugin, outside what a restart resets.
         OSXNativeSettings.Instance.RegistredAchievementsIds = new List<string> { "first_ship", "rich" };
         OSXNativeSettings.Instance.UsePPForAchievements = true;
+    }
+
+    // The build lists a second language (the tests ship Polish texts).
+    static void ListLanguage(string code)
+    {
+        GameConfig.GetConfigValues("Localization");
+        var values = (List<KeyValuePair<string, string>>)typeof(GameConfig).GetField("values", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        values.Add(new KeyValuePair<string, string>("Localization", code));
+    }
+
+    static TextMesh Label(GameObject parent, string name, string key)
+    {
+        TextMesh text = Scenes.Text(parent, name);
+        text.gameObject.AddComponent<UILabel>().key = key;
+        return text;
+    }
+
+    static TestingHelper Helper()
+    {
+        TestingHelper helper = new GameObject("TestingHelper").AddComponent<TestingHelper>();
+        Engine.Run(1);
+        return helper;
+    }
+
+    [Fact]
+    public void An_unlisted_language_stays_and_its_labels_keep_their_text()
+    {
+        PlayerPrefs.SetString(GameConfig.languagePlayerProfileKey, "PL");
+        TextMesh crew = Label(null, "Crew", "tCrew");
+        crew.text = "old";
+        Helper().SendMessage("LoadNextLanguage");
+        Assert.Equal("PL", Trl.GetLanguage());
+        Assert.Equal("old", crew.text);
+    }
+
+    [Fact]
+    public void Screenshots_are_named_by_number_and_resolution_and_all_resolutions_are_taken_in_turn()
+    {
+        TestingHelper helper = Helper();
+        Screen.SetResolution(800, 600, false);
+        Assert.Equal(new[] { "Application.CaptureScreenshot Screenshot_0000_800x600.png (nothing is rendered here)" }, Logged(() => helper.SendMessage("TakeScreenshot")));
+        helper.SendMessage("PrepareScreenShotNum", false);
+        helper.SendMessage("NextResolution");
+        helper.SendMessage("NextResolution");
+        Assert.Equal(new[] { "Application.CaptureScreenshot Screenshot_0001_1280x720.png (nothing is rendered here)" }, Logged(() => helper.SendMessage("TakeScreenshot")));
+
+        Time.timeScale = 0.5f;
+        var sizes = new List<string>();
+        Application.LogCallback add = (text, stack, type) => sizes.Add(Screen.width + "x" + Screen.height + " " + text.Split(' ')[1]);
+        Application.logMessageReceived += add;
+        helper.StartCoroutine(helper.TakeScreenshotAllRes());
+        Engine.Run(30);
+        Application.logMessageReceived -= add;
+        Assert.Equal(new[]
+        {
+            "1024x768 Screenshot_0001_1024x768.png", "1280x720 Screenshot_0001_1280x720.png",
+            "1920x1080 Screenshot_0001_1920x1080.png", "2048x1536 Screenshot_0001_2048x1536.png"
+        }, sizes);
+        Assert.Equal(0.5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void The_window_flips_only_with_Ctrl_Alt_F10_and_without_a_window_nothing_happens()
+    {
+        Helper();
+        Input.SetKey(KeyCode.LeftControl, true);
+        Input.SetKey(KeyCode.LeftAlt, true);
+        Input.SetKey(KeyCode.F10, true);
+        Engine.Run(1);
+        Input.SetKey(KeyCode.F10, false);
+        GameObject window = new GameObject("IngameUI");
+        window.AddComponent<IngameUI>();
+        window.transform.position = new Vector3(1, 2, 3);
+        Engine.Run(1);
+        Input.SetKey(KeyCode.F10, true);
+        Input.SetKey(KeyCode.LeftAlt, false);
+        Engine.Run(1);
+        Input.SetKey(KeyCode.F10, false);
+        Input.SetKey(KeyCode.LeftControl, false);
+        Input.SetKey(KeyCode.LeftAlt, true);
+        Engine.Run(1);
+        Input.SetKey(KeyCode.F10, true);
+        Engine.Run(3);
+        Assert.Equal(new Vector3(1, 2, 3), window.transform.position);
+        Assert.Empty(errors);
     }
 
     // A result of the native side, delivered to the callback it was registered with.
