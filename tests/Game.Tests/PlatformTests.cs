@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class PlatformTests : GameTest
@@ -36,6 +37,89 @@ public class PlatformTests : GameTest
         TestingHelper helper = new GameObject("TestingHelper").AddComponent<TestingHelper>();
         Engine.Run(1);
         return helper;
+    }
+
+    // The game as the start runs it, in the game scene, once ShipControl commands the fleet.
+    static Ship AtSea()
+    {
+        Program.Start();
+        Scenes.Register();
+        SceneManager.LoadScene(LoadingLevel.levelGame);
+        for (int i = 0; i < 200 && !(ShipControl.GetShip() && Time.frameCount > 20); i++)
+            Engine.Frame();
+        return ShipControl.GetShip();
+    }
+
+    static void CtrlAltF10()
+    {
+        Input.SetKey(KeyCode.LeftControl, true);
+        Input.SetKey(KeyCode.LeftAlt, true);
+        Input.SetKey(KeyCode.F10, true);
+        Engine.Run(2);
+        Input.SetKey(KeyCode.F10, false);
+        Engine.Run(1);
+    }
+
+    [Fact]
+    public void Testing_helper_translates_again_steps_resolutions_flips_the_window_and_paints_sails()
+    {
+        ListLanguage("PL");
+        Ship ship = AtSea();
+        TestingHelper helper = Helper();
+        TextMesh shown = Label(IngameUI.GetWindow(), "Crew", "tCrew");
+        GameObject closed = new GameObject("ClosedWindow");
+        closed.SetActive(false);
+        TextMesh hidden = Label(closed, "Crew", "tCrew");
+
+        helper.SendMessage("LoadNextLanguage");
+        Assert.Equal("PL", Trl.GetLanguage());
+        Assert.Equal(new[] { "Załoga", "Załoga" }, new[] { shown.text, hidden.text });
+        helper.SendMessage("LoadNextLanguage");
+        Assert.Equal(new[] { "EN", "Crew", "Crew" }, new[] { Trl.GetLanguage(), shown.text, hidden.text });
+
+        var sizes = new List<string>();
+        for (int i = 0; i < 5; i++)
+        {
+            helper.SendMessage("NextResolution");
+            sizes.Add(Screen.width + "x" + Screen.height);
+        }
+        Assert.Equal(new[] { "1024x768", "1280x720", "1920x1080", "2048x1536", "1024x768" }, sizes);
+
+        Transform window = IngameUI.GetWindow().transform;
+        window.position = new Vector3(1, 2, 5);
+        CtrlAltF10();
+        Assert.Equal(new Vector3(1, 2, -5), window.position);
+        CtrlAltF10();
+        Assert.Equal(new Vector3(1, 2, 5), window.position);
+
+        helper.SendMessage("TestRandomSymbols", false);
+        SaveSailSymbol[] painted = ship.manifest.sailSymbols;
+        Assert.NotEmpty(painted);
+        foreach (SaveSailSymbol save in painted)
+        {
+            Renderer sail = ship.GetAllPaintSailElements().Single(s => s.uid == save.sailUID).rig.GetComponent<Renderer>();
+            Assert.Same(SailSymbolsData.FindSymbol(save.symbolUID).texture, sail.material.GetTexture("_SymbolTex"));
+            Assert.Equal(save.color1, sail.material.GetColor("_SymbolColor1"));
+        }
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Random_symbols_on_all_sails_colour_only_the_channels_their_symbol_uses()
+    {
+        Ship ship = AtSea();
+        Random.InitState(5);
+        Helper().SendMessage("TestRandomSymbols", true);
+        SaveSailSymbol[] painted = ship.manifest.sailSymbols;
+        Assert.Equal(ship.GetAllPaintSailElements().Select(s => s.uid).OrderBy(u => u), painted.Select(s => s.sailUID).OrderBy(u => u));
+        foreach (SaveSailSymbol save in painted)
+        {
+            SailSymbol symbol = SailSymbolsData.FindSymbol(save.symbolUID);
+            Assert.Equal(1f, save.color1.a);
+            Assert.Equal(1f, save.color2.a);
+            Assert.Equal(symbol.haveColor2, save.color2 != Color.white);
+        }
+        Assert.Contains(painted, s => !SailSymbolsData.FindSymbol(s.symbolUID).haveColor2);
     }
 
     [Fact]
