@@ -22,8 +22,8 @@ namespace UnityEngine
         // Seconds per frame; Time follows it.
         public static float frameTime = 0.02f;
 
-        // Starts a fresh run: every object is gone, time and input are back at zero, PlayerPrefs are
-        // read again from persistentDataPath.
+        // Starts a fresh run: every object is gone, time, input and Random are back at their start,
+        // PlayerPrefs are read again from persistentDataPath.
         public static void Reset()
         {
             foreach (GameObject go in gameObjects.ToArray())
@@ -38,6 +38,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             pendingScene = null;
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             Resources.Reset();
             Application.Reset();

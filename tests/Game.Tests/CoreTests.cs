@@ -227,12 +227,13 @@ public class CoreTests : GameTest
         Player.area = 101;
         int[] before = Map.GetFreeMissionLocationAround(101, 300);
         int missionArea = Player.GenerateMission(eMission.fight).area;
-        Player.job.ActivateSideQuest(201, -1);
+        int questArea = System.Array.Find(before, a => a != missionArea);
+        Player.job.ActivateSideQuest(questArea, -1);
         int[] free = Map.GetFreeMissionLocationAround(101, 300);
         Assert.Equal(before.Length - 2, free.Length);
         Assert.DoesNotContain(missionArea, free);
-        Assert.DoesNotContain(201, free);
-        Assert.Contains(201, Map.GetMissionLocationAround(101, 300));
+        Assert.DoesNotContain(questArea, free);
+        Assert.Contains(questArea, Map.GetMissionLocationAround(101, 300));
 
         Player.day = 360 * 43;
         map.SetActive(true);
