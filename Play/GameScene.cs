@@ -79,6 +79,7 @@ public static partial class Scenes
         HpBar(hud, "PlayerHP").playerShip = true;
         sc.enemyHPbar = HpBar(hud, "EnemyHP");
         sc.enemyHPbar.enemyShip = true;
+        Status(hud);
 
         // Time: the speed button (TimeManager on its renderer) and the pause button.
         Renderer speed = Quad(hud, "SpeedButton");
@@ -103,6 +104,7 @@ public static partial class Scenes
         sc.iapShopScript.gameCallbacks = shop.AddComponent<GameIAPShop_Callbacks>();
         Boarding(windows, hud);
         Fleet(windows);
+        sc.iapShopScript = ShopWindow(windows);
         GameObject pause = Child(windows, "PauseWindow");
         pause.SetActive(false);
         pause.AddComponent<Pause>();
