@@ -105,7 +105,7 @@ public static partial class Scenes
         Boarding(windows, hud);
         Fleet(windows);
         sc.iapShopScript = ShopWindow(windows);
-        PortWindows(hud, windows);
+        PortWindows(hud, windows, sc.iapShopScript.gameObject);
         GameObject pause = Child(windows, "PauseWindow");
         pause.SetActive(false);
         pause.AddComponent<Pause>();

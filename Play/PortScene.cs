@@ -1,14 +1,15 @@
 // The port's part of the game scene (port.md §6): the windows of the port and the base, each closed
 // until its opener shows it, with the text lines and buttons the code reads; the HUD's buttons that
 // are the port's (buy a ship, the job, the side quest icons, the crew's pay); the mission board and
-// the side quests' manager; the base's houses. The building window is open at load once: its first
-// OnEnable registers it and closes it. Buttons whose click only shows or hides a window carry the
+// the side quests' manager; the base's houses; the premium items' shop is the scene's. The
+// buildings button (InitBuildings) opens the building window once at its start: its first OnEnable
+// registers it and closes it. Buttons whose click only shows or hides a window carry the
 // kit's click effect alone (the kit's show-hide part is not in the code).
 using UnityEngine;
 
 public static partial class Scenes
 {
-    public static void PortWindows(GameObject hud, GameObject windows)
+    public static void PortWindows(GameObject hud, GameObject windows, GameObject premiumShop)
     {
         Ship_UI_Shop shop = CargoShop(windows);
         BuyMap(windows);
@@ -18,7 +19,7 @@ public static partial class Scenes
         Payment(windows, hud);
         GameObject mission = IndependentMission(windows);
         ShipInfo(windows, mission);
-        Buildings(windows, shop, hud);
+        Buildings(windows, shop, hud, premiumShop);
         Politics(windows);
 
         GameObject job = Effect(hud, "Job");
@@ -220,7 +221,7 @@ public static partial class Scenes
 
     // The base: the overview with one button per building (named after it, with its level and
     // production bars), the building window, the houses of the base.
-    static void Buildings(GameObject windows, Ship_UI_Shop shop, GameObject hud)
+    static void Buildings(GameObject windows, Ship_UI_Shop shop, GameObject hud, GameObject premiumShop)
     {
         GameObject w = Window(windows, "Ship_UI_Buildings");
         Ship_UI_Buildings b = w.AddComponent<Ship_UI_Buildings>();
@@ -239,7 +240,7 @@ public static partial class Scenes
             b.buildingButtons[i] = button;
         }
 
-        GameObject d = Child(windows, "Ship_UI_Building");
+        GameObject d = Window(windows, "Ship_UI_Building");
         Ship_UI_Building u = d.AddComponent<Ship_UI_Building>();
         u.bName = Text(d, "Name");
         u.bDescr = Line(d, "Description");
@@ -251,11 +252,12 @@ public static partial class Scenes
         u.goldValue = Text(d, "Gold");
         u.rubyValue = Text(d, "Rubies");
         u.hideWindow = w;
-        u.windowShopPremium = windows.transform.Find("IAPShop").gameObject;
+        u.windowShopPremium = premiumShop;
         u.buttonOpenShop = Effect(hud, "CargoShop");
         u.windowShopCargo = shop;
         Button(d, "AutoMerchant", d, "OnSwitchToConfigAutoMerchant");
         b.buildingWindow = u;
+        Effect(hud, "Buildings").AddComponent<InitBuildings>().window = d;
 
         GameObject houses = Child(windows, "BaseHouses");
         BuildingsManager m = houses.AddComponent<BuildingsManager>();

@@ -344,7 +344,7 @@ public class Ship_Info : MonoBehaviour
 		}
 		
 		if(repairButton)
-			repairButton.SetActive(ship.manifest.IsShipDamaged() && Player.GetShipyardManifestInThisBase()!=null && Player.IsInTown());
+			repairButton.SetActive(ship.manifest.IsShipDamaged() && Player.GetShipyardManifestInThisBase()!=null && Player.IsInBase());
 	}
 	
 	public virtual void StayInPort()

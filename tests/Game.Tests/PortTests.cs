@@ -325,4 +325,160 @@ public class PortTests : PortGame
         Assert.True(info.stayButton.activeSelf);
         Assert.Empty(errors);
     }
+
+    static bool Enabled(GameObject button)
+    {
+        return button.GetComponent<BoxCollider>().enabled;
+    }
+
+    [Fact]
+    public void Purchases_stop_at_the_gold_and_the_holds_space()
+    {
+        SailTo(101);
+        Manifest ship = ShipControl.GetShip().manifest;
+        ship.hold.Add(eCargo.ball, ship.hold.GetFreeSpace());
+        var shop = Open<Ship_UI_Shop>("Ship_UI_Shop");
+        Click(shop, "Amount100");
+        Player.SetGold(10000);
+        Click(Good(shop, eCargo.rum, "OnOtherCargo"));
+        Assert.EndsWith(Trl.Get("tShopNoSpace"), shop.infoText.text);
+        eCargo load = Enumerable.Range(0, (int)eCargo.num).Select(i => (eCargo)i).Where(c => c != eCargo.rum).OrderBy(c => -ship.hold.GetCount(c) * Cargo.weight[(int)c]).First();
+        Click(Good(shop, load, "OnShipCargo"));
+        int rum = ship.hold.GetCount(eCargo.rum);
+        Player.SetGold(2 * Cargo.BuyPrice(eCargo.rum) + 1);
+        Click(Good(shop, eCargo.rum, "OnOtherCargo"));
+        Assert.Equal(rum + 2, ship.hold.GetCount(eCargo.rum));
+        Assert.Equal(1, Player.GetGold());
+        Click(Good(shop, eCargo.rum, "OnOtherCargo"));
+        Assert.EndsWith(Trl.Get("tShopNoGold"), shop.infoText.text);
+
+        Player.maxMap = 2;
+        Player.SetGold(999);
+        var maps = Open<Ship_UI_BuyMap>("Ship_UI_BuyMap");
+        Assert.False(maps.button[0].activeSelf);
+        Player.maxMap = 7;
+        maps.gameObject.SetActive(false);
+        Open<Ship_UI_BuyMap>("Ship_UI_BuyMap");
+        Assert.Equal(Trl.Get("tCantBuyMapNoMore"), maps.status.text);
+
+        int ships = Player.manifest.Length;
+        var shipyard = Open<Ship_UI_BuyShip>("Ship_UI_BuyShip");
+        Assert.False(Enabled(shipyard.buttonBuy[0]));
+        Click(shipyard.buttonBuy[0]);
+        Assert.Equal(ships, Player.manifest.Length);
+        Assert.Equal(999, Player.GetGold());
+
+        var politics = Open<ChooseParty>("ChooseParty");
+        Assert.True(politics.cost > 999);
+        Assert.EndsWith(Trl.Get("tPoliticsSailNotMoney"), Flat(politics.text));
+        Click(politics.buttonBuy);
+        Assert.Equal(eParty.freelancer, Player.homeParty);
+        Assert.Equal(999, Player.GetGold());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Renaming_costs_only_a_new_name_and_an_upgrade_needs_the_one_before()
+    {
+        SailTo(101);
+        Manifest ship = ShipControl.GetShip().manifest;
+        string name = ship.myName;
+        int price = ShipData.GetRenamePrice(ship.typeID);
+        Player.SetGold(price - 1);
+        var rename = Open<Ship_UI_Rename>("Ship_UI_Rename");
+        Assert.False(Enabled(rename.buttonRename));
+        Assert.EndsWith(Trl.Get("tRenameShipGoldMissing"), Flat(rename.infoText));
+        Player.SetGold(price);
+        rename.gameObject.SetActive(false);
+        Open<Ship_UI_Rename>("Ship_UI_Rename");
+        Click(rename, "Rename");
+        rename.inputName.text = string.Empty;
+        Click(rename, "Rename");
+        Assert.Equal(name, ship.myName);
+        Assert.Equal(price, Player.GetGold());
+
+        var upgrades = Open<Ship_UI_Upgrades>("Ship_UI_Upgrades");
+        upgrades.OpenDescripion((int)eUpgrade.hp2, (int)eUpgrade.hp1, 100, null);
+        Assert.False(upgrades.upgradeButton.activeSelf);
+        Assert.EndsWith(Trl.Get("tNeedUpgrade") + " " + Trl.Get("tUpgrade1"), Flat(upgrades.descriptionText));
+        upgrades.OpenDescripion((int)eUpgrade.hp1, 0, price + 1, null);
+        Assert.False(upgrades.upgradeButton.activeSelf);
+        Assert.True(upgrades.getGoldButton.activeSelf);
+        Assert.EndsWith(Trl.Get("tNotEnoughGold"), Flat(upgrades.descriptionText));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Buildings_need_the_one_before_the_gold_or_rubies_and_the_premium_unlock()
+    {
+        SailTo(201);
+        Player.maxBaseArea = 0;
+        SailTo(0);
+        Player.SetGold(BData.BCost(eBuilding.Warehouse) + BData.BCost(eBuilding.Lumbermill) + BData.BCost(eBuilding.Tavern));
+        var buildings = Open<Ship_UI_Buildings>("Ship_UI_Buildings");
+        Ship_UI_Building window = buildings.buildingWindow;
+        Click(buildings, "Shipyard");
+        Assert.False(window.button.activeSelf);
+        Assert.EndsWith(Trl.GetFormat("tBuildPrevBuildingRequired", BData.GetName(eBuilding.Lumbermill)), Flat(window.bDescr));
+        window.gameObject.SetActive(false);
+        buildings.gameObject.SetActive(true);
+        foreach (string b in new[] { "Warehouse", "Lumbermill", "Tavern" })
+        {
+            Click(buildings, b);
+            Click(window, "Build");
+        }
+        Assert.Equal(0, Player.GetGold());
+
+        Click(buildings, "Church");
+        Assert.Equal(Trl.Get("tUnlock"), window.buttonText.text);
+        int gold = Player.GetGold();
+        Click(window, "Build");
+        GameObject premium = ShipControl.Instance().iapShopScript.gameObject;
+        Assert.True(premium.activeSelf);
+        Assert.Null(Player.GetBuildingManifestInThisBase(eBuilding.Church));
+        Assert.Equal(gold, Player.GetGold());
+        premium.SetActive(false);
+        IngameUI.Show();
+        buildings.gameObject.SetActive(true);
+
+        Click(buildings, "ConstructionOffice");
+        Click(window, "Build");
+        Assert.True(window.gameObject.activeSelf);
+        Assert.Null(Player.GetBuildingManifestInThisBase(eBuilding.ConstructionOffice));
+        Player.AddRubiesFromOtherSource(1);
+        Click(window, "Build");
+        Assert.NotNull(Player.GetBuildingManifestInThisBase(eBuilding.ConstructionOffice));
+        Assert.Equal(0, Player.GetRubyCount());
+
+        Player.SetGold(BData.BCost(eBuilding.Shipyard));
+        Click(buildings, "Shipyard");
+        Click(window, "Build");
+        Manifest ship = ShipControl.GetShip().manifest;
+        ship.SetHull(ship.GetHull() - 5);
+        Assert.True(Open<Ship_Info>("Ship_Info").repairButton.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Premium_and_under_crewed_ships_are_not_sent_away()
+    {
+        SailTo(101);
+        Player.CreateBoughtShip(281, "store receipt");
+        Player.CreateBoughtShip(601, string.Empty);
+        Engine.Frame();
+        Manifest[] ships = Player.manifest.Skip(Player.manifest.Length - 2).ToArray();
+        ships[1].SetCrew(3);
+        int crew = Player.indepMiss_RequiredCrewPercent * ShipData.GetCrew(ships[1]) / 100;
+        string[] refusals = { Trl.Get("tPremiumShipsCannotBeSendToIndependentMissionInfo"), Trl.GetFormat("tSendToIndependentMissionNoCrew", crew.ToString()) };
+        for (int i = 0; i < 2; i++)
+        {
+            ShipControl.SelectShip(ships[i].ship);
+            Click(Open<Ship_Info>("Ship_Info"), "SendToMission");
+            Assert.Equal(refusals[i], Message());
+            Assert.False(GameObject.Find("Windows/Ship_UI_IndependentMission"));
+            Answer(true);
+            Assert.Equal(101, ships[i].area);
+        }
+        Assert.Empty(errors);
+    }
 }

@@ -1,0 +1,86 @@
+// The sea missions, started from the map as the player starts them: the smuggler's deal, the
+// attack on a town, the siege of a base and the slave ship, each to its end.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests : PortGame
+{
+    // The mission the board rolls (MissionManagerNew.Rummors), and the trip to it.
+    static void SailToMission(int rumour)
+    {
+        Assert.NotNull(MissionManagerNew.Rummors(rumour));
+        SailTo(Enumerable.Range(201, 52).First(Player.HasMissionInArea));
+    }
+
+    static Ship[] Enemies()
+    {
+        return ShipsManager.GetAllShips().Where(s => s && s.IsAlive() && s.party != eParty.player).ToArray();
+    }
+
+    // The player's guns end every enemy; frames until the mission's end is told.
+    static void Win()
+    {
+        foreach (Ship s in Enemies())
+            s.Sink(eParty.player);
+        for (int i = 0; i < 600 && Message() != Trl.Get("tMissionVictory"); i++)
+        {
+            if (Message().Length > 0)
+                Answer(true);
+            Engine.Frame();
+        }
+    }
+
+    [Fact]
+    public void The_smuggler_buys_the_goods_when_the_ship_comes_close_and_slow()
+    {
+        SailTo(101);
+        SailToMission(4);
+        Assert.Equal(Trl.Get("tMeetSmuggler"), Message());
+        Answer(true);
+        Settle();
+        Ship smuggler = ShipsManager.GetAllShipsOfParty(eParty.smugglers).Single();
+        Ship ship = ShipControl.GetShip();
+        eCargo good = Cargo.GetSmugglerCargo(Player.area);
+        ship.manifest.hold.Add(good, 8 - ship.manifest.hold.GetCount(good));
+        int gold = Player.GetGold();
+        float reputation = Player.GetReputationSmuggler();
+        ship.transform.position = smuggler.transform.position + new Vector3(30, 0, 0);
+        Engine.Run(10);
+        Assert.Equal(0, ship.manifest.hold.GetCount(good));
+        Assert.Equal(gold + 8 * Cargo.SellPriceSmuggler((int)good), Player.GetGold());
+        Assert.Equal(reputation + 0.01f, Player.GetReputationSmuggler(), 3);
+        Assert.StartsWith(Trl.Get("tSmugglerDealDone"), Message());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void An_attacked_town_is_taken_a_siege_lifted_and_a_slave_ship_taken()
+    {
+        SailTo(201);
+        int gold = Player.GetGold();
+        SailTo(102, "Attack");
+        Assert.True(Player.attackTown);
+        Engine.Run(100);
+        Assert.NotEmpty(Enemies());
+        Win();
+        Assert.True(Player.IsConqueredTown(102));
+        Assert.Equal(eParty.player, Map.GetLocation(102).party);
+        Assert.Equal(gold + Player.attackTownGoldReward, Player.GetGold());
+
+        Player.maxBaseArea = 0;
+        Player.special.Set(eSpecial.baseUnderSiege, 1);
+        SailTo(0);
+        Assert.NotEmpty(Enemies());
+        Win();
+        Assert.Equal(0, Player.special.Get(eSpecial.baseUnderSiege));
+
+        SailToMission(8);
+        Assert.Equal(Trl.Get("tMeetSlaveShip"), Message());
+        gold = Player.GetGold();
+        Win();
+        Assert.Equal(0, Player.GetMissionsNum());
+        Assert.True(Player.GetGold() > gold);
+        Assert.Empty(errors);
+    }
+}
