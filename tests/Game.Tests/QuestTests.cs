@@ -129,4 +129,68 @@ public class QuestTests : PortGame
         Assert.True(ShipControl.GetShip());
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void A_quest_waits_for_its_task_is_taken_from_its_giver_and_fails_short_or_at_a_wrong_port()
+    {
+        SailTo(201);
+        SideQuestsManager.LoadFromSaveString("1,52,0");
+        SailTo(103);
+        Assert.False(GameObject.Find("IngameUI/Quest0"));
+        Player.task = (int)eTask.towns;
+        SailTo(101);
+        Click(GameObject.Find("IngameUI/Quest0"));
+        Assert.Equal(Trl.GetFormat("tQ53_OtherTownRecall", "Coro"), Reply("OK"));
+        Assert.False(Player.job.Has());
+
+        SailTo(102);
+        Player.SetGold(100);
+        Click(GameObject.Find("IngameUI/Quest0"));
+        Reply("Yes");
+        Reply("OK");
+        SailTo(103);
+        Assert.StartsWith(Opening("tQ53_FailedDialogNoCargo") + "Willemstad", Reply("OK"));
+        Assert.False(Player.job.Has());
+        Assert.Equal(50, Player.GetGold());
+
+        SailTo(102);
+        Click(GameObject.Find("IngameUI/Quest0"));
+        Reply("Yes");
+        Reply("OK");
+        SailTo(101);
+        Assert.StartsWith(Opening("tQ53_FailedDialog") + "Willemstad", Reply("OK"));
+        Assert.False(Player.job.Has());
+        Assert.StartsWith("1,52,", SideQuestsManager.GetSaveString());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A_dig_off_the_map_fails_the_treasure_quest_and_leaves_the_island()
+    {
+        SailTo(201);
+        Player.task = (int)eTask.skill;
+        Player.maxMap = 1;
+        SideQuestsManager.LoadFromSaveString("1,57,0");
+        SailTo(110);
+        Click(GameObject.Find("IngameUI/Quest0"));
+        Reply("Yes");
+        Reply("OK");
+        int gold = Player.GetGold();
+        SceneBuilder scene = Object.FindObjectsOfType<SceneBuilder>()[0];
+        scene.Map_UI.SetActive(true);
+        Map.GetLocation(1004).gameObject.SendMessage("Click");
+        for (int i = 0; i < 200 && !TreasureIsland.instance; i++)
+            Engine.Frame();
+        Engine.Run(10);
+        Reply("OK");
+        Click(GameObject.Find("TreasureIsland/UI/Dig"));
+        Assert.StartsWith(Opening("tQ58_FailedDialog"), Reply("OK"));
+        Assert.False(Player.job.Has());
+        Assert.Equal(gold, Player.GetGold());
+        for (int i = 0; i < 200 && TreasureIsland.instance; i++)
+            Engine.Frame();
+        Settle();
+        Assert.True(ShipControl.GetShip());
+        Assert.Empty(errors);
+    }
 }
