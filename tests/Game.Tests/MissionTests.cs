@@ -83,4 +83,23 @@ public class MissionTests : PortGame
         Assert.True(Player.GetGold() > gold);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void A_smuggler_met_without_his_goods_turns_hostile()
+    {
+        SailTo(101);
+        SailToMission(4);
+        Answer(true);
+        Settle();
+        Ship smuggler = ShipsManager.GetAllShipsOfParty(eParty.smugglers).Single();
+        Ship ship = ShipControl.GetShip();
+        ship.manifest.hold.ClearCargo(Cargo.GetSmugglerCargo(Player.area));
+        float reputation = Player.GetReputationSmuggler();
+        ship.transform.position = smuggler.transform.position + new Vector3(30, 0, 0);
+        Engine.Run(10);
+        Assert.Equal(Trl.Get("tSmugglersNotHappy"), Message());
+        Assert.Equal(reputation - 0.01f, Player.GetReputationSmuggler(), 3);
+        Assert.Contains(smuggler, Enemies());
+        Assert.Empty(errors);
+    }
 }
