@@ -58,7 +58,8 @@ public static partial class Scenes
         // The HUD (IngameUI): hidden while a window or message box is open.
         var hud = Root(roots, "IngameUI");
         hud.AddComponent<IngameUI>();
-        GameObject control = Child(hud, "ShipControl");
+        // ShipControl stays outside the HUD: hiding the HUD must not end its Start.
+        GameObject control = Root(roots, "ShipControl");
         ShipControl sc = HudControl(hud, control);
 
         GameObject message = Child(hud, "Message");
