@@ -404,7 +404,7 @@ public class CloudTests : GameTest, IDisposable
         PlayerPrefs.SetString("CloudSave_LastStoreTime", earlier);
         OpenCloud();
         Click("CloudScreens/Menu/OnClickBack");
-        Until(() => Account().Save == Player.GetSaveString());
+        Until(() => Account().Save == Player.GetSaveString() && PlayerPrefs.GetString("CloudSave_LastStoreTime") != earlier);
 
         PlayerPrefs.SetString("CloudSave_LastStoreTime", earlier);
         OpenCloud();
