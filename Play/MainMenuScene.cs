@@ -18,6 +18,7 @@ public static partial class Scenes
         Button(reward, "Button", reward, "OnClickDailyReward");
 
         SceneButton(menu, "Play", LoadingLevel.levelGame);
+        MultiplayerButton(menu);
         return menu;
     }
 }

@@ -8,6 +8,8 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.scenes[LoadingLevel.levelMainMenu] = () => MainMenu();
+        Engine.scenes[MultiplayerDescriptionScene] = () => MultiplayerDescription();
+        Engine.scenes[MultiplayerMenuScene] = () => MultiplayerMenu();
     }
 
     public static GameObject Child(GameObject parent, string name)

@@ -84,6 +84,8 @@ public class MultiplayerSession : MonoBehaviour
 
 	public virtual void Awake()
 	{
+		// The player's game (ships, gold, items, ban list) is loaded as in every game scene.
+		Player.Init();
 		if (!ZENMERONet.Instance)
 		{
 			MultiplayerConfig.StartupIninitialize();
