@@ -68,6 +68,25 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         return Find(screen, path).GetComponent<TextMesh>().text;
     }
 
+    // The message box's text, its wrapping undone; Close (or Yes) answers it.
+    static string Message(MultiplayerSession session)
+    {
+        Until(() => session.messageBox.activeSelf);
+        return session.messageText.text.Replace("\n", " ");
+    }
+
+    static void Answer(MultiplayerSession session, string button)
+    {
+        Click(session, "MessageBox/" + button);
+    }
+
+    // The texts of the rows the members screen made.
+    static List<string> Rows(MultiplayerClanMembersScreen members, string template)
+    {
+        return members.transform.Find("List").GetComponentsInChildren<TextMesh>()
+            .Where(t => t.gameObject != Find(members, "List/" + template) && t.name.StartsWith(template)).Select(t => t.text).ToList();
+    }
+
     // ---- the server's other players ----
 
     static Dictionary<string, string> Form(params string[] namesAndValues)
@@ -179,6 +198,91 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Player.Init();
         Assert.Empty(Player.netBannedPlayersIDs);
         Assert.True(MUI_data.Get(eCheck.USE_SELECTED_SHIPS));
+        Assert.Empty(errors);
+    }
+
+    // ---- 3. clans ----
+
+    [Fact]
+    public void A_clan_is_founded_edited_viewed_listed_invited_to_and_left()
+    {
+        Api.Account ann = SignIn("ann@sea.com", "Anne Bonny");
+        Api.Account mary = Account("mary@sea.com", "Mary Read");
+        Player.Init();
+        Player.special.SetPremiumClanLeader();
+        MultiplayerSession session = OpenMenu();
+
+        Click(session.startScreen.transform, "Clan");
+        MultiplayerClanSetupScreen setup = session.clanSetupScreen;
+        setup.tagInput.text = "SEA";
+        setup.nameInput.text = "Sea Wolves";
+        Click(setup, "Setup");
+        Assert.Equal(Trl.Get("tNetClanCreatedInfo"), Message(session));
+        Api.Clan clan = Api.Clans.Values.Single();
+        Assert.Equal(new[] { "SEA", "Sea Wolves" }, new[] { clan.Tag, clan.Name });
+        Assert.Equal(clan.Id, CloudSave_UserSession.logged_clan_id);
+
+        Answer(session, "Close");
+        MultiplayerClanMainScreen main = session.clanMainScreen;
+        Until(() => main.nameValue.text.Length > 0);
+        Assert.Equal("[SEA]", main.tagValue.text);
+        Click(main, "Manage");
+        Until(() => setup.nameInput.text == "Sea Wolves");
+        setup.nameInput.text = "Sea Wolves of Nassau";
+        Click(setup, "Setup");
+        Assert.Equal(Trl.Get("tNetWWWRequestResultGenericOK"), Message(session));
+        Assert.Equal("Sea Wolves of Nassau", clan.Name);
+        Answer(session, "Close");
+
+        Click(setup, "Back");
+        Until(() => main.nameValue.text == "Sea Wolves of Nassau");
+        Click(main, "Members");
+        MultiplayerClanMembersScreen members = session.clanMembersScreen;
+        Until(() => Rows(members, "Name").Count == 1);
+        Assert.Equal("Anne Bonny", Rows(members, "Name")[0]);
+        Click(members, "Invite");
+        session.clanInviteScreen.emailInput.text = "mary@sea.com";
+        Click(session.clanInviteScreen, "Send");
+        Assert.Equal(Trl.Get("tNetWWWRequestResultGenericOK"), Message(session));
+        Assert.Equal(new[] { mary.Id }, clan.Invited);
+        Answer(session, "Close");
+
+        Click(session.clanInviteScreen, "Back");
+        Click(members, "Back");
+        Click(main, "Leave");
+        Answer(session, "Yes");
+        Assert.Equal(Trl.Get("tNetWWWRequestResultGenericOK"), Message(session));
+        Assert.True(session.startScreen.activeSelf);
+        Assert.Equal(0u, CloudSave_UserSession.logged_clan_id);
+        Assert.Equal(0u, ann.ClanId);
+        Assert.Empty(Api.Clans);
+        Assert.Empty(errors);
+    }
+
+    // ---- 4. global chat ----
+
+    [Fact]
+    public void The_global_chat_carries_lines_between_players_and_counts_them()
+    {
+        SignIn("ann@sea.com", "Anne Bonny");
+        Api.Account mary = Account("mary@sea.com", "Mary Read");
+        MultiplayerSession session = OpenMenu();
+        NetConfig.chatRoomPorts = new[] { chatPort };
+
+        Click(session.startScreen.transform, "GlobalChat");
+        MultiplayerGlobalChatScreenKeyboard keyboard = session.globalChat.chatKeyboard;
+        Until(() => keyboard.playersCount.text == Trl.GetFormat("tNetPlayersOnChatCountFormat", "1"));
+
+        var heard = new List<string>();
+        ZENMERONet other = new GameObject("OtherGame").AddComponent<ZENMERONet>();
+        other.ConnectToChatRoom(chatPort, mary.Id, mary.PlayerName, null, (port, id, name, text) => heard.Add(name + ": " + text));
+        Until(() => keyboard.playersCount.text == Trl.GetFormat("tNetPlayersOnChatCountFormat", "2"));
+
+        Input.Type("Fair winds\n");
+        Until(() => heard.Contains("Anne Bonny: Fair winds"));
+        other.SendTextToChatRoom(chatPort, "Ahoy");
+        Until(() => keyboard.chatLines.Any(l => l.text.Contains("Ahoy")));
+        Assert.Equal(new[] { "Anne Bonny: Fair winds", "Mary Read: Ahoy" }, session.globalChat.GetChatLines());
         Assert.Empty(errors);
     }
 }
