@@ -285,4 +285,140 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Assert.Equal(new[] { "Anne Bonny: Fair winds", "Mary Read: Ahoy" }, session.globalChat.GetChatLines());
         Assert.Empty(errors);
     }
+
+    // ---- rules ----
+
+    [Fact]
+    public void Names_that_are_too_short_hold_other_characters_or_bad_words_or_are_taken_are_refused()
+    {
+        Api.Account ann = SignIn("ann@sea.com", string.Empty);
+        Account("mary@sea.com", "Mary Read");
+        MultiplayerSession session = OpenMenu();
+        MultiplayerSettingsScreen settings = session.settingsScreen;
+        var refused = new Dictionary<string, string>
+        {
+            { "Ab", Trl.GetFormat("tNetTooShortPlayerNameMessageFormat", "4") },
+            { "Anne Bonny of Nassau", Trl.GetFormat("tNetTooLongPlayerNameMessageFormat", "15") },
+            { "Bob{}", Trl.Get("tNetInvalidCharacterInPlayerNameMessage") + " {}" },
+            { "Shitbeard", Trl.Get("tNetInaapropriatePlayerNameMessage") },
+            { "MARY READ", Trl.Get("tNetPlayerNameAlreadyUsed") },
+        };
+        foreach (var name in refused)
+        {
+            settings.playerNameInput.text = name.Key;
+            Click(settings, "Change");
+            Until(() => session.infoScreen.gameObject.activeSelf);
+            Assert.Equal(name.Value, session.infoScreen.infoText.text.Replace("\n", " "));
+            Click(session.infoScreen, "Back");
+            Assert.True(settings.gameObject.activeSelf);
+            Assert.Equal(name.Key, settings.playerNameInput.text);
+        }
+        Assert.Equal(string.Empty, ann.PlayerName);
+        Assert.Equal(string.Empty, CloudSave_UserSession.logged_player_name);
+
+        // Leaving without a name leaves multiplayer.
+        Click(settings, "Back");
+        Until(() => GameObject.Find("MultiplayerSession") == null);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Clan_tags_and_names_out_of_the_rules_and_a_taken_tag_are_refused_and_founding_needs_the_item_or_level()
+    {
+        SignIn("ann@sea.com", "Anne Bonny");
+        Account("mary@sea.com", "Mary Read");
+        Call("mary@sea.com", "Action", "CreateClan", "ClanTag", "SEA", "ClanName", "Sea Wolves");
+        MultiplayerSession session = OpenMenu();
+
+        Click(session.startScreen.transform, "Clan");
+        Assert.Equal(Trl.GetFormat("tNetClanCreateNeedsClanLeaderFormat", "25"), Message(session));
+        Assert.False(session.clanSetupScreen.gameObject.activeSelf);
+        Answer(session, "Close");
+
+        Player.special.SetPremiumClanLeader();
+        Click(session.startScreen.transform, "Clan");
+        MultiplayerClanSetupScreen setup = session.clanSetupScreen;
+        var refused = new[]
+        {
+            new[] { "A", "Black Flags", "tNetWrongClanTag" },
+            new[] { "TOOLONGTAG", "Black Flags", "tNetWrongClanTag" },
+            new[] { "B-F", "Black Flags", "tNetWrongClanTag" },
+            new[] { "SHIT", "Black Flags", "tNetInapropriateClanTag" },
+            new[] { "BF", "Flag", "tNetWrongClanName" },
+            new[] { "sea", "Black Flags", "tNetClanTagAlreadyExist" },
+        };
+        foreach (string[] clan in refused)
+        {
+            setup.tagInput.text = clan[0];
+            setup.nameInput.text = clan[1];
+            Click(setup, "Setup");
+            Assert.Equal(Trl.Get(clan[2]), Message(session));
+            Answer(session, "Close");
+        }
+        Assert.Single(Api.Clans);
+        Assert.Equal(0u, CloudSave_UserSession.logged_clan_id);
+        Assert.Empty(errors);
+    }
+
+    // The owner of a clan of 30: no more invitations; a remove button on every row but the owner's.
+    [Fact]
+    public void The_owner_removes_members_but_never_himself_and_invites_no_more_than_the_limit()
+    {
+        Api.Account ann = SignIn("ann@sea.com", "Anne Bonny");
+        Call("ann@sea.com", "Action", "CreateClan", "ClanTag", "SEA", "ClanName", "Sea Wolves");
+        Api.Clan clan = Api.Clans.Values.Single();
+        CloudSave_UserSession.logged_clan_id = clan.Id;
+        CloudSave_UserSession.logged_clan_tag = clan.Tag;
+        for (int i = 1; i < 30; i++)
+        {
+            Account("crew" + i + "@sea.com", "Crew " + i);
+            Call("ann@sea.com", "Action", "SendInviteToClan", "Player", "crew" + i + "@sea.com");
+            Call("crew" + i + "@sea.com", "Action", "InviteToClanReply", "ClanId", clan.Id.ToString(), "Accept", "1");
+        }
+        MultiplayerSession session = OpenMenu();
+        Click(session.startScreen.transform, "Clan");
+        Until(() => session.clanMainScreen.nameValue.text.Length > 0);
+        Click(session.clanMainScreen, "Members");
+        MultiplayerClanMembersScreen members = session.clanMembersScreen;
+        Until(() => Rows(members, "Name").Count == 30);
+        Assert.Equal("Anne Bonny", Rows(members, "Name")[0]);
+        Assert.Equal(29, members.transform.Find("List").GetComponentsInChildren<MUI_click_CallFunction_Int>().Count(b => b.name != "Remove"));
+
+        Click(members, "Invite");
+        Assert.Equal(Trl.GetFormat("tNetMessageCantInviteMaxPlayersReached", "30"), Message(session));
+        Answer(session, "Close");
+        Assert.False(session.clanInviteScreen.gameObject.activeSelf);
+
+        members.OnRemovePlayer(0);
+        Assert.False(session.messageBox.activeSelf);
+        members.OnRemovePlayer(1);
+        Assert.Equal(Trl.GetFormat("tNetRemovePlayerFromClanQuestion", "Crew 1"), Message(session));
+        Answer(session, "Yes");
+        Assert.Equal(Trl.Get("tNetWWWRequestResultGenericOK"), Message(session));
+        Answer(session, "Close");
+        Until(() => Rows(members, "Name").Count == 29);
+        Assert.DoesNotContain("Crew 1", Rows(members, "Name"));
+        Assert.Equal(29, clan.Members.Count);
+        Assert.Equal(ann.Id, clan.OwnerId);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void An_empty_chat_line_is_not_sent_and_bad_words_are_covered()
+    {
+        SignIn("ann@sea.com", "Anne Bonny");
+        MultiplayerSession session = OpenMenu();
+        NetConfig.chatRoomPorts = new[] { chatPort };
+        Click(session.startScreen.transform, "GlobalChat");
+        Until(() => session.globalChat.GetPlayersOnChatCount() == 1);
+
+        Input.Type("\n");
+        Engine.Run(2);
+        Input.Type("Shit, a storm\n");
+        Until(() => session.globalChat.GetChatLines().Count == 1);
+        Assert.Equal("Anne Bonny: ****, a storm", session.globalChat.GetChatLines()[0]);
+        Assert.Equal(new[] { "Anne Bonny: ****, a storm" }, Api.ChatRooms[chatPort].Lines);
+        Assert.Equal(string.Empty, session.globalChat.chatKeyboard.inputText.text);
+        Assert.Empty(errors);
+    }
 }
