@@ -98,6 +98,7 @@ public static partial class Scenes
         MissionUI(windows, sc);
         Boarding(windows, hud);
         Fleet(windows);
+        GiftWindows(windows);
         GameObject pause = Child(windows, "PauseWindow");
         pause.SetActive(false);
         pause.AddComponent<Pause>();

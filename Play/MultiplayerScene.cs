@@ -309,4 +309,37 @@ public static partial class Scenes
         screen.emailInput = mail;
         return screen;
     }
+
+    // The port's gift windows (game scene): choosing the gold to give, and the gift giver that
+    // sends gold or a ship to another player's account ID.
+    public static Window_GiftGiver GiftWindows(GameObject windows)
+    {
+        GameObject giverObject = Child(windows, "Window_GiftGiver");
+        giverObject.SetActive(false);
+        TextMesh gift = Text(giverObject, "Gift");
+        MUI_InputText receiver = Field(giverObject, "Receiver");
+        MUI_InputText message = Field(giverObject, "Message");
+        Button(giverObject, "Send", giverObject, "OnSendGift");
+        Button(giverObject, "Close", giverObject, "OnClose");
+        var giver = giverObject.AddComponent<Window_GiftGiver>();
+        giver.giftText = gift;
+        giver.receiverInput = receiver;
+        giver.messageInput = message;
+
+        GameObject goldObject = Child(windows, "Window_Gift_SelectGold");
+        goldObject.SetActive(false);
+        MUI_InputText value = Field(goldObject, "Value");
+        GameObject sliderObject = Child(goldObject, "Slider");
+        sliderObject.layer = 5;
+        sliderObject.AddComponent<BoxCollider>();
+        var slider = sliderObject.AddComponent<MUI_Slider>();
+        slider.slider = eSlider.GIFT_GOLD_SELECT;
+        slider.square = Quad(sliderObject, "Square").transform;
+        Button(goldObject, "Give", goldObject, "OnShowGiftGiverWindow");
+        var gold = goldObject.AddComponent<Window_Gift_SelectGold>();
+        gold.inputValue = value;
+        gold.sliderValue = slider;
+        gold.windowGiftGiver = giver;
+        return giver;
+    }
 }

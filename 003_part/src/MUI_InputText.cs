@@ -36,6 +36,9 @@ public class MUI_InputText : MonoBehaviour
 	{
 		textVal = newText ?? string.Empty;
 		cursor = Mathf.Clamp(cursorPos, 0, textVal.Length);
+		// Text set before Awake (on a field not shown yet) reaches its TextMesh too.
+		if (!textMesh)
+			textMesh = GetComponent<TextMesh>();
 		if (textMesh)
 		{
 			textMesh.text = textVal;

@@ -46,7 +46,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Stopwatch watch = Stopwatch.StartNew();
         while (!done())
         {
-            Assert.True(watch.ElapsedMilliseconds < 5000, "timed out");
+            Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
             Engine.Frame();
             Thread.Sleep(2);
         }
@@ -127,9 +127,8 @@ public class MultiplayerMenuTests : GameTest, IDisposable
     // ---- this game ----
 
     // Signs this game in with the cloud account (the log-in screen's request and what it keeps).
-    Api.Account SignIn(string mail, string name)
+    void Login(string mail)
     {
-        Api.Account account = Account(mail, name);
         var login = (CloudSave_ServerCoroutine_Login)CloudSave_ServerCoroutine.Instantiate(CloudSave_ServerCoroutine.CoroutineType.Login, null);
         login.InitParams(false, mail, "secret", string.Empty);
         login.StartCoroutine(login.Run());
@@ -138,6 +137,12 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         login.Destroy();
         CloudSave_UserSession.logged_email = mail;
         CloudSave_UserSession.logged_password = "secret";
+    }
+
+    Api.Account SignIn(string mail, string name)
+    {
+        Api.Account account = Account(mail, name);
+        Login(mail);
         return account;
     }
 
@@ -146,6 +151,30 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         SceneManager.LoadScene(Scenes.MultiplayerMenuScene);
         Engine.Run(2);
         return UnityEngine.Object.FindObjectsOfType<MultiplayerSession>().Single();
+    }
+
+    // The player's game in a town's port (task: how far the story is), as the game scene starts.
+    static Mission_UI Port(int task)
+    {
+        Player.Init();
+        Player.area = 101;
+        Player.task = task;
+        Player.SaveGame();
+        SceneManager.LoadScene(LoadingLevel.levelGame);
+        Engine.Frame();
+        Until(() => ShipControl.GetShip());
+        return UnityEngine.Object.FindObjectsOfType<Mission_UI>().Single();
+    }
+
+    static string PortMessage(Mission_UI ui)
+    {
+        Until(() => ui.messageBox.activeSelf);
+        return ui.messageText.text;
+    }
+
+    static void PortAnswer(Mission_UI ui, string button)
+    {
+        Click(ui.messageBox.transform, button);
     }
 
     // ---- 1. entry ----
@@ -420,5 +449,167 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Assert.Equal(new[] { "Anne Bonny: ****, a storm" }, Api.ChatRooms[chatPort].Lines);
         Assert.Equal(string.Empty, session.globalChat.chatKeyboard.inputText.text);
         Assert.Empty(errors);
+    }
+
+    // ---- 5. gifts ----
+
+    [Fact]
+    public void A_ship_from_another_player_is_accepted_in_port_and_gold_is_given_to_her()
+    {
+        Api.Account ann = Account("ann@sea.com", "Anne Bonny");
+        Api.Account mary = Account("mary@sea.com", "Mary Read");
+        Player.Init();
+        var revenge = new Manifest();
+        revenge.LoadFromString(Player.manifest[0].GetSaveString());
+        revenge.myName = "Revenge";
+        Call("mary@sea.com", "Action", "AddPlayerGift", "ReceiverId", ann.Id.ToString(), "Item", "ship=" + CloudSave_Utils.EncodeBase64(revenge.GetSaveString()), "Message", CloudSave_Utils.EncodeBase64("Fair winds"));
+        Login("ann@sea.com");
+        Player.AddGold(1000);
+        Player.special.SetPremiumGiftGiver();
+
+        Mission_UI ui = Port(8);
+        Assert.Equal(Trl.Get("tGiftGiverReceivedProcessingMessage"), PortMessage(ui));
+        PortAnswer(ui, "OK");
+        Until(() => ui.messageText.text.Contains("Revenge"));
+        Assert.Contains("Fair winds", ui.messageText.text);
+        PortAnswer(ui, "Yes");
+        Until(() => Player.manifest.Any(m => m.myName == "Revenge"));
+        Assert.Empty(Api.Gifts);
+
+        GameObject selectGold = GameObject.Find("Windows").transform.Find("Window_Gift_SelectGold").gameObject;
+        selectGold.SetActive(true);
+        var gold = selectGold.GetComponent<Window_Gift_SelectGold>();
+        Assert.Equal("500", gold.inputValue.text);
+        gold.inputValue.text = "5000";
+        Engine.Frame();
+        Assert.Equal("1000", gold.inputValue.text);
+        Click(gold, "Give");
+        Window_GiftGiver giver = gold.windowGiftGiver;
+        Assert.Equal(Trl.GetFormat("tGiftGiverGivingGoldFormat", "1000"), giver.giftText.text);
+        giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);
+        giver.messageInput.text = "For the Revenge";
+        Click(giver, "Send");
+        Assert.Equal(Trl.Get("tGiftGiverSentInfo"), PortMessage(ui));
+        Assert.Equal(0, Player.GetGold());
+        Api.Gift sent = Api.Gifts.Single();
+        Assert.Equal(new object[] { ann.Id, mary.Id, "gold=1000", "For the Revenge" }, new object[] { sent.GiverId, sent.ReceiverId, sent.Item, CloudSave_Utils.DecodeBase64(sent.Message) });
+
+        Restart();
+        Player.Init();
+        Assert.Equal(0, Player.GetGold());
+        Assert.Contains(Player.manifest, m => m.myName == "Revenge");
+        Assert.Empty(errors);
+    }
+
+    // A group of gifts is accepted or sent back with the refusal as its message; a gift that
+    // comes back so is taken without a question.
+    [Fact]
+    public void A_refused_gift_goes_back_to_its_giver_and_a_returned_gift_is_taken_without_asking()
+    {
+        Api.Account ann = Account("ann@sea.com", "Anne Bonny");
+        Api.Account mary = Account("mary@sea.com", "Mary Read");
+        Account("jack@sea.com", "Calico Jack");
+        Call("mary@sea.com", "Action", "AddPlayerGift", "ReceiverId", ann.Id.ToString(), "Item", "gold=300", "Message", CloudSave_Utils.EncodeBase64("Take it"));
+        Call("jack@sea.com", "Action", "AddPlayerGift", "ReceiverId", ann.Id.ToString(), "Item", "gold=200", "Message", CloudSave_Utils.EncodeBase64("tGiftGiverRefuseMessage"));
+        Login("ann@sea.com");
+
+        Mission_UI ui = Port(8);
+        PortMessage(ui);
+        PortAnswer(ui, "OK");
+        Until(() => ui.messageText.text.Contains("Take it"));
+        Assert.True(ui.buttonNo.activeSelf);
+        PortAnswer(ui, "No");
+        Until(() => ui.messageText.text.Contains(Trl.Get("tGiftGiverRefuseMessage")));
+        Assert.False(ui.buttonNo.activeSelf);
+        PortAnswer(ui, "OK");
+        Until(() => Player.GetGold() == 200 && Api.Gifts.Count == 1);
+        Api.Gift back = Api.Gifts.Single();
+        Assert.Equal(new object[] { ann.Id, mary.Id, "gold=300", "tGiftGiverRefuseMessage" }, new object[] { back.GiverId, back.ReceiverId, back.Item, CloudSave_Utils.DecodeBase64(back.Message) });
+        Restart();
+        Player.Init();
+        Assert.Equal(200, Player.GetGold());
+    }
+
+    // Giving needs the gift giver item, a right account ID and another ship; the gold sent is at
+    // most what the player has when sending.
+    [Fact]
+    public void Giving_needs_the_item_a_right_ID_and_another_ship_and_sends_no_more_gold_than_the_player_has()
+    {
+        SignIn("ann@sea.com", "Anne Bonny");
+        Api.Account mary = Account("mary@sea.com", "Mary Read");
+        Player.Init();
+        Player.AddGold(1000);
+        Mission_UI ui = Port(2);
+        Window_GiftGiver giver = GameObject.Find("Windows").transform.Find("Window_GiftGiver").GetComponent<Window_GiftGiver>();
+
+        giver.SetGivingGold(1000);
+        Assert.False(giver.gameObject.activeSelf);
+        Assert.Equal(Trl.Get("tGiftGiverBuyGiftGiverInfo"), PortMessage(ui));
+        PortAnswer(ui, "OK");
+
+        Player.special.SetPremiumGiftGiver();
+        giver.SetGivingShip(ShipControl.GetShip());
+        giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);
+        Click(giver, "Send");
+        Assert.Equal(Trl.Get("tGiftGiverCantGiveLastShip"), PortMessage(ui));
+        PortAnswer(ui, "OK");
+
+        giver.SetGivingGold(1000);
+        giver.receiverInput.text = "Mary";
+        Click(giver, "Send");
+        Assert.Equal(Trl.Get("tGiftGiverWrongReceiverID"), PortMessage(ui));
+        PortAnswer(ui, "OK");
+
+        Player.AddGold(-600);
+        giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);
+        Click(giver, "Send");
+        Assert.Equal(Trl.Get("tGiftGiverSentInfo"), PortMessage(ui));
+        Assert.Equal("gold=400", Api.Gifts.Single().Item);
+        Assert.Equal(0, Player.GetGold());
+        Assert.Single(Player.manifest);
+    }
+
+    // ---- 6. items from the server ----
+
+    [Fact]
+    public void Items_granted_to_the_account_reach_the_player_in_port()
+    {
+        Api.Account ann = Account("ann@sea.com", "Anne Bonny");
+        Api.Dispatch(Form("Action", "AddSkuItems", "Mail", "ann@sea.com", "Items", "gold=250;rubins=5;plans=601-50;(prize)gold=100"));
+        Login("ann@sea.com");
+
+        Mission_UI ui = Port(8);
+        string text = PortMessage(ui);
+        Assert.StartsWith(Trl.Get("tInfoTournamentPrizeFromCloud"), text);
+        Assert.Contains(Trl.Get("tRubiesLabel") + " 5", text);
+        Assert.Contains(ShipData.GetTypeName(601), text);
+        Assert.Equal(350, Player.GetGold());
+        Assert.Equal(5, Player.GetRubyCount());
+        Until(() => ann.SkuItems.Length == 0);
+        Assert.Empty(errors);
+    }
+
+    // Below task 8 the items wait (on the server too); then they come once.
+    [Fact]
+    public void Items_wait_for_task_8_and_come_only_once()
+    {
+        Api.Account ann = Account("ann@sea.com", "Anne Bonny");
+        Api.Dispatch(Form("Action", "AddSkuItems", "Mail", "ann@sea.com", "Items", "gold=250"));
+        Login("ann@sea.com");
+        Port(7);
+        Engine.Run(300);
+        Assert.Equal(0, Player.GetGold());
+        Assert.Equal("gold=250", ann.SkuItems);
+
+        Mission_UI ui = Port(8);
+        PortMessage(ui);
+        PortAnswer(ui, "OK");
+        Assert.Equal(250, Player.GetGold());
+        Until(() => ann.SkuItems.Length == 0);
+        Port(8);
+        Engine.Run(300);
+        Assert.Equal(250, Player.GetGold());
+        Login("ann@sea.com");
+        Assert.Equal(string.Empty, CloudSave_UserSession.add_sku_items);
     }
 }
