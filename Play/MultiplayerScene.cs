@@ -109,7 +109,7 @@ public static partial class Scenes
     }
 
     // The screen's parts are awake; the screen itself waits hidden for the session.
-    static T Screen<T>(GameObject go) where T : Component
+    static T HiddenScreen<T>(GameObject go) where T : Component
     {
         go.SetActive(false);
         return go.AddComponent<T>();
@@ -130,7 +130,7 @@ public static partial class Scenes
         check.functionToCall = "OnSwitchUseSelectedShips";
         Button(go, "Change", go, "OnChangePlayerName");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerSettingsScreen>(go);
+        var screen = HiddenScreen<MultiplayerSettingsScreen>(go);
         screen.playerNameInput = name;
         screen.resetBannedPlayersButton = resetBanned;
         screen.useSelectedShips = check;
@@ -142,7 +142,7 @@ public static partial class Scenes
         GameObject go = Child(root, "GameRulesScreen");
         TextMesh info = Para(go, "Info");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerGameRulesScreen>(go);
+        var screen = HiddenScreen<MultiplayerGameRulesScreen>(go);
         screen.infoText = info;
         return screen;
     }
@@ -152,7 +152,7 @@ public static partial class Scenes
         GameObject go = Child(root, "InfoScreen");
         TextMesh info = Para(go, "Info");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerInfoScreen>(go);
+        var screen = HiddenScreen<MultiplayerInfoScreen>(go);
         screen.infoText = info;
         return screen;
     }
@@ -164,7 +164,7 @@ public static partial class Scenes
         MultiplayerGlobalChatScreenKeyboard inputKeyboard = ChatKeyboard(go, "ChatInputKeyboard", 0, true);
         keyboard.switchToKeyboard = inputKeyboard;
         inputKeyboard.switchToKeyboard = keyboard;
-        var chat = Screen<MultiplayerGlobalChat>(go);
+        var chat = HiddenScreen<MultiplayerGlobalChat>(go);
         chat.chatKeyboard = keyboard;
         chat.chatInputKeyboard = inputKeyboard;
         keyboard.globalChat = inputKeyboard.globalChat = chat;
@@ -187,7 +187,7 @@ public static partial class Scenes
         GameObject ok = Button(go, "OK", go, "CloseKeyboard");
         GameObject cancel = Button(go, "Close", chat, "CloseChat");
         Button(go, "Switch", go, "OnSwitchInputOnlyChat");
-        var keyboard = Screen<MultiplayerGlobalChatScreenKeyboard>(go);
+        var keyboard = HiddenScreen<MultiplayerGlobalChatScreenKeyboard>(go);
         keyboard.inputText = input;
         keyboard.okButton = ok;
         keyboard.cancelButton = cancel;
@@ -211,7 +211,7 @@ public static partial class Scenes
         TextMesh setupText = Text(setup, "Text");
         Button(go, "Rules", go, "OnShowClanRulesScreen");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerClanSetupScreen>(go);
+        var screen = HiddenScreen<MultiplayerClanSetupScreen>(go);
         screen.tagInput = tag;
         screen.tagValue = tagValue;
         screen.tagRequiredLabel = tagRequired;
@@ -239,7 +239,7 @@ public static partial class Scenes
         GameObject manage = Button(go, "Manage", go, "OnManageClan");
         GameObject members = Button(go, "Members", go, "OnShowMembersList");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerClanMainScreen>(go);
+        var screen = HiddenScreen<MultiplayerClanMainScreen>(go);
         screen.tagValue = tag;
         screen.nameValue = clanName;
         screen.publicWWWValue = publicWWW;
@@ -273,7 +273,7 @@ public static partial class Scenes
         lastLine.transform.localPosition = new Vector3(0, -4, 0);
         GameObject invite = Button(go, "Invite", go, "OnInviteToClan");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerClanMembersScreen>(go);
+        var screen = HiddenScreen<MultiplayerClanMembersScreen>(go);
         screen.labelText = label;
         screen.removeButton = remove;
         screen.nameText = rowName.gameObject;
@@ -292,7 +292,7 @@ public static partial class Scenes
         GameObject go = Child(root, "ClanRulesScreen");
         TextMesh info = Para(go, "Info");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerClanRulesScreen>(go);
+        var screen = HiddenScreen<MultiplayerClanRulesScreen>(go);
         screen.infoText = info;
         return screen;
     }
@@ -304,7 +304,7 @@ public static partial class Scenes
         MUI_InputText mail = Field(go, "Email");
         Button(go, "Send", go, "OnSendInvitation");
         Button(go, "Back", go, "OnBack");
-        var screen = Screen<MultiplayerClanInviteScreen>(go);
+        var screen = HiddenScreen<MultiplayerClanInviteScreen>(go);
         screen.titleText = title;
         screen.emailInput = mail;
         return screen;
