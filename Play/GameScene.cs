@@ -79,6 +79,7 @@ public static partial class Scenes
         HpBar(hud, "PlayerHP").playerShip = true;
         sc.enemyHPbar = HpBar(hud, "EnemyHP");
         sc.enemyHPbar.enemyShip = true;
+        Status(hud);
 
         // Time: the speed button (TimeManager on its renderer) and the pause button.
         Renderer speed = Quad(hud, "SpeedButton");
@@ -98,6 +99,7 @@ public static partial class Scenes
         MissionUI(windows, sc);
         Boarding(windows, hud);
         Fleet(windows);
+        sc.iapShopScript = ShopWindow(windows);
         GiftWindows(windows);
         GameObject pause = Child(windows, "PauseWindow");
         pause.SetActive(false);

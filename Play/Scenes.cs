@@ -9,6 +9,7 @@ public static partial class Scenes
     {
         Engine.scenes[LoadingLevel.levelMainMenu] = () => MainMenu();
         Engine.scenes[LoadingLevel.levelGame] = () => Game();
+        Engine.scenes[cloudScene] = () => Cloud();
         Engine.scenes[MultiplayerDescriptionScene] = () => MultiplayerDescription();
         Engine.scenes[MultiplayerMenuScene] = () => MultiplayerMenu();
     }
