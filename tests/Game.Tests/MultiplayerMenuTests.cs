@@ -180,7 +180,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
     // ---- 1. entry ----
 
     [Fact]
-    public void Without_a_cloud_account_the_description_window_says_so_and_offers_only_close()
+    public void Without_a_cloud_account_the_description_window_offers_only_close_with_one_it_leads_in()
     {
         SceneManager.LoadScene(LoadingLevel.levelMainMenu);
         Engine.Frame();
@@ -196,6 +196,17 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         window.buttonCloseNotAvailable.SendMessage("Click");
         Engine.Run(2);
         Assert.NotNull(GameObject.Find("MainMenu"));
+
+        // Signed in, Enter leads into the menu (a player without a name chooses one first).
+        SignIn("ann@sea.com", string.Empty);
+        GameObject.Find("Multiplayer").SendMessage("Click");
+        Engine.Run(2);
+        window = UnityEngine.Object.FindObjectsOfType<MultiplayerDescriptionWindow>().Single();
+        Assert.True(window.buttonClose.activeSelf);
+        Assert.False(window.buttonCloseNotAvailable.activeSelf);
+        window.buttonEnter.SendMessage("Click");
+        Engine.Run(3);
+        Assert.True(UnityEngine.Object.FindObjectsOfType<MultiplayerSession>().Single().settingsScreen.gameObject.activeSelf);
         Assert.Empty(errors);
     }
 
@@ -575,7 +586,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
     public void Items_granted_to_the_account_reach_the_player_in_port()
     {
         Api.Account ann = Account("ann@sea.com", "Anne Bonny");
-        Api.Dispatch(Form("Action", "AddSkuItems", "Mail", "ann@sea.com", "Items", "gold=250;rubins=5;plans=601-50;(prize)gold=100"));
+        Api.Dispatch(Form("Action", "AddSkuItems", "Mail", "ann@sea.com", "Items", "gold=250;rubins=5;plans=601-50;sku_pirates_gift_giver;*;(prize)gold=100"));
         Login("ann@sea.com");
 
         Mission_UI ui = Port(8);
@@ -583,8 +594,12 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Assert.StartsWith(Trl.Get("tInfoTournamentPrizeFromCloud"), text);
         Assert.Contains(Trl.Get("tRubiesLabel") + " 5", text);
         Assert.Contains(ShipData.GetTypeName(601), text);
+        Assert.Contains(Trl.Get("tName_gift_giver"), text);
+        Assert.EndsWith(Trl.Get("tCloudConsumeAnyPremiumItemMessage"), text);
         Assert.Equal(350, Player.GetGold());
         Assert.Equal(5, Player.GetRubyCount());
+        Assert.True(Player.special.HasPremiumGiftGiver());
+        Assert.Equal(1, GameIAPShop.GetFreeBonusItemsCount());
         Until(() => ann.SkuItems.Length == 0);
         Assert.Empty(errors);
     }
