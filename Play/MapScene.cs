@@ -5,6 +5,7 @@
 // as the scene holds it: SceneBuilder.Start switches it on and off once, which wakes the Map and
 // fills its table of places. Area 200 is the sea near Maracaibo where a new game starts: it is
 // never shown, so no mission is made there (the tutorial's second mission must lie above 200).
+// A click on a place (its box on the interface layer) sails there.
 using UnityEngine;
 
 public static partial class Scenes
@@ -203,6 +204,8 @@ public static partial class Scenes
 	{
 		GameObject place = new GameObject("Location_" + area);
 		place.transform.parent = map.transform;
+		place.layer = 5;
+		place.AddComponent<BoxCollider>();
 		place.transform.localPosition = new Vector3(x, y, 0);
 		Location l = place.AddComponent<Location>();
 		l.area = area;

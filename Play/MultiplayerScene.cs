@@ -311,7 +311,7 @@ public static partial class Scenes
     }
 
     // The port's gift windows (game scene): choosing the gold to give, and the gift giver that
-    // sends gold or a ship to another player's account ID.
+    // sends gold or a ship to another player's account ID (the ship panel's Gift button).
     public static Window_GiftGiver GiftWindows(GameObject windows)
     {
         GameObject giverObject = Child(windows, "Window_GiftGiver");
@@ -340,6 +340,10 @@ public static partial class Scenes
         gold.inputValue = value;
         gold.sliderValue = slider;
         gold.windowGiftGiver = giver;
+
+        GameObject shipInfo = windows.transform.Find("Ship_Info").gameObject;
+        shipInfo.GetComponent<Ship_Info>().windowGiftGiver = giver;
+        Button(shipInfo, "Gift", shipInfo, "OnShowGiftGiverWindow");
         return giver;
     }
 }

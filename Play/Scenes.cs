@@ -12,6 +12,7 @@ public static partial class Scenes
         Engine.scenes[cloudScene] = () => Cloud();
         Engine.scenes[MultiplayerDescriptionScene] = () => MultiplayerDescription();
         Engine.scenes[MultiplayerMenuScene] = () => MultiplayerMenu();
+        Engine.scenes[LoadingLevel.levelTreasureIsland] = () => TreasureIslandScene();
     }
 
     public static GameObject Child(GameObject parent, string name)

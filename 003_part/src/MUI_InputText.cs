@@ -36,7 +36,7 @@ public class MUI_InputText : MonoBehaviour
 	{
 		textVal = newText ?? string.Empty;
 		cursor = Mathf.Clamp(cursorPos, 0, textVal.Length);
-		// Text set before Awake (on a field not shown yet) reaches its TextMesh too.
+		// A window may fill the field before the field's own Awake has run.
 		if (!textMesh)
 			textMesh = GetComponent<TextMesh>();
 		if (textMesh)

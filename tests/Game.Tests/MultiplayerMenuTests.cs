@@ -559,7 +559,11 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         PortAnswer(ui, "OK");
 
         Player.special.SetPremiumGiftGiver();
-        giver.SetGivingShip(ShipControl.GetShip());
+        GameObject shipInfo = GameObject.Find("Windows").transform.Find("Ship_Info").gameObject;
+        shipInfo.SetActive(true);
+        Click(shipInfo.transform, "Gift");
+        Assert.Equal(Trl.GetFormat("tGiftGiverGivingShipFormat", Player.manifest[0].myName, ShipData.GetTypeName(Player.manifest[0].typeID)), giver.giftText.text);
+        shipInfo.SetActive(false);
         giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);
         Click(giver, "Send");
         Assert.Equal(Trl.Get("tGiftGiverCantGiveLastShip"), PortMessage(ui));
