@@ -107,6 +107,7 @@ public static partial class Scenes
         Fleet(windows);
         sc.iapShopScript = ShopWindow(windows);
         PortWindows(hud, windows, sc.iapShopScript.gameObject);
+        GiftWindows(windows);
         GameObject pause = Child(windows, "PauseWindow");
         pause.SetActive(false);
         pause.AddComponent<Pause>();

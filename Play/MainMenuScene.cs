@@ -19,6 +19,7 @@ public static partial class Scenes
 
         SceneButton(menu, "Play", LoadingLevel.levelGame);
         SceneButton(menu, "CloudSave", cloudScene);
+        MultiplayerButton(menu);
         return menu;
     }
 }

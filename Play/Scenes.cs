@@ -10,6 +10,8 @@ public static partial class Scenes
         Engine.scenes[LoadingLevel.levelMainMenu] = () => MainMenu();
         Engine.scenes[LoadingLevel.levelGame] = () => Game();
         Engine.scenes[cloudScene] = () => Cloud();
+        Engine.scenes[MultiplayerDescriptionScene] = () => MultiplayerDescription();
+        Engine.scenes[MultiplayerMenuScene] = () => MultiplayerMenu();
         Engine.scenes[LoadingLevel.levelTreasureIsland] = () => TreasureIslandScene();
     }
 
