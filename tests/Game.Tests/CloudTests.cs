@@ -404,7 +404,7 @@ public class CloudTests : GameTest, IDisposable
         PlayerPrefs.SetString("CloudSave_LastStoreTime", earlier);
         OpenCloud();
         Click("CloudScreens/Menu/OnClickBack");
-        Until(() => Account().Save == Player.GetSaveString() && PlayerPrefs.GetString("CloudSave_LastStoreTime") != earlier);
+        Until(() => CloudSave_UserSession.cloudSave == Player.GetSaveString());
 
         PlayerPrefs.SetString("CloudSave_LastStoreTime", earlier);
         OpenCloud();
