@@ -5,7 +5,9 @@ using UnityEngine;
 /// interface camera against the kit's layer: the collider hit by a press gets "Down", on release
 /// it gets "Up", and "Click" too when the release is still over it. A pointer moved more than
 /// dragDistance pixels while pressed is a drag. The mouse wheel or a two-finger pinch sets zoom
-/// and zoomVal for one frame, unless blockZoom frames remain.
+/// and zoomVal for one frame, unless blockZoom frames remain. An object that asks for the pointer
+/// itself (RequiresExtInput sets bret1) also gets DownExt, DragExt (while dragged) and UpExt with
+/// the ray's hit on it.
 /// </summary>
 public class MUI_Input : MonoBehaviour {
 	
@@ -36,6 +38,9 @@ public class MUI_Input : MonoBehaviour {
 	private bool wasHeld = false;
 	private Vector3 pressPos;
 	private float lastPinch = 0;
+	private bool pressedExt = false;
+	private RaycastHit lastHit;
+	private RaycastHit extHit;
 	
 	// ###################################################################################################
 	
@@ -64,9 +69,21 @@ public class MUI_Input : MonoBehaviour {
 			pressPos = pos;
 			drag = false;
 			pressed = Hit(pos);
-			if(pressed) { pressed.SendMessage("Down", SendMessageOptions.DontRequireReceiver); }
+			pressedExt = false;
+			if(pressed) {
+				SendMessageParams ext = new SendMessageParams();
+				pressed.SendMessage("RequiresExtInput", ext, SendMessageOptions.DontRequireReceiver);
+				pressedExt = ext.bret1;
+				pressed.SendMessage("Down", SendMessageOptions.DontRequireReceiver);
+				extHit = lastHit;
+				if(pressed && pressedExt) { pressed.SendMessage("DownExt", extHit); }
+			}
 		} else if(held) {
 			if((pos - pressPos).magnitude > dragDistance) { drag = true; }
+			if(drag && pressed && pressedExt && Hit(pos) == pressed) {
+				extHit = lastHit;
+				pressed.SendMessage("DragExt", extHit);
+			}
 		} else if(wasHeld) {
 			GameObject released = pressed;
 			pressed = null;
@@ -74,7 +91,11 @@ public class MUI_Input : MonoBehaviour {
 			// The object may have been destroyed by its own Down.
 			if(released) {
 				released.SendMessage("Up", SendMessageOptions.DontRequireReceiver);
-				if(released && Hit(pos) == released) {
+				bool over = released && Hit(pos) == released;
+				if(over) { extHit = lastHit; }
+				// Released elsewhere, it gets the last point where the pointer was over it.
+				if(released && pressedExt) { released.SendMessage("UpExt", extHit); }
+				if(released && over) {
 					released.SendMessage("Click", SendMessageOptions.DontRequireReceiver);
 				}
 			}
@@ -86,6 +107,7 @@ public class MUI_Input : MonoBehaviour {
 		if(!camera) { return null; }
 		RaycastHit hit;
 		if(Physics.Raycast(camera.ScreenPointToRay(pos), out hit, 100, GetMUIlayerMask())) {
+			lastHit = hit;
 			return hit.collider.gameObject;
 		}
 		return null;

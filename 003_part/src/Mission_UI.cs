@@ -104,6 +104,15 @@ public class Mission_UI : MonoBehaviour
 			racingScore.SetActive(false);
 	}
 
+	/// <summary>
+	/// A Battleships game is played in its window.
+	/// </summary>
+	public virtual void Start()
+	{
+		if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeBattleships && windowMultiBattleships)
+			windowMultiBattleships.SetActive(true);
+	}
+
 	//--------------------- message boxes
 
 	/// <summary>

@@ -1,0 +1,298 @@
+// The multiplayer match's parts of two scenes (online.md §7). In the multiplayer menu: the lobby
+// (MultiplayerManualLaunchSessionScreen) and the quick start's waiting screen, children of the
+// MultiplayerSession object that point back to it. In the game scene: the mission's markers (the
+// fleets' Start_<party>, the computer ships' Start_Enemy, the reef places ColReef, the racing pickup
+// places Racing_pickup), the racing track (the MultiplayerRacingData object, each gate from its
+// object to its first child), the mission interface's multiplayer lines and the Battleships window
+// with its two boards. Both screens and the window are built inactive, as the game shows them.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    const int lobbyLines = 5;
+
+    public static void MultiplayerLobbyScreens(GameObject sessionObject)
+    {
+        MultiplayerSession session = sessionObject.GetComponent<MultiplayerSession>();
+        session.manualLaunchSessionScreen = Lobby(sessionObject, session);
+        session.waitForQuickStartScreen = WaitForQuickStart(sessionObject, session);
+    }
+
+    static MultiplayerManualLaunchSessionScreen Lobby(GameObject parent, MultiplayerSession session)
+    {
+        GameObject go = Child(parent, "ManualLaunchSessionScreen");
+        go.SetActive(false);
+        var lobby = go.AddComponent<MultiplayerManualLaunchSessionScreen>();
+        lobby.session = session;
+        lobby.playersTexts = new TextMesh[lobbyLines];
+        lobby.playersShipsTexts = new TextMesh[lobbyLines];
+        lobby.playersPingTexts = new TextMesh[lobbyLines];
+        lobby.playersTeamAButtons = new GameObject[lobbyLines];
+        lobby.playersTeamBButtons = new GameObject[lobbyLines];
+        lobby.playersKillButtons = new GameObject[lobbyLines];
+        for (int i = 0; i < lobbyLines; i++)
+        {
+            GameObject line = Child(go, "Line" + i);
+            line.transform.localPosition = new Vector3(0, 2 - i, 0);
+            lobby.playersTexts[i] = Text(line, "Name");
+            Blinking(lobby.playersTexts[i].gameObject);
+            lobby.playersShipsTexts[i] = Text(line, "Ships");
+            lobby.playersPingTexts[i] = Text(line, "Ping");
+            lobby.playersTeamAButtons[i] = TeamButton(line, "TeamA", go, "OnClickTeamA", i);
+            lobby.playersTeamBButtons[i] = TeamButton(line, "TeamB", go, "OnClickTeamB", i);
+            lobby.playersKillButtons[i] = Button(line, "Kill", go, "OnClickKill", i);
+        }
+        lobby.startButton = Button(go, "Start", go, "OnStart");
+        lobby.readyCheckbox = Checkbox(go, "Ready", go, "OnReady");
+        Blinking(lobby.readyCheckbox.gameObject);
+        lobby.buttonScrollPrev = Button(go, "ScrollPrev", go, "OnScrollPrev");
+        lobby.buttonScrollNext = Button(go, "ScrollNext", go, "OnScrollNext");
+        lobby.gameInfoText = LineText(go, "GameInfo");
+        lobby.gameInfo2Text = LineText(go, "GameInfo2");
+        lobby.showChatButtonItems = new[] { Quad(Button(go, "Chat", go, "OnShowSessionChat"), "Icon").gameObject };
+        Button(go, "Back", go, "OnBack");
+        lobby.shopButton = Button(go, "CargoShop", go, "OnSelectCargoShop");
+
+        lobby.killPlayerConfirmWindow = Child(go, "RemovePlayer");
+        lobby.killPlayerConfirmText = LineText(lobby.killPlayerConfirmWindow, "Text");
+        lobby.killPlayerBanCheckBox = Checkbox(lobby.killPlayerConfirmWindow, "Ban", null, null);
+        Button(lobby.killPlayerConfirmWindow, "Yes", go, "OnConfirmKillPlayer");
+        lobby.killPlayerConfirmWindow.SetActive(false);
+        return lobby;
+    }
+
+    static MultiplayerWaitForQuickStartScreen WaitForQuickStart(GameObject parent, MultiplayerSession session)
+    {
+        GameObject go = Child(parent, "WaitForQuickStartScreen");
+        go.SetActive(false);
+        var wait = go.AddComponent<MultiplayerWaitForQuickStartScreen>();
+        wait.session = session;
+        wait.textSession = Text(go, "Session");
+        wait.textTips = Text(go, "Tips");
+        wait.gameInfoText = LineText(go, "GameInfo");
+        // One button per session the master lists (MultiplayerConfig.getMaxSessionsFromMaster); the
+        // screen gives each its session id (MUI_SetParam).
+        wait.sessionsButtonsTexts = new TextMesh[3];
+        for (int i = 0; i < wait.sessionsButtonsTexts.Length; i++)
+        {
+            GameObject button = Button(go, "OtherSession" + i, go, "OnJoinOtherSession", 0);
+            button.transform.localPosition = new Vector3(0, -1 - i, 0);
+            wait.sessionsButtonsTexts[i] = Text(button, "Label");
+        }
+        wait.showChatButtonItems = new[] { Quad(Button(go, "Chat", go, "OnShowSessionChat"), "Icon").gameObject };
+        Button(go, "Back", go, "OnBack");
+        return wait;
+    }
+
+    // A team button: it shows the player's team, greys out where it may not be used (SetEnabled)
+    // and blinks when the teams do not allow the start.
+    static GameObject TeamButton(GameObject parent, string name, GameObject target, string function, int line)
+    {
+        GameObject go = Button(parent, name, target, function, line);
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<MUI_click_Effect>();
+        Blinking(go);
+        return go;
+    }
+
+    // The kit's blink (StartBlinkTime), without the pulse.
+    static void Blinking(GameObject go)
+    {
+        go.AddComponent<MUI_effect_Pulse>().startPulsing = false;
+    }
+
+    // A checkbox of the cloud screens' kind: its click flips it and calls the function with its state.
+    static CloudSave_Checkbox Checkbox(GameObject parent, string name, GameObject target, string function)
+    {
+        GameObject go = Quad(parent, name).gameObject;
+        go.layer = 5;
+        go.AddComponent<BoxCollider>();
+        var box = go.AddComponent<CloudSave_Checkbox>();
+        box.objectToCall = target;
+        box.functionToCall = function;
+        box.materialOff = new Material(Shader.Find("Unlit/Transparent"));
+        return box;
+    }
+
+    // A text that lays itself out when told (TextChanged).
+    static TextMesh LineText(GameObject parent, string name)
+    {
+        TextMesh text = Text(parent, name);
+        text.gameObject.AddComponent<MUI_setup_LineBreak>().wantedWidth = 20f;
+        return text;
+    }
+
+    // ---- the game scene ----
+
+    /// <summary>
+    /// The multiplayer parts of the game scene: the mission interface's time limit, racing lines and
+    /// Battleships window (beside the interface), and the map's markers and racing track.
+    /// </summary>
+    public static void MultiplayerMatch(Mission_UI ui)
+    {
+        ui.timeLimitText = Text(ui.gameObject, "TimeLimit");
+        ui.racingInfoText = Text(ui.gameObject, "RacingInfo");
+        ui.racingScore = Child(ui.gameObject, "RacingScore");
+        ui.racingScoreTitle = Text(ui.racingScore, "Title");
+        ui.racingScoreText = LineText(ui.racingScore, "Text");
+        ui.windowMultiBattleships = BattleshipsWindow(ui.transform.parent ? ui.transform.parent.gameObject : ui.gameObject);
+        MultiplayerMap();
+    }
+
+    // The markers of the multiplayer sea. Fleets start on two sides facing each other, the
+    // computer ships to the north; reefs and pickups lie between them. The track is a loop of four
+    // gates around the middle, passed anticlockwise.
+    static GameObject MultiplayerMap()
+    {
+        var map = new GameObject("MultiplayerMap");
+        GameObject starts = Child(map, "Starts");
+        for (int i = 0; i < Party.netPlayers.Length; i++)
+        {
+            Marker(starts, "Start_" + Party.netPlayers[i], "Start_netPlayer", new Vector3(i % 2 == 0 ? -600 : 600, 0, -400 + (i / 2) * 200));
+        }
+        for (int i = 0; i < 5; i++)
+        {
+            Marker(map, "Start_Enemy" + i, "Start_Enemy", new Vector3(-400 + i * 200, 0, 900));
+        }
+        for (int i = 0; i < 8; i++)
+        {
+            Marker(map, "ColReef" + i, "ColReef", new Vector3(-300 + (i % 4) * 200, 0, i < 4 ? -150 : 150));
+        }
+        for (int i = 0; i < 10; i++)
+        {
+            Marker(map, "Racing_pickup" + i, "Racing_pickup", new Vector3(-450 + i * 100, 0, i % 2 == 0 ? -500 : 500));
+        }
+
+        GameObject track = Child(map, "MultiplayerRacingData");
+        var data = track.AddComponent<MultiplayerRacingData>();
+        // Gate from A (the object) to B (its child); a ship passes it going to the B-A side's right.
+        Vector3[,] gates = {
+            { new Vector3(0, 0, -700), new Vector3(0, 0, -300) },
+            { new Vector3(700, 0, 0), new Vector3(300, 0, 0) },
+            { new Vector3(0, 0, 700), new Vector3(0, 0, 300) },
+            { new Vector3(-700, 0, 0), new Vector3(-300, 0, 0) },
+        };
+        data.checkpoints = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+        {
+            data.checkpoints[i] = Child(track, "Checkpoint" + i);
+            data.checkpoints[i].transform.position = gates[i, 0];
+            Child(data.checkpoints[i], "B").transform.position = gates[i, 1];
+        }
+        return map;
+    }
+
+    static GameObject Marker(GameObject parent, string name, string tag, Vector3 position)
+    {
+        GameObject go = Child(parent, name);
+        go.tag = tag;
+        go.transform.position = position;
+        return go;
+    }
+
+    // The Battleships window: two boards side by side (or one at a time, the one-board mode), each
+    // a 10x10 unit quad on the kit's layer that takes the pointer (DownExt, DragExt, UpExt); the
+    // board's grid lines, ship, hit and miss templates; the sunk enemy ships' places; status lines,
+    // timers and buttons.
+    static GameObject BattleshipsWindow(GameObject parent)
+    {
+        GameObject go = Child(parent, "BattleshipsWindow");
+        go.SetActive(false);
+        var w = go.AddComponent<BattleshipsWindow>();
+        w.mode2Boards = Child(go, "Mode2Boards");
+        w.mode1Board = Child(go, "Mode1Board");
+        w.pos1BoardMode = Child(w.mode1Board, "BoardPos");
+        w.pos1BoardMode.transform.localScale = new Vector3(6, 6, 1);
+        w.posBoardEnemy = Quad(w.mode2Boards, "BoardEnemyPos").gameObject;
+        w.posBoardEnemy.transform.localPosition = new Vector3(2.5f, 0, 0);
+        w.boardPlayer = Board(w.mode2Boards);
+
+        w.buttonRandom2 = Button(w.mode2Boards, "Random", go, "OnClickRandom");
+        w.buttonRandom2.transform.localPosition = new Vector3(-3.5f, -3, 0);
+        w.buttonReady2 = Button(w.mode2Boards, "Ready", go, "OnClickReady");
+        w.buttonReady2.transform.localPosition = new Vector3(-1.5f, -3, 0);
+        w.buttonRandom1 = Button(w.mode1Board, "Random", go, "OnClickRandom");
+        w.buttonReady1 = Button(w.mode1Board, "Ready", go, "OnClickReady");
+        Button(w.mode2Boards, "OneBoard", go, "OnSwitchTo1BoardMode").transform.localPosition = new Vector3(4, 3, 0);
+        Button(w.mode1Board, "TwoBoards", go, "OnSwitchTo2BoardsMode").transform.localPosition = new Vector3(4, 3, 0);
+
+        w.enemyLabel = LineText(go, "EnemyName");
+        w.statusPlayer = LineText(go, "PlayerStatus");
+        w.statusEnemy = LineText(go, "EnemyStatus");
+        w.statusText = LineText(go, "Status");
+        w.statusColorError = Color.red;
+        w.timerText2 = Text(w.mode2Boards, "Timer");
+        w.timerText1 = Text(w.mode1Board, "Timer");
+        // The chat button (ShipControl clicks it on its shortcut).
+        w.chatButton = Child(go, "Chat");
+        w.chatButton.AddComponent<MUI_click_Effect>();
+
+        w.sunkEnemyShipsInfo2 = Child(w.mode2Boards, "SunkEnemyShips");
+        w.sunkEnemyShipsInfo1 = Child(w.mode1Board, "SunkEnemyShips");
+        w.sunkEnemyShips2 = new GameObject[10];
+        w.sunkEnemyShips1 = new GameObject[10];
+        for (int i = 0; i < 10; i++)
+        {
+            w.sunkEnemyShips2[i] = Child(w.sunkEnemyShipsInfo2, "Place" + i);
+            w.sunkEnemyShips1[i] = Child(w.sunkEnemyShipsInfo1, "Place" + i);
+        }
+        w.audioShoot = Child(go, "Shoot").AddComponent<AudioSource>();
+        w.audioMiss = Child(go, "Miss").AddComponent<AudioSource>();
+        w.audioHit = Child(go, "Hit").AddComponent<AudioSource>();
+        w.audioHitSunk = Child(go, "HitSunk").AddComponent<AudioSource>();
+        return go;
+    }
+
+    static BattleshipsBoard Board(GameObject parent)
+    {
+        Renderer quad = Quad(parent, "BoardPlayer");
+        GameObject go = quad.gameObject;
+        go.layer = 5;
+        go.transform.localPosition = new Vector3(-2.5f, 0, 0);
+        go.transform.localScale = new Vector3(4, 4, 1);
+        go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.01f);
+        var b = go.AddComponent<BattleshipsBoard>();
+        b.linePrefab = Line(go, "Line");
+        b.linePrefabPC = Line(go, "LinePC");
+        b.linePrefabEnemy = Line(go, "LineEnemy");
+        b.linePrefabEnemyPC = Line(go, "LineEnemyPC");
+        b.mast4Prefab = Mast(go, "Mast4");
+        b.mast4SunkPrefab = Mast(go, "Mast4Sunk");
+        b.mast3Prefab = Mast(go, "Mast3");
+        b.mast3SunkPrefab = Mast(go, "Mast3Sunk");
+        b.mast2Prefab = Mast(go, "Mast2");
+        b.mast2SunkPrefab = Mast(go, "Mast2Sunk");
+        b.mast1Prefab = Mast(go, "Mast1");
+        b.mast1SunkPrefab = Mast(go, "Mast1Sunk");
+        b.mastBadPosColor = Color.red;
+        b.hitPrefab = Mast(go, "Hit");
+        b.missPrefab = Mast(go, "Miss");
+        b.letters = new TextMesh[10];
+        b.digits = new TextMesh[10];
+        for (int i = 0; i < 10; i++)
+        {
+            b.letters[i] = Text(go, "Letter" + i);
+            b.letters[i].text = ((char)('A' + i)).ToString();
+            b.digits[i] = Text(go, "Digit" + i);
+            b.digits[i].text = (i + 1).ToString();
+        }
+        return b;
+    }
+
+    static GameObject Line(GameObject parent, string name)
+    {
+        GameObject go = Child(parent, name);
+        go.AddComponent<LineRenderer>();
+        return go;
+    }
+
+    // A marker template of the board, a quad that scales in when it appears.
+    static GameObject Mast(GameObject parent, string name)
+    {
+        GameObject go = Quad(parent, name).gameObject;
+        go.transform.localPosition = new Vector3(0, 0, -0.01f);
+        go.transform.localScale = new Vector3(0.1f, 0.1f, 1);
+        go.AddComponent<BattleshipsScaleAnim>();
+        return go;
+    }
+}
