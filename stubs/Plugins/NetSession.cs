@@ -378,7 +378,7 @@ namespace EvvoVo
 			if (kind == NetPacket.MasterRegistered)
 			{
 				int id = r.ReadInt32();
-				if (joinEndPoint != null || state != NetSessionState.Connecting) return;
+				if (joinEndPoint != null || state != NetSessionState.Connecting || net.leftSessionIds.Contains(id)) return;
 				sessionId = id;
 				Connected();
 				return;

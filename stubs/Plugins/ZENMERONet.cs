@@ -59,6 +59,8 @@ namespace EvvoVo
 		internal NetUdpSocket_Generic socket;
 		readonly Dictionary<int, ChatRoom> chatRooms = new Dictionary<int, ChatRoom>();
 		NetSession session;
+		// Sessions this game left: a late reply of the master about one of them is not about the next.
+		internal readonly List<int> leftSessionIds = new List<int>();
 		Action<List<NetHostInfo>> hostsCallback;
 		long hostsRequestTime;
 		long whoAmITime;
@@ -189,6 +191,7 @@ namespace EvvoVo
 		public virtual void LeaveSession()
 		{
 			if (session == null) return;
+			leftSessionIds.Add(session.sessionId);
 			session.Leave();
 			session = null;
 		}

@@ -91,6 +91,13 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         return m.GetSaveString();
     }
 
+    static MultiplayerGameConfig ConfigWithShip(eMultiGameType type, int shipType)
+    {
+        MultiplayerGameConfig config = Config(type, 2);
+        config.localPlayerShip.id = shipType;
+        return config;
+    }
+
     // Bob's network; the game's own is made first, as it is the game's (ZENMERONet.Instance).
     void BobOnline()
     {
@@ -110,9 +117,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     void BobHosts(eMultiGameType type, int players, int shipType)
     {
         BobOnline();
-        var config = Config(type, players);
-        config.localPlayerShip.id = shipType;
-        Hook(bobNet.CreateSession(players, new[] { "Bob", MultiplayerSession.GetSessionConfigCustomParam(config), "", "" }));
+        Hook(bobNet.CreateSession(players, new[] { "Bob", MultiplayerSession.GetSessionConfigCustomParam(ConfigWithShip(type, shipType)), "", "" }));
     }
 
     List<NetHostInfo> BobListsSessions()
@@ -133,7 +138,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         NetHostInfo host = BobListsSessions().Find(h => h.localUID == session.GetNetSession().sessionId);
         Hook(bobNet.JoinSession(host));
         BobInfo(false, ships);
-        RunUntil(() => MultiplayerGame.instance.FindPlayer(bob.localPlayerNum) != null);
+        RunUntil(() => MultiplayerGame.instance.FindPlayer(bob.localPlayerNum) != null || bobClosed);
     }
 
     // Player info as MultiplayerGame.SendPlayerInfo writes it.
@@ -184,5 +189,161 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         RunUntil(() => BobGot(NetMessage.eMsg_LoadLevel));
         Assert.Equal(2, MultiplayerGame.instance.GetPlayers().Count);
         Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Quick_start_joins_within_the_allowed_tier_difference_and_offers_the_other_sessions()
+    {
+        // Racing allows any tier gap up to 30: Bob's tier-2 session is joined.
+        Menu();
+        BobHosts(eMultiGameType.eMultiGameTypeRacing, 2, 601);
+        session.StartGame(Config(eMultiGameType.eMultiGameTypeRacing, 2), true);
+        RunUntil(() => MultiplayerGame.instance && MultiplayerGame.instance.GetPlayers().Count == 1 && bob.GetPlayerNums().Count == 2);
+        Assert.False(MultiplayerGame.instance.IsServer());
+        Click(session.waitForQuickStartScreen.transform.Find("Back").gameObject);
+        Assert.Null(MultiplayerGame.instance);
+
+        // PvP allows none: the game offers its own session and shows Bob's, to be joined with a
+        // ship of its tier, picked first.
+        Manifest tier2 = Player.AddShip(601);
+        Hook(bobNet.CreateSession(2, new[] { "Bob", MultiplayerSession.GetSessionConfigCustomParam(ConfigWithShip(eMultiGameType.eMultiGameTypePvP, 601)), "", "" }));
+        session.StartGame(Config(eMultiGameType.eMultiGameTypePvP, 2), true);
+        RunUntil(() => MultiplayerGame.instance);
+        Assert.True(MultiplayerGame.instance.IsServer());
+        RunSeconds(1f);
+        MultiplayerWaitForQuickStartScreen wait = session.waitForQuickStartScreen;
+        Assert.Contains(Trl.Get("tNetInfoOtherSessionOnMasterNotMatchingShip"), wait.textSession.text);
+        Click(wait.sessionsButtonsTexts[0].transform.parent.gameObject);
+        Assert.True(session.startGameScreen.activeSelf);
+        Assert.Null(MultiplayerGame.instance);
+
+        MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypePvP, 2);
+        config.localPlayerShip.id = tier2.typeID;
+        config.localPlayerShip.uid = tier2.uid;
+        session.StartGame(config, true);
+        RunUntil(() => MultiplayerGame.instance && bob.GetPlayerNums().Count == 2);
+        Assert.False(MultiplayerGame.instance.IsServer());
+    }
+
+    // ---- 2. the lobby ----
+
+    // The host's lobby of a manual session, with Bob in it.
+    void LobbyWithBob(MultiplayerGameConfig config, params int[] bobShips)
+    {
+        Menu();
+        session.StartGame(config, false);
+        RunUntil(() => MultiplayerGame.instance);
+        BobJoins(bobShips);
+    }
+
+    [Fact]
+    public void Lobby_lists_the_players_and_the_host_starts_once_all_are_ready()
+    {
+        LobbyWithBob(Config(eMultiGameType.eMultiGameTypePvP, 2), 102, 102);
+        Assert.True(Lobby.gameObject.activeSelf);
+        RunUntil(() => MultiplayerGame.instance.GetPlayerRTT(bob.localPlayerNum) > 0);
+        RunSeconds(1.1f);
+        Assert.Equal("Alice", Lobby.playersTexts[0].text);
+        Assert.Equal("Bob", Lobby.playersTexts[1].text);
+        Assert.Equal(Trl.Get("tNetPlayerInfoShipsLabel") + " 2x " + Trl.Get("tShipType_" + ShipData.Get(102).type) + " - " + Trl.GetFormat("tNetTierInfoFormat", ShipData.GetTierName(1)), Lobby.playersShipsTexts[1].text);
+        Assert.Equal(Lobby.pingColorLow, Lobby.playersPingTexts[1].color);
+        Assert.True(Lobby.playersTeamAButtons[0].activeSelf);
+        Assert.True(Lobby.playersTeamBButtons[1].activeSelf);
+        // Two players: the team buttons show the teams but can not be used.
+        Assert.False(Lobby.playersTeamAButtons[0].GetComponent<BoxCollider>().enabled);
+
+        BobInfo(true, 102, 102);
+        RunUntil(() => Lobby.playersTexts[1].text == "Bob " + Trl.Get("tNetPlayerInfoReady"));
+        Click(Lobby.readyCheckbox.gameObject);
+        Click(Lobby.startButton);
+        RunUntil(() => BobGot(NetMessage.eMsg_LoadLevel));
+        Assert.Empty(errors);
+    }
+
+    static bool Blinks(GameObject go)
+    {
+        Renderer r = go.GetComponent<Renderer>();
+        for (int i = 0; i < 40; i++)
+        {
+            Engine.Frame();
+            if (!r.enabled)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    [Fact]
+    public void Start_is_refused_while_a_player_is_not_ready_or_a_team_is_empty()
+    {
+        LobbyWithBob(Config(eMultiGameType.eMultiGameTypePvP, 4), 102);
+        Click(Lobby.readyCheckbox.gameObject);
+        Click(Lobby.startButton);
+        Assert.True(Blinks(Lobby.playersTexts[1].gameObject));
+        Assert.False(Blinks(Lobby.playersTexts[0].gameObject));
+
+        // Both in team A: the team buttons blink instead.
+        Click(Lobby.readyCheckbox.gameObject);
+        Click(Lobby.playersTeamBButtons[1]);
+        BobInfo(true, 102);
+        RunUntil(() => MultiplayerGame.instance.AreAllPlayersReady() == false && MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).isReady);
+        Click(Lobby.readyCheckbox.gameObject);
+        Assert.True(MultiplayerGame.instance.AreAllPlayersReady());
+        Assert.Equal(2, MultiplayerGame.instance.CountPlayersInTeam(MultiplayerTeam.TeamA));
+        Click(Lobby.startButton);
+        Assert.True(Blinks(Lobby.playersTeamAButtons[1]));
+        RunSeconds(0.5f);
+        Assert.False(BobGot(NetMessage.eMsg_LoadLevel));
+    }
+
+    MultiplayerTeam Team(int num) { return MultiplayerGame.instance.FindPlayer(num).team; }
+
+    [Fact]
+    public void Teams_change_only_while_not_ready_and_only_the_host_moves_others()
+    {
+        LobbyWithBob(Config(eMultiGameType.eMultiGameTypePvP, 4), 102);
+        int alice = MultiplayerGame.instance.LocalPlayerNum();
+        Assert.Equal(MultiplayerTeam.TeamB, Team(bob.localPlayerNum));
+
+        // Each button shows the team; clicking it moves to the other one.
+        Click(Lobby.playersTeamAButtons[0]);
+        Assert.Equal(MultiplayerTeam.TeamB, Team(alice));
+        Click(Lobby.playersTeamBButtons[1]);
+        Assert.Equal(MultiplayerTeam.TeamA, Team(bob.localPlayerNum));
+        RunUntil(() => bobGot.Exists(m => m.Key == NetMessage.eMsg_SetPlayerInfo && m.Value[0] == bob.localPlayerNum.ToString() && m.Value[6] == ((int)MultiplayerTeam.TeamA).ToString()));
+
+        // Ready: no change, the checkbox blinks.
+        Click(Lobby.readyCheckbox.gameObject);
+        Click(Lobby.playersTeamBButtons[0]);
+        Assert.Equal(MultiplayerTeam.TeamB, Team(alice));
+        Assert.True(Blinks(Lobby.readyCheckbox.gameObject));
+
+        // A client may not move the host.
+        bob.Send(-1, (int)NetMessage.eMsg_SetPlayerInfo, alice.ToString(), "Alice", "0", "", "1001", "", ((int)MultiplayerTeam.TeamA).ToString(), ((int)eParty.netPlayer1).ToString(), "1");
+        RunSeconds(0.5f);
+        Assert.Equal(MultiplayerTeam.TeamB, Team(alice));
+    }
+
+    [Fact]
+    public void Host_removes_a_player_and_a_banned_player_can_not_come_back()
+    {
+        MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypePvP, 4);
+        config.reservedGame = true;
+        LobbyWithBob(config, 102);
+        Assert.False(Lobby.playersKillButtons[0].activeSelf);
+        Click(Lobby.playersKillButtons[1]);
+        Assert.Equal(Trl.GetFormat("tNetConfirmRemovePlayerMessage", "Bob"), Lobby.killPlayerConfirmText.text);
+        Click(Lobby.killPlayerBanCheckBox.gameObject);
+        Click(Lobby.killPlayerConfirmWindow.transform.Find("Yes").gameObject);
+        RunUntil(() => bobClosed);
+        Assert.Single(MultiplayerGame.instance.GetPlayers());
+        Assert.Equal(new uint[] { bobId }, Player.netBannedPlayersIDs);
+        Assert.Equal(bobId.ToString(), session.GetNetSession().customParams[3]);
+
+        bobClosed = false;
+        BobJoins(102);
+        RunUntil(() => bobClosed);
+        Assert.Equal(((int)JoinCustomRefuse.PlayerBanned).ToString(), bobGot.FindLast(m => m.Key == NetMessage.eMsg_RemoveFromSessionByHost).Value[0]);
     }
 }
