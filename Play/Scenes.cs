@@ -8,6 +8,8 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.scenes[LoadingLevel.levelMainMenu] = () => MainMenu();
+        Engine.scenes[LoadingLevel.levelGame] = () => Game();
+        Engine.scenes[cloudScene] = () => Cloud();
     }
 
     public static GameObject Child(GameObject parent, string name)
