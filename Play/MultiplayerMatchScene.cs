@@ -14,11 +14,11 @@ public static partial class Scenes
     public static void MultiplayerLobbyScreens(GameObject sessionObject)
     {
         MultiplayerSession session = sessionObject.GetComponent<MultiplayerSession>();
-        session.manualLaunchSessionScreen = Lobby(sessionObject, session);
-        session.waitForQuickStartScreen = WaitForQuickStart(sessionObject, session);
+        session.manualLaunchSessionScreen = MatchLobby(sessionObject, session);
+        session.waitForQuickStartScreen = MatchWaitScreen(sessionObject, session);
     }
 
-    static MultiplayerManualLaunchSessionScreen Lobby(GameObject parent, MultiplayerSession session)
+    static MultiplayerManualLaunchSessionScreen MatchLobby(GameObject parent, MultiplayerSession session)
     {
         GameObject go = Child(parent, "ManualLaunchSessionScreen");
         go.SetActive(false);
@@ -35,33 +35,33 @@ public static partial class Scenes
             GameObject line = Child(go, "Line" + i);
             line.transform.localPosition = new Vector3(0, 2 - i, 0);
             lobby.playersTexts[i] = Text(line, "Name");
-            Blinking(lobby.playersTexts[i].gameObject);
+            MatchBlink(lobby.playersTexts[i].gameObject);
             lobby.playersShipsTexts[i] = Text(line, "Ships");
             lobby.playersPingTexts[i] = Text(line, "Ping");
-            lobby.playersTeamAButtons[i] = TeamButton(line, "TeamA", go, "OnClickTeamA", i);
-            lobby.playersTeamBButtons[i] = TeamButton(line, "TeamB", go, "OnClickTeamB", i);
+            lobby.playersTeamAButtons[i] = MatchTeamButton(line, "TeamA", go, "OnClickTeamA", i);
+            lobby.playersTeamBButtons[i] = MatchTeamButton(line, "TeamB", go, "OnClickTeamB", i);
             lobby.playersKillButtons[i] = Button(line, "Kill", go, "OnClickKill", i);
         }
         lobby.startButton = Button(go, "Start", go, "OnStart");
-        lobby.readyCheckbox = Checkbox(go, "Ready", go, "OnReady");
-        Blinking(lobby.readyCheckbox.gameObject);
+        lobby.readyCheckbox = MatchCheckbox(go, "Ready", go, "OnReady");
+        MatchBlink(lobby.readyCheckbox.gameObject);
         lobby.buttonScrollPrev = Button(go, "ScrollPrev", go, "OnScrollPrev");
         lobby.buttonScrollNext = Button(go, "ScrollNext", go, "OnScrollNext");
-        lobby.gameInfoText = LineText(go, "GameInfo");
-        lobby.gameInfo2Text = LineText(go, "GameInfo2");
+        lobby.gameInfoText = MatchText(go, "GameInfo");
+        lobby.gameInfo2Text = MatchText(go, "GameInfo2");
         lobby.showChatButtonItems = new[] { Quad(Button(go, "Chat", go, "OnShowSessionChat"), "Icon").gameObject };
         Button(go, "Back", go, "OnBack");
         lobby.shopButton = Button(go, "CargoShop", go, "OnSelectCargoShop");
 
         lobby.killPlayerConfirmWindow = Child(go, "RemovePlayer");
-        lobby.killPlayerConfirmText = LineText(lobby.killPlayerConfirmWindow, "Text");
-        lobby.killPlayerBanCheckBox = Checkbox(lobby.killPlayerConfirmWindow, "Ban", null, null);
+        lobby.killPlayerConfirmText = MatchText(lobby.killPlayerConfirmWindow, "Text");
+        lobby.killPlayerBanCheckBox = MatchCheckbox(lobby.killPlayerConfirmWindow, "Ban", null, null);
         Button(lobby.killPlayerConfirmWindow, "Yes", go, "OnConfirmKillPlayer");
         lobby.killPlayerConfirmWindow.SetActive(false);
         return lobby;
     }
 
-    static MultiplayerWaitForQuickStartScreen WaitForQuickStart(GameObject parent, MultiplayerSession session)
+    static MultiplayerWaitForQuickStartScreen MatchWaitScreen(GameObject parent, MultiplayerSession session)
     {
         GameObject go = Child(parent, "WaitForQuickStartScreen");
         go.SetActive(false);
@@ -69,7 +69,7 @@ public static partial class Scenes
         wait.session = session;
         wait.textSession = Text(go, "Session");
         wait.textTips = Text(go, "Tips");
-        wait.gameInfoText = LineText(go, "GameInfo");
+        wait.gameInfoText = MatchText(go, "GameInfo");
         // One button per session the master lists (MultiplayerConfig.getMaxSessionsFromMaster); the
         // screen gives each its session id (MUI_SetParam).
         wait.sessionsButtonsTexts = new TextMesh[3];
@@ -86,23 +86,23 @@ public static partial class Scenes
 
     // A team button: it shows the player's team, greys out where it may not be used (SetEnabled)
     // and blinks when the teams do not allow the start.
-    static GameObject TeamButton(GameObject parent, string name, GameObject target, string function, int line)
+    static GameObject MatchTeamButton(GameObject parent, string name, GameObject target, string function, int line)
     {
         GameObject go = Button(parent, name, target, function, line);
         go.AddComponent<MeshRenderer>();
         go.AddComponent<MUI_click_Effect>();
-        Blinking(go);
+        MatchBlink(go);
         return go;
     }
 
     // The kit's blink (StartBlinkTime), without the pulse.
-    static void Blinking(GameObject go)
+    static void MatchBlink(GameObject go)
     {
         go.AddComponent<MUI_effect_Pulse>().startPulsing = false;
     }
 
     // A checkbox of the cloud screens' kind: its click flips it and calls the function with its state.
-    static CloudSave_Checkbox Checkbox(GameObject parent, string name, GameObject target, string function)
+    static CloudSave_Checkbox MatchCheckbox(GameObject parent, string name, GameObject target, string function)
     {
         GameObject go = Quad(parent, name).gameObject;
         go.layer = 5;
@@ -115,7 +115,7 @@ public static partial class Scenes
     }
 
     // A text that lays itself out when told (TextChanged).
-    static TextMesh LineText(GameObject parent, string name)
+    static TextMesh MatchText(GameObject parent, string name)
     {
         TextMesh text = Text(parent, name);
         text.gameObject.AddComponent<MUI_setup_LineBreak>().wantedWidth = 20f;
@@ -134,33 +134,33 @@ public static partial class Scenes
         ui.racingInfoText = Text(ui.gameObject, "RacingInfo");
         ui.racingScore = Child(ui.gameObject, "RacingScore");
         ui.racingScoreTitle = Text(ui.racingScore, "Title");
-        ui.racingScoreText = LineText(ui.racingScore, "Text");
-        ui.windowMultiBattleships = BattleshipsWindow(ui.transform.parent ? ui.transform.parent.gameObject : ui.gameObject);
-        MultiplayerMap();
+        ui.racingScoreText = MatchText(ui.racingScore, "Text");
+        ui.windowMultiBattleships = MatchBattleshipsWindow(ui.transform.parent ? ui.transform.parent.gameObject : ui.gameObject);
+        MatchMap();
     }
 
     // The markers of the multiplayer sea. Fleets start on two sides facing each other, the
     // computer ships to the north; reefs and pickups lie between them. The track is a loop of four
     // gates around the middle, passed anticlockwise.
-    static GameObject MultiplayerMap()
+    static GameObject MatchMap()
     {
         var map = new GameObject("MultiplayerMap");
         GameObject starts = Child(map, "Starts");
         for (int i = 0; i < Party.netPlayers.Length; i++)
         {
-            Marker(starts, "Start_" + Party.netPlayers[i], "Start_netPlayer", new Vector3(i % 2 == 0 ? -600 : 600, 0, -400 + (i / 2) * 200));
+            MatchMarker(starts, "Start_" + Party.netPlayers[i], "Start_netPlayer", new Vector3(i % 2 == 0 ? -600 : 600, 0, -400 + (i / 2) * 200));
         }
         for (int i = 0; i < 5; i++)
         {
-            Marker(map, "Start_Enemy" + i, "Start_Enemy", new Vector3(-400 + i * 200, 0, 900));
+            MatchMarker(map, "Start_Enemy" + i, "Start_Enemy", new Vector3(-400 + i * 200, 0, 900));
         }
         for (int i = 0; i < 8; i++)
         {
-            Marker(map, "ColReef" + i, "ColReef", new Vector3(-300 + (i % 4) * 200, 0, i < 4 ? -150 : 150));
+            MatchMarker(map, "ColReef" + i, "ColReef", new Vector3(-300 + (i % 4) * 200, 0, i < 4 ? -150 : 150));
         }
         for (int i = 0; i < 10; i++)
         {
-            Marker(map, "Racing_pickup" + i, "Racing_pickup", new Vector3(-450 + i * 100, 0, i % 2 == 0 ? -500 : 500));
+            MatchMarker(map, "Racing_pickup" + i, "Racing_pickup", new Vector3(-450 + i * 100, 0, i % 2 == 0 ? -500 : 500));
         }
 
         GameObject track = Child(map, "MultiplayerRacingData");
@@ -182,7 +182,7 @@ public static partial class Scenes
         return map;
     }
 
-    static GameObject Marker(GameObject parent, string name, string tag, Vector3 position)
+    static GameObject MatchMarker(GameObject parent, string name, string tag, Vector3 position)
     {
         GameObject go = Child(parent, name);
         go.tag = tag;
@@ -194,7 +194,7 @@ public static partial class Scenes
     // a 10x10 unit quad on the kit's layer that takes the pointer (DownExt, DragExt, UpExt); the
     // board's grid lines, ship, hit and miss templates; the sunk enemy ships' places; status lines,
     // timers and buttons.
-    static GameObject BattleshipsWindow(GameObject parent)
+    static GameObject MatchBattleshipsWindow(GameObject parent)
     {
         GameObject go = Child(parent, "BattleshipsWindow");
         go.SetActive(false);
@@ -205,7 +205,7 @@ public static partial class Scenes
         w.pos1BoardMode.transform.localScale = new Vector3(6, 6, 1);
         w.posBoardEnemy = Quad(w.mode2Boards, "BoardEnemyPos").gameObject;
         w.posBoardEnemy.transform.localPosition = new Vector3(2.5f, 0, 0);
-        w.boardPlayer = Board(w.mode2Boards);
+        w.boardPlayer = MatchBoard(w.mode2Boards);
 
         w.buttonRandom2 = Button(w.mode2Boards, "Random", go, "OnClickRandom");
         w.buttonRandom2.transform.localPosition = new Vector3(-3.5f, -3, 0);
@@ -216,10 +216,10 @@ public static partial class Scenes
         Button(w.mode2Boards, "OneBoard", go, "OnSwitchTo1BoardMode").transform.localPosition = new Vector3(4, 3, 0);
         Button(w.mode1Board, "TwoBoards", go, "OnSwitchTo2BoardsMode").transform.localPosition = new Vector3(4, 3, 0);
 
-        w.enemyLabel = LineText(go, "EnemyName");
-        w.statusPlayer = LineText(go, "PlayerStatus");
-        w.statusEnemy = LineText(go, "EnemyStatus");
-        w.statusText = LineText(go, "Status");
+        w.enemyLabel = MatchText(go, "EnemyName");
+        w.statusPlayer = MatchText(go, "PlayerStatus");
+        w.statusEnemy = MatchText(go, "EnemyStatus");
+        w.statusText = MatchText(go, "Status");
         w.statusColorError = Color.red;
         w.timerText2 = Text(w.mode2Boards, "Timer");
         w.timerText1 = Text(w.mode1Board, "Timer");
@@ -243,7 +243,7 @@ public static partial class Scenes
         return go;
     }
 
-    static BattleshipsBoard Board(GameObject parent)
+    static BattleshipsBoard MatchBoard(GameObject parent)
     {
         Renderer quad = Quad(parent, "BoardPlayer");
         GameObject go = quad.gameObject;
@@ -252,21 +252,21 @@ public static partial class Scenes
         go.transform.localScale = new Vector3(4, 4, 1);
         go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.01f);
         var b = go.AddComponent<BattleshipsBoard>();
-        b.linePrefab = Line(go, "Line");
-        b.linePrefabPC = Line(go, "LinePC");
-        b.linePrefabEnemy = Line(go, "LineEnemy");
-        b.linePrefabEnemyPC = Line(go, "LineEnemyPC");
-        b.mast4Prefab = Mast(go, "Mast4");
-        b.mast4SunkPrefab = Mast(go, "Mast4Sunk");
-        b.mast3Prefab = Mast(go, "Mast3");
-        b.mast3SunkPrefab = Mast(go, "Mast3Sunk");
-        b.mast2Prefab = Mast(go, "Mast2");
-        b.mast2SunkPrefab = Mast(go, "Mast2Sunk");
-        b.mast1Prefab = Mast(go, "Mast1");
-        b.mast1SunkPrefab = Mast(go, "Mast1Sunk");
+        b.linePrefab = MatchBoardLine(go, "Line");
+        b.linePrefabPC = MatchBoardLine(go, "LinePC");
+        b.linePrefabEnemy = MatchBoardLine(go, "LineEnemy");
+        b.linePrefabEnemyPC = MatchBoardLine(go, "LineEnemyPC");
+        b.mast4Prefab = MatchBoardMast(go, "Mast4");
+        b.mast4SunkPrefab = MatchBoardMast(go, "Mast4Sunk");
+        b.mast3Prefab = MatchBoardMast(go, "Mast3");
+        b.mast3SunkPrefab = MatchBoardMast(go, "Mast3Sunk");
+        b.mast2Prefab = MatchBoardMast(go, "Mast2");
+        b.mast2SunkPrefab = MatchBoardMast(go, "Mast2Sunk");
+        b.mast1Prefab = MatchBoardMast(go, "Mast1");
+        b.mast1SunkPrefab = MatchBoardMast(go, "Mast1Sunk");
         b.mastBadPosColor = Color.red;
-        b.hitPrefab = Mast(go, "Hit");
-        b.missPrefab = Mast(go, "Miss");
+        b.hitPrefab = MatchBoardMast(go, "Hit");
+        b.missPrefab = MatchBoardMast(go, "Miss");
         b.letters = new TextMesh[10];
         b.digits = new TextMesh[10];
         for (int i = 0; i < 10; i++)
@@ -279,7 +279,7 @@ public static partial class Scenes
         return b;
     }
 
-    static GameObject Line(GameObject parent, string name)
+    static GameObject MatchBoardLine(GameObject parent, string name)
     {
         GameObject go = Child(parent, name);
         go.AddComponent<LineRenderer>();
@@ -287,7 +287,7 @@ public static partial class Scenes
     }
 
     // A marker template of the board, a quad that scales in when it appears.
-    static GameObject Mast(GameObject parent, string name)
+    static GameObject MatchBoardMast(GameObject parent, string name)
     {
         GameObject go = Quad(parent, name).gameObject;
         go.transform.localPosition = new Vector3(0, 0, -0.01f);

@@ -161,7 +161,7 @@ public class Party
 	/// </summary>
 	public static bool IsPlayer(eParty party)
 	{
-		return party == eParty.player || (party >= 0 && humans[(int)party]);
+		return party == eParty.player || (party >= 0 && party < eParty.num && humans[(int)party]);
 	}
 
 	public static bool IsNetPlayer(eParty party)

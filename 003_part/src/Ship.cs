@@ -1067,6 +1067,7 @@ public class Ship : MonoBehaviour
 	public virtual void InitMultiplayer(bool fromNet, bool ai)
 	{
 		multiplayer = true;
+		multiplayerID = manifest.multiplayerID;
 		multiplayerRemote = fromNet && !ai;
 		multiplayerAI = ai;
 		packetPos = transform.position;

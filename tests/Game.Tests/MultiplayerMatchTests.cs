@@ -18,6 +18,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     NetSession bob;
     readonly List<KeyValuePair<NetMessage, string[]>> bobGot = new List<KeyValuePair<NetMessage, string[]>>();
     bool bobClosed;
+    static Manifest aliceShip;
 
     public MultiplayerMatchTests()
     {
@@ -28,6 +29,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         CloudSave_UserSession.logged_player_name = "Alice";
         CloudSave_UserSession.logged_account_id = 1001;
         Player.Init();
+        aliceShip = Player.AddShip(102);
     }
 
     void IDisposable.Dispose()
@@ -72,15 +74,15 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Engine.Frame();
     }
 
-    // What the start-game screen hands the session: the game and the player's first ship.
+    // What the start-game screen hands the session: the game and the player's sloop.
     static MultiplayerGameConfig Config(eMultiGameType type, int players)
     {
         var config = new MultiplayerGameConfig();
         config.gameType = type;
         config.playersCount = players;
         config.localPlayerShip = new MultiplayerShipInfo();
-        config.localPlayerShip.id = Player.manifest[0].typeID;
-        config.localPlayerShip.uid = Player.manifest[0].uid;
+        config.localPlayerShip.id = aliceShip.typeID;
+        config.localPlayerShip.uid = aliceShip.uid;
         return config;
     }
 
@@ -345,5 +347,56 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         BobJoins(102);
         RunUntil(() => bobClosed);
         Assert.Equal(((int)JoinCustomRefuse.PlayerBanned).ToString(), bobGot.FindLast(m => m.Key == NetMessage.eMsg_RemoveFromSessionByHost).Value[0]);
+    }
+
+    // ---- 3. the match ----
+
+    // Both ready, the host starts: the game loads the mission scene with the shared seed, Bob's
+    // game reports its level up.
+    void Match(MultiplayerGameConfig config, params int[] bobShips)
+    {
+        LobbyWithBob(config, bobShips);
+        BobInfo(true, bobShips);
+        RunUntil(() => MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).isReady);
+        if (!Lobby.readyCheckbox.isChecked)
+        {
+            Click(Lobby.readyCheckbox.gameObject);
+        }
+        Click(Lobby.startButton);
+        RunUntil(() => Mission_Multiplayer.instance);
+        bob.Send(-1, (int)NetMessage.eMsg_SetPlayerStartingLevel, "1");
+        RunUntil(() => MultiplayerGame.instance.IsGameStarted());
+    }
+
+    eParty BobParty { get { return MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).party; } }
+
+    string Stamp { get { return bob.GetNetworkTimeMs().ToString(); } }
+
+    [Fact]
+    public void Match_carries_ships_between_the_games_and_ends_in_victory_back_in_port()
+    {
+        Match(Config(eMultiGameType.eMultiGameTypePvP, 2), 102);
+        Ship bobShip = PlayerMulti.GetPartyShips(BobParty)[0];
+        Assert.Equal(GameObject.Find("Start_" + BobParty).transform.position, bobShip.transform.position);
+        Assert.Equal(Player.party, ShipControl.GetShip().party);
+
+        // Alice's ships go to Bob; Bob's ship sails where his packets say.
+        RunUntil(() => BobGot(NetMessage.eMsg_SetPlayerPositionsPacket));
+        Assert.StartsWith("1;1,", bobGot.Find(m => m.Key == NetMessage.eMsg_SetPlayerPositionsPacket).Value[2]);
+        bob.Send(-1, (int)NetMessage.eMsg_SetPlayerPositionsPacket, "0", Stamp, "1;1,500,0,90,0,0,0,0;");
+        RunSeconds(2f);
+        Assert.True(Vector3.Distance(new Vector3(500, 0, 0), bobShip.transform.position) < 5f);
+
+        // Bob's ship goes down: after the delay Alice wins, and her box leads back to port.
+        bob.Send(-1, (int)NetMessage.eMsg_SetPlayerEventsPacket, "0", Stamp, "1;1,0,0,0,0,0," + (int)BobParty + ",0,;");
+        RunUntil(() => MultiplayerGame.instance.IsLocalPlayerVictory());
+        Assert.True(MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).defeat);
+        RunUntil(() => BobGot(NetMessage.eMsg_SetPlayerVictory));
+        Assert.Equal(Trl.Get("tMultiplayerMissionFinished"), Mission_UI.Instance().messageText.text);
+        Click(Mission_UI.Instance().buttonOK);
+        RunUntil(() => !MultiplayerGame.instance && ShipControl.GetShip());
+        Assert.Equal(eParty.player, ShipControl.GetShip().party);
+        Assert.Null(Mission_Multiplayer.instance);
+        Assert.Empty(errors);
     }
 }
