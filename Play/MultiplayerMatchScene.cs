@@ -141,7 +141,8 @@ public static partial class Scenes
 
     // The markers of the multiplayer sea. Fleets start on two sides facing each other, the
     // computer ships to the north; reefs and pickups lie between them. The track is a loop of four
-    // gates around the middle, passed anticlockwise.
+    // gates around the middle, passed anticlockwise (seen from above): going east at z -500, north
+    // at x 500, west at z 500, south at x -500.
     static GameObject MatchMap()
     {
         var map = new GameObject("MultiplayerMap");
@@ -158,14 +159,14 @@ public static partial class Scenes
         {
             MatchMarker(map, "ColReef" + i, "ColReef", new Vector3(-300 + (i % 4) * 200, 0, i < 4 ? -150 : 150));
         }
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < 20; i++)
         {
-            MatchMarker(map, "Racing_pickup" + i, "Racing_pickup", new Vector3(-450 + i * 100, 0, i % 2 == 0 ? -500 : 500));
+            MatchMarker(map, "Racing_pickup" + i, "Racing_pickup", new Vector3(-450 + (i % 10) * 100, 0, i < 10 ? -250 : 250));
         }
 
         GameObject track = Child(map, "MultiplayerRacingData");
         var data = track.AddComponent<MultiplayerRacingData>();
-        // Gate from A (the object) to B (its child); a ship passes it going to the B-A side's right.
+        // Gate from A (the object) to B (its child); it counts crossed the way of Cross(up, B - A).
         Vector3[,] gates = {
             { new Vector3(0, 0, -700), new Vector3(0, 0, -300) },
             { new Vector3(700, 0, 0), new Vector3(300, 0, 0) },
@@ -197,6 +198,7 @@ public static partial class Scenes
     static GameObject MatchBattleshipsWindow(GameObject parent)
     {
         GameObject go = Child(parent, "BattleshipsWindow");
+        go.transform.localPosition = new Vector3(0, 0, -1);
         go.SetActive(false);
         var w = go.AddComponent<BattleshipsWindow>();
         w.mode2Boards = Child(go, "Mode2Boards");

@@ -358,6 +358,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         LobbyWithBob(config, bobShips);
         BobInfo(true, bobShips);
         RunUntil(() => MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).isReady);
+        RunSeconds(0.2f);
         if (!Lobby.readyCheckbox.isChecked)
         {
             Click(Lobby.readyCheckbox.gameObject);
@@ -397,6 +398,78 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         RunUntil(() => !MultiplayerGame.instance && ShipControl.GetShip());
         Assert.Equal(eParty.player, ShipControl.GetShip().party);
         Assert.Null(Mission_Multiplayer.instance);
+        Assert.Empty(errors);
+    }
+
+    // ---- 4. racing ----
+
+    // Alice's ship sails from one point to another in a few frames.
+    static void Sail(Vector3 from, Vector3 to)
+    {
+        for (int i = 0; i <= 4; i++)
+        {
+            ShipControl.GetShip().transform.position = Vector3.Lerp(from, to, i / 4f);
+            Engine.Frame();
+        }
+    }
+
+    // Through gate i of the scene's track, the way it counts.
+    static void Gate(int i)
+    {
+        Vector3[] from = { new Vector3(-50, 0, -500), new Vector3(500, 0, -50), new Vector3(50, 0, 500), new Vector3(-500, 0, 50) };
+        Vector3[] to = { new Vector3(50, 0, -500), new Vector3(500, 0, 50), new Vector3(-50, 0, 500), new Vector3(-500, 0, -50) };
+        Sail(from[i], to[i]);
+    }
+
+    [Fact]
+    public void Racing_counts_gates_in_order_laps_and_places_and_lays_the_pickups_again()
+    {
+        MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypeRacing, 2);
+        config.map = 10;
+        config.racingLaps = 2;
+        config.racingAmmoDrops = true;
+        Match(config, 102);
+        int alice = MultiplayerGame.instance.LocalPlayerNum();
+        RunSeconds(0.1f);
+        Assert.EndsWith("...", Mission_UI.Instance().infoText.text);
+        Assert.False(MultiplayerGame.instance.IsGameStartedCanSail());
+        RunUntil(() => MultiplayerGame.instance.IsGameStartedCanSail());
+        Assert.Equal(Trl.Get("tNetRacingCountdownGo"), Mission_UI.Instance().infoText.text);
+
+        // Gate 1 before gate 0 does not count, nor gate 0 the wrong way.
+        Gate(1);
+        Sail(new Vector3(50, 0, -500), new Vector3(-50, 0, -500));
+        Assert.Equal(-1, MultiplayerGame.instance.GetLocalPlayer().racingCheckpointIndex);
+        Gate(0);
+        RunUntil(() => MultiplayerGame.instance.GetLocalPlayer().racingCheckpointIndex == 1);
+        Assert.Contains("Alice", Mission_UI.Instance().racingScoreText.text);
+
+        // A pickup taken; Bob, a lap ahead, has them laid again.
+        CargoPickup pickup = ShipsManager.cargoPickups.Find(p => p.gameObject.activeSelf);
+        Sail(pickup.transform.position + new Vector3(30, 0, 0), pickup.transform.position);
+        Assert.False(pickup.gameObject.activeSelf);
+        Sail(pickup.transform.position, pickup.transform.position + new Vector3(30, 0, 0));
+        bob.Send(-1, (int)NetMessage.eMsg_PlayerRacingCheckpoint, "1", "1", "1");
+        RunUntil(() => pickup.gameObject.activeSelf);
+        Assert.Equal("Bob\nAlice", Mission_UI.Instance().racingScoreText.text);
+
+        Gate(1);
+        Gate(2);
+        Gate(3);
+        Assert.Equal(Trl.GetFormat("tNetRacingLapFormat", "2", "2"), Mission_UI.Instance().racingInfoText.text);
+        RunUntil(() => MultiplayerGame.instance.GetLocalPlayer().racingCheckpointLaps == 1);
+
+        // Bob finishes first, then Alice: places 1 and 2.
+        bob.Send(-1, (int)NetMessage.eMsg_PlayerRacingCheckpoint, "-1", "2", "0");
+        RunUntil(() => MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).racingFinishPlace == 1);
+        Gate(0);
+        Gate(1);
+        Gate(2);
+        Gate(3);
+        RunUntil(() => MultiplayerGame.instance.GetLocalPlayer().defeat);
+        Assert.Equal(2, MultiplayerGame.instance.GetLocalPlayer().racingFinishPlace);
+        Assert.True(MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).victory);
+        Assert.Equal("1. Bob\n2. Alice", Mission_UI.Instance().racingScoreText.text);
         Assert.Empty(errors);
     }
 }
