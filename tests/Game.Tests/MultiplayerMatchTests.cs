@@ -110,7 +110,13 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     void Hook(NetSession s)
     {
         bob = s;
-        s.onMessage = (from, id, a) => bobGot.Add(new KeyValuePair<NetMessage, string[]>((NetMessage)id, a));
+        s.onMessage = (from, id, a) =>
+        {
+            if (from != s.localPlayerNum)
+            {
+                bobGot.Add(new KeyValuePair<NetMessage, string[]>((NetMessage)id, a));
+            }
+        };
         s.onClosed = () => bobClosed = true;
         RunUntil(() => s.state != NetSessionState.Connecting);
     }
@@ -471,5 +477,142 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.True(MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).victory);
         Assert.Equal("1. Bob\n2. Alice", Mission_UI.Instance().racingScoreText.text);
         Assert.Empty(errors);
+    }
+
+    // ---- 5. Battleships ----
+
+    // Bob's fleet in the board's order (4, 3, 3, 2, 2, 2, 1, 1, 1, 1 masts), "x;y;dir", all facing right.
+    const string bobFleet = "0;0;3;0;2;3;5;2;3;0;4;3;3;4;3;6;4;3;0;6;3;2;6;3;4;6;3;6;6;3";
+    static readonly int[,] bobCells = { { 0, 0 }, { 1, 0 }, { 2, 0 }, { 3, 0 }, { 0, 2 }, { 1, 2 }, { 2, 2 }, { 5, 2 }, { 6, 2 }, { 7, 2 },
+        { 0, 4 }, { 1, 4 }, { 3, 4 }, { 4, 4 }, { 6, 4 }, { 7, 4 }, { 0, 6 }, { 2, 6 }, { 4, 6 }, { 6, 6 } };
+
+    BattleshipsWindow Window { get { return Mission_UI.Instance().windowMultiBattleships.GetComponent<BattleshipsWindow>(); } }
+
+    BattleshipsBoard EnemyBoard { get { return Window.mode2Boards.transform.Find("BoardEnemy").GetComponent<BattleshipsBoard>(); } }
+
+    void Battleships(int moveSeconds)
+    {
+        MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypeBattleships, 2);
+        config.timeLimit = moveSeconds;
+        Match(config);
+        RunUntil(() => Window.gameObject.activeSelf);
+    }
+
+    // A text as it reads, its line breaks as spaces.
+    static string Shown(TextMesh text)
+    {
+        return text.text.Replace("\n", " ");
+    }
+
+    static Vector3 Cell(BattleshipsBoard board, int x, int y)
+    {
+        Vector3 s = board.GetWorldScale();
+        return board.transform.position + new Vector3(((x - 5) / 10f + 0.05f) * s.x, ((5 - y) / 10f - 0.05f) * s.y, 0);
+    }
+
+    // The player's pointer, through the interface camera (MUI_Input).
+    static void Pointer(Vector3 world, bool down)
+    {
+        Camera camera = MUI_Input.GetCamera();
+        Vector3 p = world - camera.transform.position;
+        float halfWidth = camera.orthographicSize * camera.aspect;
+        Input.SetMousePosition(new Vector3((p.x / halfWidth + 1) * Screen.width / 2, (p.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
+        Input.SetMouseButton(0, down);
+        Engine.Frame();
+    }
+
+    static void Drag(Vector3 from, Vector3 to)
+    {
+        for (int i = 0; i <= 4; i++)
+        {
+            Pointer(Vector3.Lerp(from, to, i / 4f), true);
+        }
+        Pointer(to, false);
+    }
+
+    void Shoot(int x, int y)
+    {
+        Drag(Cell(EnemyBoard, x, y), Cell(EnemyBoard, x, y));
+        RunSeconds(0.1f);
+    }
+
+    // Bob's shot, as his window sends it: the next move number.
+    void BobShoots(int x, int y)
+    {
+        string[] last = bobGot.FindLast(m => m.Key == NetMessage.eMsg_BattleshipsPacket && m.Value[0] != "0").Value;
+        bob.Send(MultiplayerGame.instance.LocalPlayerNum(), (int)NetMessage.eMsg_BattleshipsPacket, "1", x.ToString(), y.ToString(), (int.Parse(last[3]) + 1).ToString(), "");
+        RunSeconds(0.2f);
+    }
+
+    [Fact]
+    public void Battleships_fleet_placed_turns_taken_hits_shoot_again_and_all_sunk_wins()
+    {
+        Battleships(0);
+        BattleshipsBoard board = Window.boardPlayer;
+        Assert.Equal("Bob", Window.enemyLabel.text);
+        Assert.Equal(Trl.Get("tBattleshipsInfoEditShips"), Shown(Window.statusText));
+
+        // Drag the last single mast from (6,6) to (9,9); tap the four-master's bow to turn it left,
+        // kept on the board (cells 3 to 0 of row 0).
+        Drag(Cell(board, 6, 6), Cell(board, 9, 9));
+        Assert.EndsWith(";9;9;2", board.GetShipsAsString());
+        Drag(Cell(board, 0, 0), Cell(board, 0, 0));
+        Assert.StartsWith("3;0;1;", board.GetShipsAsString());
+        Click(Window.buttonRandom2);
+        Assert.False(board.AreSomeShipsOnBadPos());
+
+        // Bob is ready first; Alice's own ready, echoed back, starts the game; the host moves first.
+        bob.Send(-1, (int)NetMessage.eMsg_BattleshipsPacket, "0", "0", "0", "0", CodeStage.AntiCheat.ObscuredTypes.ObscuredString.EncryptDecrypt(bobFleet, ""));
+        RunUntil(() => Window.statusEnemy.text == Trl.Get("tBattleshipsStatusReady"));
+        Click(Window.buttonReady2);
+        RunUntil(() => Window.IsPlayerMove());
+        Assert.Equal(Trl.Get("tBattleshipsYourMove"), Shown(Window.statusText));
+        Assert.Equal(board.GetShipsAsString(), CodeStage.AntiCheat.ObscuredTypes.ObscuredString.EncryptDecrypt(bobGot.Find(m => m.Key == NetMessage.eMsg_BattleshipsPacket).Value[4], ""));
+
+        // A hit shoots again; a single mast sunk shows in the sunk list; a miss passes the turn.
+        Shoot(0, 6);
+        Assert.True(Window.IsPlayerMove());
+        Assert.StartsWith("Mast1Sunk", Window.sunkEnemyShips2[6].name);
+        Shoot(9, 9);
+        Assert.False(Window.IsPlayerMove());
+        RunUntil(() => BobGot(NetMessage.eMsg_BattleshipsPacket) && bobGot.FindLast(m => m.Key == NetMessage.eMsg_BattleshipsPacket).Value[1] == "9");
+        Assert.Equal(Trl.Get("tBattleshipsEnemyMove"), Shown(Window.statusText));
+
+        // Bob hits (shoots again), then misses.
+        string[] mine = board.GetShipsAsString().Split(';');
+        BobShoots(int.Parse(mine[0]), int.Parse(mine[1]));
+        Assert.False(Window.IsPlayerMove());
+        int[] free = FreeCell(board);
+        BobShoots(free[0], free[1]);
+        Assert.True(Window.IsPlayerMove());
+
+        for (int i = 0; i < bobCells.GetLength(0); i++)
+        {
+            if (bobCells[i, 0] != 0 || bobCells[i, 1] != 6)
+            {
+                Shoot(bobCells[i, 0], bobCells[i, 1]);
+            }
+        }
+        Assert.Equal(Trl.Get("tMultiplayerMissionFinished"), Shown(Window.statusText));
+        RunUntil(() => MultiplayerGame.instance.IsLocalPlayerVictory());
+        RunUntil(() => BobGot(NetMessage.eMsg_SetPlayerVictory));
+        // The window asks for a bigger font (SetEnlargeScale), which no component of the game takes.
+        Assert.Equal(new[] { "SendMessage SetEnlargeScale has no receiver!" }, errors);
+    }
+
+    // A cell with no ship of that board and not next to one's... any empty cell.
+    static int[] FreeCell(BattleshipsBoard board)
+    {
+        for (int y = 0; y < 10; y++)
+        {
+            for (int x = 0; x < 10; x++)
+            {
+                if (board.GetShipFromBoardCoords(x, y) == null)
+                {
+                    return new[] { x, y };
+                }
+            }
+        }
+        return null;
     }
 }
