@@ -24,6 +24,12 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     {
         GameServer.Api.Start(0);
         Scenes.Register();
+        Boot();
+    }
+
+    // The game started and logged in, Alice's sloop in her fleet.
+    void Boot()
+    {
         Program.Start();
         CloudSave_UserSession.logged_email = "alice@example.com";
         CloudSave_UserSession.logged_player_name = "Alice";
@@ -41,18 +47,18 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     // ---- the host's part: frames, the menu, the second player ----
 
     // Runs frames (the network answers on its own time) until done.
-    static void RunUntil(Func<bool> done, int ms = 10000)
+    void RunUntil(Func<bool> done, int ms = 10000)
     {
         var clock = Stopwatch.StartNew();
         while (!done())
         {
-            Assert.True(clock.ElapsedMilliseconds < ms, "timed out");
+            Assert.True(clock.ElapsedMilliseconds < ms, "timed out; errors: " + string.Join(" | ", errors));
             Engine.Frame();
             Thread.Sleep(1);
         }
     }
 
-    static void RunSeconds(float seconds)
+    void RunSeconds(float seconds)
     {
         float end = Time.time + seconds;
         RunUntil(() => Time.time >= end);
@@ -614,5 +620,75 @@ public class MultiplayerMatchTests : GameTest, IDisposable
             }
         }
         return null;
+    }
+
+    // ---- the shared seed ----
+
+    // What the shared seed decides: reefs, pickups (kind, id, place), the computer ships (type, party).
+    static string World()
+    {
+        var parts = new List<string>();
+        foreach (Reef r in UnityEngine.Object.FindObjectsOfType<Reef>())
+        {
+            parts.Add("reef " + r.transform.position);
+        }
+        foreach (CargoPickup p in ShipsManager.cargoPickups)
+        {
+            parts.Add("cargo " + p.GetMultiplayerID() + " " + p.cargo + " " + p.count + " " + p.transform.position);
+        }
+        foreach (BarrelTrap b in ShipsManager.barrels)
+        {
+            parts.Add("barrel " + b.GetMultiplayerID() + " " + b.transform.position);
+        }
+        foreach (Ship s in PlayerMulti.GetAIShips() ?? new Ship[0])
+        {
+            parts.Add("ai " + s.multiplayerID + " " + s.manifest.typeID + " " + s.party);
+        }
+        parts.Sort();
+        return string.Join("\n", parts);
+    }
+
+    // Alice joins Bob's session; Bob, the host, gives her party and starts with that seed.
+    string WorldAsClient(MultiplayerGameConfig config, int seed)
+    {
+        Menu();
+        BobHosts(config.gameType, 2, 102);
+        session.StartGame(config, true);
+        RunUntil(() => MultiplayerGame.instance && bob.GetPlayerNums().Count == 2);
+        int alice = MultiplayerGame.instance.LocalPlayerNum();
+        bob.Send(alice, (int)NetMessage.eMsg_SetGameConfig, MultiplayerSession.GetSessionConfigCustomParam(config));
+        bob.Send(alice, (int)NetMessage.eMsg_SetPlayerInfo, "1", "Bob", "0", "", bobId.ToString(), "", "0", ((int)eParty.netPlayer1).ToString(), "1", "102", "100", "0", ShipSave(102));
+        bob.Send(alice, (int)NetMessage.eMsg_SetPlayerInfo, alice.ToString(), "Alice", "0", "", "1001", "", "1", ((int)eParty.netPlayer2).ToString(), "1");
+        RunUntil(() => MultiplayerGame.instance.GetPlayers().Count == 2 && MultiplayerGame.instance.GetLocalPlayer().party == eParty.netPlayer2);
+        bob.Send(alice, (int)NetMessage.eMsg_LoadLevel, seed.ToString());
+        RunUntil(() => Mission_Multiplayer.instance);
+        return World();
+    }
+
+    [Fact]
+    public void Host_and_client_build_the_same_world_from_the_shared_seed()
+    {
+        foreach (eMultiGameType type in new[] { eMultiGameType.eMultiGameTypeRacing, eMultiGameType.eMultiGameTypePvE })
+        {
+            Func<MultiplayerGameConfig> config = () =>
+            {
+                MultiplayerGameConfig c = Config(type, 2);
+                c.racingAmmoDrops = true;
+                return c;
+            };
+            Match(config(), 102);
+            int seed = int.Parse(bobGot.Find(m => m.Key == NetMessage.eMsg_LoadLevel).Value[0]);
+            string world = World();
+
+            Engine.Quit();
+            Restart();
+            bobGot.Clear();
+            Boot();
+            Assert.Equal(world, WorldAsClient(config(), seed));
+            Assert.Contains(type == eMultiGameType.eMultiGameTypeRacing ? "reef" : "ai", world);
+            Engine.Quit();
+            Restart();
+            Boot();
+        }
     }
 }
