@@ -413,6 +413,32 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.Empty(errors);
     }
 
+    // The wall clock moves on: the game measures these times with DateTime.Now.
+    static void WallClockForward(object component, string field, double seconds)
+    {
+        System.Reflection.FieldInfo f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        f.SetValue(component, ((DateTime)f.GetValue(component)).AddSeconds(-seconds));
+    }
+
+    [Fact]
+    public void Time_limit_over_is_a_draw_for_every_player_still_playing()
+    {
+        MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypePvP, 2);
+        config.timeLimit = 1;
+        Match(config, 102);
+        TextMesh left = Mission_UI.Instance().timeLimitText;
+        RunUntil(() => left.gameObject.activeSelf);
+        Assert.Matches("^(1:00|0:59)$", left.text);
+
+        WallClockForward(Mission_Multiplayer.instance, "timeLimitStart", 60);
+        RunUntil(() => MultiplayerGame.instance.GetLocalPlayer().draw);
+        Assert.True(MultiplayerGame.instance.FindPlayer(bob.localPlayerNum).draw);
+        Assert.Equal("0:00", left.text);
+        Assert.Equal(Mission_UI.Instance().timeLimitWarningColor, left.color);
+        Assert.Equal(Trl.Get("tNetMissionDraw"), Mission_UI.Instance().messageText.text);
+        RunUntil(() => bobGot.FindAll(m => m.Key == NetMessage.eMsg_SetPlayerDraw).Count == 2);
+    }
+
     // ---- 4. racing ----
 
     // Alice's ship sails from one point to another in a few frames.
@@ -690,5 +716,34 @@ public class MultiplayerMatchTests : GameTest, IDisposable
             Restart();
             Boot();
         }
+    }
+
+    [Fact]
+    public void Battleships_refuses_touching_ships_misses_moves_out_of_time_and_is_won_when_the_opponent_leaves()
+    {
+        // Two seconds a move (the timer counts whole seconds left, so a move has one).
+        Battleships(2);
+        BattleshipsBoard board = Window.boardPlayer;
+        Drag(Cell(board, 6, 6), Cell(board, 5, 7));
+        Assert.True(board.AreSomeShipsOnBadPos());
+        Click(Window.buttonReady2);
+        Assert.Equal(Trl.Get("tBattleshipsReadyError"), Shown(Window.statusText));
+        Assert.Equal(Window.statusColorError, Window.statusText.color);
+        Assert.True(Window.buttonReady2.activeSelf);
+        Drag(Cell(board, 5, 7), Cell(board, 9, 9));
+        Click(Window.buttonReady2);
+        bob.Send(-1, (int)NetMessage.eMsg_BattleshipsPacket, "0", "0", "0", "0", CodeStage.AntiCheat.ObscuredTypes.ObscuredString.EncryptDecrypt(bobFleet, ""));
+        RunUntil(() => Window.IsPlayerMove());
+
+        // Alice lets her move pass: a miss goes to Bob. Bob lets his pass: five seconds after his
+        // time Alice counts his miss, tells him, and moves again.
+        Func<string> last = () => string.Join(",", bobGot.FindLast(m => m.Key == NetMessage.eMsg_BattleshipsPacket).Value);
+        RunUntil(() => last() == "1,-1,-1,1,");
+        Assert.False(Window.IsPlayerMove());
+        RunUntil(() => last() == "2,-1,-1,2,");
+        Assert.True(Window.IsPlayerMove());
+
+        bobNet.LeaveSession();
+        RunUntil(() => MultiplayerGame.instance.IsLocalPlayerVictory());
     }
 }
