@@ -6,7 +6,8 @@
 // stubs/Plugins/NetPacket.cs: 1 register, 2 registered, 3 unregister, 4 list request, 5 list,
 // 10 who-am-I, 11 you-are.
 //
-// For the other parts of Api (under lock (Api.Sync)): Api.MasterSessions, the listed sessions by id.
+// For the other parts of Api (under lock (Api.Sync)): Api.MasterSessions, the listed sessions by id;
+// Api.SessionsPort, ReplyPort, Reply2Port: where they listen (options 0 pick free ports).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +37,11 @@ namespace GameServer
         static UdpService masterService;
         static UdpService replyService;
         static UdpService reply2Service;
+
+        /// <summary>The ports the master list and the two address-reply hosts listen on (0 while stopped).</summary>
+        public static int SessionsPort { get { return masterService != null ? masterService.Port : 0; } }
+        public static int ReplyPort { get { return replyService != null ? replyService.Port : 0; } }
+        public static int Reply2Port { get { return reply2Service != null ? reply2Service.Port : 0; } }
 
         static void Start_MasterSessions()
         {

@@ -22,6 +22,10 @@ public class MultiplayerMatchTests : GameTest, IDisposable
 
     public MultiplayerMatchTests()
     {
+        foreach (string service in new[] { "reply", "reply2", "sessions", "chatrooms" })
+        {
+            GameServer.Api.Options[service] = "0";
+        }
         GameServer.Api.Start(0);
         Scenes.Register();
         Boot();
@@ -77,6 +81,10 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         session.startGameScreen = Scenes.Child(go, "StartGameScreen");
         Scenes.MultiplayerLobbyScreens(go);
         go.SetActive(true);
+        // The game's network settings (set up by the session) pointed at the stand-in's free ports.
+        NetConfig.masterSessionsPort = GameServer.Api.SessionsPort;
+        NetConfig.masterIPReplyPort = GameServer.Api.ReplyPort;
+        NetConfig.masterIPReplySecondPort = GameServer.Api.Reply2Port;
         Engine.Frame();
     }
 
