@@ -402,7 +402,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.Equal(Player.party, ShipControl.GetShip().party);
 
         // Alice's ships go to Bob; Bob's ship sails where his packets say.
-        RunUntil(() => BobGot(NetMessage.eMsg_SetPlayerPositionsPacket));
+        RunUntil(() => BobGot(NetMessage.eMsg_SetPlayerPositionsPacket) && BobGot(NetMessage.eMsg_SetPlayerEventsPacket));
         Assert.StartsWith("1;1,", bobGot.Find(m => m.Key == NetMessage.eMsg_SetPlayerPositionsPacket).Value[2]);
         bob.Send(-1, (int)NetMessage.eMsg_SetPlayerPositionsPacket, "0", Stamp, "1;1,500,0,90,0,0,0,0;");
         RunSeconds(2f);
@@ -471,7 +471,6 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     public void Racing_counts_gates_in_order_laps_and_places_and_lays_the_pickups_again()
     {
         MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypeRacing, 2);
-        config.map = 10;
         config.racingLaps = 2;
         config.racingAmmoDrops = true;
         Match(config, 102);
