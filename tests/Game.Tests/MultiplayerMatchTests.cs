@@ -247,6 +247,21 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.False(MultiplayerGame.instance.IsServer());
     }
 
+    [Fact]
+    public void When_the_host_leaves_the_remaining_player_takes_the_session_over()
+    {
+        Menu();
+        BobHosts(eMultiGameType.eMultiGameTypePvP, 4, 102);
+        session.StartGame(Config(eMultiGameType.eMultiGameTypePvP, 4), true);
+        RunUntil(() => MultiplayerGame.instance && bob.GetPlayerNums().Count == 2);
+        Assert.False(MultiplayerGame.instance.IsServer());
+        int id = bob.sessionId;
+
+        bobNet.LeaveSession();
+        RunUntil(() => MultiplayerGame.instance.IsServer());
+        RunUntil(() => BobListsSessions().Exists(h => h.localUID == id && h.customParams[0] == "Alice"));
+    }
+
     // ---- 2. the lobby ----
 
     // The host's lobby of a manual session, with Bob in it.
