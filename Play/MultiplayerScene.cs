@@ -87,6 +87,7 @@ public static partial class Scenes
         session.clanInviteScreen = clanInvite;
         settings.session = gameRules.session = info.session = chat.session = clanSetup.session = session;
         clanMain.session = clanMembers.session = clanRules.session = clanInvite.session = session;
+        MultiplayerLobbyScreens(root);
         root.SetActive(true);
         return session;
     }

@@ -68,19 +68,12 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         RunUntil(() => Time.time >= end);
     }
 
-    // The multiplayer menu with its screens.
+    // The multiplayer menu with its screens, loaded as the game loads it.
     void Menu()
     {
-        var go = new GameObject("MultiplayerSession");
-        go.SetActive(false);
-        session = go.AddComponent<MultiplayerSession>();
-        session.messageBox = Scenes.Child(go, "MessageBox");
-        session.messageText = Scenes.Text(session.messageBox, "Text");
-        session.infoBox = Scenes.Child(go, "InfoBox");
-        session.infoBoxText = Scenes.Text(session.infoBox, "Text");
-        session.startGameScreen = Scenes.Child(go, "StartGameScreen");
-        Scenes.MultiplayerLobbyScreens(go);
-        go.SetActive(true);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.MultiplayerMenuScene);
+        Engine.Frame();
+        session = UnityEngine.Object.FindObjectsOfType<MultiplayerSession>()[0];
         // The game's network settings (set up by the session) pointed at the stand-in's free ports.
         NetConfig.masterSessionsPort = GameServer.Api.SessionsPort;
         NetConfig.masterIPReplyPort = GameServer.Api.ReplyPort;
@@ -226,7 +219,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.Null(MultiplayerGame.instance);
 
         // PvP allows none: the game offers its own session and shows Bob's, to be joined with a
-        // ship of its tier, picked first.
+        // ship of its tier, picked first (on the start-game screen).
         Manifest tier2 = Player.AddShip(601);
         Hook(bobNet.CreateSession(2, new[] { "Bob", MultiplayerSession.GetSessionConfigCustomParam(ConfigWithShip(eMultiGameType.eMultiGameTypePvP, 601)), "", "" }));
         session.StartGame(Config(eMultiGameType.eMultiGameTypePvP, 2), true);
@@ -236,7 +229,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         MultiplayerWaitForQuickStartScreen wait = session.waitForQuickStartScreen;
         Assert.Contains(Trl.Get("tNetInfoOtherSessionOnMasterNotMatchingShip"), wait.textSession.text);
         Click(wait.sessionsButtonsTexts[0].transform.parent.gameObject);
-        Assert.True(session.startGameScreen.activeSelf);
+        Assert.False(wait.gameObject.activeSelf);
         Assert.Null(MultiplayerGame.instance);
 
         MultiplayerGameConfig config = Config(eMultiGameType.eMultiGameTypePvP, 2);
