@@ -98,13 +98,9 @@ public static partial class Scenes
         // window, the boarding window, the fleet window, the pause window, the tutorial.
         var windows = Root(roots, "Windows");
         MissionUI(windows, sc);
-        // The premium shop window (its content is the shop's); ShipControl asks it about offers.
-        GameObject shop = Child(windows, "IAPShop");
-        shop.SetActive(false);
-        sc.iapShopScript = shop.AddComponent<GameIAPShop>();
-        sc.iapShopScript.gameCallbacks = shop.AddComponent<GameIAPShop_Callbacks>();
         Boarding(windows, hud);
         Fleet(windows);
+        // The premium shop window; ShipControl asks it about offers.
         sc.iapShopScript = ShopWindow(windows);
         PortWindows(hud, windows, sc.iapShopScript.gameObject);
         GiftWindows(windows);
