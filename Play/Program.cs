@@ -35,6 +35,7 @@ public static class Program
             Engine.Frame();
         }
         Debug.Log("Ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s of game time");
+        Debug.Log("Scene: " + Engine.sceneName);
         // What the view would show of the sea: each ship afloat, the one in command marked.
         foreach (Ship ship in UnityEngine.Object.FindObjectsOfType<Ship>())
         {

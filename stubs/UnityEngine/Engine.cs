@@ -19,6 +19,9 @@ namespace UnityEngine
         // The scenes the host composes, by name: loading one builds it once the objects not kept are gone.
         public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
+        // The name of the scene loaded last.
+        public static string sceneName { get; private set; }
+
         // Seconds per frame; Time follows it.
         public static float frameTime = 0.02f;
 
@@ -37,6 +40,7 @@ namespace UnityEngine
             coroutines.Clear();
             destroyQueue.Clear();
             pendingScene = null;
+            sceneName = null;
             Time.Reset();
             Random.InitState(0);
             Input.Reset();
@@ -210,6 +214,7 @@ namespace UnityEngine
             {
                 build();
             }
+            sceneName = name;
             int index = SceneLoader.SetLoaded(name);
             foreach (MonoBehaviour mb in Behaviours())
             {
