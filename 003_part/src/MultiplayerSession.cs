@@ -180,8 +180,6 @@ public class MultiplayerSession : MonoBehaviour
 
 	public virtual void OnShowGameRulesScreen() { ShowScreen(UIState.gameRulesScreen); }
 
-	public virtual void OnShowStartGameScreen() { ShowScreen(UIState.startGameScreen); }
-
 	public virtual void OnShowGlobalChat()
 	{
 		ShowScreen(UIState.globalChat);

@@ -1691,11 +1691,6 @@ public static class Player
 		changesCounter++;
 	}
 
-	public static int GetChangesCounter()
-	{
-		return changesCounter;
-	}
-
 	public static void SaveImmediatelyAfterImportantChange()
 	{
 		SaveGame();

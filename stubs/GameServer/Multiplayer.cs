@@ -68,14 +68,6 @@ namespace GameServer
             }
         }
 
-        /// <summary>
-        /// Run with each log-in reply (Cloud.cs): the account gets the active tournament.
-        /// </summary>
-        static void Login_Multiplayer(Account account)
-        {
-            account.TournamentInfo = ActiveTournament;
-        }
-
         static string Result(string name)
         {
             return "<RESULT=" + name + ">";

@@ -375,10 +375,10 @@ public class CloudTests : GameTest, IDisposable
         Engine.Run(251);
         Assert.Equal("", Message("Menu"));
         menu.OnClickImport();
-        Assert.Equal(1, Player.GetChangesCounter());
+        Assert.Equal("1", Player.GetSaveValue(Player.GetSaveString(), "changes"));
         Engine.Run(10);
         menu.OnClickImport();
-        Assert.Equal(0, Player.GetChangesCounter());
+        Assert.Equal("0", Player.GetSaveValue(Player.GetSaveString(), "changes"));
         Assert.Empty(errors);
     }
 
