@@ -126,8 +126,8 @@ public class CloudTests : GameTest, IDisposable
         OpenCloud();
         Click("CloudScreens/SelectLoginOrRegister/OnClickRegister");
         SignIn(mail, password);
-        Until(() => Account() != null && Account().Save.Length > 0 && Shown("CloudScreens/Menu"));
-        Wait(2);
+        Until(() => Account() != null && Account().Save.Length > 0 && Shown("CloudScreens/Menu")
+            && Text("CloudScreens/Menu/CloudSave") == Text("CloudScreens/Menu/LocalSave"));
     }
 
     // ---- the jobs ----

@@ -197,9 +197,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.Equal(eMultiGameType.eMultiGameTypePvP, MultiplayerSession.GetSessionConfigFromCustomParams(listed.customParams[1]).gameType);
 
         BobJoins(102);
-        RunSeconds(1f);
-        string waiting = session.waitForQuickStartScreen.textSession.text;
-        Assert.Contains("Bob - " + Trl.Get("tShipType_" + ShipData.Get(102).type), waiting);
+        RunUntil(() => session.waitForQuickStartScreen.textSession.text.Contains("Bob - " + Trl.Get("tShipType_" + ShipData.Get(102).type)));
         // Full: the host starts by itself, every player loads the mission with one seed.
         RunUntil(() => BobGot(NetMessage.eMsg_LoadLevel));
         Assert.Equal(2, MultiplayerGame.instance.GetPlayers().Count);
@@ -225,9 +223,8 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         session.StartGame(Config(eMultiGameType.eMultiGameTypePvP, 2), true);
         RunUntil(() => MultiplayerGame.instance);
         Assert.True(MultiplayerGame.instance.IsServer());
-        RunSeconds(1f);
         MultiplayerWaitForQuickStartScreen wait = session.waitForQuickStartScreen;
-        Assert.Contains(Trl.Get("tNetInfoOtherSessionOnMasterNotMatchingShip"), wait.textSession.text);
+        RunUntil(() => wait.textSession.text.Contains(Trl.Get("tNetInfoOtherSessionOnMasterNotMatchingShip")));
         Click(wait.sessionsButtonsTexts[0].transform.parent.gameObject);
         Assert.False(wait.gameObject.activeSelf);
         Assert.Null(MultiplayerGame.instance);
@@ -413,8 +410,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         RunUntil(() => BobGot(NetMessage.eMsg_SetPlayerPositionsPacket) && BobGot(NetMessage.eMsg_SetPlayerEventsPacket));
         Assert.StartsWith("1;1,", bobGot.Find(m => m.Key == NetMessage.eMsg_SetPlayerPositionsPacket).Value[2]);
         bob.Send(-1, (int)NetMessage.eMsg_SetPlayerPositionsPacket, "0", Stamp, "1;1,500,0,90,0,0,0,0;");
-        RunSeconds(2f);
-        Assert.True(Vector3.Distance(new Vector3(500, 0, 0), bobShip.transform.position) < 5f);
+        RunUntil(() => Vector3.Distance(new Vector3(500, 0, 0), bobShip.transform.position) < 5f);
 
         // Bob's ship goes down: after the delay Alice wins, and her box leads back to port.
         bob.Send(-1, (int)NetMessage.eMsg_SetPlayerEventsPacket, "0", Stamp, "1;1,0,0,0,0,0," + (int)BobParty + ",0,;");
@@ -588,6 +584,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
     {
         string[] last = bobGot.FindLast(m => m.Key == NetMessage.eMsg_BattleshipsPacket && m.Value[0] != "0").Value;
         bob.Send(MultiplayerGame.instance.LocalPlayerNum(), (int)NetMessage.eMsg_BattleshipsPacket, "1", x.ToString(), y.ToString(), (int.Parse(last[3]) + 1).ToString(), "");
+        RunUntil(() => Window.boardPlayer.IsClick(x, y));
         RunSeconds(0.2f);
     }
 
@@ -612,7 +609,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         bob.Send(-1, (int)NetMessage.eMsg_BattleshipsPacket, "0", "0", "0", "0", CodeStage.AntiCheat.ObscuredTypes.ObscuredString.EncryptDecrypt(bobFleet, ""));
         RunUntil(() => Window.statusEnemy.text == Trl.Get("tBattleshipsStatusReady"));
         Click(Window.buttonReady2);
-        RunUntil(() => Window.IsPlayerMove());
+        RunUntil(() => Window.IsPlayerMove() && BobGot(NetMessage.eMsg_BattleshipsPacket));
         Assert.Equal(Trl.Get("tBattleshipsYourMove"), Shown(Window.statusText));
         Assert.Equal(board.GetShipsAsString(), CodeStage.AntiCheat.ObscuredTypes.ObscuredString.EncryptDecrypt(bobGot.Find(m => m.Key == NetMessage.eMsg_BattleshipsPacket).Value[4], ""));
 
