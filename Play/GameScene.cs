@@ -115,6 +115,7 @@ public static partial class Scenes
         taskWindow.SetActive(false);
         tasks.windowToOpen = new GameObject[] { taskWindow };
         tasks.objectToHide = new GameObject[] { sc.exitWarning, windows.transform.Find("Ship_UI_AI").gameObject };
+        HudOpeners(hud, windows, sc, sb.Map_UI, camera.GetComponent<Camera>());
 
         Island(Root(roots, "Island"));
 
@@ -130,6 +131,7 @@ public static partial class Scenes
         island.transform.position = new Vector3(0, 0, 250);
         island.AddComponent<HideNotInBase>();
         Child(island, "TownCenter");
+        Quad(island, "Flag").gameObject.AddComponent<Flag>();
         GameObject fort = Child(island, "Fort");
         fort.AddComponent<BaseFort>().fort = new GameObject[] { Child(fort, "Fort1"), Child(fort, "Fort2"), Child(fort, "Fort3") };
         GameObject lighthouse = Child(island, "Lighthouse");
@@ -245,7 +247,7 @@ public static partial class Scenes
         }
         Button(sc.fireUI, "Fire", control, "FireAuto");
         Button(sc.fireUI, "Mortar", control, "FireMortar");
-        Button(sc.fireUI, "ShowFireUI", control, "ChangeShipMode", -1);
+        sc.showFireUIbutton = Button(hud, "ShowFireUI", control, "ChangeShipMode", -1);
         Button(sc.fireUI, "SailMode", control, "ChangeShipMode", 1);
         sc.ammoButton = Quad(sc.fireUI, "AmmoButton");
         sc.ammoButtonMaterial = Materials(5);

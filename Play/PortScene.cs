@@ -3,8 +3,8 @@
 // are the port's (buy a ship, the job, the side quest icons, the crew's pay); the mission board and
 // the side quests' manager; the base's houses; the premium items' shop is the scene's. The
 // buildings button (InitBuildings) opens the building window once at its start: its first OnEnable
-// registers it and closes it. Buttons whose click only shows or hides a window carry the
-// kit's click effect alone (the kit's show-hide part is not in the code).
+// registers it and closes it. Each window's close button shows the HUD again; the HUD's openers are
+// in HudScene.cs.
 using UnityEngine;
 
 public static partial class Scenes
@@ -14,11 +14,11 @@ public static partial class Scenes
         Ship_UI_Shop shop = CargoShop(windows);
         BuyMap(windows);
         BuyShip(windows, hud);
-        Rename(windows);
-        Upgrades(windows);
+        Rename(windows, hud);
+        Upgrades(windows, premiumShop);
         Payment(windows, hud);
         GameObject mission = IndependentMission(windows);
-        ShipInfo(windows, mission);
+        ShipInfo(windows, mission, shop.gameObject);
         Buildings(windows, shop, hud, premiumShop);
         Politics(windows);
 
@@ -124,12 +124,12 @@ public static partial class Scenes
         b.textCannons = texts[9];
         b.textBroadside = texts[10];
         b.textPrice = texts[11];
-        b.buttonClose = Effect(w, "Close");
-        b.buttonOpenWindow = Effect(hud, "BuyShip");
+        b.buttonClose = Close(w, hud);
+        b.buttonOpenWindow = ShowHide(hud, "BuyShip", new[] { w }, hud);
         b.buttonOpenWindow.AddComponent<BuyShipButton>();
     }
 
-    static void Rename(GameObject windows)
+    static void Rename(GameObject windows, GameObject hud)
     {
         GameObject w = Window(windows, "Ship_UI_Rename");
         Ship_UI_Rename r = w.AddComponent<Ship_UI_Rename>();
@@ -139,12 +139,13 @@ public static partial class Scenes
         input.gameObject.AddComponent<BoxCollider>();
         r.inputName = input.gameObject.AddComponent<MUI_InputText>();
         r.buttonRename = Effect(w, "Rename", w, "OnRename");
-        r.buttonClose = Effect(w, "Close");
+        r.buttonClose = Close(w, hud);
         Button(w, "Generate", w, "OnGenerateShipName");
     }
 
-    // The upgrade list (its buttons' script is not in the code) and the description of one.
-    static void Upgrades(GameObject windows)
+    // The upgrade list, a button per upgrade with its prerequisite, price and icon, and the
+    // description of one, whose Back shows the list again. Get gold opens the premium shop.
+    static void Upgrades(GameObject windows, GameObject premiumShop)
     {
         GameObject w = Window(windows, "Ship_UI_Upgrades");
         Ship_UI_Upgrades u = w.AddComponent<Ship_UI_Upgrades>();
@@ -154,24 +155,59 @@ public static partial class Scenes
         u.descriptionTitle = Text(u.descriptionWindow, "Title");
         u.descriptionText = Line(u.descriptionWindow, "Text");
         u.upgradeButton = Button(u.descriptionWindow, "Upgrade", w, "UpgradeNow");
-        u.getGoldButton = Effect(u.descriptionWindow, "GetGold");
+        u.getGoldButton = ShowHide(u.descriptionWindow, "GetGold", new[] { premiumShop }, w);
         u.icon = Quad(u.descriptionWindow, "Icon");
+        ShowHide(u.descriptionWindow, "Back", new[] { u.buttons }, u.descriptionWindow);
+        // upgrade, prerequisite, price
+        int[,] list = {
+            { (int)eUpgrade.hp1, 0, 500 }, { (int)eUpgrade.hp2, (int)eUpgrade.hp1, 1000 },
+            { (int)eUpgrade.cargo1, 0, 400 }, { (int)eUpgrade.cargo2, (int)eUpgrade.cargo1, 800 },
+            { (int)eUpgrade.crew1, 0, 400 }, { (int)eUpgrade.crew2, (int)eUpgrade.crew1, 800 },
+            { (int)eUpgrade.sail1, 0, 400 }, { (int)eUpgrade.sail2, (int)eUpgrade.sail1, 800 },
+            { (int)eUpgrade.fold, 0, 300 }, { (int)eUpgrade.yard_Sail, 0, 600 }, { (int)eUpgrade.stay_Sail, 0, 600 },
+            { (int)eUpgrade.speed, 0, 500 }, { (int)eUpgrade.steer, 0, 500 }, { (int)eUpgrade.stop, 0, 300 },
+            { (int)eUpgrade.dam1, 0, 700 }, { (int)eUpgrade.dam2, (int)eUpgrade.dam1, 1400 },
+            { (int)eUpgrade.reload, 0, 800 }, { (int)eUpgrade.ram, 0, 600 },
+            { (int)eUpgrade.weapon1, 0, 700 }, { (int)eUpgrade.weapon2, (int)eUpgrade.weapon1, 1400 },
+            { (int)eUpgrade.falconet1, 0, 500 }, { (int)eUpgrade.falconet2, (int)eUpgrade.falconet1, 1000 },
+            { (int)eUpgrade.mortar1, 0, 2000 }, { (int)eUpgrade.mortar2, (int)eUpgrade.mortar1, 4000 },
+            { (int)eUpgrade.cannonFront, 0, 600 }, { (int)eUpgrade.cannonBack, 0, 600 },
+            { (int)eUpgrade.deadAngle1, 0, 600 }, { (int)eUpgrade.deadAngle2, (int)eUpgrade.deadAngle1, 1200 } };
+        for (int i = 0; i < list.GetLength(0); i++)
+        {
+            GameObject b = Child(u.buttons, ((eUpgrade)list[i, 0]).ToString());
+            b.layer = 5;
+            b.AddComponent<BoxCollider>();
+            Ship_UI_UpgradeButton item = b.AddComponent<Ship_UI_UpgradeButton>();
+            item.window = u;
+            item.upgrade = (eUpgrade)list[i, 0];
+            item.prev = (eUpgrade)list[i, 1];
+            item.price = list[i, 2];
+            item.icon = new Material(Shader.Find("Unlit/Transparent"));
+        }
     }
 
-    // The crew's pay: the reminder button on the HUD, the pay window with pay and wait, and the
-    // box that tells of the unpaid crew.
+    // The crew's pay: the pay window with pay and wait (the component sits on it, inactive until
+    // the HUD's reminder button opens it and asks for the sum), and the box in front of it that
+    // tells of the unpaid crew.
     static void Payment(GameObject windows, GameObject hud)
     {
-        GameObject p = Child(hud, "Payment");
-        Ship_UI_Payment pay = p.AddComponent<Ship_UI_Payment>();
         GameObject w = Window(windows, "PaymentWindow");
+        Ship_UI_Payment pay = w.AddComponent<Ship_UI_Payment>();
         pay.textPay = Line(w, "Text");
-        pay.buttonPay = Button(w, "Pay", p, "PaymentPay");
-        GameObject wait = Button(w, "Wait", p, "PaymentWait");
+        pay.buttonPay = Button(w, "Pay", w, "PaymentPay");
+        GameObject wait = Button(w, "Wait", w, "PaymentWait");
         pay.textInfoButton = new[] { Text(pay.buttonPay, "Info"), Text(wait, "Info") };
-        pay.buttonPayOnMap = Button(hud, "PayCrew", p, "UpdatePaymentText");
+        Close(w, hud);
+        pay.buttonPayOnMap = ShowHide(hud, "PayCrew", new[] { w });
+        var sum = pay.buttonPayOnMap.AddComponent<MUI_click_CallFunction>();
+        sum.objectToCall = w;
+        sum.functionToCall = "UpdatePaymentText";
+        ShowHideAlso(pay.buttonPayOnMap, false, hud);
         pay.windowInfo = Window(windows, "PaymentInfo");
+        pay.windowInfo.transform.localPosition = new Vector3(0, 0, -1);
         pay.textInfo = Text(pay.windowInfo, "Text");
+        Close(pay.windowInfo);
     }
 
     static GameObject IndependentMission(GameObject windows)
@@ -190,7 +226,7 @@ public static partial class Scenes
 
     // The ship panel: the ship's lines, its cargo, next and previous, stay and sail, the repair
     // button and the way to an independent mission.
-    static void ShipInfo(GameObject windows, GameObject mission)
+    static void ShipInfo(GameObject windows, GameObject mission, GameObject shop)
     {
         GameObject w = Window(windows, "Ship_Info");
         Ship_Info s = w.AddComponent<Ship_Info>();
@@ -214,7 +250,8 @@ public static partial class Scenes
         s.stayButton = Button(w, "Stay", w, "SetSail");
         s.sailButton = Button(w, "Sail", w, "StayInPort");
         s.noCrewInfo = Text(w, "NoCrew").gameObject;
-        s.repairButton = Effect(w, "Repair");
+        // The repair is done in the cargo shop, which shows the HUD again when closed.
+        s.repairButton = ShowHide(w, "Repair", new[] { shop }, w);
         s.windowIndependentMission = mission;
         Button(w, "SendToMission", w, "OnClickSendShipToMission");
     }
@@ -253,11 +290,14 @@ public static partial class Scenes
         u.rubyValue = Text(d, "Rubies");
         u.hideWindow = w;
         u.windowShopPremium = premiumShop;
-        u.buttonOpenShop = Effect(hud, "CargoShop");
+        u.buttonOpenShop = ShowHide(hud, "CargoShop", new[] { shop.gameObject }, hud);
         u.windowShopCargo = shop;
         Button(d, "AutoMerchant", d, "OnSwitchToConfigAutoMerchant");
         b.buildingWindow = u;
-        Effect(hud, "Buildings").AddComponent<InitBuildings>().window = d;
+        Close(d, w);
+        d.transform.localPosition = new Vector3(0, 0, -1);
+        Close(w, hud);
+        ShowHide(hud, "Buildings", new[] { w }, hud).AddComponent<InitBuildings>().window = d;
 
         GameObject houses = Child(windows, "BaseHouses");
         BuildingsManager m = houses.AddComponent<BuildingsManager>();

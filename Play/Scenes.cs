@@ -1,6 +1,7 @@
 // The scenes the game loads by name, composed as their scene files would hold them: the game's own
 // components with the inspector values the code reads. Register hands each to the stand-in engine,
 // which builds it when the game loads that scene. The helpers below make the kit's plain parts.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -64,6 +65,47 @@ public static partial class Scenes
             call.objectToCall = target;
             call.functionToCall = function;
         }
+        return go;
+    }
+
+    // A button that shows and hides objects with the kit's dialog window: one click sends
+    // ShowButton for each shown object, then HideButton for each hidden one (so a button that
+    // hides its own window or the HUD it sits on hides it last).
+    public static GameObject ShowHide(GameObject parent, string name, GameObject[] show, params GameObject[] hide)
+    {
+        GameObject go = Child(parent, name);
+        go.layer = 5;
+        go.AddComponent<BoxCollider>();
+        foreach (GameObject target in show)
+            ShowHideAlso(go, true, target);
+        foreach (GameObject target in hide)
+            ShowHideAlso(go, false, target);
+        return go;
+    }
+
+    // One more object that the button's click shows or hides, after what it did before.
+    public static void ShowHideAlso(GameObject button, bool show, GameObject target)
+    {
+        MUI_DialogWindow d = button.GetComponent<MUI_DialogWindow>();
+        if (!d)
+        {
+            d = button.AddComponent<MUI_DialogWindow>();
+            d.textMesh = new TextMesh[0];
+            d.button = new GameObject[0];
+        }
+        var call = button.AddComponent<MUI_click_CallFunction_Int>();
+        call.objectToCall = button;
+        call.functionToCall = show ? "ShowButton" : "HideButton";
+        call.param = d.button.Length;
+        d.button = d.button.Concat(new[] { target }).ToArray();
+    }
+
+    // A window's close button: it shows what the window covered and hides the window; the back
+    // key clicks the front-most one.
+    public static GameObject Close(GameObject window, params GameObject[] show)
+    {
+        GameObject go = ShowHide(window, "Close", show, window);
+        go.AddComponent<MUI_backButton>();
         return go;
     }
 

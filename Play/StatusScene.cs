@@ -1,7 +1,7 @@
 // The game scene's views of the player's state: the gold line and the port's date and name on the
 // HUD, and the windows that open from it (reputation, ship classes, news, skill-point exchange),
 // built inactive as the scene holds them. Texts that the code tells of a change (TextChanged) carry
-// the kit's line breaker.
+// the kit's line breaker. Each window opens from its button on the HUD.
 using UnityEngine;
 
 public static partial class Scenes
@@ -18,12 +18,27 @@ public static partial class Scenes
         ShipTypesWindow(hud);
         NewsWindow(hud);
         SkillPointsWindow(hud);
+
+        // The openers, on the HUD itself: these windows leave it shown.
+        hudSlot = 0;
+        foreach (string window in new[] { "Reputation", "ShipTypes", "News", "UI_change_SP" })
+        {
+            GameObject w = hud.transform.Find("Window_" + window).gameObject;
+            HudButton(ShowHide(hud, window, new[] { w }), "tTooltip" + window);
+            Close(w);
+        }
+        hud.transform.Find("News").gameObject.AddComponent<HideInBase>();
+        GameObject points = hud.transform.Find("UI_change_SP").gameObject;
+        points.AddComponent<DeleteWhenRulesBelow>();
+        Marker<ShowWhenSkillPoints>(points, "Hint");
     }
 
+    // A window, closed until its opener shows it; it locks the game's keys while open.
     static GameObject Window(GameObject parent, string name)
     {
         GameObject window = Child(parent, name);
         window.SetActive(false);
+        window.AddComponent<LockGameInput>();
         return window;
     }
 

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 /// The sea map (the scene's Map_UI object). When it is first made active it gathers the Location
 /// children into a static table, which the static look-ups read from any scene object. Each time
 /// it opens it sets the towns' owners for the date and the conquests, and centres on the place
-/// asked for by CenterOnLocationAfterOpen. The map lies in the x-y plane of this object.
+/// asked for by CenterOnLocationAfterOpen; only the places the player can see are shown. The map
+/// lies in the x-y plane of this object.
 /// </summary>
 [System.Serializable]
 public class Map : MonoBehaviour
@@ -48,6 +49,9 @@ public class Map : MonoBehaviour
 	public virtual void OnEnable()
 	{
 		UpdateTownParties();
+		// Only the places that the player's charts and task show are on the map to be clicked.
+		foreach (Location l in locationList)
+			if (l) l.gameObject.SetActive(l.IsVisible());
 		if (centerLocation)
 		{
 			Center(centerLocation);

@@ -114,8 +114,10 @@ public class CoreRulesTests : GameTest
         Player.AddReputationCaptain(-500);
         Player.AddReputationSmuggler(500);
         Assert.Equal(new[] { 0f, 1f }, new[] { Player.GetReputationCaptain(), Player.GetReputationSmuggler() });
-        Reputation window = Scenes.ReputationWindow(new GameObject("IngameUI"));
-        window.gameObject.SetActive(true);
+        var hud = new GameObject("IngameUI");
+        Scenes.Status(hud);
+        hud.transform.Find("Reputation").SendMessage("Click");
+        Reputation window = hud.transform.Find("Window_Reputation").GetComponent<Reputation>();
         Assert.Equal("Sailors ask 12 gold a man (20% more)", window.text[7].text);
         Assert.Equal("Smugglers pay you 20% more", window.text[5].text);
         Assert.Equal("Portugal:  comes with the chart of Brasil", window.text[8].text);

@@ -263,17 +263,17 @@ public class CoreTests : GameTest
         Assert.Equal("19 III 1768\nPort of Maracaibo", hud.transform.Find("PortName/Text").GetComponent<TextMesh>().text);
 
         Player.AddReputation(30, eParty.spain);
-        Reputation reputation = hud.transform.Find("Window_Reputation").GetComponent<Reputation>();
-        reputation.gameObject.SetActive(true);
+        hud.transform.Find("Reputation").SendMessage("Click");
         Engine.Frame();
+        Reputation reputation = hud.transform.Find("Window_Reputation").GetComponent<Reputation>();
         Assert.Equal("Spain:  Merchant", reputation.text[1].text);
         Assert.Equal(0.8f, reputation.progress[1].material.GetFloat("_progress"));
         Assert.Equal("Smugglers pay you 0% more", reputation.text[5].text);
         Assert.Equal("United States:  a nation from July 1776", reputation.text[9].text);
         Assert.All(reputation.text, t => Assert.DoesNotContain("tRep", t.text));
 
+        hud.transform.Find("ShipTypes").SendMessage("Click");
         Window_ShipTypes types = hud.transform.Find("Window_ShipTypes").GetComponent<Window_ShipTypes>();
-        types.gameObject.SetActive(true);
         Assert.StartsWith("Sloop\nCutter\nKetch\n", types.nameText.text);
         Assert.StartsWith("-\n-\n1\n", types.shipsText.text);
         Assert.Equal(types.nameText.text.Split('\n').Length, types.hullText.text.Split('\n').Length);
@@ -281,8 +281,8 @@ public class CoreTests : GameTest
         Assert.Equal("Ketch x1", types.transform.Find("Icon_ketch/Text").GetComponent<TextMesh>().text);
         Assert.Equal("Sloop", types.transform.Find("Icon_sloop/Text").GetComponent<TextMesh>().text);
 
+        hud.transform.Find("News").SendMessage("Click");
         Window_News news = hud.transform.Find("Window_News").GetComponent<Window_News>();
-        news.gameObject.SetActive(true);
         Assert.Contains("March 1768", news.text.text);
         Assert.Contains(Cargo.GetName(eCargo.cannon), news.text.text);
         Assert.Empty(errors);
@@ -293,8 +293,10 @@ public class CoreTests : GameTest
     {
         StartGame();
         Player.area = 101;
-        Window_UI_change_SP window = Scenes.SkillPointsWindow(new GameObject("IngameUI"));
-        window.gameObject.SetActive(true);
+        var hud = new GameObject("IngameUI");
+        Scenes.Status(hud);
+        hud.transform.Find("UI_change_SP").SendMessage("Click");
+        Window_UI_change_SP window = hud.transform.Find("Window_UI_change_SP").GetComponent<Window_UI_change_SP>();
         Transform buttons = window.transform;
         buttons.Find("ChangeForGold").SendMessage("Click");
         Assert.Equal(0, Player.GetGold());

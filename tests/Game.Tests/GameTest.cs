@@ -73,14 +73,14 @@ public abstract class GameTest : IDisposable
         return value is Array ? ((Array)value).Clone() : value;
     }
 
-    // The game as after a restart of its process.
+    // The game as after a restart of its process: the old objects end, then the statics start over.
     protected void Restart()
     {
+        Engine.Reset();
         foreach (var pair in startValues)
         {
             pair.Key.SetValue(null, Copy(pair.Value));
         }
-        Engine.Reset();
     }
 
     void OnLog(string condition, string stackTrace, LogType type)

@@ -64,15 +64,19 @@ public class MissionTests : PortGame
         Engine.Run(100);
         Assert.NotEmpty(Enemies());
         Win();
+        Answer(true);
         Assert.True(Player.IsConqueredTown(102));
         Assert.Equal(eParty.player, Map.GetLocation(102).party);
         Assert.Equal(gold + Player.attackTownGoldReward, Player.GetGold());
+
+        Player.task = (int)eTask.towns;
 
         Player.maxBaseArea = 0;
         Player.special.Set(eSpecial.baseUnderSiege, 1);
         SailTo(0);
         Assert.NotEmpty(Enemies());
         Win();
+        Answer(true);
         Assert.Equal(0, Player.special.Get(eSpecial.baseUnderSiege));
 
         SailToMission(8);

@@ -487,9 +487,9 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Until(() => Player.manifest.Any(m => m.myName == "Revenge"));
         Assert.Empty(Api.Gifts);
 
-        GameObject selectGold = GameObject.Find("Windows").transform.Find("Window_Gift_SelectGold").gameObject;
-        selectGold.SetActive(true);
-        var gold = selectGold.GetComponent<Window_Gift_SelectGold>();
+        ShipControl.Instance().showShipInfoButton.SendMessage("Click");
+        Click(ui.transform.parent, "Ship_Info/GiftGold");
+        var gold = Find(ui.transform.parent, "Window_Gift_SelectGold").GetComponent<Window_Gift_SelectGold>();
         Assert.Equal("500", gold.inputValue.text);
         gold.inputValue.text = "5000";
         Engine.Frame();
@@ -557,13 +557,17 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Assert.False(giver.gameObject.activeSelf);
         Assert.Equal(Trl.Get("tGiftGiverBuyGiftGiverInfo"), PortMessage(ui));
         PortAnswer(ui, "OK");
+        // The notice's OK opens the premium shop, where the gift giver is sold.
+        GameObject premium = ShipControl.Instance().iapShopScript.gameObject;
+        Assert.True(premium.activeSelf);
+        Click(premium.transform, "Close");
 
         Player.special.SetPremiumGiftGiver();
+        ShipControl.Instance().showShipInfoButton.SendMessage("Click");
         GameObject shipInfo = GameObject.Find("Windows").transform.Find("Ship_Info").gameObject;
-        shipInfo.SetActive(true);
         Click(shipInfo.transform, "Gift");
         Assert.Equal(Trl.GetFormat("tGiftGiverGivingShipFormat", Player.manifest[0].myName, ShipData.GetTypeName(Player.manifest[0].typeID)), giver.giftText.text);
-        shipInfo.SetActive(false);
+        Click(shipInfo.transform, "Close");
         giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);
         Click(giver, "Send");
         Assert.Equal(Trl.Get("tGiftGiverCantGiveLastShip"), PortMessage(ui));

@@ -16,7 +16,8 @@ public abstract class PortGame : GameTest
         Engine.Run(20);
     }
 
-    // The start, then the map's trip to the area (the map opened, the place clicked).
+    // The start, then the map's trip to the area: the map opened by its HUD button, the place
+    // clicked (only a place the map shows).
     protected static void SailTo(int area, string message = "Click")
     {
         if (!Object.FindObjectsOfType<SceneBuilder>().Any())
@@ -27,25 +28,34 @@ public abstract class PortGame : GameTest
             Settle();
         }
         SceneBuilder scene = Object.FindObjectsOfType<SceneBuilder>()[0];
-        scene.Map_UI.SetActive(true);
-        Map.GetLocation(area).gameObject.SendMessage(message);
+        Click(ShipControl.Instance().showMapButton);
+        Press(Map.GetLocation(area).gameObject, message);
         for (int i = 0; i < 200 && scene; i++)
             Engine.Frame();
         Settle();
     }
 
-    // A window of the scene, opened as its opener shows it.
-    protected static T Open<T>(string name) where T : Component
+    // A window of the scene, opened by its button on the HUD.
+    protected static T Open<T>(string opener) where T : Component
     {
-        GameObject w = GameObject.Find("Windows").transform.Find(name).gameObject;
-        w.SetActive(true);
-        Engine.Frame();
-        return w.GetComponent<T>();
+        GameObject button = GameObject.Find("IngameUI/" + opener);
+        Click(button);
+        return button.GetComponent<MUI_DialogWindow>().button[0].GetComponent<T>();
     }
 
+    // The player's click on a button: only one that is shown can be clicked.
     protected static void Click(GameObject button)
     {
-        button.SendMessage("Click");
+        Press(button, "Click");
+    }
+
+    // The message of a click or other action on a button, sent only if it can be clicked.
+    protected static void Press(GameObject button, string message)
+    {
+        Assert.True(button.activeInHierarchy, button.name + " is not shown");
+        Collider box = button.GetComponent<Collider>();
+        Assert.True(!box || box.enabled, button.name + " can not be clicked");
+        button.SendMessage(message);
         Engine.Frame();
     }
 
@@ -91,7 +101,7 @@ public class PortTests : PortGame
         eCargo good = Enumerable.Range((int)eCargo.wood, 9).Select(i => (eCargo)i).First(c => ship.hold.GetCount(c) >= 10);
         int held = ship.hold.GetCount(good);
         Player.SetGold(0);
-        var shop = Open<Ship_UI_Shop>("Ship_UI_Shop");
+        var shop = Open<Ship_UI_Shop>("CargoShop");
         Click(shop, "Amount10");
         Click(Good(shop, good, "OnShipCargo"));
         Assert.Equal(held - 10, ship.hold.GetCount(good));
@@ -119,18 +129,19 @@ public class PortTests : PortGame
         SailTo(101);
         Player.SetGold(1500);
         Player.maxMap = 2;
-        var maps = Open<Ship_UI_BuyMap>("Ship_UI_BuyMap");
+        var maps = Open<Ship_UI_BuyMap>("BuyMap");
         Assert.Equal("Price 1000 coins", maps.price.text);
         Click(maps, "Buy");
         Assert.Equal(500, Player.GetGold());
         Assert.Equal(3, Player.maxMap);
         Assert.False(maps.button[0].activeSelf);
         Assert.Equal(Trl.Get("tCantBuyMapInThisPort"), maps.status.text);
+        Click(maps, "Close");
 
         Player.SetGold(100000);
         float reputation = Player.GetReputation(eParty.spain);
         int ships = Player.GetNumberOfCreatedShipsInThisArea();
-        var shipyard = Open<Ship_UI_BuyShip>("Ship_UI_BuyShip");
+        var shipyard = Open<Ship_UI_BuyShip>("BuyShip");
         Assert.All(shipyard.shipSlot, s => Assert.True(s.activeSelf));
         int price = int.Parse(shipyard.textPrice[1].text);
         string type = shipyard.textType[1].text;
@@ -150,7 +161,7 @@ public class PortTests : PortGame
         Manifest ship = ShipControl.GetShip().manifest;
         int price = ShipData.GetRenamePrice(ship.typeID);
         Player.SetGold(price + 600);
-        var rename = Open<Ship_UI_Rename>("Ship_UI_Rename");
+        var rename = Open<Ship_UI_Rename>("Rename");
         Assert.Equal(ship.myName, rename.inputName.text);
         Click(rename.inputName.gameObject);
         Input.Type("\b" + new string('\b', ship.myName.Length) + "Sea%Dragon*of the North");
@@ -159,8 +170,8 @@ public class PortTests : PortGame
         Assert.Equal("Sea Dragon of th", ship.myName);
         Assert.Equal(600, Player.GetGold());
 
-        var upgrades = Open<Ship_UI_Upgrades>("Ship_UI_Upgrades");
-        upgrades.OpenDescripion((int)eUpgrade.hp1, 0, 500, null);
+        var upgrades = Open<Ship_UI_Upgrades>("Upgrades");
+        Click(upgrades.buttons.transform.Find("hp1").gameObject);
         Assert.True(upgrades.upgradeButton.activeSelf);
         Click(upgrades.upgradeButton);
         Assert.True(ship.upgrade.Has((int)eUpgrade.hp1));
@@ -174,14 +185,13 @@ public class PortTests : PortGame
         SailTo(201);
         Player.lastPaymentDay = Player.day - 20;
         SailTo(101);
-        var pay = GameObject.Find("IngameUI/Payment").GetComponent<Ship_UI_Payment>();
-        Assert.True(pay.IsPaymentRequired());
         int weeks = (Player.day - Player.lastPaymentDay) / 7;
         int toPay = weeks * Player.GetCrewPayment();
         Player.SetGold(toPay + 50);
         float captain = Player.GetReputationCaptain();
-        Open<Transform>("PaymentWindow");
-        Click(pay.buttonPayOnMap);
+        var pay = Open<Ship_UI_Payment>("PayCrew");
+        Engine.Run(3);
+        Assert.True(pay.IsPaymentRequired());
         Assert.Equal(Trl.Get("tCrewNeedPayment") + " " + toPay + " " + Trl.Get("tcoins"), Flat(pay.textPay));
         int last = Player.lastPaymentDay;
         Click(pay.buttonPay);
@@ -212,7 +222,7 @@ public class PortTests : PortGame
         Manifest brig = Player.manifest.Last();
         Engine.Frame();
         ShipControl.SelectShip(brig.ship);
-        var info = Open<Ship_Info>("Ship_Info");
+        var info = Open<Ship_Info>("ShipInfo");
         Click(info, "SendToMission");
         var mission = GameObject.Find("Windows/Ship_UI_IndependentMission").GetComponent<Ship_UI_IndependentMission>();
         Click(mission, "SafeTradeInfo");
@@ -225,6 +235,7 @@ public class PortTests : PortGame
 
         int gold = Player.GetGold();
         int day = Player.day;
+        Player.maxMap = 12;
         SailTo(162);
         int weeks = (Player.day - day) / 7;
         Assert.True(weeks > 0);
@@ -239,10 +250,11 @@ public class PortTests : PortGame
     public void Base_buildings_are_built_upgraded_demolished_and_produce()
     {
         SailTo(201);
+        Player.task = (int)eTask.towns;
         Player.maxBaseArea = 0;
         SailTo(0);
         Player.SetGold(10000);
-        var buildings = Open<Ship_UI_Buildings>("Ship_UI_Buildings");
+        var buildings = Open<Ship_UI_Buildings>("Buildings");
         Ship_UI_Building window = buildings.buildingWindow;
         Click(buildings, "Tavern");
         Assert.True(window.gameObject.activeSelf);
@@ -259,8 +271,8 @@ public class PortTests : PortGame
         Assert.Equal(10000 - 3 * BData.BCost(eBuilding.Tavern), Player.GetGold());
 
         Player.AddDays(7);
-        buildings.gameObject.SetActive(false);
-        Open<Ship_UI_Buildings>("Ship_UI_Buildings");
+        Click(buildings, "Close");
+        Open<Ship_UI_Buildings>("Buildings");
         Assert.Equal(10000 - 3 * BData.BCost(eBuilding.Tavern) + BData.Production(tavern), Player.GetGold());
         Engine.Run(60);
         Assert.True(GameObject.Find("Windows/BaseHouses/Tavern"));
@@ -278,20 +290,21 @@ public class PortTests : PortGame
     {
         SailTo(101);
         eParty nation = Map.GetLocation(101).party;
-        var politics = Open<ChooseParty>("ChooseParty");
+        var politics = Open<ChooseParty>("LetterOfMarque");
         Assert.True(politics.buttonBuy.activeSelf);
         Player.SetGold(politics.cost);
         Click(politics.buttonBuy);
         Assert.Equal(0, Player.GetGold());
         Assert.Equal(nation, Player.homeParty);
         Assert.Same(Party.GetFlagMaterial(nation), politics.flag.material);
-        politics.gameObject.SetActive(false);
-        Open<ChooseParty>("ChooseParty");
+        Click(politics, "Close");
+        Open<ChooseParty>("LetterOfMarque");
         Click(politics.buttonFree);
         Assert.Equal(eParty.freelancer, Player.homeParty);
+        Click(politics, "Close");
 
         Player.maxBaseArea = 0;
-        var flags = Open<ChooseFlag>("ChooseFlag");
+        var flags = Open<ChooseFlag>("Flag");
         Click(flags, "Flag0");
         Assert.Equal((int)eParty.pirate1, Player.GetMyFlag());
         Assert.True(Flag.updateFlags);
@@ -308,14 +321,16 @@ public class PortTests : PortGame
         Ship first = ShipControl.GetShip();
         Player.CreateBoughtShip(601, string.Empty);
         Engine.Frame();
-        var info = Open<Ship_Info>("Ship_Info");
+        var info = Open<Ship_Info>("ShipInfo");
         Assert.True(info.nextButton.activeSelf);
         Click(info.nextButton);
         Ship second = ShipControl.GetShip();
         Assert.NotSame(first, second);
         Assert.Equal(second.manifest.myName, Flat(info.title));
+        Click(info, "Close");
         Engine.Run(15);
         Assert.StartsWith(ShipData.GetTypeName(second.manifest.typeID), GameObject.Find("IngameUI/PlayerHP/Text").GetComponent<TextMesh>().text);
+        Open<Ship_Info>("ShipInfo");
         Click(info.prevButton);
         Assert.Same(first, ShipControl.GetShip());
 
@@ -337,7 +352,7 @@ public class PortTests : PortGame
         SailTo(101);
         Manifest ship = ShipControl.GetShip().manifest;
         ship.hold.Add(eCargo.ball, ship.hold.GetFreeSpace());
-        var shop = Open<Ship_UI_Shop>("Ship_UI_Shop");
+        var shop = Open<Ship_UI_Shop>("CargoShop");
         Click(shop, "Amount100");
         Player.SetGold(10000);
         Click(Good(shop, eCargo.rum, "OnOtherCargo"));
@@ -351,24 +366,26 @@ public class PortTests : PortGame
         Assert.Equal(1, Player.GetGold());
         Click(Good(shop, eCargo.rum, "OnOtherCargo"));
         Assert.EndsWith(Trl.Get("tShopNoGold"), shop.infoText.text);
+        Click(shop, "Close");
 
         Player.maxMap = 2;
         Player.SetGold(999);
-        var maps = Open<Ship_UI_BuyMap>("Ship_UI_BuyMap");
+        var maps = Open<Ship_UI_BuyMap>("BuyMap");
         Assert.False(maps.button[0].activeSelf);
         Player.maxMap = 7;
-        maps.gameObject.SetActive(false);
-        Open<Ship_UI_BuyMap>("Ship_UI_BuyMap");
+        Click(maps, "Close");
+        Open<Ship_UI_BuyMap>("BuyMap");
         Assert.Equal(Trl.Get("tCantBuyMapNoMore"), maps.status.text);
+        Click(maps, "Close");
 
         int ships = Player.manifest.Length;
-        var shipyard = Open<Ship_UI_BuyShip>("Ship_UI_BuyShip");
+        var shipyard = Open<Ship_UI_BuyShip>("BuyShip");
         Assert.False(Enabled(shipyard.buttonBuy[0]));
-        Click(shipyard.buttonBuy[0]);
         Assert.Equal(ships, Player.manifest.Length);
         Assert.Equal(999, Player.GetGold());
+        Click(shipyard, "Close");
 
-        var politics = Open<ChooseParty>("ChooseParty");
+        var politics = Open<ChooseParty>("LetterOfMarque");
         Assert.True(politics.cost > 999);
         Assert.EndsWith(Trl.Get("tPoliticsSailNotMoney"), Flat(politics.text));
         Click(politics.buttonBuy);
@@ -385,23 +402,25 @@ public class PortTests : PortGame
         string name = ship.myName;
         int price = ShipData.GetRenamePrice(ship.typeID);
         Player.SetGold(price - 1);
-        var rename = Open<Ship_UI_Rename>("Ship_UI_Rename");
+        var rename = Open<Ship_UI_Rename>("Rename");
         Assert.False(Enabled(rename.buttonRename));
         Assert.EndsWith(Trl.Get("tRenameShipGoldMissing"), Flat(rename.infoText));
         Player.SetGold(price);
-        rename.gameObject.SetActive(false);
-        Open<Ship_UI_Rename>("Ship_UI_Rename");
+        Click(rename, "Close");
+        Open<Ship_UI_Rename>("Rename");
         Click(rename, "Rename");
         rename.inputName.text = string.Empty;
         Click(rename, "Rename");
         Assert.Equal(name, ship.myName);
         Assert.Equal(price, Player.GetGold());
+        Click(rename, "Close");
 
-        var upgrades = Open<Ship_UI_Upgrades>("Ship_UI_Upgrades");
-        upgrades.OpenDescripion((int)eUpgrade.hp2, (int)eUpgrade.hp1, 100, null);
+        var upgrades = Open<Ship_UI_Upgrades>("Upgrades");
+        Click(upgrades.buttons.transform.Find("hp2").gameObject);
         Assert.False(upgrades.upgradeButton.activeSelf);
         Assert.EndsWith(Trl.Get("tNeedUpgrade") + " " + Trl.Get("tUpgrade1"), Flat(upgrades.descriptionText));
-        upgrades.OpenDescripion((int)eUpgrade.hp1, 0, price + 1, null);
+        Click(upgrades.descriptionWindow.transform.Find("Back").gameObject);
+        Click(upgrades.buttons.transform.Find("hp1").gameObject);
         Assert.False(upgrades.upgradeButton.activeSelf);
         Assert.True(upgrades.getGoldButton.activeSelf);
         Assert.EndsWith(Trl.Get("tNotEnoughGold"), Flat(upgrades.descriptionText));
@@ -412,16 +431,16 @@ public class PortTests : PortGame
     public void Buildings_need_the_one_before_the_gold_or_rubies_and_the_premium_unlock()
     {
         SailTo(201);
+        Player.task = (int)eTask.towns;
         Player.maxBaseArea = 0;
         SailTo(0);
         Player.SetGold(BData.BCost(eBuilding.Warehouse) + BData.BCost(eBuilding.Lumbermill) + BData.BCost(eBuilding.Tavern));
-        var buildings = Open<Ship_UI_Buildings>("Ship_UI_Buildings");
+        var buildings = Open<Ship_UI_Buildings>("Buildings");
         Ship_UI_Building window = buildings.buildingWindow;
         Click(buildings, "Shipyard");
         Assert.False(window.button.activeSelf);
         Assert.EndsWith(Trl.GetFormat("tBuildPrevBuildingRequired", BData.GetName(eBuilding.Lumbermill)), Flat(window.bDescr));
-        window.gameObject.SetActive(false);
-        buildings.gameObject.SetActive(true);
+        Click(window, "Close");
         foreach (string b in new[] { "Warehouse", "Lumbermill", "Tavern" })
         {
             Click(buildings, b);
@@ -437,9 +456,8 @@ public class PortTests : PortGame
         Assert.True(premium.activeSelf);
         Assert.Null(Player.GetBuildingManifestInThisBase(eBuilding.Church));
         Assert.Equal(gold, Player.GetGold());
-        premium.SetActive(false);
-        IngameUI.Show();
-        buildings.gameObject.SetActive(true);
+        Click(premium.transform, "Close");
+        Open<Ship_UI_Buildings>("Buildings");
 
         Click(buildings, "ConstructionOffice");
         Click(window, "Build");
@@ -453,9 +471,10 @@ public class PortTests : PortGame
         Player.SetGold(BData.BCost(eBuilding.Shipyard));
         Click(buildings, "Shipyard");
         Click(window, "Build");
+        Click(buildings, "Close");
         Manifest ship = ShipControl.GetShip().manifest;
         ship.SetHull(ship.GetHull() - 5);
-        Assert.True(Open<Ship_Info>("Ship_Info").repairButton.activeSelf);
+        Assert.True(Open<Ship_Info>("ShipInfo").repairButton.activeSelf);
         Assert.Empty(errors);
     }
 
@@ -473,7 +492,7 @@ public class PortTests : PortGame
         for (int i = 0; i < 2; i++)
         {
             ShipControl.SelectShip(ships[i].ship);
-            Click(Open<Ship_Info>("Ship_Info"), "SendToMission");
+            Click(Open<Ship_Info>("ShipInfo"), "SendToMission");
             Assert.Equal(refusals[i], Message());
             Assert.False(GameObject.Find("Windows/Ship_UI_IndependentMission"));
             Answer(true);

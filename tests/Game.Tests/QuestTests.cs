@@ -104,9 +104,8 @@ public class QuestTests : PortGame
         Click(GameObject.Find("IngameUI/Quest0"));
         Reply("Yes");
         Reply("OK");
-        SceneBuilder scene = Object.FindObjectsOfType<SceneBuilder>()[0];
-        scene.Map_UI.SetActive(true);
-        Map.GetLocation(1004).gameObject.SendMessage("Click");
+        Click(ShipControl.Instance().showMapButton);
+        Click(Map.GetLocation(1004).gameObject);
         for (int i = 0; i < 200 && !TreasureIsland.instance; i++)
             Engine.Frame();
         Engine.Run(10);
@@ -148,6 +147,7 @@ public class QuestTests : PortGame
         Click(GameObject.Find("IngameUI/Quest0"));
         Reply("Yes");
         Reply("OK");
+        ShipControl.GetShip().manifest.hold.ClearCargo(eCargo.rum);
         SailTo(103);
         Assert.StartsWith(Opening("tQ53_FailedDialogNoCargo") + "Willemstad", Reply("OK"));
         Assert.False(Player.job.Has());
@@ -176,9 +176,8 @@ public class QuestTests : PortGame
         Reply("Yes");
         Reply("OK");
         int gold = Player.GetGold();
-        SceneBuilder scene = Object.FindObjectsOfType<SceneBuilder>()[0];
-        scene.Map_UI.SetActive(true);
-        Map.GetLocation(1004).gameObject.SendMessage("Click");
+        Click(ShipControl.Instance().showMapButton);
+        Click(Map.GetLocation(1004).gameObject);
         for (int i = 0; i < 200 && !TreasureIsland.instance; i++)
             Engine.Frame();
         Engine.Run(10);

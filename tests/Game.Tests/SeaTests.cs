@@ -173,8 +173,12 @@ public class SeaTests : GameTest
         Click(sc.sailsRootObject.transform.Find("NextShip").gameObject);
         Assert.Same(second, ShipControl.GetShip());
 
+        // The fleet window opens by its key.
+        Input.SetKey(KeyCode.L, true);
+        Engine.Frame();
+        Input.SetKey(KeyCode.L, false);
         GameObject window = GameObject.Find("Windows").transform.Find("Ship_UI_AI").gameObject;
-        window.SetActive(true);
+        Assert.True(window.activeSelf);
         Ship_UI_AI_ShipLine[] lines = window.GetComponentsInChildren<Ship_UI_AI_ShipLine>();
         Assert.Equal(2, lines.Length);
         Ship_UI_AI_ShipLine line = lines[0];
