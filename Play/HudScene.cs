@@ -45,8 +45,9 @@ public static partial class Scenes
         GameObject premium = Find(windows, "IAPShop");
         GameObject fleet = Find(windows, "Ship_UI_AI");
 
-        // The map: its opener, the cover over it while enemies are close, its close button. Only
-        // the places the player's charts and task show can be clicked (Map).
+        // The map: its opener, the cover over it while enemies are close, its close button and
+        // what attacking a town needs. Only the places the player's charts and task show can be
+        // clicked (Map).
         map.AddComponent<LockGameInput>();
         sc.showMapButton = Opener(hud, "Map", map, "tTooltipMap", KbdShortcut.ShowMap);
         mission.mapButton = sc.showMapButton;
@@ -57,6 +58,8 @@ public static partial class Scenes
         sc.mapOffButtons = new[] { mission.mapOffButton };
         Marker<ShowWhenTask>(sc.showMapButton, "Hint").task = eTask.sailToCargo2;
         sc.hideMapButton = Close(map, hud);
+        GameObject noAttack = Child(map, "NoAttackTownInfo");
+        noAttack.AddComponent<UpdateNoAttackTownInfo>().description = Line(noAttack, "Description");
 
         // The ship panel and its sub-window of the independent mission; the fleet window opens
         // from the HUD at sea and in port, and the cargo shop; the premium shop closes with the

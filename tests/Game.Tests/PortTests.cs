@@ -59,6 +59,14 @@ public abstract class PortGame : GameTest
         Engine.Frame();
     }
 
+    protected static void Key(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Engine.Frame();
+        Input.SetKey(key, false);
+        Engine.Frame();
+    }
+
     protected static void Click(Component window, string button)
     {
         Click(window.transform.Find(button).gameObject);
@@ -120,6 +128,21 @@ public class PortTests : PortGame
         Click(shop, "Repair");
         Assert.Equal(ShipData.GetHull(ship), ship.GetHull());
         Assert.Equal(100 - 10 * Cargo.hullRepairPrice, Player.GetGold());
+
+        held = ship.hold.GetCount(eCargo.sugar);
+        Player.SetGold(Cargo.BuyPrice(eCargo.sugar));
+        Click(Good(shop, eCargo.sugar, "OnOtherCargo"));
+        Assert.Equal(held + 1, ship.hold.GetCount(eCargo.sugar));
+
+        // The close button and the shop's key close it, and the HUD is back.
+        Assert.False(IngameUI.IsVisible());
+        Click(shop, "Close");
+        Assert.True(IngameUI.IsVisible());
+        Key(KeyCode.C);
+        Assert.True(shop.gameObject.activeSelf);
+        Key(KeyCode.C);
+        Assert.False(shop.gameObject.activeSelf);
+        Assert.True(IngameUI.IsVisible());
         Assert.Empty(errors);
     }
 
@@ -151,6 +174,8 @@ public class PortTests : PortGame
         Assert.Equal(type, ShipData.GetTypeName(Player.manifest.Last().typeID));
         Assert.False(shipyard.shipSlot[1].activeSelf);
         Assert.True(Player.GetReputation(eParty.spain) > reputation);
+        Assert.False(shipyard.gameObject.activeSelf);
+        Assert.True(IngameUI.IsVisible());
         Assert.Empty(errors);
     }
 
@@ -169,6 +194,7 @@ public class PortTests : PortGame
         Click(rename, "Rename");
         Assert.Equal("Sea Dragon of th", ship.myName);
         Assert.Equal(600, Player.GetGold());
+        Assert.False(rename.gameObject.activeSelf);
 
         var upgrades = Open<Ship_UI_Upgrades>("Upgrades");
         Click(upgrades.buttons.transform.Find("hp1").gameObject);
@@ -211,6 +237,10 @@ public class PortTests : PortGame
         Assert.Contains(Trl.Get("tSailorsDeserted"), pay.textInfo.text);
         Assert.True(ship.GetHull() < hull);
         Assert.Equal(captain - 0.03f, Player.GetReputationCaptain(), 3);
+        Click(pay.windowInfo.transform, "Close");
+        Click(pay, "Close");
+        Assert.False(pay.gameObject.activeSelf);
+        Assert.True(IngameUI.IsVisible());
         Assert.Empty(errors);
     }
 
@@ -309,6 +339,9 @@ public class PortTests : PortGame
         Assert.Equal((int)eParty.pirate1, Player.GetMyFlag());
         Assert.True(Flag.updateFlags);
         Assert.Same(Resources.Load("Flags/pirate1"), flags.flag.material);
+        // The ship's flag shows the new flag at once.
+        RigElement flag = System.Array.Find(ShipControl.GetShip().GetComponentsInChildren<RigElement>(), e => e.type == RigType.flag);
+        Assert.Same(flags.flag.material, flag.GetComponent<Renderer>().sharedMaterial);
         Click(flags, "Own");
         Assert.Equal(0, Player.GetMyFlag());
         Assert.Empty(errors);
