@@ -15,8 +15,8 @@ public static partial class Scenes
         var select = CloudScreen<CloudSave_Screen_SelectLoginOrRegister>(screens, "SelectLoginOrRegister", "OnClickRegister", "OnClickLogin", "OnClickBack");
 
         CloudSave_Screen_Login login = CloudScreen<CloudSave_Screen_Login>(screens, "Login", "OnClickOK", "OnClickSwitchRegister", "OnClickSwitchLogin", "OnClickBack", "OnClickForgotPassword");
-        login.emailField = CloudInput(login.gameObject, "Email");
-        login.passwordField = CloudInput(login.gameObject, "Password");
+        login.emailField = CloudInput(login.gameObject, "Email", 1);
+        login.passwordField = CloudInput(login.gameObject, "Password", -1);
         GameObject remember = Quad(login.gameObject, "RememberPassword").gameObject;
         remember.layer = 5;
         remember.AddComponent<BoxCollider>();
@@ -38,11 +38,11 @@ public static partial class Scenes
         menu.importFromOldCludButton = Button(menu.gameObject, "OnClickImportFromOldCloud", menu.gameObject, "OnClickImportFromOldCloud");
 
         CloudSave_Screen_ChangePassword change = CloudScreen<CloudSave_Screen_ChangePassword>(screens, "ChangePassword", "OnClickChangePassword", "OnClickBack");
-        change.oldPasswordField = CloudInput(change.gameObject, "OldPassword");
-        change.newPasswordField = CloudInput(change.gameObject, "NewPassword");
+        change.oldPasswordField = CloudInput(change.gameObject, "OldPassword", 1);
+        change.newPasswordField = CloudInput(change.gameObject, "NewPassword", -1);
 
         CloudSave_Screen_ResetPassword reset = CloudScreen<CloudSave_Screen_ResetPassword>(screens, "ResetPassword", "OnClickResetPassword", "OnClickBack");
-        reset.emailField = CloudInput(reset.gameObject, "Email");
+        reset.emailField = CloudInput(reset.gameObject, "Email", 1);
 
         var importOld = CloudScreen<CloudSave_Screen_ImportOldCloudMessage>(screens, "ImportOldCloudMessage", "OnClickYes", "OnClickNo");
 
@@ -77,10 +77,11 @@ public static partial class Scenes
         return screen;
     }
 
-    // A text field the player clicks and types into.
-    static MUI_InputText CloudInput(GameObject parent, string name)
+    // A text field the player clicks and types into, above or below the screen's buttons.
+    static MUI_InputText CloudInput(GameObject parent, string name, float y)
     {
         GameObject go = Text(parent, name).gameObject;
+        go.transform.localPosition = new Vector3(0, y, 0);
         go.layer = 5;
         go.AddComponent<BoxCollider>();
         return go.AddComponent<MUI_InputText>();

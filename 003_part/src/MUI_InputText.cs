@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// A text field on a TextMesh. While its keyboard input is on, the keys typed each frame go into
 /// it (backspace deletes, return is kept as a line end); a click on the field turns its keyboard
-/// input on. While a MUI_ScreenKeyboard is shown, only the keyboard's own line and fields allowed
-/// in it take typing.
+/// input on, and that of the field clicked before off. While a MUI_ScreenKeyboard is shown, only
+/// the keyboard's own line and fields allowed in it take typing.
 /// </summary>
 [System.Serializable]
 public class MUI_InputText : MonoBehaviour
@@ -14,6 +14,7 @@ public class MUI_InputText : MonoBehaviour
 	protected bool keyboardInputActive;
 	protected bool allowInputInScreenKeyboard;
 	protected TextMesh textMesh;
+	protected static MUI_InputText lastClicked;
 
 	public virtual void Awake()
 	{
@@ -58,6 +59,8 @@ public class MUI_InputText : MonoBehaviour
 
 	public virtual void Click()
 	{
+		if (lastClicked) lastClicked.SetKeyboardInputActive(false);
+		lastClicked = this;
 		SetKeyboardInputActive(true);
 	}
 

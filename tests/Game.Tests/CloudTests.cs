@@ -126,8 +126,21 @@ public class CloudTests : GameTest, IDisposable
         OpenCloud();
         Click("CloudScreens/SelectLoginOrRegister/OnClickRegister");
         SignIn(mail, password);
+        UntilStored();
+    }
+
+    void UntilStored()
+    {
         Until(() => Account() != null && Account().Save.Length > 0 && Shown("CloudScreens/Menu")
             && Text("CloudScreens/Menu/CloudSave") == Text("CloudScreens/Menu/LocalSave"));
+    }
+
+    // The player clicks the field and types.
+    static void ClickAndType(string path, string text)
+    {
+        ClickOn(Find(path));
+        Input.Type(text);
+        Engine.Frame();
     }
 
     // ---- the jobs ----
@@ -298,6 +311,33 @@ public class CloudTests : GameTest, IDisposable
         {
             Assert.Single(Api.Sessions);
         }
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Job8_typed_text_goes_only_to_the_field_clicked_last_to_register_change_the_password_and_log_in()
+    {
+        StartGame();
+        OpenCloud();
+        Click("CloudScreens/SelectLoginOrRegister/OnClickRegister");
+        ClickAndType("CloudScreens/Login/Email", mail);
+        ClickAndType("CloudScreens/Login/Password", "Pepper55");
+        Click("CloudScreens/Login/OnClickOK");
+        UntilStored();
+
+        Click("CloudScreens/Menu/OnClickSetPassword");
+        ClickAndType("CloudScreens/ChangePassword/OldPassword", "Pepper55");
+        ClickAndType("CloudScreens/ChangePassword/NewPassword", "Salt66");
+        Click("CloudScreens/ChangePassword/OnClickChangePassword");
+        Until(() => Message("ChangePassword") == "Your password has been changed.");
+
+        Click("CloudScreens/ChangePassword/OnClickBack");
+        Click("CloudScreens/Menu/OnClickLogout");
+        ClickAndType("CloudScreens/Login/Email", new string('\b', mail.Length) + mail);
+        ClickAndType("CloudScreens/Login/Password", "Salt66");
+        Click("CloudScreens/Login/OnClickOK");
+        Until(() => Shown("CloudScreens/Menu"));
+        Assert.Equal(mail, CloudSave_UserSession.logged_email);
         Assert.Empty(errors);
     }
 

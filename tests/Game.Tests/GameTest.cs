@@ -83,6 +83,19 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
     }
 
+    // The player's click on an object of the interface, through its camera (MUI_Input).
+    protected static void ClickOn(GameObject go)
+    {
+        Camera camera = MUI_Input.GetCamera();
+        Vector3 p = go.transform.position - camera.transform.position;
+        float halfWidth = camera.orthographicSize * camera.aspect;
+        Input.SetMousePosition(new Vector3((p.x / halfWidth + 1) * Screen.width / 2, (p.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMouseButton(0, false);
+        Engine.Frame();
+    }
+
     void OnLog(string condition, string stackTrace, LogType type)
     {
         if (type == LogType.Error || type == LogType.Exception)
