@@ -344,7 +344,7 @@ public class Mission_UI : MonoBehaviour
 		// opens. Player.Victory is false where nothing was won here.
 		if (!missionEnded && !MultiplayerGame.instance && !Player.IsInBaseOrTown())
 		{
-			if (ShipsManager.IsEnemyShip(eParty.player))
+			if (ShipsManager.IsEnemyShipInArea())
 				enemySeen = true;
 			else if (enemySeen && IngameUI.IsVisible())
 			{

@@ -1,5 +1,5 @@
 // The sea missions, started from the map as the player starts them: the smuggler's deal, the
-// attack on a town, the siege of a base and the slave ship, each to its end.
+// attack on a town, the siege of a base, the slave ship and the merchant in need, each to its end.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,15 +7,18 @@ using Xunit;
 public class MissionTests : PortGame
 {
     // The mission the board rolls (MissionManagerNew.Rummors), and the trip to it.
-    static void SailToMission(int rumour)
+    static Mission SailToMission(int rumour)
     {
-        Assert.NotNull(MissionManagerNew.Rummors(rumour));
+        Mission mission = MissionManagerNew.Rummors(rumour);
+        Assert.NotNull(mission);
         SailTo(Enumerable.Range(201, 52).First(Player.HasMissionInArea));
+        return mission;
     }
 
+    // The ships afloat that are neither the player's nor their friend's.
     static Ship[] Enemies()
     {
-        return ShipsManager.GetAllShips().Where(s => s && s.IsAlive() && s.party != eParty.player).ToArray();
+        return ShipsManager.GetAllShips().Where(s => s && s.IsAlive() && s.party != eParty.player && s.party != Party.GetFriend(eParty.player)).ToArray();
     }
 
     // The player's guns end every enemy; frames until the mission's end is told.
@@ -81,6 +84,23 @@ public class MissionTests : PortGame
         Win();
         Assert.Equal(0, Player.GetMissionsNum());
         Assert.True(Player.GetGold() > gold);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Sinking_the_pirates_after_a_merchant_of_the_players_nation_ends_the_mission_and_pays()
+    {
+        SailTo(101);
+        Player.SetHomeParty(eParty.spain);
+        Mission mission = SailToMission(5);
+        Ship merchant = ShipsManager.GetAllShipsOfParty(eParty.spain).Single();
+        Assert.All(Enemies(), s => Assert.Equal(mission.party, s.party));
+        int gold = Player.GetGold();
+        Win();
+        Assert.Equal(Trl.Get("tMissionVictory"), Message());
+        Assert.True(merchant && merchant.IsAlive());
+        Assert.Equal(0, Player.GetMissionsNum());
+        Assert.Equal(gold + mission.reward, Player.GetGold());
         Assert.Empty(errors);
     }
 
