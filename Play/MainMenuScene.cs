@@ -14,6 +14,7 @@ public static partial class Scenes
 
         Text(menu, "CloudStatusLine");
         GameObject reward = Child(menu, "DailyReward");
+        reward.transform.localPosition = new Vector3(0, -2, 0);
         reward.AddComponent<DailyReward>().rewardInfoText = Text(reward, "Info");
         Button(reward, "Button", reward, "OnClickDailyReward");
 

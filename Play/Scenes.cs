@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.scenes[MultiplayerDescriptionScene] = () => MultiplayerDescription();
         Engine.scenes[MultiplayerMenuScene] = () => MultiplayerMenu();
         Engine.scenes[LoadingLevel.levelTreasureIsland] = () => TreasureIslandScene();
+        Engine.scenes[dailyRewardScene] = () => DailyRewardScene();
     }
 
     public static GameObject Child(GameObject parent, string name)

@@ -331,31 +331,27 @@ public class CoreTests : GameTest
         Program.Start();
         SceneManager.LoadScene(LoadingLevel.levelMainMenu);
         Engine.Run(2);
-        GameObject reward = GameObject.Find("DailyReward");
+        GameObject reward = GameObject.Find("MainMenu/DailyReward");
         Assert.Equal("Your daily reward is waiting!", reward.transform.Find("Info").GetComponent<TextMesh>().text);
-        reward.transform.Find("Button").SendMessage("Click");
-        Engine.Run(2);
-        Assert.Null(GameObject.Find("MainMenu"));
+        ClickOn(reward.transform.Find("Button").gameObject);
+        Assert.NotNull(GameObject.Find("DailyReward").GetComponent<DailyRewardDraw>());
         Assert.Equal(DateTime.Now.Date, DateTime.Parse(ObscuredPrefs.GetString("DailyReward_Prev")).Date);
 
-        // The reward scene stores what the player won; the next game scene grants it once.
-        DailyReward.rewardGold = 500;
-        DailyReward.rewardSkillPoint = 1;
-        DailyReward.rewardRepairKit = 2;
-        DailyReward.Save();
-        Engine.Quit();
-        Restart();
-        StartGame();
-        Assert.Equal(new[] { 500, 1, 2 }, new[] { Player.GetGold(), Player.GetSkillPoints(), Player.special.GetRepairKitCount() });
-        Engine.Quit();
-        Restart();
-        StartGame();
-        Assert.Equal(new[] { 500, 1, 2 }, new[] { Player.GetGold(), Player.GetSkillPoints(), Player.special.GetRepairKitCount() });
-
-        Program.Start();
-        SceneManager.LoadScene(LoadingLevel.levelMainMenu);
+        // The reward scene stores one of the three rewards and goes back to the main menu; the next
+        // game scene grants it once.
         Engine.Run(2);
-        Assert.StartsWith("Next reward in ", GameObject.Find("DailyReward").transform.Find("Info").GetComponent<TextMesh>().text);
+        int[] won = { PlayerPrefs.GetInt("DR1"), PlayerPrefs.GetInt("DR2"), PlayerPrefs.GetInt("DR3") };
+        Assert.Single(won, n => n > 0);
+        Assert.Equal(LoadingLevel.levelMainMenu, Engine.sceneName);
+        Assert.StartsWith("Next reward in ", GameObject.Find("MainMenu/DailyReward/Info").GetComponent<TextMesh>().text);
+        Engine.Quit();
+        Restart();
+        StartGame();
+        Assert.Equal(won, new[] { Player.GetGold(), Player.GetSkillPoints(), Player.special.GetRepairKitCount() });
+        Engine.Quit();
+        Restart();
+        StartGame();
+        Assert.Equal(won, new[] { Player.GetGold(), Player.GetSkillPoints(), Player.special.GetRepairKitCount() });
         Assert.Empty(errors);
     }
 }
