@@ -1,22 +1,24 @@
-// Stand-in for the anti-cheat plugin's obscured string (CodeStage.AntiCheat.ObscuredTypes.ObscuredString):
-// only its static EncryptDecrypt, which the plugin is not here to provide.
+// Stand-in for the anti-cheat plugin's obscured string (CodeStage.AntiCheat.ObscuredTypes.ObscuredString),
+// written from its callers: only the static EncryptDecrypt, which BattleshipsWindow calls both ways.
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	public static class ObscuredString
 	{
-		const string defaultKey = "4441";
-
 		/// <summary>
-		/// XORs each character with the key's characters in turn (an empty key uses the default
-		/// key), so applying it twice with the same key gives the original text back.
+		/// Mirrors each printable ASCII character within that range, about the key's characters in
+		/// turn (about the range's start for an empty key); other characters stay. The mapping undoes
+		/// itself: the same call with the same key gives the original text back.
 		/// </summary>
 		public static string EncryptDecrypt(string value, string key)
 		{
-			if (string.IsNullOrEmpty(value)) return string.Empty;
-			if (string.IsNullOrEmpty(key)) key = defaultKey;
-			char[] result = new char[value.Length];
-			for (int i = 0; i < value.Length; i++)
-				result[i] = (char)(value[i] ^ key[i % key.Length]);
+			char[] result = value.ToCharArray();
+			for (int i = 0; i < result.Length; i++)
+			{
+				int c = result[i] - ' ';
+				if (c < 0 || c >= 95) continue;
+				int k = key.Length > 0 ? key[i % key.Length] : 0;
+				result[i] = (char)(' ' + ((k - c) % 95 + 95) % 95);
+			}
 			return new string(result);
 		}
 	}
