@@ -83,13 +83,19 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    // The pointer over a point of the interface (the kit's orthographic camera).
+    protected static void PointAt(Vector3 world)
+    {
+        Camera camera = MUI_Input.GetCamera();
+        Vector3 p = world - camera.transform.position;
+        float halfWidth = camera.orthographicSize * camera.aspect;
+        Input.SetMousePosition(new Vector3((p.x / halfWidth + 1) * Screen.width / 2, (p.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
+    }
+
     // The player's click on an object of the interface, through its camera (MUI_Input).
     protected static void ClickOn(GameObject go)
     {
-        Camera camera = MUI_Input.GetCamera();
-        Vector3 p = go.transform.position - camera.transform.position;
-        float halfWidth = camera.orthographicSize * camera.aspect;
-        Input.SetMousePosition(new Vector3((p.x / halfWidth + 1) * Screen.width / 2, (p.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
+        PointAt(go.transform.position);
         Input.SetMouseButton(0, true);
         Engine.Frame();
         Input.SetMouseButton(0, false);

@@ -5,15 +5,6 @@ using Xunit;
 
 public class HudTests : PortGame
 {
-    // The pointer over a point of the interface (the kit's orthographic camera).
-    static void PointAt(Vector3 world)
-    {
-        Camera camera = MUI_Input.GetCamera();
-        Vector3 p = world - camera.transform.position;
-        float halfWidth = camera.orthographicSize * camera.aspect;
-        Input.SetMousePosition(new Vector3((p.x / halfWidth + 1) * Screen.width / 2, (p.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
-    }
-
     static GameObject Hud(string name)
     {
         return GameObject.Find("IngameUI").transform.Find(name).gameObject;

@@ -25,12 +25,6 @@ public abstract class InterfaceTest : GameTest
         return go;
     }
 
-    protected void PointAt(Vector3 world)
-    {
-        float halfWidth = camera.orthographicSize * camera.aspect;
-        Input.SetMousePosition(new Vector3((world.x / halfWidth + 1) * Screen.width / 2, (world.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
-    }
-
     protected void Press(Vector3 world)
     {
         PointAt(world);
