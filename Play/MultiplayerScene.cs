@@ -48,12 +48,14 @@ public static partial class Scenes
         TextMesh infoBoxText = Para(infoBox, "Text");
 
         GameObject start = Child(root, "StartScreen");
+        Button(start, "StartGame", root, "OnShowStartGameScreen");
         Button(start, "Settings", root, "OnShowSettingsScreen");
         Button(start, "GameRules", root, "OnShowGameRulesScreen");
         Button(start, "GlobalChat", root, "OnShowGlobalChat");
         Button(start, "Clan", root, "OnShowClanScreen");
         Button(start, "Exit", root, "OnExitMultiplayer");
 
+        MultiplayerStartGameScreen startGame = MultiplayerStartGame(root);
         MultiplayerSettingsScreen settings = MultiplayerSettings(root);
         MultiplayerGameRulesScreen gameRules = MultiplayerGameRules(root);
         MultiplayerInfoScreen info = MultiplayerInfo(root);
@@ -76,6 +78,7 @@ public static partial class Scenes
         session.infoBox = infoBox;
         session.infoBoxText = infoBoxText;
         session.startScreen = start;
+        session.startGameScreen = startGame.gameObject;
         session.settingsScreen = settings;
         session.gameRulesScreen = gameRules;
         session.infoScreen = info;
@@ -85,7 +88,7 @@ public static partial class Scenes
         session.clanMembersScreen = clanMembers;
         session.clanRulesScreen = clanRules;
         session.clanInviteScreen = clanInvite;
-        settings.session = gameRules.session = info.session = chat.session = clanSetup.session = session;
+        startGame.session = settings.session = gameRules.session = info.session = chat.session = clanSetup.session = session;
         clanMain.session = clanMembers.session = clanRules.session = clanInvite.session = session;
         MultiplayerLobbyScreens(root);
         root.SetActive(true);
@@ -114,6 +117,40 @@ public static partial class Scenes
     {
         go.SetActive(false);
         return go.AddComponent<T>();
+    }
+
+    // The start-game screen: a button for each game type, the options and the ship in turn, the
+    // game's switches, then quick start (1) or an own session (0).
+    static MultiplayerStartGameScreen MultiplayerStartGame(GameObject root)
+    {
+        GameObject go = Child(root, "StartGameScreen");
+        TextMesh game = MatchText(go, "Game");
+        TextMesh ship = MatchText(go, "Ship");
+        for (int i = 0; i < MultiplayerConfig.gameTypes.Length; i++)
+        {
+            Button(go, "GameType" + i, go, "OnSelectGameType", i);
+        }
+        Button(go, "PlayersCount", go, "OnNextPlayersCount");
+        Button(go, "Map", go, "OnNextMap");
+        Button(go, "TimeLimit", go, "OnNextTimeLimit");
+        Button(go, "NextShip", go, "OnNextShip");
+        CloudSave_Checkbox reserved = MatchCheckbox(go, "Reserved", null, null);
+        CloudSave_Checkbox clansOnly = MatchCheckbox(go, "ClansOnly", null, null);
+        CloudSave_Checkbox mortars = MatchCheckbox(go, "Mortars", null, null);
+        CloudSave_Checkbox speed2x = MatchCheckbox(go, "Speed2x", null, null);
+        CloudSave_Checkbox ammoDrops = MatchCheckbox(go, "AmmoDrops", null, null);
+        Button(go, "QuickStart", go, "OnStartGame", 1);
+        Button(go, "OwnSession", go, "OnStartGame", 0);
+        Button(go, "Back", root, "OnBackToStartScreen");
+        var screen = HiddenScreen<MultiplayerStartGameScreen>(go);
+        screen.gameText = game;
+        screen.shipText = ship;
+        screen.reservedGame = reserved;
+        screen.clansOnlyGame = clansOnly;
+        screen.useMortars = mortars;
+        screen.speed2x = speed2x;
+        screen.racingAmmoDrops = ammoDrops;
+        return screen;
     }
 
     static MultiplayerSettingsScreen MultiplayerSettings(GameObject root)

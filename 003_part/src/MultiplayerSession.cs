@@ -180,6 +180,8 @@ public class MultiplayerSession : MonoBehaviour
 
 	public virtual void OnShowGameRulesScreen() { ShowScreen(UIState.gameRulesScreen); }
 
+	public virtual void OnShowStartGameScreen() { ShowScreen(UIState.startGameScreen); }
+
 	public virtual void OnShowGlobalChat()
 	{
 		ShowScreen(UIState.globalChat);
