@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Floating cargo (from a sunk ship, or laid on a racing course). The first own ship that sails
-/// within range takes as much as its hold has room for, and the pickup switches itself off;
-/// ShipsManager.RecreateCargoPickups can put it back. ShipsManager keeps the list of pickups.
+/// within range takes as much as its hold has room for, and the pickup switches itself off (a
+/// racing pickup in every game); ShipsManager.RecreateCargoPickups can put it back. ShipsManager
+/// keeps the list of pickups.
 /// </summary>
 [System.Serializable]
 public class CargoPickup : MonoBehaviour
@@ -64,6 +65,9 @@ public class CargoPickup : MonoBehaviour
 			if (ship == ShipControl.GetShip())
 				SoundManager.Play(eSoundFX.item_found);
 		}
+		// A racing pickup is gone in the other games too.
+		if (multiplayerID != 0 && MultiplayerGame.instance)
+			MultiplayerGame.instance.SendPickedCargoPickup(multiplayerID);
 		gameObject.SetActive(false);
 	}
 }

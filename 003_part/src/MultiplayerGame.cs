@@ -418,6 +418,18 @@ public class MultiplayerGame : MonoBehaviour
 		}
 	}
 
+	/// <summary>The local fleet took a racing pickup (its id): it goes in the other games too.</summary>
+	public virtual void SendPickedCargoPickup(int multiplayerID)
+	{
+		SendToOthers(NetMessage.eMsg_PickedCargoPickup, multiplayerID.ToString());
+	}
+
+	/// <summary>A ship of the local fleet left the mission (a finished racer's): it goes in the other games too.</summary>
+	public virtual void SendRemovedPlayerShip(int multiplayerID)
+	{
+		SendToOthers(NetMessage.eMsg_OnRemovedPlayerShip, multiplayerID.ToString());
+	}
+
 	// ---- battleships ----
 
 	/// <summary>A battleships packet to one player or (to = -1) to all, the sender included.</summary>
@@ -877,6 +889,18 @@ public class MultiplayerGame : MonoBehaviour
 		{
 			MultiplayerPlayer p = FindPlayer(int.Parse(a[0]));
 			if (p != null) ReceivePlayerFinishedRacing(p, int.Parse(a[1]));
+			break;
+		}
+		case NetMessage.eMsg_PickedCargoPickup:
+		{
+			CargoPickup pickup = inMission ? ShipsManager.FindMultiplayerCargoPickup(int.Parse(a[0])) : null;
+			if (pickup) pickup.gameObject.SetActive(false);
+			break;
+		}
+		case NetMessage.eMsg_OnRemovedPlayerShip:
+		{
+			Ship ship = sender != null && inMission ? ShipsManager.FindMultiplayerShip(sender.party, int.Parse(a[0])) : null;
+			if (ship) ship.Remove();
 			break;
 		}
 		case NetMessage.eMsg_BattleshipsPacket:

@@ -750,10 +750,13 @@ public class Ship : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The ship's record leaves the player's fleet (when it is there).
+	/// The ship's record leaves the player's fleet (when it is there); a ship of the local
+	/// multiplayer fleet leaves the other games.
 	/// </summary>
 	public virtual void RemovePlayerShip()
 	{
+		if (multiplayer && !multiplayerRemote && !multiplayerAI && MultiplayerGame.instance)
+			MultiplayerGame.instance.SendRemovedPlayerShip(multiplayerID);
 		if (manifest == null || Player.manifest == null)
 			return;
 		foreach (Manifest m in Player.manifest)
