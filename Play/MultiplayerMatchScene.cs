@@ -16,6 +16,10 @@ public static partial class Scenes
         MultiplayerSession session = sessionObject.GetComponent<MultiplayerSession>();
         session.manualLaunchSessionScreen = MatchLobby(sessionObject, session);
         session.waitForQuickStartScreen = MatchWaitScreen(sessionObject, session);
+        // The cargo shop takes the lobby's place; its Back returns to the lobby.
+        Ship_UI_Shop shop = CargoShop(sessionObject);
+        Button(shop.gameObject, "Back", sessionObject, "OnBackFromCargoShopScreen");
+        session.cargoShopScreen = shop.gameObject;
     }
 
     static MultiplayerManualLaunchSessionScreen MatchLobby(GameObject parent, MultiplayerSession session)

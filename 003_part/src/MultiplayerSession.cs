@@ -688,6 +688,11 @@ public class MultiplayerSession : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The cargo shop's back button: to the lobby.
+	/// </summary>
+	public virtual void OnBackFromCargoShopScreen() { OnSelectCargoShop(false); }
+
+	/// <summary>
 	/// The game's players changed (joined, left, ready, team).
 	/// </summary>
 	public virtual void OnGameChangedPlayers()

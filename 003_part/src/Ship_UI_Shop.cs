@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// The port's cargo window. The selected ship's hold shows on one side; the other side shows the
@@ -7,7 +8,8 @@ using System;
 /// sells it from the ship or buys it into the ship at Cargo's prices, or moves it between ship and
 /// warehouse, amount units at a time. It also repairs hull and sails, mounts a cannon from the
 /// hold, and holds the warehouse's auto-merchant settings: while they are open, clicking a
-/// warehouse good marks or unmarks it for the weekly sale (BData.Process).
+/// warehouse good marks or unmarks it for the weekly sale (BData.Process). In the multiplayer
+/// lobby it is the town's shop for the ship the player takes into the match.
 /// </summary>
 [Serializable]
 public class Ship_UI_Shop : MonoBehaviour
@@ -64,7 +66,24 @@ public class Ship_UI_Shop : MonoBehaviour
 
 	public virtual bool HasShop ()
 	{
-		return Player.IsInTown() || (Player.IsInBase() && Player.GetShopManifestInThisBase() != null);
+		return Player.IsInTown() || (Player.IsInBase() && Player.GetShopManifestInThisBase() != null) || IsInMultiplayerLobby();
+	}
+
+	/// <summary>
+	/// The multiplayer lobby's cargo shop (no ship in command): it serves the ship the player takes
+	/// into the match.
+	/// </summary>
+	bool IsInMultiplayerLobby ()
+	{
+		return MultiplayerGame.instance && !ShipControl.Instance();
+	}
+
+	Manifest GetMultiplayerLobbyShip ()
+	{
+		if (!IsInMultiplayerLobby())
+			return null;
+		List<MultiplayerShipInfo> ships = MultiplayerGame.instance.GetLocalSelectedShips();
+		return ships.Count > 0 && ships[0].localIndex >= 0 ? Player.manifest[ships[0].localIndex] : null;
 	}
 
 	void HideAll ()
@@ -84,7 +103,7 @@ public class Ship_UI_Shop : MonoBehaviour
 	{
 		HideAll();
 		Ship s = ShipControl.GetShip();
-		ship = s ? s.manifest : null;
+		ship = s ? s.manifest : GetMultiplayerLobbyShip();
 
 		buttonShop.SetActive(HasShop() && warehouseView);
 		buttonWarehouse.SetActive(warehouse != null && !warehouseView);
