@@ -333,7 +333,7 @@ public static partial class Scenes
         m.buttonNo = Button(m.messageBox, "No", ui, "OnMessageBoxAnswer", 0);
         m.messageBox.SetActive(false);
         m.infoText = Text(ui, "Info");
-        MultiplayerMatch(m);
+        MultiplayerMatch(m, sc);
 
         GameObject quest = Child(windows, "Window_Quest");
         Window_Quest q = quest.AddComponent<Window_Quest>();

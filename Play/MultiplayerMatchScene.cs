@@ -1,10 +1,11 @@
 // The multiplayer match's parts of two scenes (online.md §7). In the multiplayer menu: the lobby
-// (MultiplayerManualLaunchSessionScreen) and the quick start's waiting screen, children of the
-// MultiplayerSession object that point back to it. In the game scene: the mission's markers (the
-// fleets' Start_<party>, the computer ships' Start_Enemy, the reef places ColReef, the racing pickup
-// places Racing_pickup), the racing track (the MultiplayerRacingData object, each gate from its
-// object to its first child), the mission interface's multiplayer lines and the Battleships window
-// with its two boards. Both screens and the window are built inactive, as the game shows them.
+// (MultiplayerManualLaunchSessionScreen) with its cargo shop, the quick start's waiting screen and
+// the session's chat over them, children of the MultiplayerSession object that point back to it. In
+// the game scene: the mission's markers (the fleets' Start_<party>, the computer ships'
+// Start_Enemy, the reef places ColReef, the racing pickup places Racing_pickup), the racing track
+// (the MultiplayerRacingData object, each gate from its object to its first child), the mission
+// interface's multiplayer lines, the session's chat and the Battleships window with its two boards.
+// The screens, the chat and the window are built inactive, as the game shows them.
 using UnityEngine;
 
 public static partial class Scenes
@@ -16,10 +17,36 @@ public static partial class Scenes
         MultiplayerSession session = sessionObject.GetComponent<MultiplayerSession>();
         session.manualLaunchSessionScreen = MatchLobby(sessionObject, session);
         session.waitForQuickStartScreen = MatchWaitScreen(sessionObject, session);
+        session.sessionChatScreen = SessionChat(sessionObject).gameObject;
         // The cargo shop takes the lobby's place; its Back returns to the lobby.
         Ship_UI_Shop shop = CargoShop(sessionObject);
         Button(shop.gameObject, "Back", sessionObject, "OnBackFromCargoShopScreen");
         session.cargoShopScreen = shop.gameObject;
+    }
+
+    // The session's chat: its input line and the last lines said (team lines in the team colour);
+    // OK sends the line, to the own team only while TeamOnly is checked; Close closes it.
+    static MultiplayerSessionChatScreenKeyboard SessionChat(GameObject parent)
+    {
+        GameObject go = Child(parent, "SessionChat");
+        MUI_InputText input = Field(go, "Input");
+        var chatLines = new TextMesh[8];
+        for (int i = 0; i < chatLines.Length; i++)
+        {
+            chatLines[i] = MatchText(go, "Line" + i);
+            chatLines[i].transform.localPosition = new Vector3(0, 4 - i * 0.5f, 0);
+        }
+        CloudSave_Checkbox teamOnly = MatchCheckbox(go, "TeamOnly", null, null);
+        GameObject ok = Button(go, "OK", go, "CloseKeyboard");
+        GameObject close = Button(go, "Close", go, "CancelKeyboard");
+        var keyboard = HiddenScreen<MultiplayerSessionChatScreenKeyboard>(go);
+        keyboard.inputText = input;
+        keyboard.okButton = ok;
+        keyboard.cancelButton = close;
+        keyboard.chatLines = chatLines;
+        keyboard.textColorTeam = Color.green;
+        keyboard.teamOnly = teamOnly;
+        return keyboard;
     }
 
     static MultiplayerManualLaunchSessionScreen MatchLobby(GameObject parent, MultiplayerSession session)
@@ -129,17 +156,25 @@ public static partial class Scenes
     // ---- the game scene ----
 
     /// <summary>
-    /// The multiplayer parts of the game scene: the mission interface's time limit, racing lines and
-    /// Battleships window (beside the interface), and the map's markers and racing track.
+    /// The multiplayer parts of the game scene: the mission interface's time limit, racing lines,
+    /// session chat and Battleships window (beside the interface), and the map's markers and racing
+    /// track.
     /// </summary>
-    public static void MultiplayerMatch(Mission_UI ui)
+    public static void MultiplayerMatch(Mission_UI ui, ShipControl sc)
     {
         ui.timeLimitText = Text(ui.gameObject, "TimeLimit");
         ui.racingInfoText = Text(ui.gameObject, "RacingInfo");
         ui.racingScore = Child(ui.gameObject, "RacingScore");
         ui.racingScoreTitle = Text(ui.racingScore, "Title");
         ui.racingScoreText = MatchText(ui.racingScore, "Text");
-        ui.windowMultiBattleships = MatchBattleshipsWindow(ui.transform.parent ? ui.transform.parent.gameObject : ui.gameObject);
+        // The chat opens from its button (ShipControl's chat key clicks it) and from Battleships'
+        // chat button (MUI_DialogWindow.ShowButton); it holds the game's keys while open.
+        GameObject chat = Child(ui.gameObject, "Chat");
+        MultiplayerSessionChatScreenKeyboard keyboard = SessionChat(chat);
+        keyboard.gameObject.AddComponent<LockGameInput>();
+        chat.AddComponent<MUI_DialogWindow>().button = new[] { keyboard.gameObject };
+        sc.showKeyboardInputButton = Button(chat, "Open", chat, "ShowButton", 0);
+        ui.windowMultiBattleships = MatchBattleshipsWindow(ui.transform.parent ? ui.transform.parent.gameObject : ui.gameObject, chat);
         MatchMap();
     }
 
@@ -199,7 +234,7 @@ public static partial class Scenes
     // a 10x10 unit quad on the kit's layer that takes the pointer (DownExt, DragExt, UpExt); the
     // board's grid lines, ship, hit and miss templates; the sunk enemy ships' places; status lines,
     // timers and buttons.
-    static GameObject MatchBattleshipsWindow(GameObject parent)
+    static GameObject MatchBattleshipsWindow(GameObject parent, GameObject chat)
     {
         GameObject go = Child(parent, "BattleshipsWindow");
         go.transform.localPosition = new Vector3(0, 0, -1);
@@ -230,7 +265,7 @@ public static partial class Scenes
         w.timerText2 = Text(w.mode2Boards, "Timer");
         w.timerText1 = Text(w.mode1Board, "Timer");
         // The chat button (ShipControl clicks it on its shortcut).
-        w.chatButton = Child(go, "Chat");
+        w.chatButton = Button(go, "Chat", chat, "ShowButton", 0);
         w.chatButton.AddComponent<MUI_click_Effect>();
 
         w.sunkEnemyShipsInfo2 = Child(w.mode2Boards, "SunkEnemyShips");

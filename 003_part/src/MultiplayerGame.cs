@@ -41,6 +41,8 @@ public class MultiplayerGame : MonoBehaviour
 	protected Vector3 areaMin;
 	protected Vector3 areaMax;
 	protected string removedMessageKey;
+	protected List<string> chatLines = new List<string>();
+	protected List<bool> chatLinesForTeamOnly = new List<bool>();
 
 	/// <summary>
 	/// Makes the game of a formed session: the lobby's session object, the network session and the
@@ -428,6 +430,41 @@ public class MultiplayerGame : MonoBehaviour
 	public virtual void SendRemovedPlayerShip(int multiplayerID)
 	{
 		SendToOthers(NetMessage.eMsg_OnRemovedPlayerShip, multiplayerID.ToString());
+	}
+
+	// ---- chat ----
+
+	/// <summary>The session's chat lines ("name: text") since the session formed, and which of them were for a team.</summary>
+	public virtual List<string> GetChatLines() { return chatLines; }
+
+	public virtual List<bool> GetChatLinesForTeamOnly() { return chatLinesForTeamOnly; }
+
+	/// <summary>
+	/// A line to the other players (teamOnly: to the own team; every player is on it where the game
+	/// type has one team); it shows here too.
+	/// </summary>
+	public virtual void SendChat(string text, bool teamOnly)
+	{
+		MultiplayerPlayer local = GetLocalPlayer();
+		if (local == null) return;
+		bool oneTeam = MultiplayerConfig.IsPlayersInOneTeamGameType(gameConfig.gameType);
+		for (int i = 0; i < players.Count; i++)
+			if (players[i] != local && (!teamOnly || oneTeam || players[i].team == local.team))
+				net.Send(players[i].networkNum, (int)NetMessage.eMsg_Chat, teamOnly ? "1" : "0", text);
+		AddChatLine(local, text, teamOnly);
+	}
+
+	/// <summary>The open chat shows the new line; otherwise the menu's chat buttons blink.</summary>
+	protected virtual void AddChatLine(MultiplayerPlayer p, string text, bool teamOnly)
+	{
+		chatLines.Add(GetNameWithClan(p) + ": " + text);
+		chatLinesForTeamOnly.Add(teamOnly);
+		if (MUI_ScreenKeyboard.shown) MUI_ScreenKeyboard.shown.OnReceivedMultiplayerChat();
+		else if (session)
+		{
+			if (session.manualLaunchSessionScreen) session.manualLaunchSessionScreen.BlinkChatButton();
+			if (session.waitForQuickStartScreen) session.waitForQuickStartScreen.BlinkChatButton();
+		}
 	}
 
 	// ---- battleships ----
@@ -903,6 +940,9 @@ public class MultiplayerGame : MonoBehaviour
 			if (ship) ship.Remove();
 			break;
 		}
+		case NetMessage.eMsg_Chat:
+			if (sender != null) AddChatLine(sender, a[1], a[0] == "1");
+			break;
 		case NetMessage.eMsg_BattleshipsPacket:
 		{
 			BattleshipsWindow window = Mission_UI.Instance() && Mission_UI.Instance().windowMultiBattleships ? (BattleshipsWindow)Mission_UI.Instance().windowMultiBattleships.GetComponent(typeof(BattleshipsWindow)) : null;
