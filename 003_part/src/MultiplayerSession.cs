@@ -180,6 +180,8 @@ public class MultiplayerSession : MonoBehaviour
 
 	public virtual void OnShowGameRulesScreen() { ShowScreen(UIState.gameRulesScreen); }
 
+	public virtual void OnShowStartGameScreen() { ShowScreen(UIState.startGameScreen); }
+
 	public virtual void OnShowGlobalChat()
 	{
 		ShowScreen(UIState.globalChat);
@@ -684,6 +686,11 @@ public class MultiplayerSession : MonoBehaviour
 		manualLaunchSessionScreen.gameObject.SetActive(!show);
 		if (!show) manualLaunchSessionScreen.OnBackFromCargoShop();
 	}
+
+	/// <summary>
+	/// The cargo shop's back button: to the lobby.
+	/// </summary>
+	public virtual void OnBackFromCargoShopScreen() { OnSelectCargoShop(false); }
 
 	/// <summary>
 	/// The game's players changed (joined, left, ready, team).
