@@ -507,7 +507,11 @@ public class PortTests : PortGame
         Click(buildings, "Close");
         Manifest ship = ShipControl.GetShip().manifest;
         ship.SetHull(ship.GetHull() - 5);
-        Assert.True(Open<Ship_Info>("ShipInfo").repairButton.activeSelf);
+        // The ship panel's repair button leads to the cargo shop, where the repair is done.
+        Ship_Info info = Open<Ship_Info>("ShipInfo");
+        Click(info.repairButton);
+        Assert.True(GameObject.Find("Windows/Ship_UI_Shop"));
+        Assert.False(info.gameObject.activeSelf);
         Assert.Empty(errors);
     }
 
