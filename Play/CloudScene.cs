@@ -17,9 +17,7 @@ public static partial class Scenes
         CloudSave_Screen_Login login = CloudScreen<CloudSave_Screen_Login>(screens, "Login", "OnClickOK", "OnClickSwitchRegister", "OnClickSwitchLogin", "OnClickBack", "OnClickForgotPassword");
         login.emailField = CloudInput(login.gameObject, "Email", 1);
         login.passwordField = CloudInput(login.gameObject, "Password", -1);
-        GameObject remember = Quad(login.gameObject, "RememberPassword").gameObject;
-        remember.layer = 5;
-        remember.AddComponent<BoxCollider>();
+        GameObject remember = Box(Quad(login.gameObject, "RememberPassword").gameObject);
         login.rememberPasswordCheckbox = remember.AddComponent<CloudSave_Checkbox>();
         login.rememberPasswordCheckbox.materialOff = new Material(Shader.Find("Unlit/Transparent"));
         login.loginModeObjects = Child(login.gameObject, "LoginMode");
@@ -80,10 +78,8 @@ public static partial class Scenes
     // A text field the player clicks and types into, above or below the screen's buttons.
     static MUI_InputText CloudInput(GameObject parent, string name, float y)
     {
-        GameObject go = Text(parent, name).gameObject;
+        GameObject go = Box(Text(parent, name).gameObject);
         go.transform.localPosition = new Vector3(0, y, 0);
-        go.layer = 5;
-        go.AddComponent<BoxCollider>();
         return go.AddComponent<MUI_InputText>();
     }
 }

@@ -90,6 +90,8 @@ public static partial class Scenes
         time.pauseOn = new Material(Shader.Find("Unlit/Transparent"));
         time.pauseOff = new Material(Shader.Find("Unlit/Transparent"));
         time.pauseButton = Quad(hud, "PauseButton").gameObject;
+        speed.transform.localPosition = new Vector3(-7.1f, 4.4f, 0);
+        time.pauseButton.transform.localPosition = new Vector3(-5.9f, 4.4f, 0);
         time.updateGameConditions = new ShowGameCondition[0];
         Button(speed.gameObject, "Click", speed.gameObject, "ChangeTime");
         Button(time.pauseButton, "Click", speed.gameObject, "Pause");
@@ -216,12 +218,15 @@ public static partial class Scenes
     {
         ShipControl sc = control.AddComponent<ShipControl>();
         sc.exitWarning = Child(hud, "ExitWarning");
+        sc.exitWarning.transform.localPosition = new Vector3(0, 1.2f, -2);
         sc.exitWarningText = Text(sc.exitWarning, "Text");
         sc.exitWarningText.gameObject.AddComponent<MUI_setup_LineBreak>();
         Button(sc.exitWarning, "Yes", control, "ExitGameNow");
         sc.exitWarning.SetActive(false);
-        Button(hud, "Exit", control, "ExitGame");
+        Button(hud, "Exit", control, "ExitGame").transform.localPosition = new Vector3(8.3f, 4.4f, 0);
+        // The spyglass's two buttons take turns in one place.
         sc.zoomOnOffScreen = new GameObject[] { Button(hud, "ZoomOn", control, "ZoomOnOff"), Button(hud, "ZoomOff", control, "ZoomOnOff") };
+        sc.zoomOnOffScreen[0].transform.localPosition = sc.zoomOnOffScreen[1].transform.localPosition = new Vector3(7.1f, 4.4f, 0);
         sc.hideSpyglassButton = sc.zoomOnOffScreen[1];
 
         GameObject range = Child(hud, "Range");
@@ -235,17 +240,21 @@ public static partial class Scenes
         sc.deadAngleMaterial = new Material[] { new Material(Shader.Find("Unlit/Transparent")) };
 
         sc.fireUI = Child(hud, "FireUI");
+        // The batteries turn with the view around their pivot, one each way; the fire buttons lie
+        // below them, the ammunition below those.
         GameObject batteries = Child(sc.fireUI, "Batteries");
+        batteries.transform.localPosition = new Vector3(-6.8f, 1.9f, 0);
         sc.batteryPivot = batteries.transform;
         sc.batteryPos = new Transform[4];
         sc.batteryInfo = new TextMesh[4];
         for (int i = 0; i < 4; i++)
         {
             sc.batteryPos[i] = Quad(batteries, "Battery" + i).transform;
+            sc.batteryPos[i].localPosition = Quaternion.Euler(0, 0, -90 * i) * new Vector3(0, 1.2f, 0);
             Button(sc.batteryPos[i].gameObject, "Click", control, "SetBattery", i);
             sc.batteryInfo[i] = Text(sc.fireUI, "BatteryInfo" + i);
         }
-        Button(sc.fireUI, "Fire", control, "FireAuto");
+        Button(sc.fireUI, "Fire", control, "FireAuto").transform.localPosition = new Vector3(-8.3f, -0.6f, 0);
         Button(sc.fireUI, "Mortar", control, "FireMortar");
         sc.showFireUIbutton = Button(hud, "ShowFireUI", control, "ChangeShipMode", -1);
         Button(sc.fireUI, "SailMode", control, "ChangeShipMode", 1);
@@ -253,6 +262,7 @@ public static partial class Scenes
         sc.ammoButtonMaterial = Materials(5);
         sc.rangeIconMaterial = Materials(4);
         sc.ammoWindow = Child(sc.fireUI, "AmmoWindow");
+        sc.ammoWindow.transform.localPosition = new Vector3(-8.3f, -1.8f, 0);
         sc.ammoText = new TextMesh[5];
         for (int i = 0; i < 5; i++)
         {
@@ -263,6 +273,7 @@ public static partial class Scenes
         sc.buttonAmmoDoubleBall = Button(sc.ammoWindow, "Double", control, "SetDouble");
         // The traps and the rum, in both modes: their counters are extraText 0, 1 and 5.
         GameObject extras = Child(hud, "Extras");
+        extras.transform.localPosition = new Vector3(4.7f, 3.2f, 0);
         sc.extraText = new TextMesh[7];
         string[] extra = { "ThrowBarrel", "ThrowOil", null, null, null, "UseRum", null };
         for (int i = 0; i < 7; i++)
@@ -274,6 +285,7 @@ public static partial class Scenes
         sc.mapOffButtons = new GameObject[0];
 
         GameObject sails = Child(hud, "Sails");
+        sails.transform.localPosition = new Vector3(2.5f, -2.2f, 0);
         sc.sailsRootObject = sails;
         sc.sailOnButton = Button(sails, "SailOn", control, "SetSail", 1);
         sc.sailOffButton = Button(sails, "SailOff", control, "SetSail", 0);
@@ -295,15 +307,16 @@ public static partial class Scenes
     static void Steering(GameObject hud)
     {
         GameObject wheel = Child(hud, "Wheel");
+        wheel.transform.localPosition = new Vector3(6.5f, 0.2f, 0);
         koloSterowe k = wheel.AddComponent<koloSterowe>();
         k.pCamera = GameObject.Find("MUI").GetComponent<Camera>();
-        GameObject kolo = Child(wheel, "Kolo");
-        kolo.layer = 5;
-        kolo.AddComponent<BoxCollider>();
+        GameObject kolo = Box(Child(wheel, "Kolo"));
         k.kolo = kolo.transform;
         k.matGreenArrow = new Material(Shader.Find("Unlit/Transparent"));
         k.matGrayArrow = new Material(Shader.Find("Unlit/Transparent"));
         k.arrows = new Renderer[] { Quad(wheel, "ArrowLeft"), Quad(wheel, "ArrowRight") };
+        k.arrows[0].transform.localPosition = new Vector3(-1.3f, 0, 0);
+        k.arrows[1].transform.localPosition = new Vector3(1.3f, 0, 0);
         Button(k.arrows[0].gameObject, "Click", wheel, "KeepLeft");
         Button(k.arrows[1].gameObject, "Click", wheel, "KeepRight");
         k.accelerometer = Child(wheel, "Accelerometer");
@@ -329,6 +342,7 @@ public static partial class Scenes
         GameObject ui = Child(windows, "Mission_UI");
         Mission_UI m = ui.AddComponent<Mission_UI>();
         m.messageBox = Child(ui, "MessageBox");
+        m.messageBox.transform.localPosition = new Vector3(-7.8f, 1.2f, -3);
         m.messageText = Text(m.messageBox, "Text");
         m.buttonOK = Button(m.messageBox, "OK", ui, "OnMessageBoxAnswer", 1);
         m.buttonYes = Button(m.messageBox, "Yes", ui, "OnMessageBoxAnswer", 1);
@@ -357,6 +371,7 @@ public static partial class Scenes
         GameObject w = Child(windows, "Ship_UI_Fight");
         Ship_UI_Fight f = w.AddComponent<Ship_UI_Fight>();
         f.fightButton = Button(hud, "Abordage", w, "StartFight");
+        f.fightButton.transform.localPosition = new Vector3(0, -2.2f, 0);
         f.mainScreen = hud;
         f.fightScreen = Child(w, "FightScreen");
         f.name1 = Text(f.fightScreen, "Name1");
@@ -376,6 +391,7 @@ public static partial class Scenes
         GameObject w = Child(windows, "Ship_UI_AI");
         w.SetActive(false);
         GameObject template = Child(w, "Line");
+        template.transform.localPosition = new Vector3(-7.8f, 4, 0);
         Ship_UI_AI_ShipLine line = template.AddComponent<Ship_UI_AI_ShipLine>();
         line.text = new TextMesh[5];
         for (int i = 0; i < 5; i++)

@@ -1,7 +1,7 @@
 // The game scene's HUD openers and the windows they lead to, as the scene holds them (ShipControl's
 // show*/hide* fields, Mission_UI's map and shop buttons). An opener shows its window and hides the
 // HUD (IngameUI); the window's close button shows the HUD again; ShipControl's keys click the same
-// buttons. The openers stand in a row at the bottom of the HUD, each with its tooltip. The markers
+// buttons. The openers stand in two rows at the bottom of the HUD, each with its tooltip. The markers
 // that show or hide HUD parts by the player's place, task and rules sit on the parts they name;
 // HideInPauseMode hides the wheel and the extras while the game is paused. The settings window
 // holds a checkbox per check and a slider per setting that the game reads, the keyboard and colour
@@ -13,10 +13,10 @@ public static partial class Scenes
 {
     static int hudSlot;
 
-    // A button of the HUD's row with its tooltip and the key that clicks it.
+    // A button of the HUD's rows with its tooltip and the key that clicks it.
     static GameObject HudButton(GameObject button, string tooltip, KbdShortcut key = KbdShortcut.None)
     {
-        button.transform.localPosition = new Vector3(-8f + 1.1f * hudSlot++, -4.5f, 0);
+        button.transform.localPosition = new Vector3(-8.3f + 1.1f * (hudSlot % 15), -4.5f + 1.1f * (hudSlot++ / 15), 0);
         TooltipText tip = button.AddComponent<TooltipText>();
         tip.text = tooltip;
         tip.kbdShortcut = key;
@@ -58,6 +58,7 @@ public static partial class Scenes
         sc.mapOffButtons = new[] { mission.mapOffButton };
         Marker<ShowWhenTask>(sc.showMapButton, "Hint").task = eTask.sailToCargo2;
         sc.hideMapButton = Close(map, hud);
+        sc.hideMapButton.transform.localPosition = new Vector3(8.3f, 4.4f, -1);
         GameObject noAttack = Child(map, "NoAttackTownInfo");
         noAttack.AddComponent<UpdateNoAttackTownInfo>().description = Line(noAttack, "Description");
 
@@ -73,6 +74,7 @@ public static partial class Scenes
         sc.showShipsManageButton = Opener(hud, "Ships", fleet, "tTooltipFleet", KbdShortcut.ShowShipsList);
         sc.showShipsManageButton.AddComponent<HideOnMission>();
         sc.hideAIManageButton = sc.hideShipsManageButton = Close(fleet, hud);
+        sc.hideAIManageButton.transform.localPosition = new Vector3(7.2f, -4.4f, 0);
         sc.showCargoShopButton = HudButton(Find(hud, "CargoShop"), "tTooltipCargoShop", KbdShortcut.ShowCargoShop);
         sc.showCargoShopButton.AddComponent<HideOnMission>();
         Marker<ShowWhenTasks>(sc.showCargoShopButton, "Hint").task = new[] { eTask.sellAllCargo, eTask.repairYourShip, eTask.equipYourShip, eTask.moveFromWarehouse, eTask.towns };
@@ -119,11 +121,11 @@ public static partial class Scenes
         // The sails panel sits beside the wheel when it shows, lower without it and lower still
         // in pause.
         sc.sailsPosForWheelVisible = Child(hud, "SailsPosWheel");
-        sc.sailsPosForWheelVisible.transform.localPosition = new Vector3(5, -2, 0);
+        sc.sailsPosForWheelVisible.transform.localPosition = new Vector3(2.5f, -1, 0);
         sc.sailsPosForWheelInvisible = Child(hud, "SailsPosNoWheel");
-        sc.sailsPosForWheelInvisible.transform.localPosition = new Vector3(7, -2, 0);
+        sc.sailsPosForWheelInvisible.transform.localPosition = new Vector3(2.5f, -2.2f, 0);
         sc.sailsPosForWheelInvisiblePause = Child(hud, "SailsPosPause");
-        sc.sailsPosForWheelInvisiblePause.transform.localPosition = new Vector3(7, -3, 0);
+        sc.sailsPosForWheelInvisiblePause.transform.localPosition = new Vector3(2.5f, -3.4f, 0);
         foreach (string part in new[] { "Wheel", "Extras" })
             hud.AddComponent<HideInPauseMode>().objectToHide = Find(hud, part);
 
@@ -136,6 +138,8 @@ public static partial class Scenes
         // The exit warning's No, the task window's close, the keyboard window (its key), the
         // settings.
         ShowHide(sc.exitWarning, "No", new GameObject[0], sc.exitWarning);
+        // The task window stays behind the windows opened over it.
+        Find(windows, "TaskWindow").transform.localPosition = new Vector3(2.4f, 1.2f, 0.5f);
         Close(Find(windows, "TaskWindow"));
         sc.keyboardHelpScreen = Settings(hud, windows, sc, mission, camera);
         Sounds(Child(windows, "SoundManager"));
@@ -147,11 +151,8 @@ public static partial class Scenes
     {
         show = Child(parent, "Show" + name);
         hide = Child(parent, "Hide" + name);
-        foreach (GameObject b in new[] { show, hide })
-        {
-            b.layer = 5;
-            b.AddComponent<BoxCollider>();
-        }
+        Box(show);
+        Box(hide).transform.localPosition = show.transform.localPosition;
         ShowHideAlso(show, true, target);
         ShowHideAlso(show, true, hide);
         ShowHideAlso(show, false, show);
@@ -170,9 +171,8 @@ public static partial class Scenes
         int n = 0;
         foreach (eCheck c in System.Enum.GetValues(typeof(eCheck)))
         {
-            GameObject box = Quad(w, c.ToString()).gameObject;
-            box.layer = 5;
-            box.AddComponent<BoxCollider>();
+            GameObject box = Box(Quad(w, c.ToString()).gameObject);
+            box.GetComponent<BoxCollider>().size = new Vector3(1, 0.7f, 1);
             box.transform.localPosition = new Vector3(-6 + 4 * (n % 4), 4 - 0.8f * (n / 4), 0);
             MUI_Checkbox check = box.AddComponent<MUI_Checkbox>();
             check.stateNum = c;
@@ -182,9 +182,8 @@ public static partial class Scenes
         n = 0;
         foreach (eSlider v in new[] { eSlider.volumeInterface, eSlider.EFFECTS, eSlider.ES_AMBIENT_SOUND, eSlider.ES_SEAGULLS_SOUND, eSlider.difficult, eSlider.quality, eSlider.colorSetupQuality, eSlider.resHigh })
         {
-            GameObject bar = Child(w, v.ToString());
-            bar.layer = 5;
-            bar.AddComponent<BoxCollider>().size = new Vector3(4, 0.5f, 1);
+            GameObject bar = Box(Child(w, v.ToString()));
+            bar.GetComponent<BoxCollider>().size = new Vector3(4, 0.5f, 1);
             bar.transform.localPosition = new Vector3(-4 + 8 * (n % 2), -0.8f - 0.8f * (n / 2), 0);
             MUI_Slider slider = bar.AddComponent<MUI_Slider>();
             slider.slider = v;
@@ -217,7 +216,7 @@ public static partial class Scenes
                 Button(color, style.ToString(), color, "ShowColorStyle", (int)style);
         Close(color, w);
         mission.windowSettingsCustomColorFX = color;
-        ShowHide(w, "ColorStyle", new[] { color }).transform.localPosition = new Vector3(2, -4.4f, 0);
+        ShowHide(w, "ColorStyle", new[] { color }, w).transform.localPosition = new Vector3(2, -4.4f, 0);
         return keys;
     }
 

@@ -1,10 +1,13 @@
-// The sea map of the game scene: the Map_UI object with its Map component and one Location child per
-// place (towns 100-199, bases 0-99, mission and sea areas from 200, treasure islands from 1000). A
-// place's map position is its local x-y position: 40 units per degree, x from 98 degrees west, y from
-// 8 degrees north. chart = the sea chart (Player.maxMap) that shows it. The object is built inactive,
-// as the scene holds it: SceneBuilder.Start switches it on and off once, which wakes the Map and
-// fills its table of places. Area 200 is the sea near Maracaibo where a new game starts: it is
-// never shown, so no mission is made there (the tutorial's second mission must lie above 200).
+// The sea map of the game scene: the Map_UI window holds the map (its Places object with the Map
+// component and one Location child per place: towns 100-199, bases 0-99, mission and sea areas from
+// 200, treasure islands from 1000) in a content that the pointer drags (MUI_Scroll, on the sea
+// behind the places) and the wheel zooms (MUI_zoom). A place's map position is its local x-y
+// position: 40 units per degree, x from 98 degrees west, y from 8 degrees north; 0.08 on the screen
+// per unit, so that no two places' boxes (5 units) overlap. chart = the sea chart (Player.maxMap)
+// that shows it. The object is built inactive, as the scene holds it: SceneBuilder.Start switches
+// it on and off once, which wakes the Map and fills its table of places. Area 200 is the sea near
+// Maracaibo where a new game starts: it is never shown, so no mission is made there (the
+// tutorial's second mission must lie above 200).
 // A click on a place (its box on the interface layer) sails there.
 using UnityEngine;
 
@@ -12,8 +15,19 @@ public static partial class Scenes
 {
 	public static GameObject BuildMap()
 	{
-		GameObject map = new GameObject("Map_UI");
-		map.SetActive(false);
+		GameObject window = new GameObject("Map_UI");
+		window.SetActive(false);
+		GameObject content = Child(window, "Scroll");
+		// Any place can be dragged to the middle from any other: twice the map's size on the screen.
+		content.AddComponent<MUI_Scroll>().size = new Vector2(420, 330);
+		content.AddComponent<MUI_zoom>();
+		GameObject map = Child(content, "Places");
+		map.transform.localScale = Vector3.one * 0.08f;
+		GameObject sea = Child(map, "Sea");
+		sea.layer = 5;
+		BoxCollider drag = sea.AddComponent<BoxCollider>();
+		drag.center = new Vector3(1300, 370, 10);
+		drag.size = new Vector3(2700, 2100, 1);
 		// area, type, size, party, hidden, minTask, chart, name, x, y
 		MapPlace(map, 101, eLoc.town, eLocSize.big, eParty.spain, false, eTask.welcome, 0, "Maracaibo", 1056, 106);
 		MapPlace(map, 102, eLoc.town, eLocSize.small, eParty.spain, false, eTask.welcome, 0, "Coro", 1133, 136);
@@ -197,15 +211,15 @@ public static partial class Scenes
 		MapPlace(map, 1013, eLoc.treasureIsland, eLocSize.random, eParty.whiteFlag, false, eTask.welcome, 3, "Isla Tortuga Cay", 1408, 160);
 		MapPlace(map, 1014, eLoc.treasureIsland, eLocSize.random, eParty.whiteFlag, false, eTask.welcome, 2, "Islas del Rosario", 890, 87);
 		map.AddComponent<Map>();
-		return map;
+		return window;
 	}
 
 	static void MapPlace(GameObject map, int area, eLoc type, eLocSize size, eParty party, bool hidden, eTask minTask, int chart, string name, float x, float y)
 	{
 		GameObject place = new GameObject("Location_" + area);
-		place.transform.parent = map.transform;
+		place.transform.SetParent(map.transform, false);
 		place.layer = 5;
-		place.AddComponent<BoxCollider>();
+		place.AddComponent<BoxCollider>().size = Vector3.one * 5;
 		place.transform.localPosition = new Vector3(x, y, 0);
 		Location l = place.AddComponent<Location>();
 		l.area = area;

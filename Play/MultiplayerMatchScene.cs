@@ -28,7 +28,9 @@ public static partial class Scenes
     // OK sends the line, to the own team only while TeamOnly is checked; Close closes it.
     static MultiplayerSessionChatScreenKeyboard SessionChat(GameObject parent)
     {
+        // Over the lobby, the waiting screen, the HUD and Battleships, above their buttons.
         GameObject go = Child(parent, "SessionChat");
+        go.transform.localPosition = new Vector3(0, 3.6f, -2);
         MUI_InputText input = Field(go, "Input");
         var chatLines = new TextMesh[8];
         for (int i = 0; i < chatLines.Length; i++)
@@ -74,6 +76,7 @@ public static partial class Scenes
             lobby.playersKillButtons[i] = Button(line, "Kill", go, "OnClickKill", i);
         }
         lobby.startButton = Button(go, "Start", go, "OnStart");
+        lobby.startButton.transform.localPosition = new Vector3(-7.8f, -3.6f, 0);
         lobby.readyCheckbox = MatchCheckbox(go, "Ready", go, "OnReady");
         MatchBlink(lobby.readyCheckbox.gameObject);
         lobby.buttonScrollPrev = Button(go, "ScrollPrev", go, "OnScrollPrev");
@@ -85,6 +88,7 @@ public static partial class Scenes
         lobby.shopButton = Button(go, "CargoShop", go, "OnSelectCargoShop");
 
         lobby.killPlayerConfirmWindow = Child(go, "RemovePlayer");
+        lobby.killPlayerConfirmWindow.transform.localPosition = new Vector3(4.8f, 0, -1);
         lobby.killPlayerConfirmText = MatchText(lobby.killPlayerConfirmWindow, "Text");
         lobby.killPlayerBanCheckBox = MatchCheckbox(lobby.killPlayerConfirmWindow, "Ban", null, null);
         Button(lobby.killPlayerConfirmWindow, "Yes", go, "OnConfirmKillPlayer");
@@ -135,9 +139,7 @@ public static partial class Scenes
     // A checkbox of the cloud screens' kind: its click flips it and calls the function with its state.
     static CloudSave_Checkbox MatchCheckbox(GameObject parent, string name, GameObject target, string function)
     {
-        GameObject go = Quad(parent, name).gameObject;
-        go.layer = 5;
-        go.AddComponent<BoxCollider>();
+        GameObject go = Box(Quad(parent, name).gameObject);
         var box = go.AddComponent<CloudSave_Checkbox>();
         box.objectToCall = target;
         box.functionToCall = function;
@@ -174,6 +176,7 @@ public static partial class Scenes
         keyboard.gameObject.AddComponent<LockGameInput>();
         chat.AddComponent<MUI_DialogWindow>().button = new[] { keyboard.gameObject };
         sc.showKeyboardInputButton = Button(chat, "Open", chat, "ShowButton", 0);
+        sc.showKeyboardInputButton.transform.localPosition = new Vector3(8.3f, -4.5f, 0);
         ui.windowMultiBattleships = MatchBattleshipsWindow(ui.transform.parent ? ui.transform.parent.gameObject : ui.gameObject, chat);
         MatchMap();
     }
@@ -233,7 +236,7 @@ public static partial class Scenes
     // The Battleships window: two boards side by side (or one at a time, the one-board mode), each
     // a 10x10 unit quad on the kit's layer that takes the pointer (DownExt, DragExt, UpExt); the
     // board's grid lines, ship, hit and miss templates; the sunk enemy ships' places; status lines,
-    // timers and buttons.
+    // timers and buttons. It lies left of the HUD's wheel and sails, its buttons in a row below.
     static GameObject MatchBattleshipsWindow(GameObject parent, GameObject chat)
     {
         GameObject go = Child(parent, "BattleshipsWindow");
@@ -243,19 +246,20 @@ public static partial class Scenes
         w.mode2Boards = Child(go, "Mode2Boards");
         w.mode1Board = Child(go, "Mode1Board");
         w.pos1BoardMode = Child(w.mode1Board, "BoardPos");
-        w.pos1BoardMode.transform.localScale = new Vector3(6, 6, 1);
+        w.pos1BoardMode.transform.localPosition = new Vector3(-2, 0.6f, 0);
+        w.pos1BoardMode.transform.localScale = new Vector3(4.5f, 4.5f, 1);
         w.posBoardEnemy = Quad(w.mode2Boards, "BoardEnemyPos").gameObject;
-        w.posBoardEnemy.transform.localPosition = new Vector3(2.5f, 0, 0);
+        w.posBoardEnemy.transform.localPosition = new Vector3(0.3f, 0.5f, 0);
         w.boardPlayer = MatchBoard(w.mode2Boards);
 
         w.buttonRandom2 = Button(w.mode2Boards, "Random", go, "OnClickRandom");
-        w.buttonRandom2.transform.localPosition = new Vector3(-3.5f, -3, 0);
+        w.buttonRandom2.transform.localPosition = new Vector3(-7.8f, -2.2f, 0);
         w.buttonReady2 = Button(w.mode2Boards, "Ready", go, "OnClickReady");
-        w.buttonReady2.transform.localPosition = new Vector3(-1.5f, -3, 0);
         w.buttonRandom1 = Button(w.mode1Board, "Random", go, "OnClickRandom");
+        w.buttonRandom1.transform.localPosition = new Vector3(-7.8f, -2.2f, 0);
         w.buttonReady1 = Button(w.mode1Board, "Ready", go, "OnClickReady");
-        Button(w.mode2Boards, "OneBoard", go, "OnSwitchTo1BoardMode").transform.localPosition = new Vector3(4, 3, 0);
-        Button(w.mode1Board, "TwoBoards", go, "OnSwitchTo2BoardsMode").transform.localPosition = new Vector3(4, 3, 0);
+        Button(w.mode2Boards, "OneBoard", go, "OnSwitchTo1BoardMode");
+        Button(w.mode1Board, "TwoBoards", go, "OnSwitchTo2BoardsMode");
 
         w.enemyLabel = MatchText(go, "EnemyName");
         w.statusPlayer = MatchText(go, "PlayerStatus");
@@ -266,6 +270,7 @@ public static partial class Scenes
         w.timerText1 = Text(w.mode1Board, "Timer");
         // The chat button (ShipControl clicks it on its shortcut).
         w.chatButton = Button(go, "Chat", chat, "ShowButton", 0);
+        w.chatButton.transform.localPosition = new Vector3(-4.2f, -2.2f, 0);
         w.chatButton.AddComponent<MUI_click_Effect>();
 
         w.sunkEnemyShipsInfo2 = Child(w.mode2Boards, "SunkEnemyShips");
@@ -289,7 +294,7 @@ public static partial class Scenes
         Renderer quad = Quad(parent, "BoardPlayer");
         GameObject go = quad.gameObject;
         go.layer = 5;
-        go.transform.localPosition = new Vector3(-2.5f, 0, 0);
+        go.transform.localPosition = new Vector3(-4.2f, 0.5f, 0);
         go.transform.localScale = new Vector3(4, 4, 1);
         go.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.01f);
         var b = go.AddComponent<BattleshipsBoard>();

@@ -37,7 +37,9 @@ public static partial class Scenes
     {
         var root = new GameObject("MultiplayerSession");
 
+        // The message box in front of the screens, above their buttons.
         GameObject box = Child(root, "MessageBox");
+        box.transform.localPosition = new Vector3(-7.8f, 2.4f, -3);
         TextMesh messageText = Para(box, "Text");
         GameObject ok = Button(box, "OK", root, "OnMessageBoxAnswer", 1);
         GameObject cancel = Button(box, "Cancel", root, "OnMessageBoxAnswer", 0);
@@ -106,10 +108,7 @@ public static partial class Scenes
     // A text field: a click on it turns its typing on.
     static MUI_InputText Field(GameObject parent, string name)
     {
-        TextMesh text = Text(parent, name);
-        text.gameObject.layer = 5;
-        text.gameObject.AddComponent<BoxCollider>();
-        return text.gameObject.AddComponent<MUI_InputText>();
+        return Box(Text(parent, name).gameObject).AddComponent<MUI_InputText>();
     }
 
     // The screen's parts are awake; the screen itself waits hidden for the session.
@@ -158,9 +157,7 @@ public static partial class Scenes
         GameObject go = Child(root, "SettingsScreen");
         MUI_InputText name = Field(go, "PlayerName");
         GameObject resetBanned = Button(go, "ResetBannedPlayers", go, "OnResetBannedPlayers");
-        GameObject selected = Child(go, "UseSelectedShips");
-        selected.layer = 5;
-        selected.AddComponent<BoxCollider>();
+        GameObject selected = Box(Child(go, "UseSelectedShips"));
         selected.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
         var check = selected.AddComponent<CloudSave_Checkbox>();
         check.materialOff = new Material(Shader.Find("Unlit/Transparent"));
@@ -300,15 +297,16 @@ public static partial class Scenes
         Renderer bkg = Quad(go, "Background");
         bkg.gameObject.AddComponent<MUI_setup_SliceCorners>();
         GameObject list = Child(go, "List");
+        list.transform.localPosition = new Vector3(3, 3.6f, 0);
         var scroll = list.AddComponent<MUI_Scroll>();
         GameObject remove = Button(list, "Remove", go, "OnRemovePlayer", 0);
         TextMesh rowName = Text(list, "Name");
         TextMesh points = Text(list, "Points");
         TextMesh games = Text(list, "Games");
         GameObject nextLine = Child(list, "NextLine");
-        nextLine.transform.localPosition = new Vector3(0, -0.5f, 0);
+        nextLine.transform.localPosition = new Vector3(0, -1.2f, 0);
         GameObject lastLine = Child(list, "LastLine");
-        lastLine.transform.localPosition = new Vector3(0, -4, 0);
+        lastLine.transform.localPosition = new Vector3(0, -7.2f, 0);
         GameObject invite = Button(go, "Invite", go, "OnInviteToClan");
         Button(go, "Back", go, "OnBack");
         var screen = HiddenScreen<MultiplayerClanMembersScreen>(go);
@@ -352,7 +350,9 @@ public static partial class Scenes
     // sends gold or a ship to another player's account ID (the ship panel's Gift button).
     public static Window_GiftGiver GiftWindows(GameObject windows)
     {
+        // The gift windows stand in front of the ship panel, off its buttons and cargo.
         GameObject giverObject = Child(windows, "Window_GiftGiver");
+        giverObject.transform.localPosition = new Vector3(-3.6f, 2.4f, -2);
         giverObject.SetActive(false);
         TextMesh gift = Text(giverObject, "Gift");
         MUI_InputText receiver = Field(giverObject, "Receiver");
@@ -365,11 +365,10 @@ public static partial class Scenes
         giver.messageInput = message;
 
         GameObject goldObject = Child(windows, "Window_Gift_SelectGold");
+        goldObject.transform.localPosition = new Vector3(-3.6f, 1.2f, -1);
         goldObject.SetActive(false);
         MUI_InputText value = Field(goldObject, "Value");
-        GameObject sliderObject = Child(goldObject, "Slider");
-        sliderObject.layer = 5;
-        sliderObject.AddComponent<BoxCollider>();
+        GameObject sliderObject = Box(Child(goldObject, "Slider"));
         var slider = sliderObject.AddComponent<MUI_Slider>();
         slider.slider = eSlider.GIFT_GOLD_SELECT;
         slider.square = Quad(sliderObject, "Square").transform;

@@ -22,13 +22,18 @@ public static partial class Scenes
         Buildings(windows, shop, hud, premiumShop);
         Politics(windows);
 
+        // The job and the side quests' icons stand at the top of the HUD.
         GameObject job = Effect(hud, "Job");
+        job.transform.localPosition = new Vector3(-4.7f, 4.4f, 0);
         job.AddComponent<Job_Button>().jobButton = job;
         GameObject quests = Child(windows, "SideQuestsManager");
         SideQuestsManager sq = quests.AddComponent<SideQuestsManager>();
         sq.questIngameIcons = new GameObject[3];
         for (int i = 0; i < 3; i++)
+        {
             sq.questIngameIcons[i] = QuadButton(hud, "Quest" + i, quests, "OnClickSideQuest", i);
+            sq.questIngameIcons[i].transform.localPosition = new Vector3(-3.5f + 1.2f * i, 4.4f, 0);
+        }
         Child(windows, "MissionManagerNew").AddComponent<MissionManagerNew>();
         QuestChoice(windows.transform.Find("Window_Quest").GetComponent<Window_Quest>());
     }
@@ -36,9 +41,7 @@ public static partial class Scenes
     // A button that is a picture of its own (its Renderer is the one the code changes).
     static GameObject QuadButton(GameObject parent, string name, GameObject target, string function, int param)
     {
-        GameObject b = Quad(parent, name).gameObject;
-        b.layer = 5;
-        b.AddComponent<BoxCollider>();
+        GameObject b = Box(Quad(parent, name).gameObject);
         var call = b.AddComponent<MUI_click_CallFunction_Int>();
         call.objectToCall = target;
         call.functionToCall = function;
@@ -54,11 +57,7 @@ public static partial class Scenes
         if (function != null)
             b = Button(parent, name, target, function, param);
         else
-        {
-            b = Child(parent, name);
-            b.layer = 5;
-            b.AddComponent<BoxCollider>();
-        }
+            b = Box(Child(parent, name));
         b.AddComponent<MeshRenderer>();
         b.AddComponent<MUI_click_Effect>();
         return b;
@@ -68,8 +67,11 @@ public static partial class Scenes
     {
         GameObject w = Window(windows, "Ship_UI_Shop");
         Ship_UI_Shop s = w.AddComponent<Ship_UI_Shop>();
+        // The goods in two blocks of rows at the top, the buttons in rows below them.
         s.shipAnchor = Child(w, "ShipCargo").transform;
+        s.shipAnchor.localPosition = new Vector3(-7.8f, 3.6f, 0);
         s.otherAnchor = Child(w, "OtherCargo").transform;
+        s.otherAnchor.localPosition = new Vector3(0.6f, 3.6f, 0);
         s.shipText = Text(w, "ShipText");
         s.otherText = Text(w, "OtherText");
         s.infoText = Text(w, "Info");
@@ -108,6 +110,7 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             b.shipSlot[i] = Child(w, "Slot" + i);
+            b.shipSlot[i].transform.localPosition = new Vector3(3.6f * (i - 1), 1.2f, 0);
             for (int t = 0; t < 12; t++)
                 texts[t][i] = Text(b.shipSlot[i], names[t]);
             b.buttonBuy[i] = Effect(b.shipSlot[i], "Buy", w, "OnBuyShip", i);
@@ -134,10 +137,7 @@ public static partial class Scenes
         GameObject w = Window(windows, "Ship_UI_Rename");
         Ship_UI_Rename r = w.AddComponent<Ship_UI_Rename>();
         r.infoText = Line(w, "Info");
-        TextMesh input = Text(w, "Name");
-        input.gameObject.layer = 5;
-        input.gameObject.AddComponent<BoxCollider>();
-        r.inputName = input.gameObject.AddComponent<MUI_InputText>();
+        r.inputName = Box(Text(w, "Name").gameObject).AddComponent<MUI_InputText>();
         r.buttonRename = Effect(w, "Rename", w, "OnRename");
         r.buttonClose = Close(w, hud);
         Button(w, "Generate", w, "OnGenerateShipName");
@@ -150,8 +150,11 @@ public static partial class Scenes
         GameObject w = Window(windows, "Ship_UI_Upgrades");
         Ship_UI_Upgrades u = w.AddComponent<Ship_UI_Upgrades>();
         u.title = Text(w, "Title");
+        // The list in rows at the top, the description's and the window's buttons below it.
         u.buttons = Child(w, "Buttons");
+        u.buttons.transform.localPosition = new Vector3(-7.8f, 3.6f, 0);
         u.descriptionWindow = Child(w, "Description");
+        u.descriptionWindow.transform.localPosition = new Vector3(0, -1.2f, 0);
         u.descriptionTitle = Text(u.descriptionWindow, "Title");
         u.descriptionText = Line(u.descriptionWindow, "Text");
         u.upgradeButton = Button(u.descriptionWindow, "Upgrade", w, "UpgradeNow");
@@ -175,9 +178,7 @@ public static partial class Scenes
             { (int)eUpgrade.deadAngle1, 0, 600 }, { (int)eUpgrade.deadAngle2, (int)eUpgrade.deadAngle1, 1200 } };
         for (int i = 0; i < list.GetLength(0); i++)
         {
-            GameObject b = Child(u.buttons, ((eUpgrade)list[i, 0]).ToString());
-            b.layer = 5;
-            b.AddComponent<BoxCollider>();
+            GameObject b = Box(Child(u.buttons, ((eUpgrade)list[i, 0]).ToString()));
             Ship_UI_UpgradeButton item = b.AddComponent<Ship_UI_UpgradeButton>();
             item.window = u;
             item.upgrade = (eUpgrade)list[i, 0];
@@ -187,25 +188,27 @@ public static partial class Scenes
         }
     }
 
-    // The crew's pay: the pay window with pay and wait (the component sits on it, inactive until
-    // the HUD's reminder button opens it and asks for the sum), and the box in front of it that
+    // The crew's pay: the component on an object of its own, which starts with the scene and
+    // shows the HUD's reminder button only when pay is due; the pay window with pay and wait,
+    // closed until that button opens it and asks for the sum; and the box in front of it that
     // tells of the unpaid crew.
     static void Payment(GameObject windows, GameObject hud)
     {
-        GameObject w = Window(windows, "PaymentWindow");
-        Ship_UI_Payment pay = w.AddComponent<Ship_UI_Payment>();
+        GameObject payment = Child(windows, "Payment");
+        Ship_UI_Payment pay = payment.AddComponent<Ship_UI_Payment>();
+        GameObject w = Window(payment, "PaymentWindow");
         pay.textPay = Line(w, "Text");
-        pay.buttonPay = Button(w, "Pay", w, "PaymentPay");
-        GameObject wait = Button(w, "Wait", w, "PaymentWait");
+        pay.buttonPay = Button(w, "Pay", payment, "PaymentPay");
+        GameObject wait = Button(w, "Wait", payment, "PaymentWait");
         pay.textInfoButton = new[] { Text(pay.buttonPay, "Info"), Text(wait, "Info") };
         Close(w, hud);
         pay.buttonPayOnMap = ShowHide(hud, "PayCrew", new[] { w });
         var sum = pay.buttonPayOnMap.AddComponent<MUI_click_CallFunction>();
-        sum.objectToCall = w;
+        sum.objectToCall = payment;
         sum.functionToCall = "UpdatePaymentText";
         ShowHideAlso(pay.buttonPayOnMap, false, hud);
         pay.windowInfo = Window(windows, "PaymentInfo");
-        pay.windowInfo.transform.localPosition = new Vector3(0, 0, -1);
+        pay.windowInfo.transform.localPosition = new Vector3(0, 1.2f, -1);
         pay.textInfo = Text(pay.windowInfo, "Text");
         Close(pay.windowInfo);
     }
@@ -233,6 +236,7 @@ public static partial class Scenes
         s.nextButton = Button(w, "Next", w, "NextManifest");
         s.prevButton = Button(w, "Prev", w, "PrevManifest");
         s.cargoAnchor = Quad(w, "Cargo").transform;
+        s.cargoAnchor.localPosition = new Vector3(-7.8f, -2.4f, 0);
         s.title = Line(w, "Title");
         s.textType = Text(w, "Type");
         s.weight = Text(w, "Weight");
@@ -266,9 +270,7 @@ public static partial class Scenes
         b.buildingButtons = new GameObject[(int)eBuilding.num];
         for (int i = 0; i < b.buildingButtons.Length; i++)
         {
-            GameObject button = Quad(w, ((eBuilding)i).ToString()).gameObject;
-            button.layer = 5;
-            button.AddComponent<BoxCollider>();
+            GameObject button = Box(Quad(w, ((eBuilding)i).ToString()).gameObject);
             var call = button.AddComponent<MUI_click_CallFunction_SelfName>();
             call.objectToCall = w;
             call.functionToCall = "OnClickBuilding";

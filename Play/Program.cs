@@ -25,6 +25,8 @@ public static class Program
             }
         }
         Engine.Reset();
+        // Each launch draws other numbers, as Unity seeds Random at each launch.
+        UnityEngine.Random.InitState(Environment.TickCount);
         Scenes.Register();
         Start();
         SceneManager.LoadScene(scene);

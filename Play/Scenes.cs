@@ -46,13 +46,37 @@ public static partial class Scenes
         return r;
     }
 
-    // A button of the interface kit: a unit box collider on the kit's layer whose click calls the
-    // function on the target (with an int when param is given).
-    public static GameObject Button(GameObject parent, string name, GameObject target, string function, int? param = null)
+    // A box of the interface kit (a unit box collider on the kit's layer), laid out after the boxes
+    // its parent holds: the first on the parent's origin, each next one beside the one made before
+    // it, and where the screen ends, a row lower from the first one's x.
+    public static GameObject Box(GameObject go)
     {
-        GameObject go = Child(parent, name);
+        Transform parent = go.transform.parent, first = null, last = null;
+        for (int i = 0; parent && i < parent.childCount; i++)
+        {
+            Transform t = parent.GetChild(i);
+            if (t.gameObject.layer == 5 && t.GetComponent<Collider>())
+            {
+                first = first ? first : t;
+                last = t;
+            }
+        }
         go.layer = 5;
         go.AddComponent<BoxCollider>();
+        if (!last)
+            return go;
+        Vector3 p = last.localPosition + new Vector3(1.2f, 0, 0);
+        if (parent.TransformPoint(p).x > 8.3f)
+            p = new Vector3(first.localPosition.x, p.y - 1.2f, p.z);
+        go.transform.localPosition = p;
+        return go;
+    }
+
+    // A button of the interface kit whose click calls the function on the target (with an int when
+    // param is given).
+    public static GameObject Button(GameObject parent, string name, GameObject target, string function, int? param = null)
+    {
+        GameObject go = Box(Child(parent, name));
         if (param.HasValue)
         {
             var call = go.AddComponent<MUI_click_CallFunction_Int>();
@@ -74,9 +98,7 @@ public static partial class Scenes
     // hides its own window or the HUD it sits on hides it last).
     public static GameObject ShowHide(GameObject parent, string name, GameObject[] show, params GameObject[] hide)
     {
-        GameObject go = Child(parent, name);
-        go.layer = 5;
-        go.AddComponent<BoxCollider>();
+        GameObject go = Box(Child(parent, name));
         foreach (GameObject target in show)
             ShowHideAlso(go, true, target);
         foreach (GameObject target in hide)
@@ -113,9 +135,7 @@ public static partial class Scenes
     // A button that loads a scene.
     public static GameObject SceneButton(GameObject parent, string name, string scene)
     {
-        GameObject go = Child(parent, name);
-        go.layer = 5;
-        go.AddComponent<BoxCollider>();
+        GameObject go = Box(Child(parent, name));
         go.AddComponent<MUI_click_LoadScene>().sceneName = scene;
         return go;
     }

@@ -33,9 +33,17 @@ public static partial class Scenes
         shop.infoText = Text(window, "Info");
         window.AddComponent<GameAdsBannerOff>();
 
-        // The row template: the shop copies it per item, each copy at the previous one's Next.
+        // The row template: the shop copies it per item, each copy at the previous one's Next, in a
+        // list that the pointer drags up and down on its background.
+        GameObject list = Child(window, "List");
+        list.AddComponent<MUI_Scroll>().size = new Vector2(0, 120);
+        GameObject grip = Child(list, "Background");
+        grip.layer = 5;
+        BoxCollider box = grip.AddComponent<BoxCollider>();
+        box.center = new Vector3(0, -24, 0.5f);
+        box.size = new Vector3(12, 58, 0.1f);
         IAPItemObject row = shop.itemTemplate;
-        row.group = Child(window, "Item");
+        row.group = Child(list, "Item");
         row.group.transform.localPosition = new Vector3(0, 3, 0);
         row.group.SetActive(false);
         row.itemIcon = Quad(row.group, "Icon").gameObject;
@@ -57,6 +65,7 @@ public static partial class Scenes
         row.nextPos = Child(row.group, "Next");
         row.nextPos.transform.localPosition = new Vector3(0, -1.2f, 0);
 
+        // The descriptions in front of the list, left of its buttons.
         Description(shop.description, Child(window, "Description"), window);
         IAPItemDescriptionShip ship = shop.descriptionShip;
         Description(ship, Child(window, "DescriptionShip"), window);
@@ -85,6 +94,7 @@ public static partial class Scenes
     static void Description(IAPItemDescription d, GameObject group, GameObject window)
     {
         d.group = group;
+        group.transform.localPosition = new Vector3(-5, 0, -1);
         d.bkg = Quad(group, "Background").gameObject;
         d.name = Text(group, "Name");
         d.descr = Text(group, "Text");

@@ -19,11 +19,13 @@ public static partial class Scenes
         NewsWindow(hud);
         SkillPointsWindow(hud);
 
-        // The openers, on the HUD itself: these windows leave it shown.
+        // The openers, on the HUD itself: these windows leave it shown, in front of the windows
+        // beside it, each with its buttons off the others'.
         hudSlot = 0;
         foreach (string window in new[] { "Reputation", "ShipTypes", "News", "UI_change_SP" })
         {
             GameObject w = hud.transform.Find("Window_" + window).gameObject;
+            w.transform.localPosition = new Vector3(-3.6f + 1.2f * hudSlot, 0, -1.5f);
             HudButton(ShowHide(hud, window, new[] { w }), "tTooltip" + window);
             Close(w);
         }
@@ -98,6 +100,7 @@ public static partial class Scenes
     {
         Window_UI_change_SP w = Window(parent, "Window_UI_change_SP").AddComponent<Window_UI_change_SP>();
         w.groupRubinExchange = Child(w.gameObject, "RubinExchange");
+        w.groupRubinExchange.transform.localPosition = new Vector3(0, -1.2f, 0);
         w.text = new TextMesh[7];
         for (int i = 0; i < 7; i++)
             w.text[i] = Text(i == 5 ? w.groupRubinExchange : w.gameObject, "Text" + i);

@@ -33,17 +33,16 @@ public static partial class Scenes
         Vector3[] dirs = { Vector3.forward, Vector3.right, Vector3.back, Vector3.left };
         for (int i = 0; i < 4; i++)
         {
-            GameObject b = Child(ui, names[i]);
-            b.layer = 5;
-            b.AddComponent<BoxCollider>();
+            GameObject b = Box(Child(ui, names[i]));
+            // The buttons in a row at the bottom, below the quest window.
+            if (i == 0)
+                b.transform.localPosition = new Vector3(-7.8f, -4.4f, 0);
             var call = b.AddComponent<MUI_click_CallFunction_V3>();
             call.objectToCall = sailor;
             call.functionToCall = "UpdateDir";
             call.param = dirs[i];
         }
-        GameObject go = Child(ui, "Go");
-        go.layer = 5;
-        go.AddComponent<BoxCollider>();
+        GameObject go = Box(Child(ui, "Go"));
         var move = go.AddComponent<MUI_click_CallFunction_V3>();
         move.objectToCall = sailor;
         move.functionToCall = "Move";

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 /// The sea map (the scene's Map_UI object). When it is first made active it gathers the Location
 /// children into a static table, which the static look-ups read from any scene object. Each time
 /// it opens it sets the towns' owners for the date and the conquests, and centres on the place
-/// asked for by CenterOnLocationAfterOpen; only the places the player can see are shown. The map
-/// lies in the x-y plane of this object.
+/// asked for by CenterOnLocationAfterOpen, else on the player's; only the places the player can see
+/// are shown. The map lies in the x-y plane of this object.
 /// </summary>
 [System.Serializable]
 public class Map : MonoBehaviour
@@ -52,11 +52,10 @@ public class Map : MonoBehaviour
 		// Only the places that the player's charts and task show are on the map to be clicked.
 		foreach (Location l in locationList)
 			if (l) l.gameObject.SetActive(l.IsVisible());
-		if (centerLocation)
-		{
-			Center(centerLocation);
-			if (centerOnce) centerLocation = null;
-		}
+		// It opens on the place asked for, else on the player's own.
+		Location c = centerLocation ? centerLocation : GetLocation(Player.area);
+		if (c) Center(c);
+		if (centerLocation && centerOnce) centerLocation = null;
 	}
 
 	public virtual void OnDestroy()
@@ -82,13 +81,15 @@ public class Map : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Slides the map so the place sits at the map's origin (the middle of the map window).
+	/// Slides the map so the place sits at the map's origin, and a scroll it lies in back to its
+	/// start: the place is in the middle of the map window.
 	/// </summary>
 	protected virtual void Center(Location l)
 	{
 		Vector3 p = l.transform.localPosition;
 		Vector3 s = transform.localScale;
 		transform.localPosition = new Vector3(-p.x * s.x, -p.y * s.y, transform.localPosition.z);
+		if (transform.parent) transform.parent.SendMessage("ResetScroll", SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>

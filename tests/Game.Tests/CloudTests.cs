@@ -74,7 +74,7 @@ public class CloudTests : GameTest, IDisposable
 
     static void Click(string path)
     {
-        Find(path).SendMessage("Click");
+        ClickOn(Find(path));
         Engine.Frame();
     }
 

@@ -114,9 +114,10 @@ public class CoreRulesTests : GameTest
         Player.AddReputationCaptain(-500);
         Player.AddReputationSmuggler(500);
         Assert.Equal(new[] { 0f, 1f }, new[] { Player.GetReputationCaptain(), Player.GetReputationSmuggler() });
+        Program.Start();
         var hud = new GameObject("IngameUI");
         Scenes.Status(hud);
-        hud.transform.Find("Reputation").SendMessage("Click");
+        ClickOn(hud.transform.Find("Reputation").gameObject);
         Reputation window = hud.transform.Find("Window_Reputation").GetComponent<Reputation>();
         Assert.Equal("Sailors ask 12 gold a man (20% more)", window.text[7].text);
         Assert.Equal("Smugglers pay you 20% more", window.text[5].text);

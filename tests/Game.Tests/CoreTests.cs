@@ -253,6 +253,7 @@ public class CoreTests : GameTest
         StartGame();
         Player.area = 101;
         Player.AddShip(304);
+        Program.Start();
         var hud = new GameObject("IngameUI");
         Scenes.Status(hud);
         Engine.Frame();
@@ -263,7 +264,7 @@ public class CoreTests : GameTest
         Assert.Equal("19 III 1768\nPort of Maracaibo", hud.transform.Find("PortName/Text").GetComponent<TextMesh>().text);
 
         Player.AddReputation(30, eParty.spain);
-        hud.transform.Find("Reputation").SendMessage("Click");
+        ClickOn(hud.transform.Find("Reputation").gameObject);
         Engine.Frame();
         Reputation reputation = hud.transform.Find("Window_Reputation").GetComponent<Reputation>();
         Assert.Equal("Spain:  Merchant", reputation.text[1].text);
@@ -272,7 +273,7 @@ public class CoreTests : GameTest
         Assert.Equal("United States:  a nation from July 1776", reputation.text[9].text);
         Assert.All(reputation.text, t => Assert.DoesNotContain("tRep", t.text));
 
-        hud.transform.Find("ShipTypes").SendMessage("Click");
+        ClickOn(hud.transform.Find("ShipTypes").gameObject);
         Window_ShipTypes types = hud.transform.Find("Window_ShipTypes").GetComponent<Window_ShipTypes>();
         Assert.StartsWith("Sloop\nCutter\nKetch\n", types.nameText.text);
         Assert.StartsWith("-\n-\n1\n", types.shipsText.text);
@@ -281,7 +282,7 @@ public class CoreTests : GameTest
         Assert.Equal("Ketch x1", types.transform.Find("Icon_ketch/Text").GetComponent<TextMesh>().text);
         Assert.Equal("Sloop", types.transform.Find("Icon_sloop/Text").GetComponent<TextMesh>().text);
 
-        hud.transform.Find("News").SendMessage("Click");
+        ClickOn(hud.transform.Find("News").gameObject);
         Window_News news = hud.transform.Find("Window_News").GetComponent<Window_News>();
         Assert.Contains("March 1768", news.text.text);
         Assert.Contains(Cargo.GetName(eCargo.cannon), news.text.text);
@@ -293,24 +294,25 @@ public class CoreTests : GameTest
     {
         StartGame();
         Player.area = 101;
+        Program.Start();
         var hud = new GameObject("IngameUI");
         Scenes.Status(hud);
-        hud.transform.Find("UI_change_SP").SendMessage("Click");
+        ClickOn(hud.transform.Find("UI_change_SP").gameObject);
         Window_UI_change_SP window = hud.transform.Find("Window_UI_change_SP").GetComponent<Window_UI_change_SP>();
         Transform buttons = window.transform;
-        buttons.Find("ChangeForGold").SendMessage("Click");
+        ClickOn(buttons.Find("ChangeForGold").gameObject);
         Assert.Equal(0, Player.GetGold());
         Assert.Equal(new[] { "0", "0", "0", "6", "1200", "10", "0" }, Array.ConvertAll(window.text, t => t.text));
 
         Player.AddSkillPoints(15);
-        buttons.Find("ChangeForRK").SendMessage("Click");
-        buttons.Find("ChangeForRK").SendMessage("Click");
-        buttons.Find("ChangeForGold").SendMessage("Click");
-        buttons.Find("ChangeForGold").SendMessage("Click");
-        buttons.Find("RubinExchange/ChangeForRubin").SendMessage("Click");
+        ClickOn(buttons.Find("ChangeForRK").gameObject);
+        ClickOn(buttons.Find("ChangeForRK").gameObject);
+        ClickOn(buttons.Find("ChangeForGold").gameObject);
+        ClickOn(buttons.Find("ChangeForGold").gameObject);
+        ClickOn(buttons.Find("RubinExchange/ChangeForRubin").gameObject);
         Assert.Equal(new[] { 6 + 5, 1200 + 1100, 1 }, new[] { Player.special.GetRepairKitCount(), Player.GetGold(), Player.GetRubyCount() });
         Assert.Equal(new[] { "1", "11", "2300", "4", "1000", "10", "1" }, Array.ConvertAll(window.text, t => t.text));
-        buttons.Find("RubinExchange/ChangeForRubin").SendMessage("Click");
+        ClickOn(buttons.Find("RubinExchange/ChangeForRubin").gameObject);
         Assert.Equal(1, Player.GetRubyCount());
         Assert.Empty(errors);
     }

@@ -92,14 +92,41 @@ public abstract class GameTest : IDisposable
         Input.SetMousePosition(new Vector3((p.x / halfWidth + 1) * Screen.width / 2, (p.y / camera.orthographicSize + 1) * Screen.height / 2, 0));
     }
 
-    // The player's click on an object of the interface, through its camera (MUI_Input).
+    // The player's click on an object of the interface, through its camera (MUI_Input): it must
+    // lie on the screen and be the box the pointer presses there.
     protected static void ClickOn(GameObject go)
     {
         PointAt(go.transform.position);
+        Vector3 mouse = Input.mousePosition;
+        Xunit.Assert.True(go.activeInHierarchy && mouse.x >= 0 && mouse.x <= Screen.width && mouse.y >= 0 && mouse.y <= Screen.height, go.name + " is not on the screen");
         Input.SetMouseButton(0, true);
         Engine.Frame();
+        GameObject hit = MUI_Input.pressed;
+        Xunit.Assert.True(ReferenceEquals(hit, go), go.name + " is covered by " + (hit ? hit.transform.root.name + "/../" + hit.name : "nothing"));
         Input.SetMouseButton(0, false);
         Engine.Frame();
+    }
+
+    // The content that the target lies in dragged by the pointer on its grip (a part of it off its
+    // buttons) until the target lies near the middle of the screen.
+    protected static void DragIntoView(GameObject target, GameObject grip)
+    {
+        for (int i = 0; i < 50 && (Mathf.Abs(target.transform.position.x) > 6 || Mathf.Abs(target.transform.position.y) > 3); i++)
+        {
+            Vector3 step = new Vector3(Mathf.Clamp(-target.transform.position.x, -4, 4), Mathf.Clamp(-target.transform.position.y, -3, 3), 0);
+            Vector3 from = -step / 2;
+            RaycastHit hit;
+            for (int k = 0; k < 50 && (!Physics.Raycast(new Ray(from + new Vector3(0, 0, -10), Vector3.forward), out hit, 100, 1 << 5) || hit.collider.gameObject != grip); k++)
+                from += new Vector3(0.3f, 0.2f, 0);
+            PointAt(from);
+            Input.SetMouseButton(0, true);
+            Engine.Frame();
+            Xunit.Assert.True(ReferenceEquals(MUI_Input.pressed, grip), grip.name + " can not be dragged");
+            PointAt(from + step);
+            Engine.Run(2);
+            Input.SetMouseButton(0, false);
+            Engine.Frame();
+        }
     }
 
     void OnLog(string condition, string stackTrace, LogType type)

@@ -67,14 +67,17 @@ public class HudTests : PortGame
         Assert.Equal(!smoke, MUI_data.Get(eCheck.SmokeOn));
         Transform volume = settings.Find("volumeInterface");
         PointAt(volume.position + new Vector3(1.5f, 0, 0));
-        volume.SendMessage("Down");
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMouseButton(0, false);
         Engine.Frame();
         Assert.Equal(0.875f, MUI_data.GetFloat(eSlider.volumeInterface), 2);
         Player.AddGold(500);
         Click(settings, "ClearSave");
         Assert.Equal(0, Player.GetGold());
 
-        // The back key closes the window in front: the keyboard window over the settings first.
+        // The back key closes the window in front: the keyboard window over the settings first,
+        // and the settings over the task window that the new game's first task opens.
         Click(settings, "Keyboard");
         Key(KeyCode.Escape);
         Assert.False(sc.keyboardHelpScreen.activeSelf);
@@ -82,6 +85,12 @@ public class HudTests : PortGame
         Key(KeyCode.Escape);
         Assert.False(settings.gameObject.activeSelf);
         Assert.True(IngameUI.IsVisible());
+        Engine.Run(60);
+        Assert.True(GameObject.Find("Windows/TaskWindow"));
+        Click(Hud("Settings"));
+        Key(KeyCode.Escape);
+        Assert.False(settings.gameObject.activeSelf);
+        Assert.True(GameObject.Find("Windows/TaskWindow"));
 
         // A HUD button's tooltip shows once the pointer rests on it.
         TooltipManager tips = Object.FindObjectsOfType<TooltipManager>()[0];
@@ -97,9 +106,11 @@ public class HudTests : PortGame
     [Fact]
     public void The_HUD_parts_hide_by_the_place_at_sea_in_a_town_and_in_the_base()
     {
+        // Nothing is owed to the crew yet: no reminder to pay it.
         SailTo(201);
         Assert.True(Hud("Fleet").activeSelf);
         Assert.True(Hud("RepairKitHint").activeSelf);
+        Assert.False(Hud("PayCrew").activeSelf);
         foreach (string part in new[] { "CargoShop", "BuyMap", "Buildings", "Hint", "Upgrades" })
             Assert.Null(GameObject.Find("IngameUI").transform.Find(part));
 
@@ -108,6 +119,7 @@ public class HudTests : PortGame
         Assert.True(Hud("CargoShop").activeSelf);
         Assert.True(Hud("BuyMap").activeSelf);
         Assert.True(Hud("News").activeSelf);
+        Assert.False(Hud("PayCrew").activeSelf);
         Assert.Null(GameObject.Find("IngameUI").transform.Find("RepairKitHint"));
         Assert.Null(GameObject.Find("IngameUI").transform.Find("Buildings"));
 
@@ -116,6 +128,7 @@ public class HudTests : PortGame
         SailTo(0);
         Assert.True(Hud("Buildings").activeSelf);
         Assert.False(Hud("News").activeSelf);
+        Assert.False(Hud("PayCrew").activeSelf);
         Assert.Null(GameObject.Find("IngameUI").transform.Find("BuyMap"));
         Assert.Empty(errors);
     }

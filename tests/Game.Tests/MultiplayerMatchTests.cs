@@ -177,7 +177,7 @@ public class MultiplayerMatchTests : GameTest, IDisposable
 
     static void Click(GameObject button)
     {
-        button.SendMessage("Click");
+        ClickOn(button);
         Engine.Frame();
     }
 

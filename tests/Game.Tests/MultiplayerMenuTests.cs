@@ -59,7 +59,12 @@ public class MultiplayerMenuTests : GameTest, IDisposable
 
     static void Click(Component screen, string path)
     {
-        Find(screen, path).SendMessage("Click");
+        Click(Find(screen, path));
+    }
+
+    static void Click(GameObject button)
+    {
+        ClickOn(button);
         Engine.Frame();
     }
 
@@ -184,7 +189,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
     {
         SceneManager.LoadScene(LoadingLevel.levelMainMenu);
         Engine.Frame();
-        GameObject.Find("Multiplayer").SendMessage("Click");
+        Click(GameObject.Find("Multiplayer"));
         Engine.Run(2);
 
         var window = UnityEngine.Object.FindObjectsOfType<MultiplayerDescriptionWindow>().Single();
@@ -193,18 +198,18 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Assert.False(window.buttonClose.activeSelf);
         Assert.True(window.buttonCloseNotAvailable.activeSelf);
 
-        window.buttonCloseNotAvailable.SendMessage("Click");
+        Click(window.buttonCloseNotAvailable);
         Engine.Run(2);
         Assert.NotNull(GameObject.Find("MainMenu"));
 
         // Signed in, Enter leads into the menu (a player without a name chooses one first).
         SignIn("ann@sea.com", string.Empty);
-        GameObject.Find("Multiplayer").SendMessage("Click");
+        Click(GameObject.Find("Multiplayer"));
         Engine.Run(2);
         window = UnityEngine.Object.FindObjectsOfType<MultiplayerDescriptionWindow>().Single();
         Assert.True(window.buttonClose.activeSelf);
         Assert.False(window.buttonCloseNotAvailable.activeSelf);
-        window.buttonEnter.SendMessage("Click");
+        Click(window.buttonEnter);
         Engine.Run(3);
         Assert.True(UnityEngine.Object.FindObjectsOfType<MultiplayerSession>().Single().settingsScreen.gameObject.activeSelf);
         Assert.Empty(errors);
@@ -487,7 +492,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Until(() => Player.manifest.Any(m => m.myName == "Revenge"));
         Assert.Empty(Api.Gifts);
 
-        ShipControl.Instance().showShipInfoButton.SendMessage("Click");
+        Click(ShipControl.Instance().showShipInfoButton);
         Click(ui.transform.parent, "Ship_Info/GiftGold");
         var gold = Find(ui.transform.parent, "Window_Gift_SelectGold").GetComponent<Window_Gift_SelectGold>();
         Assert.Equal("500", gold.inputValue.text);
@@ -563,7 +568,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Click(premium.transform, "Close");
 
         Player.special.SetPremiumGiftGiver();
-        ShipControl.Instance().showShipInfoButton.SendMessage("Click");
+        Click(ShipControl.Instance().showShipInfoButton);
         GameObject shipInfo = GameObject.Find("Windows").transform.Find("Ship_Info").gameObject;
         Click(shipInfo.transform, "Gift");
         Assert.Equal(Trl.GetFormat("tGiftGiverGivingShipFormat", Player.manifest[0].myName, ShipData.GetTypeName(Player.manifest[0].typeID)), giver.giftText.text);

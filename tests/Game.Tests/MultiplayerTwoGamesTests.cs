@@ -90,11 +90,11 @@ public class MultiplayerTwoGamesTests : GameTest, IDisposable
     {
         if (game == null)
         {
-            button.SendMessage("Click");
+            ClickOn(button);
         }
         else
         {
-            game.Do(() => { button.SendMessage("Click"); });
+            game.Click(button);
         }
         Engine.Frame();
         bob.Frame();

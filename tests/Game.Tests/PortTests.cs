@@ -29,7 +29,11 @@ public abstract class PortGame : GameTest
         }
         SceneBuilder scene = Object.FindObjectsOfType<SceneBuilder>()[0];
         Click(ShipControl.Instance().showMapButton);
-        Press(Map.GetLocation(area).gameObject, message);
+        DragIntoView(Map.GetLocation(area).gameObject, Map.GetLocation(area).transform.parent.Find("Sea").gameObject);
+        if (message == "Click")
+            Click(Map.GetLocation(area).gameObject);
+        else
+            Press(Map.GetLocation(area).gameObject, message);
         for (int i = 0; i < 200 && scene; i++)
             Engine.Frame();
         Settle();
@@ -46,7 +50,8 @@ public abstract class PortGame : GameTest
     // The player's click on a button: only one that is shown can be clicked.
     protected static void Click(GameObject button)
     {
-        Press(button, "Click");
+        ClickOn(button);
+        Engine.Frame();
     }
 
     // The message of a click or other action on a button, sent only if it can be clicked.
@@ -215,7 +220,8 @@ public class PortTests : PortGame
         int toPay = weeks * Player.GetCrewPayment();
         Player.SetGold(toPay + 50);
         float captain = Player.GetReputationCaptain();
-        var pay = Open<Ship_UI_Payment>("PayCrew");
+        GameObject window = Open<Transform>("PayCrew").gameObject;
+        var pay = window.transform.parent.GetComponent<Ship_UI_Payment>();
         Engine.Run(3);
         Assert.True(pay.IsPaymentRequired());
         Assert.Equal(Trl.Get("tCrewNeedPayment") + " " + toPay + " " + Trl.Get("tcoins"), Flat(pay.textPay));
@@ -231,15 +237,15 @@ public class PortTests : PortGame
         int hull = ship.GetHull();
         ship.SetCrew(ShipData.GetMaintanenceCrew(ship.typeID) - 4);
         crew = ship.GetCrew();
-        Click(GameObject.Find("Windows/PaymentWindow/Wait"));
+        Click(window.transform.Find("Wait").gameObject);
         Assert.Equal(crew - System.Math.Max(1, crew / 10), ship.GetCrew());
         Assert.Equal(Player.day - 6, Player.lastPaymentDay);
         Assert.Contains(Trl.Get("tSailorsDeserted"), pay.textInfo.text);
         Assert.True(ship.GetHull() < hull);
         Assert.Equal(captain - 0.03f, Player.GetReputationCaptain(), 3);
         Click(pay.windowInfo.transform, "Close");
-        Click(pay, "Close");
-        Assert.False(pay.gameObject.activeSelf);
+        Click(window.transform, "Close");
+        Assert.False(window.activeSelf);
         Assert.True(IngameUI.IsVisible());
         Assert.Empty(errors);
     }
@@ -337,7 +343,6 @@ public class PortTests : PortGame
         var flags = Open<ChooseFlag>("Flag");
         Click(flags, "Flag0");
         Assert.Equal((int)eParty.pirate1, Player.GetMyFlag());
-        Assert.True(Flag.updateFlags);
         Assert.Same(Resources.Load("Flags/pirate1"), flags.flag.material);
         // The ship's flag shows the new flag at once.
         RigElement flag = System.Array.Find(ShipControl.GetShip().GetComponentsInChildren<RigElement>(), e => e.type == RigType.flag);

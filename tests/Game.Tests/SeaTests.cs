@@ -36,7 +36,7 @@ public class SeaTests : GameTest
 
     static void Click(GameObject button)
     {
-        button.SendMessage("Click");
+        ClickOn(button);
         Engine.Frame();
     }
 
@@ -250,7 +250,7 @@ public class SeaTests : GameTest
         for (int i = 0; i < 500 && enemy.party != eParty.whiteFlag; i++)
         {
             if (fight.fireButton[0].activeSelf)
-                fight.fireButton[0].SendMessage("Click");
+                ClickOn(fight.fireButton[0]);
             Engine.Frame();
         }
         Assert.Equal(eParty.whiteFlag, enemy.party);
@@ -342,6 +342,10 @@ public class SeaTests : GameTest
         Click(GameObject.Find("IngameUI/Exit"));
         Assert.True(sc.exitWarning.activeSelf);
         Assert.Equal(Trl.Get("tExitWarning"), sc.exitWarningText.text.Replace("\n", " "));
+        // No stays at sea; Yes leaves.
+        Click(sc.exitWarning.transform.Find("No").gameObject);
+        Assert.False(sc.exitWarning.activeSelf);
+        Click(GameObject.Find("IngameUI/Exit"));
         Assert.Null(GameObject.Find("MainMenu"));
         Click(sc.exitWarning.transform.Find("Yes").gameObject);
         Engine.Run(3);

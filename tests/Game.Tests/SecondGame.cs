@@ -96,10 +96,24 @@ public sealed class SecondGame : IDisposable
         Call("UnityEngine.Engine", "Frame");
     }
 
-    // The button's click, as the interface kit delivers it.
+    // The player's click on the button through this game's interface camera, as GameTest.ClickOn
+    // does it: the button must be the box that the pointer presses.
     public void Click(dynamic button)
     {
-        Do(() => { button.SendMessage("Click"); });
+        dynamic camera = Call("MUI_Input", "GetCamera");
+        dynamic p = button.transform.position - camera.transform.position;
+        float half = camera.orthographicSize;
+        int width = (int)Type("UnityEngine.Screen").GetProperty("width").GetValue(null);
+        int height = (int)Type("UnityEngine.Screen").GetProperty("height").GetValue(null);
+        float x = (p.x / (half * camera.aspect) + 1) * width / 2, y = (p.y / half + 1) * height / 2;
+        Xunit.Assert.True(x >= 0 && x <= width && y >= 0 && y <= height, button.name + " is not on the screen");
+        Call("UnityEngine.Input", "SetMousePosition", Vector3(x, y, 0));
+        Call("UnityEngine.Input", "SetMouseButton", 0, true);
+        Frame();
+        dynamic hit = Type("MUI_Input").GetField("pressed").GetValue(null);
+        Xunit.Assert.True(ReferenceEquals(hit, button), button.name + " is covered by " + (hit == null ? "nothing" : hit.name));
+        Call("UnityEngine.Input", "SetMouseButton", 0, false);
+        Frame();
         Frame();
     }
 

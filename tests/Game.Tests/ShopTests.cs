@@ -18,6 +18,7 @@ public class ShopTests : GameTest
     // window of its interface.
     GameIAPShop Shop()
     {
+        Program.Start();
         Player.Init();
         ui = new GameObject("UI");
         shop = Scenes.ShopWindow(ui);
@@ -35,10 +36,17 @@ public class ShopTests : GameTest
         return shop.items.Select(r => r.name.text).ToArray();
     }
 
+    // The row's button, after the list is dragged to it.
+    void ClickRow(GameObject button)
+    {
+        DragIntoView(button, shop.transform.Find("List/Background").gameObject);
+        ClickOn(button);
+    }
+
     // The Buy button of the row that shows this name.
     void Buy(string name)
     {
-        shop.items.First(r => r.name.text == name).button.SendMessage("Click");
+        ClickRow(shop.items.First(r => r.name.text == name).button);
     }
 
     string Info()
@@ -223,7 +231,7 @@ public class ShopTests : GameTest
         // The chart got elsewhere: the old row's click is refused.
         Player.AddGold(2300);
         Player.maxMap = 1;
-        chart.button.SendMessage("Click");
+        ClickRow(chart.button);
         Assert.Equal("This item is not on offer any more.", Info());
         Assert.Equal(2500, Player.GetGold());
 
@@ -288,8 +296,9 @@ public class ShopTests : GameTest
         Assert.True(ship.manifest.hold.GetFreeSpace() > 0);
         ShipControl.UpdateUI();
         Assert.False(sc.ammoText[0].gameObject.activeSelf);
-        Assert.True(sc.buttonAmmoDoubleBall.activeSelf);
-        sc.ammoText[0].transform.parent.SendMessage("Click");
+        ClickOn(sc.showFireUIbutton);
+        Assert.True(sc.buttonAmmoDoubleBall.activeInHierarchy);
+        ClickOn(sc.ammoText[0].transform.parent.gameObject);
         Assert.False(Mission_UI.Instance().messageBox.activeSelf);
 
         // The upgrades window with its free-upgrade button, the hull upgrade opened: cheap enough
@@ -323,17 +332,17 @@ public class ShopTests : GameTest
         Shop();
         Player.task = 18;
         Open();
-        shop.items.First(r => r.name.text == "Premium clipper").descriptionButton.SendMessage("Click");
+        ClickRow(shop.items.First(r => r.name.text == "Premium clipper").descriptionButton);
         Assert.True(shop.descriptionShip.group.activeSelf);
         Assert.False(shop.description.group.activeSelf);
         Assert.Equal("Premium clipper", shop.descriptionShip.name.text);
         Assert.Equal("Price: 1.49$/1.99$", shop.descriptionShip.price.text);
         Assert.NotEqual("", shop.descriptionShip.hull.text);
-        shop.descriptionShip.button.SendMessage("Click");
+        ClickOn(shop.descriptionShip.button);
         Assert.False(shop.descriptionShip.group.activeSelf);
         Assert.Equal("The purchase was not completed. Nothing was charged.", Info());
 
-        shop.items[0].descriptionButton.SendMessage("Click");
+        ClickRow(shop.items[0].descriptionButton);
         Assert.True(shop.description.group.activeSelf);
         Assert.Equal("Sea chart 1", shop.description.name.text);
         Assert.Equal("Price: 300 gold", shop.description.price.text);
