@@ -39,7 +39,7 @@ public static partial class Scenes
 
         // The message box in front of the screens, above their buttons.
         GameObject box = Child(root, "MessageBox");
-        box.transform.localPosition = new Vector3(-7.8f, 2.4f, -3);
+        box.transform.localPosition = new Vector3(-7.8f, 1.2f, -3);
         TextMesh messageText = Para(box, "Text");
         GameObject ok = Button(box, "OK", root, "OnMessageBoxAnswer", 1);
         GameObject cancel = Button(box, "Cancel", root, "OnMessageBoxAnswer", 0);
