@@ -55,11 +55,12 @@ public static partial class Scenes
 
         Sea(Root(roots, "Sea"));
 
+        // ShipControl stays outside the HUD: hiding the HUD must not end its Start. It wakes first,
+        // as the HUD's parts ask it whether they show.
+        GameObject control = Root(roots, "ShipControl");
         // The HUD (IngameUI): hidden while a window or message box is open.
         var hud = Root(roots, "IngameUI");
         hud.AddComponent<IngameUI>();
-        // ShipControl stays outside the HUD: hiding the HUD must not end its Start.
-        GameObject control = Root(roots, "ShipControl");
         ShipControl sc = HudControl(hud, control);
 
         GameObject message = Child(hud, "Message");
@@ -76,7 +77,7 @@ public static partial class Scenes
 
         Child(hud, "Compass").AddComponent<Compass>();
         Child(hud, "WindArrow").AddComponent<Wind_Arrow>();
-        Steering(hud);
+        ShowGameCondition wheel = Steering(hud, control);
         HpBar(hud, "PlayerHP").playerShip = true;
         sc.enemyHPbar = HpBar(hud, "EnemyHP");
         sc.enemyHPbar.enemyShip = true;
@@ -92,7 +93,7 @@ public static partial class Scenes
         time.pauseButton = Quad(hud, "PauseButton").gameObject;
         speed.transform.localPosition = new Vector3(-7.1f, 4.4f, 0);
         time.pauseButton.transform.localPosition = new Vector3(-5.9f, 4.4f, 0);
-        time.updateGameConditions = new ShowGameCondition[0];
+        time.updateGameConditions = new[] { wheel };
         Button(speed.gameObject, "Click", speed.gameObject, "ChangeTime");
         Button(time.pauseButton, "Click", speed.gameObject, "Pause");
 
@@ -303,8 +304,8 @@ public static partial class Scenes
         return m;
     }
 
-    // The steering wheel of the HUD.
-    static void Steering(GameObject hud)
+    // The steering wheel of the HUD, shown as the keyboard-control setting wants it.
+    static ShowGameCondition Steering(GameObject hud, GameObject control)
     {
         GameObject wheel = Child(hud, "Wheel");
         wheel.transform.localPosition = new Vector3(6.5f, 0.2f, 0);
@@ -320,6 +321,7 @@ public static partial class Scenes
         Button(k.arrows[0].gameObject, "Click", wheel, "KeepLeft");
         Button(k.arrows[1].gameObject, "Click", wheel, "KeepRight");
         k.accelerometer = Child(wheel, "Accelerometer");
+        return Condition(wheel, control, "IsShowSteeringWheel");
     }
 
     static Ship_HP_bar HpBar(GameObject parent, string name)
@@ -333,6 +335,9 @@ public static partial class Scenes
         bar.barSB = Quad(plate.gameObject, "SailBack");
         bar.flag = Quad(plate.gameObject, "Flag");
         bar.text = Text(plate.gameObject, "Text");
+        // The plate's back, taller where the text has a ping line.
+        Condition(Quad(plate.gameObject, "PlatePing").gameObject, plate.gameObject, "CanShowPlatePing", "1");
+        Condition(Quad(plate.gameObject, "Plate").gameObject, plate.gameObject, "CanShowPlatePing", "0");
         return bar;
     }
 

@@ -161,6 +161,7 @@ public static partial class Scenes
         u.getGoldButton = ShowHide(u.descriptionWindow, "GetGold", new[] { premiumShop }, w);
         u.icon = Quad(u.descriptionWindow, "Icon");
         ShowHide(u.descriptionWindow, "Back", new[] { u.buttons }, u.descriptionWindow);
+        Condition(Button(u.descriptionWindow, "FreeForVideo", w, "OnFreeUpgradeForVideoAd"), w, "CanShowFreeUpgradeForVideo");
         // upgrade, prerequisite, price
         int[,] list = {
             { (int)eUpgrade.hp1, 0, 500 }, { (int)eUpgrade.hp2, (int)eUpgrade.hp1, 1000 },
@@ -257,7 +258,7 @@ public static partial class Scenes
         // The repair is done in the cargo shop, which shows the HUD again when closed.
         s.repairButton = ShowHide(w, "Repair", new[] { shop }, w);
         s.windowIndependentMission = mission;
-        Button(w, "SendToMission", w, "OnClickSendShipToMission");
+        Condition(Button(w, "SendToMission", w, "OnClickSendShipToMission"), w, "CanShowSendShipToMission");
     }
 
     // The base: the overview with one button per building (named after it, with its level and
@@ -294,7 +295,7 @@ public static partial class Scenes
         u.windowShopPremium = premiumShop;
         u.buttonOpenShop = ShowHide(hud, "CargoShop", new[] { shop.gameObject }, hud);
         u.windowShopCargo = shop;
-        Button(d, "AutoMerchant", d, "OnSwitchToConfigAutoMerchant");
+        Condition(Button(d, "AutoMerchant", d, "OnSwitchToConfigAutoMerchant"), d, "CanShowSwitchToConfigAutoMerchant");
         b.buildingWindow = u;
         Close(d, w);
         d.transform.localPosition = new Vector3(0, 0, -1);

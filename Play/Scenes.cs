@@ -132,6 +132,17 @@ public static partial class Scenes
         return go;
     }
 
+    // A part that shows (its renderers and colliders) while the game's condition holds, as the
+    // handler GameCondition_<condition> on the object answers.
+    public static ShowGameCondition Condition(GameObject part, GameObject conditionObject, string condition, string param = null)
+    {
+        ShowGameCondition show = part.AddComponent<ShowGameCondition>();
+        show.conditionObject = conditionObject;
+        show.condition = condition;
+        show.param = param;
+        return show;
+    }
+
     // A button that loads a scene.
     public static GameObject SceneButton(GameObject parent, string name, string scene)
     {

@@ -188,7 +188,8 @@ public class Mission_UI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The box closes (and the next one shows) before the callback runs.
+	/// The box closes (and the next one shows) before the callback runs. The last one brings the
+	/// HUD back, unless a window that hid it is still open under the box.
 	/// </summary>
 	public virtual void OnMessageBoxAnswer(int yes)
 	{
@@ -200,7 +201,7 @@ public class Mission_UI : MonoBehaviour
 		messageBox.SetActive(false);
 		if (boxes.Count > 0)
 			ShowBox();
-		else if (IngameUI.GetWindow())
+		else if (IngameUI.GetWindow() && !LockGameInput.IsLockedInputKeys())
 			IngameUI.Show();
 		bool result = yes != 0;
 		if (b.callable != null)

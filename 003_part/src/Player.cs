@@ -367,9 +367,12 @@ public static class Player
 		return area >= 100 && area < 200 && !attackTown;
 	}
 
+	/// <summary>
+	/// A multiplayer match is at sea, whatever place the player sailed from.
+	/// </summary>
 	public static bool IsInBaseOrTown()
 	{
-		return IsInBase() || IsInTown();
+		return !MultiplayerGame.instance && (IsInBase() || IsInTown());
 	}
 
 	/// <summary>

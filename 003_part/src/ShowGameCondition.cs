@@ -3,9 +3,10 @@ using UnityEngine;
 /// <summary>
 /// Shows its object while a game condition holds: UpdateShow asks conditionObject's
 /// "GameCondition_" + condition handler, which sets the GameConditionResult, and turns the
-/// object's renderers and colliders (children included) on or off. Checked on enable and whenever
-/// UpdateShow is called (TimeManager does); destroyIfNotShow destroys the object instead, already
-/// at Awake.
+/// object's renderers and colliders (children included) on or off. Checked on enable, again at the
+/// end of that frame (a window that sets what its condition reads right after it shows, as
+/// Ship_UI_Building.InitInt does, is then seen), and whenever UpdateShow is called (TimeManager
+/// does); destroyIfNotShow destroys the object instead, already at Awake.
 /// </summary>
 [System.Serializable]
 public class ShowGameCondition : MonoBehaviour
@@ -14,6 +15,7 @@ public class ShowGameCondition : MonoBehaviour
 	public string condition;
 	public string param;
 	public bool destroyIfNotShow;
+	protected bool checkAgain;
 
 	public override void Awake()
 	{
@@ -23,6 +25,15 @@ public class ShowGameCondition : MonoBehaviour
 
 	public override void OnEnable()
 	{
+		UpdateShow(false);
+		checkAgain = true;
+	}
+
+	public virtual void LateUpdate()
+	{
+		if (!checkAgain)
+			return;
+		checkAgain = false;
 		UpdateShow(false);
 	}
 

@@ -55,10 +55,10 @@ public class Window_GiftGiver : MonoBehaviour
 		{
 			mode = eGiveGiftMode.noGiftGiverInfo;
 			gameObject.SetActive(false);
-			// The same notice as the ship panel's; its box can open the shop where it is sold.
-			if (Mission_UI.Instance())
-				Mission_UI.Instance().StartCoroutine(Mission_UI.Instance().MessageBoxNoTranslate3(Trl.Get("tGiftGiverBuyGiftGiverInfo"), false,
-					Mission_UI.Instance().ShowIAPShopCallback, false, false, false, true, true));
+			// The ship panel it was opened from tells where to get it (its box can open the shop)
+			// and closes.
+			foreach (Ship_Info panel in FindObjectsOfType<Ship_Info>())
+				panel.OnShowNoGiftGiverInfoWindow();
 			return;
 		}
 		receiverInput.text = string.Empty;

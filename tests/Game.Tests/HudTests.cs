@@ -104,6 +104,20 @@ public class HudTests : PortGame
     }
 
     [Fact]
+    public void The_steering_wheel_follows_the_keyboard_control_setting()
+    {
+        SailTo(201);
+        Collider wheel = Hud("Wheel/Kolo").GetComponent<Collider>();
+        bool shown = MUI_data.Get(eCheck.keyboard_control);
+        Assert.Equal(shown, wheel.enabled);
+        Click(Hud("Settings"));
+        Click(GameObject.Find("Windows/Settings").transform, "keyboard_control");
+        Key(KeyCode.Escape);
+        Assert.Equal(!shown, wheel.enabled);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void The_HUD_parts_hide_by_the_place_at_sea_in_a_town_and_in_the_base()
     {
         // Nothing is owed to the crew yet: no reminder to pay it.

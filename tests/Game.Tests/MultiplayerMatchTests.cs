@@ -225,6 +225,8 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         Assert.True(MultiplayerGame.instance.IsServer());
         MultiplayerWaitForQuickStartScreen wait = session.waitForQuickStartScreen;
         RunUntil(() => wait.textSession.text.Contains(Trl.Get("tNetInfoOtherSessionOnMasterNotMatchingShip")));
+        // The two teams' sizes, with no computer ships.
+        Assert.Contains(" - 1 against 1 - ", wait.gameInfoText.text.Replace("\n", " "));
         Click(wait.sessionsButtonsTexts[0].transform.parent.gameObject);
         Assert.False(wait.gameObject.activeSelf);
         Assert.Null(MultiplayerGame.instance);
@@ -422,6 +424,24 @@ public class MultiplayerMatchTests : GameTest, IDisposable
         RunUntil(() => !MultiplayerGame.instance && ShipControl.GetShip());
         Assert.Equal(eParty.player, ShipControl.GetShip().party);
         Assert.Null(Mission_Multiplayer.instance);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void A_match_entered_from_a_town_is_at_sea_its_computer_ships_attack_and_its_exit_warns()
+    {
+        Player.area = 101;
+        Match(Config(eMultiGameType.eMultiGameTypePvE, 2), 102);
+        RunSeconds(1.5f);
+        ShipAI[] ai = Array.FindAll(UnityEngine.Object.FindObjectsOfType<ShipAI>(), s => Array.IndexOf(Party.netPlayers, s.GetComponent<Ship>().party) < 0);
+        Assert.NotEmpty(ai);
+        Assert.All(ai, s => Assert.True(s.IsOnDuty()));
+        GameObject warning = ShipControl.Instance().exitWarning;
+        Click(GameObject.Find("IngameUI/Exit"));
+        Assert.True(warning.activeSelf);
+        Click(warning.transform.Find("No").gameObject);
+        Assert.False(warning.activeSelf);
+        Assert.True(MultiplayerGame.instance);
         Assert.Empty(errors);
     }
 

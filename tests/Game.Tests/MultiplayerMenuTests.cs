@@ -557,22 +557,27 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Player.AddGold(1000);
         Mission_UI ui = Port(2);
         Window_GiftGiver giver = GameObject.Find("Windows").transform.Find("Window_GiftGiver").GetComponent<Window_GiftGiver>();
+        GameObject shipInfo = GameObject.Find("Windows").transform.Find("Ship_Info").gameObject;
 
-        giver.SetGivingGold(1000);
+        // Without the gift giver the ship panel's Gift tells where to get it and closes the panel.
+        Click(ShipControl.Instance().showShipInfoButton);
+        Click(shipInfo.transform, "Gift");
         Assert.False(giver.gameObject.activeSelf);
+        Assert.False(shipInfo.activeSelf);
         Assert.Equal(Trl.Get("tGiftGiverBuyGiftGiverInfo"), PortMessage(ui));
         PortAnswer(ui, "OK");
-        // The notice's OK opens the premium shop, where the gift giver is sold.
+        // The notice's OK opens the premium shop, where the gift giver is sold; its Close leads
+        // back to the HUD alone.
         GameObject premium = ShipControl.Instance().iapShopScript.gameObject;
         Assert.True(premium.activeSelf);
         Click(premium.transform, "Close");
+        Assert.True(IngameUI.IsVisible());
+        Assert.False(shipInfo.activeSelf);
 
         Player.special.SetPremiumGiftGiver();
         Click(ShipControl.Instance().showShipInfoButton);
-        GameObject shipInfo = GameObject.Find("Windows").transform.Find("Ship_Info").gameObject;
         Click(shipInfo.transform, "Gift");
         Assert.Equal(Trl.GetFormat("tGiftGiverGivingShipFormat", Player.manifest[0].myName, ShipData.GetTypeName(Player.manifest[0].typeID)), giver.giftText.text);
-        Click(shipInfo.transform, "Close");
         giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);
         Click(giver, "Send");
         Assert.Equal(Trl.Get("tGiftGiverCantGiveLastShip"), PortMessage(ui));
@@ -583,6 +588,9 @@ public class MultiplayerMenuTests : GameTest, IDisposable
         Click(giver, "Send");
         Assert.Equal(Trl.Get("tGiftGiverWrongReceiverID"), PortMessage(ui));
         PortAnswer(ui, "OK");
+        // The box inside the open window leaves it in front, the HUD hidden.
+        Assert.True(giver.gameObject.activeSelf);
+        Assert.False(IngameUI.IsVisible());
 
         Player.AddGold(-600);
         giver.receiverInput.text = CloudSave_UserSession.GetStringUIDFromAccountID(mary.Id);

@@ -39,6 +39,15 @@ public abstract class PortGame : GameTest
         Settle();
     }
 
+    // The player's first base (its task reached), from the sea.
+    protected static void SailToOwnBase()
+    {
+        SailTo(201);
+        Player.task = (int)eTask.towns;
+        Player.maxBaseArea = 0;
+        SailTo(0);
+    }
+
     // A window of the scene, opened by its button on the HUD.
     protected static T Open<T>(string opener) where T : Component
     {
@@ -204,6 +213,8 @@ public class PortTests : PortGame
         var upgrades = Open<Ship_UI_Upgrades>("Upgrades");
         Click(upgrades.buttons.transform.Find("hp1").gameObject);
         Assert.True(upgrades.upgradeButton.activeSelf);
+        // No ad is ever on offer: no free upgrade for a video.
+        Assert.False(upgrades.descriptionWindow.transform.Find("FreeForVideo").GetComponent<Collider>().enabled);
         Click(upgrades.upgradeButton);
         Assert.True(ship.upgrade.Has((int)eUpgrade.hp1));
         Assert.Equal(100, Player.GetGold());
@@ -285,10 +296,7 @@ public class PortTests : PortGame
     [Fact]
     public void Base_buildings_are_built_upgraded_demolished_and_produce()
     {
-        SailTo(201);
-        Player.task = (int)eTask.towns;
-        Player.maxBaseArea = 0;
-        SailTo(0);
+        SailToOwnBase();
         Player.SetGold(10000);
         var buildings = Open<Ship_UI_Buildings>("Buildings");
         Ship_UI_Building window = buildings.buildingWindow;
@@ -318,6 +326,32 @@ public class PortTests : PortGame
         Assert.Equal(Trl.GetFormat("tDemolishConfirmMsg", BData.GetName(eBuilding.Tavern)), Message());
         Answer(true);
         Assert.Null(Player.GetBuildingManifestInThisBase(eBuilding.Tavern));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void The_merchant_guilds_window_opens_the_auto_merchant_where_the_base_has_a_shop()
+    {
+        SailToOwnBase();
+        Player.SetGold(10000);
+        Player.AddRubiesFromOtherSource(1);
+        var buildings = Open<Ship_UI_Buildings>("Buildings");
+        Ship_UI_Building window = buildings.buildingWindow;
+        foreach (string b in new[] { "Warehouse", "Shop", "MerchantGuild" })
+        {
+            Click(buildings, b);
+            Click(window, "Build");
+        }
+        Collider auto = window.transform.Find("AutoMerchant").GetComponent<Collider>();
+        Click(buildings, "Warehouse");
+        Assert.False(auto.enabled);
+        Click(window, "Close");
+        Click(buildings, "MerchantGuild");
+        Assert.True(auto.enabled);
+        Click(auto.gameObject);
+        Ship_UI_Shop shop = window.windowShopCargo;
+        Assert.True(shop.gameObject.activeSelf);
+        Assert.StartsWith(Trl.Get("tShopAutoMerchant"), shop.otherText.text);
         Assert.Empty(errors);
     }
 
@@ -468,10 +502,7 @@ public class PortTests : PortGame
     [Fact]
     public void Buildings_need_the_one_before_the_gold_or_rubies_and_the_premium_unlock()
     {
-        SailTo(201);
-        Player.task = (int)eTask.towns;
-        Player.maxBaseArea = 0;
-        SailTo(0);
+        SailToOwnBase();
         Player.SetGold(BData.BCost(eBuilding.Warehouse) + BData.BCost(eBuilding.Lumbermill) + BData.BCost(eBuilding.Tavern));
         var buildings = Open<Ship_UI_Buildings>("Buildings");
         Ship_UI_Building window = buildings.buildingWindow;

@@ -287,7 +287,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void Without_reward_videos_the_emergency_ammo_and_the_free_upgrade_stay_hidden()
+    public void Without_reward_videos_the_emergency_ammo_stays_hidden()
     {
         ShipControl sc = InGame();
         Ship ship = ShipControl.GetShip();
@@ -300,30 +300,6 @@ public class ShopTests : GameTest
         Assert.True(sc.buttonAmmoDoubleBall.activeInHierarchy);
         ClickOn(sc.ammoText[0].transform.parent.gameObject);
         Assert.False(Mission_UI.Instance().messageBox.activeSelf);
-
-        // The upgrades window with its free-upgrade button, the hull upgrade opened: cheap enough
-        // for a video.
-        GameObject w = new GameObject("Ship_UI_Upgrades");
-        w.SetActive(false);
-        Ship_UI_Upgrades u = w.AddComponent<Ship_UI_Upgrades>();
-        u.title = Scenes.Text(w, "Title");
-        u.buttons = Scenes.Child(w, "Buttons");
-        u.descriptionWindow = Scenes.Child(w, "Description");
-        u.descriptionTitle = Scenes.Text(u.descriptionWindow, "Title");
-        u.descriptionText = Scenes.Text(u.descriptionWindow, "Text");
-        u.upgradeButton = Scenes.Child(u.descriptionWindow, "Upgrade");
-        u.getGoldButton = Scenes.Child(u.descriptionWindow, "GetGold");
-        u.icon = Scenes.Quad(u.descriptionWindow, "Icon");
-        Renderer free = Scenes.Quad(u.descriptionWindow, "FreeForVideo");
-        ShowGameCondition show = free.gameObject.AddComponent<ShowGameCondition>();
-        show.conditionObject = w;
-        show.condition = "CanShowFreeUpgradeForVideo";
-        w.SetActive(true);
-        u.OpenDescripion((int)eUpgrade.hp1, 0, 500, free.material);
-        Assert.True(free.gameObject.activeInHierarchy);
-        Assert.False(free.enabled);
-        u.OnResultFreeUpgradeForVideoAd(true);
-        Assert.False(ship.manifest.upgrade.Has((int)eUpgrade.hp1));
     }
 
     [Fact]
