@@ -62,6 +62,7 @@ public class CloudSave_ServerCoroutine_ChangePassword : CloudSave_ServerCoroutin
         if (w.error != null) {
             InfoMessage("tCloudServerCantBeReached");
             Debug.LogError("Server can't be reached. Did you configure the CloudSave_Config.cs script ?\nMake sure the Server.php script is well placed, and your CloudSave_Config.cs (in game) AND CloudSave_Config.php (on server) scripts are corrects.\n" + w.error);
+            w.Dispose();
             CallOnEnd();
             yield break;
         }

@@ -82,6 +82,7 @@ public class CloudSave_ServerCoroutine_Login : CloudSave_ServerCoroutine {
         if (w.error != null) {
             InfoMessage("tCloudServerCantBeReached");
             Debug.LogError("Server can't be reached: " + CloudSave_Config.URLtoServer + "\n" + w.error);
+            w.Dispose();
             CallOnEnd();
             yield break;
         }

@@ -43,6 +43,7 @@ public class CloudSave_ServerCoroutine_OpenSSLSession : CloudSave_ServerCoroutin
         if (w.error != null) {
             InfoMessage("tCloudServerCantBeReached");
             Debug.LogError("Server can't be reached: " + CloudSave_Config.URLtoServer + "\n" + w.error);
+            w.Dispose();
             CallOnEnd();
             yield break;
         }

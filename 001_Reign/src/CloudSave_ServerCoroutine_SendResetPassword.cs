@@ -59,6 +59,7 @@ public class CloudSave_ServerCoroutine_SendResetPassword : CloudSave_ServerCorou
         if (w.error != null) {
             InfoMessage("tCloudServerCantBeReached");
             Debug.LogError("Server can't be reached: " + CloudSave_Config.URLtoServer + "\n" + w.error);
+            w.Dispose();
             CallOnEnd();
             yield break;
         }

@@ -66,6 +66,7 @@ public class CloudSave_ServerCoroutine_StoreGameSave : CloudSave_ServerCoroutine
         if (w.error != null) {
             InfoMessage("tCloudServerCantBeReached");
             Debug.LogError("Server can't be reached: " + CloudSave_Config.URLtoServer + "\n" + w.error);
+            w.Dispose();
             CallOnEnd();
             yield break;
         }

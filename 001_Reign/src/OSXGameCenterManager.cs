@@ -470,8 +470,9 @@ public class OSXGameCenterManager : MonoBehaviour {
 	[AOT.MonoPInvokeCallback(typeof(osxNativeCallback))]
 	private static void onFriendListLoaded(bool result, string message) {
 		if(result) {
-			// Friend ids are '|'-separated and are appended to whatever the list already holds.
+			// Friend ids are '|'-separated; a new list replaces the one loaded before.
 			string[] friends = message.Split("|"[0]);
+			_friendsList.Clear();
 			for(int i =0; i < friends.Length; i++) {
 				_friendsList.Add(friends[i]);
 			}
@@ -544,7 +545,7 @@ public class OSXGameCenterManager : MonoBehaviour {
 			
 			AchievementTemplate tpl = new AchievementTemplate();
 			tpl.id = data[0];
-			tpl.progress = Convert.ToSingle(data[1]);
+			tpl.progress = Convert.ToSingle(data[1], System.Globalization.CultureInfo.InvariantCulture);
 
 
 			OSX_AcheivmentProgressResult rslt = new OSX_AcheivmentProgressResult(tpl);
