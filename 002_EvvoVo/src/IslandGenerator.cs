@@ -200,7 +200,7 @@ public class IslandGenerator : MonoBehaviour {
 				} else if(tmpTex){
 					Color col = tmpTex.GetPixelBilinear(iix*1f/segmentX, iiz*1f/segmentZ);
 					if(flipX){
-						col = tmpTex.GetPixelBilinear((vertX-iix)*1f/segmentX, iiz*1f/segmentZ);
+						col = tmpTex.GetPixelBilinear((segmentX-iix)*1f/segmentX, iiz*1f/segmentZ);
 					}
 					height = col.r * scale;
 				}
@@ -224,8 +224,8 @@ public class IslandGenerator : MonoBehaviour {
 			// smoothed feed later ones.
 			float smooth1 = 1f-smooth;
 			float smooth3 = smooth/4;
-			for(int i=1; i<segmentX-1; i++){
-				for(int j=1; j<segmentZ-1; j++){
+			for(int i=1; i<segmentX; i++){
+				for(int j=1; j<segmentZ; j++){
 					vertices[i+j*vertX].y = vertices[i+j*vertX].y * smooth1 + smooth3 *
 						( vertices[i+1+j*vertX].y +
 						  vertices[i-1+j*vertX].y +
@@ -287,6 +287,7 @@ public class IslandGenerator : MonoBehaviour {
 			return;
 		}
 
+		if (mesh) Destroy(mesh);
 		mf.mesh = new Mesh();
 		mesh = mf.sharedMesh;
 

@@ -29,10 +29,11 @@ public class MUI_click_Effect : MonoBehaviour {
     }
 	
     /// <summary>
-    /// Clears the pressed flag so a disabled object is not left half pressed; scale and position
-    /// are not restored here.
+    /// Releases a held press, so a disabled object is not left half pressed and its scale,
+    /// position and material are restored.
     /// </summary>
     void OnDisable() {
+      Up();
       down = false;
     }
 

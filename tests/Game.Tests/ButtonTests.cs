@@ -109,6 +109,14 @@ public class ButtonTests : InterfaceTest
         button.SendMessage("IsDown", isDown);
         Assert.False(isDown.val);
 
+        // A press held while the button goes off is released, so it comes back unpressed.
+        Press(Vector3.zero);
+        button.SetActive(false);
+        button.SetActive(true);
+        Release(Vector3.zero);
+        Assert.Equal(Vector3.one, button.transform.localScale);
+        Assert.Equal("normal", button.GetComponent<Renderer>().sharedMaterial.name);
+
         button.SendMessage("Disable");
         Assert.False(button.GetComponent<BoxCollider>().enabled);
         Press(Vector3.zero);
