@@ -410,7 +410,7 @@ public class BattleshipsWindow : MonoBehaviour {
 
 			if(sec == 0) { if(boardPlayer.AreSomeShipsOnBadPos()) OnClickRandom(); OnClickReady(); } // Fix bad positions and get ready when time is up.
 			
-		} else if(playing && MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().timeLimit > 0) { // Update playing timer.
+		} else if(playing && !IsEndGame() && MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().timeLimit > 0) { // Update playing timer.
 			TimeSpan ts = DateTime.Now - timeStart;
 			int sec = (int)(MultiplayerGame.instance.GetGameConfig().timeLimit - ts.TotalSeconds);
 

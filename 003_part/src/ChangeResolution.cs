@@ -40,7 +40,7 @@ public class ChangeResolution : MonoBehaviour {
             // Slider 0 gives 0.5 and 0.5 gives 0.65, so 1920x1080 renders at 1248x702.
             float scale = (float)(0.5 + (double)((float)ChangeResolution.resolution * 0.30000001192092896f));
             if (!((float)((float)((int)Screen.height) * (float)scale) >= (float)320))  {
-                scale = (float)((float)((int)Screen.height) * 1f / (float)320);
+                scale = (float)((float)320 / (float)((int)Screen.height));
                 }
             ChangeResolution.renderTexture = (RenderTexture)(new RenderTexture((int)((int)(Screen.width * (float)scale)), (int)((int)(Screen.height * (float)scale)), (int)24));
             ChangeResolution.instance.material.SetTexture("_MainTex", (Texture)ChangeResolution.renderTexture);

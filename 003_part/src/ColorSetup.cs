@@ -164,6 +164,11 @@ public class ColorSetup : MonoBehaviour
 			cam.targetTexture = null;
 			cam.clearFlags = CameraClearFlags.Depth;
 			quad.SetActive(false);
+			if (renderTexture != null)
+			{
+				renderTexture.Release();
+				UnityEngine.Object.Destroy(renderTexture);
+			}
 			if ((bool)this.renderTexture)
 			{
 				this.renderTexture.Release();

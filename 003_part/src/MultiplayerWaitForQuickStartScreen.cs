@@ -374,7 +374,7 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 		{
 			blinkChatButtonCount--;
 			if(blinkChatButtonCount == 0)
-				blinkChatButtonCount = 0;
+				blinkChatButtonTime = 0;
 		}
 	}
 }

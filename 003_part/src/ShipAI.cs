@@ -87,16 +87,16 @@ public class ShipAI : MonoBehaviour {
 				Vector3 pos = transform.position;
 				Vector3 dx = transform.right * (ship.sizeV.x * 0.6f + r);
 				RaycastHit hit = new RaycastHit();
-				float distR = 100.0f;
-				float distL = 100.0f;
+				float distR = Mathf.Infinity;
+				float distL = Mathf.Infinity;
 				float length = ship.sizeV.z * 1.5f + ship.GetSpeed() * 5;
 				if (Physics.SphereCast(pos + dx, r, transform.forward, out hit, length, layerMask))
 					distR = hit.distance;
 				if (Physics.SphereCast(pos - dx, r, transform.forward, out hit, length, layerMask))
 					distL = hit.distance;
-				// Both distances start at 100, so a sum under 200 means at least one sphere cast
-				// hit something. The ship then turns away from the side whose hit is nearer.
-				if (distR + distL < 200)
+				// Both distances start at infinity, so a finite one means that sphere cast hit
+				// something. The ship then turns away from the side whose hit is nearer.
+				if (Mathf.Min(distR, distL) < Mathf.Infinity)
 				{
 					if (distR < distL)
 						emergencyTurn = -1;

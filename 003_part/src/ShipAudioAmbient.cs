@@ -167,7 +167,7 @@ public class ShipAudioAmbient : MonoBehaviour
             sTime = Time.unscaledTime + UnityEngine.Random.Range(3.3f, 8.5f);
             if (!Seagull.CantFly() && MUI_data.Get(eCheck.EC_SEAGULLS_SOUND) && MUI_data.GetFloat(eSlider.ES_SEAGULLS_SOUND) >= 0.1f && !seagullsAudio.isPlaying)
             {
-                transform.localPosition = new Vector3(UnityEngine.Random.Range(-200, 200), 500f, UnityEngine.Random.Range(-200, 200));
+                seagullsAudio.transform.localPosition = new Vector3(UnityEngine.Random.Range(-200, 200), 500f, UnityEngine.Random.Range(-200, 200));
                 seagullsAudio.volume = MUI_data.GetFloat(eSlider.ES_SEAGULLS_SOUND) * 0.5f;
                 seagullsAudio.pitch = UnityEngine.Random.Range(0.97f, 1.03f);
                 seagullsAudio.clip = clipSeagulls[UnityEngine.Random.Range(0, clipSeagulls.Length)];

@@ -607,12 +607,12 @@ public class ShipControl : MonoBehaviour
 			else if (skuItems[i].StartsWith("plans=", System.StringComparison.OrdinalIgnoreCase))
 			{
 				// Expected form is "plans=<typeId>-<percent>", for example "plans=12-50". Any
-				// other part count is ignored.
+				// other part count, or a part that is not a number, is ignored.
 				var plans = skuItems[i].Substring(("plans=").Length).Split('-');
-				if (((System.Array)plans).Length == 2)
+				int typeId;
+				int percent;
+				if (((System.Array)plans).Length == 2 && System.Int32.TryParse(plans[0], out typeId) && System.Int32.TryParse(plans[1], out percent))
 				{
-					var typeId = System.Int32.Parse(plans[0]);
-					var percent = System.Int32.Parse(plans[1]);
 					var typeDef = ShipData.Get(typeId);
 					if ((typeDef))
 					{

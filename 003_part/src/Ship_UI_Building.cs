@@ -120,7 +120,7 @@ public class Ship_UI_Building : MonoBehaviour
 				button.SetActive (false);			
 			goldValue.gameObject.SetActive (true);
 			rubyValue.gameObject.SetActive (false);				
-			rubyValue.text = string.Empty;
+			goldValue.text = string.Empty + Player.GetGold ();
 		}
 	}
 

@@ -101,13 +101,15 @@ public class Ship_UI_Upgrades : MonoBehaviour
 			Player.IsInBaseOrTown());
 
 		// The upgrade list stays hidden while the description is open.
-		// RewardVideoAdWatchedCallback turns it back on.
+		// UpgradeNow and RewardVideoAdWatchedCallback turn it back on.
 		buttons.SetActive(false);
 	}
 
 	public virtual void UpgradeNow()
 	{
 		DoUpdate(false);
+		descriptionWindow.SetActive(false);
+		buttons.SetActive(true);
 	}
 
 	public virtual void DoUpdate(bool forFree)

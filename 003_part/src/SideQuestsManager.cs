@@ -1166,8 +1166,9 @@ public class SideQuestsManager : MonoBehaviour
 			refusedQuest = currWindowQuest;
 		}
 
-		// StartTakeGold is charged on acceptance, for every quest type.
-		if (ret && currWindowQuest.HaveValue(id_StartTakeGold))
+		// StartTakeGold is charged on acceptance, for every quest type; the recall of a giver in
+		// another town accepts nothing.
+		if (ret && currWindowQuestType != ShowWindowQuestType.otherTownRecall && currWindowQuest.HaveValue(id_StartTakeGold))
 		{
 			Player.AddGold(-currWindowQuest.IntValue(id_StartTakeGold));
 		}
@@ -1194,8 +1195,8 @@ public class SideQuestsManager : MonoBehaviour
 				activeQuest = currWindowQuest;
 				CacheQuestTownNames(activeQuest);
 				// A treasure quest needs a treasure island near its target town, or near the
-				// current area when the target is negative. If there is none, the quest is dropped
-				// and no briefing follows.
+				// current area when the target is negative. If there is none, the quest is dropped,
+				// its start gold is given back and no briefing follows.
 				if (GetQuestType(activeQuest) == eQuestMissionType.findTreasure)
 				{
 					int town = activeQuest.IntValue(id_TargetTown);
@@ -1208,6 +1209,10 @@ public class SideQuestsManager : MonoBehaviour
 					if (pair == null)
 					{
 						activeQuest = null;
+						if (currWindowQuest.HaveValue(id_StartTakeGold))
+							Player.AddGold(currWindowQuest.IntValue(id_StartTakeGold));
+						currWindowQuest = null;
+						currWindowQuestType = ShowWindowQuestType.none;
 						return;
 					}
 
@@ -1805,8 +1810,8 @@ public class SideQuestsManager : MonoBehaviour
 
 	/// <summary>
 	/// With showFailedDialog set, the FailedDialog text (or the text under failedDialogId) is
-	/// shown. Outside a town, closing that window restarts the mission. The job is cleared in every
-	/// case.
+	/// shown. With restartMission set, outside a town, closing that window restarts the mission.
+	/// The job is cleared in every case.
 	/// </summary>
 	public virtual void FailActiveQuest(bool restartMission, bool showFailedDialog, string failedDialogId)
 	{
@@ -1820,11 +1825,11 @@ public class SideQuestsManager : MonoBehaviour
 					string text = GetQuestTextWithParams(activeQuest, dialog);
 					if (TreasureIsland.instance)
 					{
-						TreasureIsland.instance.windowQuest.ShowText(text, Trl.Get("tQuestCharName_" + activeQuest.StringValue(id_GiverCharacter)), (Material)Resources.Load("Quests/icon_" + activeQuest.StringValue(id_GiverCharacter)), false, false, !Player.IsInBaseOrTown() ? new QuestCallback<bool>(WindowQuestRestartMissionCallback) : null);
+						TreasureIsland.instance.windowQuest.ShowText(text, Trl.Get("tQuestCharName_" + activeQuest.StringValue(id_GiverCharacter)), (Material)Resources.Load("Quests/icon_" + activeQuest.StringValue(id_GiverCharacter)), false, false, restartMission && !Player.IsInBaseOrTown() ? new QuestCallback<bool>(WindowQuestRestartMissionCallback) : null);
 					}
 					else
 					{
-						Mission_UI.Instance().windowQuest.ShowText(text, Trl.Get("tQuestCharName_" + activeQuest.StringValue(id_GiverCharacter)), (Material)Resources.Load("Quests/icon_" + activeQuest.StringValue(id_GiverCharacter)), false, false, !Player.IsInBaseOrTown() ? new QuestCallback<bool>(WindowQuestRestartMissionCallback) : null);
+						Mission_UI.Instance().windowQuest.ShowText(text, Trl.Get("tQuestCharName_" + activeQuest.StringValue(id_GiverCharacter)), (Material)Resources.Load("Quests/icon_" + activeQuest.StringValue(id_GiverCharacter)), false, false, restartMission && !Player.IsInBaseOrTown() ? new QuestCallback<bool>(WindowQuestRestartMissionCallback) : null);
 					}
 
 					SoundManager.Play(eSoundFX.mission_failed);

@@ -22,9 +22,9 @@ public class SteerWheelMaterial : UnityEngine.MonoBehaviour
         // mat needs at least two entries. Index 1 is used on mobile with mobile controls on, index
         // 0 everywhere else.
         if (Platform.mobile && MUI_data.Get(eCheck.mobile_controls)) index = 1; else index = 0;
-        if (r.material != mat[index])
+        if (r.sharedMaterial != mat[index])
         {
-            r.material = mat[index];
+            r.sharedMaterial = mat[index];
         }
         return;
     }

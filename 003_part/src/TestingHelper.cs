@@ -143,6 +143,8 @@ public class TestingHelper : UnityEngine.MonoBehaviour
             yield return null;
             MUI_setup_Scaler.currTestResolutionsIndex++;
         }
+        // The last resolution stays set, so its index stays the one in use.
+        MUI_setup_Scaler.currTestResolutionsIndex = MUI_setup_Scaler.testResolutions.Length - 1;
         UnityEngine.Time.timeScale = timeScale;
     }
 

@@ -25,9 +25,9 @@ public class Window_Gift_SelectGold : MonoBehaviour {
 
     public virtual int UpdateInputFromSlider()
     {
-		// Truncates toward zero, so with slider 0.5 and 7 gold the box shows 3; the value never
+		// Rounds to the nearest coin, so a typed amount comes back as typed; the value never
 		// exceeds the balance while the slider stays in 0..1.
-		int iVal = (int)(MUI_data.GetFloat(eSlider.GIFT_GOLD_SELECT)*(float)Player.GetGold());
+		int iVal = Mathf.RoundToInt(MUI_data.GetFloat(eSlider.GIFT_GOLD_SELECT)*(float)Player.GetGold());
 		inputValue.text = iVal.ToString();
 		prevInputValue = inputValue.text;
 

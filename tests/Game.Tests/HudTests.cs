@@ -103,6 +103,24 @@ public class HudTests : PortGame
         Assert.Empty(errors);
     }
 
+    // The lowest resolution on a screen under 640 lines high still draws 320 lines.
+    [Fact]
+    public void The_lowest_resolution_draws_320_lines_on_a_low_screen()
+    {
+        SailTo(201);
+        Screen.SetResolution(960, 540, false);
+        Click(Hud("Settings"));
+        PointAt(GameObject.Find("Windows/Settings/resHigh").transform.position - new Vector3(1.9f, 0, 0));
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMouseButton(0, false);
+        Engine.Frame();
+        Key(KeyCode.Escape);
+        Click(Hud("Settings"));
+        Assert.Equal(320, ChangeResolution.instance.cam.targetTexture.height);
+        Assert.Empty(errors);
+    }
+
     [Fact]
     public void The_steering_wheel_follows_the_keyboard_control_setting()
     {

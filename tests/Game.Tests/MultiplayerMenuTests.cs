@@ -607,7 +607,7 @@ public class MultiplayerMenuTests : GameTest, IDisposable
     public void Items_granted_to_the_account_reach_the_player_in_port()
     {
         Api.Account ann = Account("ann@sea.com", "Anne Bonny");
-        Api.Dispatch(Form("Action", "AddSkuItems", "Mail", "ann@sea.com", "Items", "gold=250;rubins=5;plans=601-50;sku_pirates_gift_giver;*;(prize)gold=100"));
+        Api.Dispatch(Form("Action", "AddSkuItems", "Mail", "ann@sea.com", "Items", "gold=250;rubins=5;plans=601-50;plans=x-50;sku_pirates_gift_giver;*;(prize)gold=100"));
         Login("ann@sea.com");
 
         Mission_UI ui = Port(8);

@@ -157,6 +157,7 @@ public class PlatformTests : GameTest
             "1920x1080 Screenshot_0001_1920x1080.png", "2048x1536 Screenshot_0001_2048x1536.png"
         }, sizes);
         Assert.Equal(0.5f, Time.timeScale);
+        Assert.Equal(new[] { "Application.CaptureScreenshot Screenshot_0001_2048x1536.png (nothing is rendered here)" }, Logged(() => helper.SendMessage("TakeScreenshot")));
     }
 
     [Fact]

@@ -218,6 +218,8 @@ public class PortTests : PortGame
         Click(upgrades.upgradeButton);
         Assert.True(ship.upgrade.Has((int)eUpgrade.hp1));
         Assert.Equal(100, Player.GetGold());
+        Assert.False(upgrades.descriptionWindow.activeSelf);
+        Assert.True(upgrades.buttons.activeSelf);
         Assert.Empty(errors);
     }
 
@@ -303,6 +305,7 @@ public class PortTests : PortGame
         Click(buildings, "Tavern");
         Assert.True(window.gameObject.activeSelf);
         Assert.Equal(Trl.Get("tPrice") + " " + BData.BCost(eBuilding.Tavern), window.bPrice.text);
+        Assert.Equal("10000", window.goldValue.text);
         Click(window, "Build");
         Manifest tavern = Player.GetBuildingManifestInThisBase(eBuilding.Tavern);
         Assert.Equal(10000 - BData.BCost(eBuilding.Tavern), Player.GetGold());

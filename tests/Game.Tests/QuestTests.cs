@@ -138,9 +138,11 @@ public class QuestTests : PortGame
         Assert.False(GameObject.Find("IngameUI/Quest0"));
         Player.task = (int)eTask.towns;
         SailTo(101);
+        Player.SetGold(100);
         Click(GameObject.Find("IngameUI/Quest0"));
         Assert.Equal(Trl.GetFormat("tQ53_OtherTownRecall", "Coro"), Reply("OK"));
         Assert.False(Player.job.Has());
+        Assert.Equal(100, Player.GetGold());
 
         SailTo(102);
         Player.SetGold(100);
