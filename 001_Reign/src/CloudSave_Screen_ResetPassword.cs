@@ -25,10 +25,9 @@ public class CloudSave_Screen_ResetPassword : CloudSave_Screen
 		InfoMessage("tCloudSendResetPasswordStartInfo");
 		passwordSend = false;
 
-		// Fills in the email stored under "CloudSave_email" if that key exists; otherwise the
-		// field starts empty.
-		if(PlayerPrefs.HasKey("CloudSave_email")) {
-			email = PlayerPrefs.GetString("CloudSave_email");
+		// Fills in the stored email if that key exists; otherwise the field starts empty.
+		if(PlayerPrefs.HasKey(CloudSave_Controller.prefsKeyEmail)) {
+			email = PlayerPrefs.GetString(CloudSave_Controller.prefsKeyEmail);
 			emailField.text = email;
 		} else {
 			email = "";
@@ -92,7 +91,7 @@ public class CloudSave_Screen_ResetPassword : CloudSave_Screen
 		}
 
 		runningCoroutine = CloudSave_ServerCoroutine.Instantiate(CloudSave_ServerCoroutine.CoroutineType.SendResetPassword, this) as CloudSave_ServerCoroutine_SendResetPassword;
-		(runningCoroutine).InitParams(email);
+		runningCoroutine.InitParams(email);
 		StartCoroutine(runningCoroutine.Run());
 	}
 }

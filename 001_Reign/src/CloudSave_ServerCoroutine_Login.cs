@@ -51,9 +51,9 @@ public class CloudSave_ServerCoroutine_Login : CloudSave_ServerCoroutine {
         loadedSave = string.Empty;
 
         if (!CloudSave_UserSession.IsEncryptionEstablished()) {
-            CloudSave_ServerCoroutine openSLL = CloudSave_ServerCoroutine.Instantiate(CoroutineType.OpenSSLSession, new CloudSave_CoroutineCallback_InfoOnly(this.callback));
-            yield return StartCoroutine(openSLL.Run());
-            openSLL.Destroy();
+            CloudSave_ServerCoroutine openSSL = CloudSave_ServerCoroutine.Instantiate(CoroutineType.OpenSSLSession, new CloudSave_CoroutineCallback_InfoOnly(this.callback));
+            yield return StartCoroutine(openSSL.Run());
+            openSSL.Destroy();
         }
 
         if (CloudSave_UserSession.IsEncryptionEstablished() &&

@@ -67,8 +67,7 @@ public static class CloudSave_Utils {
 	}
 
 	public static string MD5_encryptWithSalt(string input) {
-		string saltedPassword= input + CloudSave_Config.md5salt;
-		return MD5_encrypt(saltedPassword);
+		return MD5_encrypt(input + CloudSave_Config.md5salt);
 	}
 
 
@@ -116,9 +115,9 @@ public static class CloudSave_Utils {
         int index = text.IndexOf(valTag);
         if (index < 0) { return false; }
         index += valTag.Length;
-        int length = text.IndexOf(end_valTag, index);
-        if (length < 0) { return false; }
-        value = text.Substring(index, length - index);
+        int endIndex = text.IndexOf(end_valTag, index);
+        if (endIndex < 0) { return false; }
+        value = text.Substring(index, endIndex - index);
         return true;
     }
 
@@ -130,9 +129,9 @@ public static class CloudSave_Utils {
         int currIndex = 0;
         while (currIndex < text.Length && (currIndex = text.IndexOf(valTag, currIndex)) >= 0) {
             currIndex += valTag.Length;
-            int length = text.IndexOf(end_valTag, currIndex);
-            if (length < 0) { break; }
-            retValues.Add(text.Substring(currIndex, length - currIndex));
+            int endIndex = text.IndexOf(end_valTag, currIndex);
+            if (endIndex < 0) { break; }
+            retValues.Add(text.Substring(currIndex, endIndex - currIndex));
             currIndex += end_valTag.Length;
         }
         return retValues.ToArray();
@@ -162,7 +161,7 @@ public static class CloudSave_Utils {
 		int indexstart=text.IndexOf(valTag);
 		if (indexstart>=0) { //start of key tag found
 			int indexend=text.IndexOf('>',indexstart);
-			if (indexend>=0) { string val=text.Substring(indexstart+valTag.Length,(indexend-(indexstart+valTag.Length))); outval=val; return true; }
+			if (indexend>=0) { outval=text.Substring(indexstart+valTag.Length,(indexend-(indexstart+valTag.Length))); return true; }
 		}
 		return false;
 	}
@@ -174,7 +173,7 @@ public static class CloudSave_Utils {
 		int indexstart=text.IndexOf(valTag);
 		if (indexstart>=0) { //start of key tag found
 			int indexend=text.IndexOf('>',indexstart);
-			if (indexend>=0) { string val=text.Substring(indexstart+valTag.Length,(indexend-(indexstart+valTag.Length))); outval=int.Parse(val); return true; }
+			if (indexend>=0) { outval=int.Parse(text.Substring(indexstart+valTag.Length,(indexend-(indexstart+valTag.Length)))); return true; }
 		}
 		return false;
 	}
@@ -230,14 +229,12 @@ public static class CloudSave_Utils {
 
     public static string EncodeBase64(string plain) {
         byte[] plainBytes = UTF8Encoding.UTF8.GetBytes(plain);
-        string encoded = Convert.ToBase64String(plainBytes);
-        return encoded;
+        return Convert.ToBase64String(plainBytes);
     }
 
     public static string DecodeBase64(string encoded) {
         byte[] encodedBytes = Convert.FromBase64String(encoded);
-        string plain = UTF8Encoding.UTF8.GetString(encodedBytes, 0, encodedBytes.Length);
-        return plain;
+        return UTF8Encoding.UTF8.GetString(encodedBytes, 0, encodedBytes.Length);
     }
 
 }

@@ -41,13 +41,13 @@ public class MUI_Sound : MonoBehaviour {
 	/// Does nothing when interface sound is switched off or no player exists; the index is checked
 	/// against soundParam before playing.
 	/// </summary>
-	public static void Play(int num) {
+	public static void Play(int soundIndex) {
 		if(!MUI_data.Get(eCheck.soundInterface))
 			return;
 		FindInstance();
 		if(!instance)
 			return;
-		instance.clipToPlay = num;
+		instance.clipToPlay = soundIndex;
 		instance.Play();
 	}
 

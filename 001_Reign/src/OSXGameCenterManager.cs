@@ -158,12 +158,12 @@ public class OSXGameCenterManager : MonoBehaviour {
 
 	private void submitAchievement(AchievementTemplate tpl) {
 
-		bool IsNew = false;
+		bool IsListed = false;
 		// Every entry with this id takes the new progress. tpl is appended only when no entry
 		// matched.
 		foreach(AchievementTemplate temp in _achievements) {
 			if(temp.id.Equals(tpl.id)) {
-				IsNew = true;
+				IsListed = true;
 				temp.progress = tpl.progress;
 			}
 		}
@@ -173,7 +173,7 @@ public class OSXGameCenterManager : MonoBehaviour {
 		}
 		
 		
-		if(!IsNew) {
+		if(!IsListed) {
 			_achievements.Add(tpl);
 		}
 	}
