@@ -122,17 +122,16 @@ public class IslandGenerator : MonoBehaviour {
 	}
 
 	void PrepareTexture(){
-		// These locals hide the island size fields and hold the texture's pixel dimensions. tmpTex
-		// must be set and readable.
-		float sizeX = tmpTex.width;
-		float sizeZ = tmpTex.height;
+		// The texture's pixel dimensions. tmpTex must be set and readable.
+		float texWidth = tmpTex.width;
+		float texHeight = tmpTex.height;
 		
 		//use our own waveform texture
 		if(waves){
-			float invW = 1/sizeX;
-			float invH = 1/sizeZ;
-			for(int i=0;i<sizeX;i++){
-				for(int j=0;j<sizeZ;j++){
+			float invW = 1/texWidth;
+			float invH = 1/texHeight;
+			for(int i=0;i<texWidth;i++){
+				for(int j=0;j<texHeight;j++){
 					float v = ( Mathf.Sin(Mathf.PI*4f*i*invW)
 							  + Mathf.Sin(Mathf.PI*1f*j*invH)
 							  ) / 2;
@@ -153,10 +152,10 @@ public class IslandGenerator : MonoBehaviour {
 			}
 			tmpTex.Apply();
 		} else {
-			for(int i=0;i<sizeX;i++){
-				for(int j=0;j<sizeZ;j++){
+			for(int i=0;i<texWidth;i++){
+				for(int j=0;j<texHeight;j++){
 					// Normalised coordinates let hmap have a different size from tmpTex.
-					Color col = hmap.GetPixelBilinear(i/sizeX, j/sizeZ);
+					Color col = hmap.GetPixelBilinear(i/texWidth, j/texHeight);
 					if(square) col *= col;
 					// Only red stores the combined height, and Init reads only col.r.
 					float v = col.r*scaleR + col.g*scaleG + col.b*scaleB + col.a*scaleA;
@@ -222,11 +221,11 @@ public class IslandGenerator : MonoBehaviour {
 			// The weights always total 1. For example, smooth 0.5 gives 0.5 to the centre and
 			// 0.125 to each neighbour. Updating in place lets neighbours that were already
 			// smoothed feed later ones.
-			float smooth1 = 1f-smooth;
-			float smooth3 = smooth/4;
+			float centreWeight = 1f-smooth;
+			float neighbourWeight = smooth/4;
 			for(int i=1; i<segmentX; i++){
 				for(int j=1; j<segmentZ; j++){
-					vertices[i+j*vertX].y = vertices[i+j*vertX].y * smooth1 + smooth3 *
+					vertices[i+j*vertX].y = vertices[i+j*vertX].y * centreWeight + neighbourWeight *
 						( vertices[i+1+j*vertX].y +
 						  vertices[i-1+j*vertX].y +
 						  vertices[i+(j+1)*vertX].y +
@@ -269,11 +268,11 @@ public class IslandGenerator : MonoBehaviour {
 			}
 		}
 		// adapt the number of triangles used for meshbuilder
-		int[] newTriangles = triangles;
+		int[] allTriangles = triangles;
 		// The array was sized for every triangle, so it is trimmed to the k indices written, a
 		// multiple of 3.
 		triangles = new int[k];
-		for(int i=0; i<k; i++) triangles[i] = newTriangles[i];
+		for(int i=0; i<k; i++) triangles[i] = allTriangles[i];
 		UpdateMesh();
 		// The collider takes the mesh field set in UpdateMesh, so it must run after it.
 		UpdateMeshCollider();
@@ -371,20 +370,19 @@ public class IslandGenerator : MonoBehaviour {
 			i += 3;
 		}
 		
-		for (int i4 = 0; i4 <= vtxCount - 1; i4++)
+		for (int vtx = 0; vtx <= vtxCount - 1; vtx++)
 		{
-			Vector3 n = normals[i4];
-			Vector3 t = tan1Accu[i4];
+			Vector3 n = normals[vtx];
+			Vector3 t = tan1Accu[vtx];
 			
 			// This makes t unit length and perpendicular to the normal.
 			Vector3.OrthoNormalize(ref n, ref t);
-			tangents[i4].x = t.x;
-			tangents[i4].y = t.y;
-			tangents[i4].z = t.z;
+			tangents[vtx].x = t.x;
+			tangents[vtx].y = t.y;
+			tangents[vtx].z = t.z;
 			
 			// w is -1 where the UV mapping is mirrored, so shaders can flip the binormal.
-			int w = (Vector3.Dot(Vector3.Cross(n, t), tan2Accu[i4]) < 0.0f) ? -1 : 1;
-			tangents[i4].w = w;
+			tangents[vtx].w = (Vector3.Dot(Vector3.Cross(n, t), tan2Accu[vtx]) < 0.0f) ? -1 : 1;
 		}
 		
 		theMesh.tangents = tangents;
