@@ -33,18 +33,18 @@ public class MUI_backButton : MonoBehaviour{
 			if( handledBackTime == Time.unscaledTime){ return;}	// because of update being called multiple times, even if in different objects!!!
 			handledBackTime = Time.unscaledTime;				// else it will jump 2 backbutton menus...
 
-			MUI_backButton [] array = FindObjectsOfType(typeof(MUI_backButton)) as MUI_backButton[];
+			MUI_backButton [] buttons = FindObjectsOfType(typeof(MUI_backButton)) as MUI_backButton[];
 			
 			// The active instance with the lowest world z wins. Objects at z 10000 or more are
 			// never chosen.
 			float zMin = 10000;
 			MUI_backButton best = null;
 			
-			for (int i=0; i<array.Length; i++) {
-				if(array[i].gameObject.activeInHierarchy){
-					if(array[i].gameObject.transform.position.z < zMin){
-						zMin = array[i].gameObject.transform.position.z;
-						best = array[i];
+			for (int i=0; i<buttons.Length; i++) {
+				if(buttons[i].gameObject.activeInHierarchy){
+					if(buttons[i].gameObject.transform.position.z < zMin){
+						zMin = buttons[i].gameObject.transform.position.z;
+						best = buttons[i];
 					}
 				}
 			}
