@@ -15,9 +15,9 @@ public class MUI_setup_Anchor : MonoBehaviour {
 		pos.x *= MUI_Screen.width * 0.75f / MUI_Screen.height;
 		transform.localPosition = pos;
 
-		Renderer r2 = GetComponent<Renderer>();
-		if(hideOnStart && r2) {
-			r2.enabled = false;
+		Renderer r = GetComponent<Renderer>();
+		if(hideOnStart && r) {
+			r.enabled = false;
 		}
 	}
 }

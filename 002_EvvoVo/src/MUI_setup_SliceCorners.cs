@@ -17,15 +17,15 @@ public class MUI_setup_SliceCorners : MonoBehaviour {
 			borderScale = maxBorderScale;
 		}
 
-		MeshFilter mesh = GetComponent<MeshFilter>();
-		if( mesh == null) {
+		MeshFilter mf = GetComponent<MeshFilter>();
+		if( mf == null) {
 			Debug.LogError("MeshFilter not found!");
 			return;
 		}
 		
 		// A fresh mesh each call keeps edits from touching a shared asset.
-		mesh.mesh = new Mesh();
-		Mesh m = mesh.sharedMesh;
+		mf.mesh = new Mesh();
+		Mesh m = mf.sharedMesh;
 		m.Clear();
 		
 		// Unscaled margins feed the UVs; scaled copies place the vertices.
