@@ -94,9 +94,9 @@ public class MUI_effect_Pulse : MonoBehaviour {
 		SetRendererEnabled(true);
 	}
 	
-	void StartBlinkTime(float time) {
+	void StartBlinkTime(float duration) {
 		blink = true;
-		blinkTime = time;
+		blinkTime = duration;
 		blinkCurrTime = 0;
 	}
 	
