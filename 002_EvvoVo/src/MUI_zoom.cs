@@ -54,12 +54,12 @@ public class MUI_zoom : MonoBehaviour {
 		}
 	}
 	
-	void SetZoom(float z) {
-		float zz = transform.localScale.x;
-		transform.localPosition /= zz;
-		zz = Mathf.Clamp(z, min, max);
-		transform.localPosition *= zz;
-		transform.localScale = new Vector3(zz, zz, zz);
+	void SetZoom(float zoom) {
+		float z = transform.localScale.x;
+		transform.localPosition /= z;
+		z = Mathf.Clamp(zoom, min, max);
+		transform.localPosition *= z;
+		transform.localScale = new Vector3(z, z, z);
 		if(scroll) {
 			scroll.UpdateZoom();
 		}
