@@ -23,21 +23,21 @@ public class LockGameInput : MonoBehaviour
     {
         // Input counts as locked only while at least one enabled component holds the key lock and
         // no click has lifted it; with a zero count the click flag has no effect.
-        bool flag = LockGameInput.lockedInputKeysCounter > 0;
-        if (flag)
+        bool locked = LockGameInput.lockedInputKeysCounter > 0;
+        if (locked)
         {
-            flag = !LockGameInput.unlockedByClick;
+            locked = !LockGameInput.unlockedByClick;
         }
-        return flag;
+        return locked;
     }
     public static bool IsLockedCamera()
     {
-        bool flag = LockGameInput.lockedCameraCounter > 0;
-        if (flag)
+        bool locked = LockGameInput.lockedCameraCounter > 0;
+        if (locked)
         {
-            flag = !LockGameInput.unlockedByClick;
+            locked = !LockGameInput.unlockedByClick;
         }
-        return flag;
+        return locked;
     }
     public static void SetUnlockedByClick(bool unlocked)
     {
@@ -49,17 +49,13 @@ public class LockGameInput : MonoBehaviour
     /// </summary>
     public virtual void OnEnable()
     {
-        bool flag = this.lockInputKeys;
-        while (flag)
+        if (this.lockInputKeys)
         {
             LockGameInput.lockedInputKeysCounter++;
-            flag = false;
         }
-        bool flag2 = this.lockCamera;
-        while (flag2)
+        if (this.lockCamera)
         {
             LockGameInput.lockedCameraCounter++;
-            flag2 = false;
         }
     }
     /// <summary>
@@ -68,33 +64,25 @@ public class LockGameInput : MonoBehaviour
     /// </summary>
     public virtual void OnDisable()
     {
-        bool flag = this.lockInputKeys;
-        while (flag)
+        if (this.lockInputKeys)
         {
             LockGameInput.lockedInputKeysCounter--;
-            bool flag2 = LockGameInput.lockedInputKeysCounter < 0;
-            while (flag2)
+            if (LockGameInput.lockedInputKeysCounter < 0)
             {
                 // Clamped at zero so one unmatched disable cannot leave a negative count that
                 // would hide a later lock.
                 LockGameInput.lockedInputKeysCounter = 0;
                 Debug.LogError("lockedInputKeysCounter - Something wrong");
-                flag2 = false;
             }
-            flag = false;
         }
-        bool flag3 = this.lockCamera;
-        while (flag3)
+        if (this.lockCamera)
         {
             LockGameInput.lockedCameraCounter--;
-            bool flag4 = LockGameInput.lockedCameraCounter < 0;
-            while (flag4)
+            if (LockGameInput.lockedCameraCounter < 0)
             {
                 LockGameInput.lockedCameraCounter = 0;
                 Debug.LogError("lockedCameraCounter - Something wrong");
-                flag4 = false;
             }
-            flag3 = false;
         }
     }
     public virtual void Main()
