@@ -19,19 +19,19 @@ public class AddSteerWheel : UnityEngine.MonoBehaviour
         UnityEngine.Debug.Log("Work Started");
         // Returns only active wheels.
         SteerWheel[] allWheels = (SteerWheel[])UnityEngine.Object.FindObjectsOfType(typeof(SteerWheel));
-        UnityEngine.Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("Found: ", ((System.Array)(allWheels)).Length));
+        UnityEngine.Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("Found: ", allWheels.Length));
         int count = 0;
         int alreadycount = 0;
         int index = 0;
         SteerWheel[] wheels = allWheels;
-        int wheelCount = ((System.Array)wheels).Length;
+        int wheelCount = wheels.Length;
         for (; (index < wheelCount); index++)
         {
             // Two wheels under one parent count as one added and one already present. A wheel
             // without a parent throws.
-            if (null == ((CrewManager)((UnityEngine.Component)wheels[index].transform.parent).gameObject.GetComponent(typeof(CrewManager))))
+            if (null == ((CrewManager)wheels[index].transform.parent.gameObject.GetComponent(typeof(CrewManager))))
             {
-                ((UnityEngine.Component) wheels[index].transform.parent).gameObject.AddComponent(typeof(CrewManager));
+                wheels[index].transform.parent.gameObject.AddComponent(typeof(CrewManager));
                 count += 1;
             }
             else

@@ -8,7 +8,7 @@ public class AnimatedSailor : UnityEngine.MonoBehaviour
 
     public virtual void Awake()
     {
-        anim = (UnityEngine.Animation)this.GetComponent<UnityEngine.Animation>();
+        anim = this.GetComponent<UnityEngine.Animation>();
     }
 
     public virtual void Start()

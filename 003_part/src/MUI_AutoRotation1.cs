@@ -20,16 +20,16 @@ public class MUI_AutoRotation1 : UnityEngine.MonoBehaviour
     {
         // Builds the full hierarchy path, e.g. "Canvas/Menu/Rotator", and logs it as an error on
         // every start.
-        string path = ((UnityEngine.Object)this.gameObject).name;
+        string path = this.gameObject.name;
         UnityEngine.Transform currentParent = this.transform.parent;
         for (; currentParent; currentParent = currentParent.parent)
         {
-            path = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(((UnityEngine.Object)currentParent.gameObject).name, "/"), path);
+            path = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(currentParent.gameObject.name, "/"), path);
         }
         UnityEngine.Debug.LogError(Boo.Lang.Runtime.RuntimeServices.op_Addition("autoRotation on object ", path));
         // Keeps this object alive across scene loads, so one instance follows orientation for the
         // whole session.
-        UnityEngine.Object.DontDestroyOnLoad(((UnityEngine.Object)this.gameObject));
+        UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
         AdjustOrientation();
     }
 
