@@ -8,13 +8,13 @@ public class Lighthouse_OpenWorld : UnityEngine.MonoBehaviour
 
     public virtual void OnEnable()
     {
-        Location towntype = OpenWorldGenerator.townLocation;
-        int thistown;
+        Location town = OpenWorldGenerator.townLocation;
+        int shown;
         for (int index = 0; index < lighthouse.Length; index++) lighthouse[index].SetActive(false);
         // Area modulo lighthouse count picks one entry, e.g. area 7 with 3 lighthouses shows index
         // 1. An empty array throws.
-        if (towntype) thistown = towntype.area % UnityScript.Lang.Extensions.get_length((System.Array)(lighthouse));
-                      else thistown = Player.area % UnityScript.Lang.Extensions.get_length((System.Array)(lighthouse));
-        lighthouse[thistown].SetActive(true);
+        if (town) shown = town.area % UnityScript.Lang.Extensions.get_length(lighthouse);
+                      else shown = Player.area % UnityScript.Lang.Extensions.get_length(lighthouse);
+        lighthouse[shown].SetActive(true);
     }
 }
