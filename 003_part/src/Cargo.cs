@@ -45,8 +45,8 @@ public class Cargo
 	{
 		if (icon == null) {
 			// Only 14 icons are loaded, so index 14 in the price tables has no icon.
-			icon = new Material[14];
-			for (eCargo i = eCargo.ball; i < (eCargo)14; i++)
+			icon = new Material[(int)eCargo.num];
+			for (eCargo i = eCargo.ball; i < eCargo.num; i++)
 				icon[(int)i] = Resources.Load("cargo/" + i) as Material;
 		}
 		return icon[(int)type];
@@ -57,10 +57,10 @@ public class Cargo
 		// Out of 100: 3% index 12, 3% index 13, 15% index 10, 15% index 11, and the remaining 64%
 		// spread evenly over indices 5..11.
 		int r = UnityEngine.Random.Range(0, 100);
-		if (r < 3) return (eCargo)12;
-		if (r < 6) return (eCargo)13;
-		if (r < 21) return (eCargo)10;
-		if (r < 36) return (eCargo)11;
+		if (r < 3) return eCargo.spices;
+		if (r < 6) return eCargo.tobacco;
+		if (r < 21) return eCargo.cotton;
+		if (r < 36) return eCargo.sugar;
 		return (eCargo)UnityEngine.Random.Range(5, 11 + 1);
 	}
 
@@ -78,7 +78,7 @@ public class Cargo
 				price = priceBcheap[(int)type];
 				if (GetEventExpensiveCargo() == type) price += eventPriceRaise;
 			}
-			if (Player.upgrade.Has(11)) price--;
+			if (Player.upgrade.Has((int)eSkill.merchant1)) price--;
 		}
 		return price;
 	}
@@ -96,7 +96,7 @@ public class Cargo
 				if (GetEventExpensiveCargo() == (eCargo)type) price += eventPriceRaise;
 			} else if (loc && loc.type == eLoc.town && loc.GetCheapCargo() == (eCargo)type)
 				price -= 5;
-			if (Player.upgrade.Has(12) && price > 5) price++;
+			if (Player.upgrade.Has((int)eSkill.merchant2) && price > 5) price++;
 			if (Player.IsNobleMerchant() && price > 5) price++;
 		}
 		// Sell price is capped at the buy price at the same port, so buying and reselling in place
@@ -146,12 +146,12 @@ public class Cargo
 	{
 		// Area modulo 8 picks the smuggler good, so areas 8 apart always carry the same one.
 		int i = area % 8;
-		if (i <= 1) return (eCargo)12;
-		if (i <= 3) return (eCargo)13;
-		if (i == 4) return (eCargo)9;
-		if (i == 5) return (eCargo)8;
-		if (i == 6) return (eCargo)4;
-		return (eCargo)7;
+		if (i <= 1) return eCargo.spices;
+		if (i <= 3) return eCargo.tobacco;
+		if (i == 4) return eCargo.rum;
+		if (i == 5) return eCargo.oil;
+		if (i == 6) return eCargo.cannon;
+		return eCargo.barrelTrap;
 	}
 
 	public static eCargo GetEventExpensiveCargo()

@@ -235,7 +235,7 @@ public class Manifest
 				
 			// This steps through the eUpgrade values from hp1 up to, but not including, the value
 			// 30.
-			for (eUpgrade up = eUpgrade.hp1; (int)up < 30; ++up) //iterate
+			for (eUpgrade up = eUpgrade.hp1; up < eUpgrade.num; ++up) //iterate
 			{
 				if (data.HasUpgrade(up))
 					upgrade.Add(up.GetHashCode()); 
@@ -301,7 +301,7 @@ public class Manifest
 		else
 			mul=1f;
 			
-		if (Player.upgrade.Has(13))
+		if (Player.upgrade.Has((int)eSkill.shipSeller))
 			mul*=1.2f;
 			
 			
@@ -781,7 +781,7 @@ public class Manifest
 			bool clearCargo = false;
 			
 			// A negative count in any of the 14 cargo slots clears that slot.
-			for(i=0; i< 14; ++i)
+			for(i=0; i< (int)eCargo.num; ++i)
 			if (hold.GetCount((eCargo)i) < 0)
 			{
 				hold.ClearSlot(i);
@@ -792,7 +792,7 @@ public class Manifest
 			// cleared from the highest index down until the weight fits.
 			if (clearCargo && hold.GetTotalWeight() > hold.GetSize())
 			{			
-				for(i = (14 - 1); i >= 0; --i)
+				for(i = ((int)eCargo.num - 1); i >= 0; --i)
 				if (hold.GetCount((eCargo)i) > 0)
 				{
 					if (hold.GetTotalWeight() > hold.GetSize())

@@ -65,8 +65,8 @@ public class MissionManagerNew : MonoBehaviour
 		}
 		else {
 			int x = Random.Range(0, 9);
-			// Without upgrade 26, smuggler (4) is rerolled into 0 to 3.
-			if(x == 4 && !Player.upgrade.Has(26))
+			// Without the smuggler skill, smuggler (4) is rerolled into 0 to 3.
+			if(x == 4 && !Player.upgrade.Has((int)eSkill.smuggler))
 				x = Random.Range(0, 4);
 			// Freelancers have slots 5 to 7 rerolled into 1 to 3.
 			if(x >= 5 && x <= 7 && Player.homeParty == eParty.freelancer)
