@@ -469,10 +469,10 @@ public class Ship_Info : MonoBehaviour
 	{
 		var td = ShipData.Get(m.typeID);
 		
-		bool b11 = m.upgrade.Has(26);
-		bool b13 = m.upgrade.Has(27);
+		bool frontGuns = m.upgrade.Has((int)eUpgrade.cannonFront);
+		bool backGuns = m.upgrade.Has((int)eUpgrade.cannonBack);
 		var g = m.GetTotalGunsCount();
-		var g2 = td.GetTotalGunsCount(b11,b13);
+		var g2 = td.GetTotalGunsCount(frontGuns,backGuns);
 		
 		// When the guns match the full count for the fitted upgrades, they are split into base
 		// plus extra. With a base of 20 and a full count of 24 this gives "20 + 4", or just "20"
@@ -488,7 +488,7 @@ public class Ship_Info : MonoBehaviour
 				return string.Empty + g + " + " + g2;
 		}
 		else
-			return string.Empty + m.GetTotalGunsCount() + " / " + td.GetTotalGunsCount(b11,b13);
+			return string.Empty + m.GetTotalGunsCount() + " / " + td.GetTotalGunsCount(frontGuns,backGuns);
 	}
 	
 	public static string CargoText(Manifest m, bool addcurr)
