@@ -629,7 +629,7 @@ public class Manifest
 	{
 		type = eManifest.ship;
 		
-		activeShip = (int.Parse(s[1]) == 1) ? true : false;
+		activeShip = int.Parse(s[1]) == 1;
 				
 		area = int.Parse(s[2]);
 		myName = s[3];
@@ -728,50 +728,50 @@ public class Manifest
 			
 	
 		if (c< s.Length)
-			useInMultiplayer = (int.Parse(s[c]) == 0) ? false : true;
+			useInMultiplayer = int.Parse(s[c]) != 0;
 		
 		
 		//check for errors against shipData
-		ShipDataElement data1 = ShipData.Get(typeID);
+		ShipDataElement data = ShipData.Get(typeID);
 		
 		// Saved values are clamped to the current ship data maximums.
 		for(i=0;i<4;++i)
-			guns[i] = Mathf.Clamp(guns[i], 0, data1.GetGuns(i));
+			guns[i] = Mathf.Clamp(guns[i], 0, data.GetGuns(i));
 			
-		int c1 = ShipData.GetCrew(this);
-		this.crew = (EncodedInt)Mathf.Clamp(GetCrew(), 0, c1);
+		int maxCrew = ShipData.GetCrew(this);
+		this.crew = (EncodedInt)Mathf.Clamp(GetCrew(), 0, maxCrew);
 		// A value exactly one below the maximum counts as full. With a maximum of 120, a saved 119
 		// becomes 120.
-		if (GetCrew() == c1-1)
-			this.crew = (EncodedInt)c1;
+		if (GetCrew() == maxCrew-1)
+			this.crew = (EncodedInt)maxCrew;
 			
-		int c2 = ShipData.GetHull(this);
-		this.hull = (EncodedInt)Mathf.Clamp(GetHull(), 0, c2);
+		int maxHull = ShipData.GetHull(this);
+		this.hull = (EncodedInt)Mathf.Clamp(GetHull(), 0, maxHull);
 		// Clamping comes first. A clamped value that equals GetHullBefore72Rebalansing is then
 		// raised to the current maximum.
 		if (GetHull() == ShipData.GetHullBefore72Rebalansing(this))
-			this.hull = (EncodedInt)c2;
-		if (GetHull() == c2-1)
-			this.hull = (EncodedInt)c2;
+			this.hull = (EncodedInt)maxHull;
+		if (GetHull() == maxHull-1)
+			this.hull = (EncodedInt)maxHull;
 		
-		this.hullLeft = (EncodedInt)Mathf.Clamp(GetHullLeft(), 0, c2);
+		this.hullLeft = (EncodedInt)Mathf.Clamp(GetHullLeft(), 0, maxHull);
 		if (GetHullLeft() == ShipData.GetHullBefore72Rebalansing(this))
-			this.hullLeft = (EncodedInt)c2;
-		if (GetHullLeft() == c2-1)
-			this.hullLeft = (EncodedInt)c2;
+			this.hullLeft = (EncodedInt)maxHull;
+		if (GetHullLeft() == maxHull-1)
+			this.hullLeft = (EncodedInt)maxHull;
 			
-		int c3 = ShipData.GetSail(this);
-		this.sail = (EncodedInt)Mathf.Clamp(GetSail(), 0, c3);
+		int maxSail = ShipData.GetSail(this);
+		this.sail = (EncodedInt)Mathf.Clamp(GetSail(), 0, maxSail);
 		if (GetSail() == ShipData.GetSailBefore72Rebalansing(this))
-			this.sail = (EncodedInt)c3;
-		if (GetSail() == c3-1)
-			this.sail = (EncodedInt)c3;
+			this.sail = (EncodedInt)maxSail;
+		if (GetSail() == maxSail-1)
+			this.sail = (EncodedInt)maxSail;
 			
-		sailBack = (EncodedInt)Mathf.Clamp(GetSailBack(), 0, c3);
+		sailBack = (EncodedInt)Mathf.Clamp(GetSailBack(), 0, maxSail);
 		if (GetSailBack() == ShipData.GetSailBefore72Rebalansing(this))
-			this.sailBack = (EncodedInt)c3;
-		if (GetSailBack() == c3-1)
-			this.sailBack = (EncodedInt)c3;
+			this.sailBack = (EncodedInt)maxSail;
+		if (GetSailBack() == maxSail-1)
+			this.sailBack = (EncodedInt)maxSail;
 			
 		if (hold != null)
 			hold.SetSize(ShipData.GetCargoSize(this));
@@ -811,23 +811,23 @@ public class Manifest
 			
 			
 		// An upgrade that the ship type blocks is dropped even though the save string held it.
-		if ((upgrade.Has(eUpgrade.stay_Sail.GetHashCode())  && data1.HasBlockedUpgrade(eUpgrade.stay_Sail)) || 
-			(upgrade.Has(eUpgrade.yard_Sail.GetHashCode())  && data1.HasBlockedUpgrade(eUpgrade.yard_Sail)) ||
-			(upgrade.Has(eUpgrade.cannonFront.GetHashCode())  && data1.HasBlockedUpgrade(eUpgrade.cannonFront)) || 
-			(upgrade.Has(eUpgrade.cannonBack.GetHashCode())  && data1.HasBlockedUpgrade(eUpgrade.cannonBack))
+		if ((upgrade.Has(eUpgrade.stay_Sail.GetHashCode())  && data.HasBlockedUpgrade(eUpgrade.stay_Sail)) || 
+			(upgrade.Has(eUpgrade.yard_Sail.GetHashCode())  && data.HasBlockedUpgrade(eUpgrade.yard_Sail)) ||
+			(upgrade.Has(eUpgrade.cannonFront.GetHashCode())  && data.HasBlockedUpgrade(eUpgrade.cannonFront)) || 
+			(upgrade.Has(eUpgrade.cannonBack.GetHashCode())  && data.HasBlockedUpgrade(eUpgrade.cannonBack))
 		)
 		{
 			//remove all upgrades the ship type does not support that were saved by error
-			if (upgrade.Has(eUpgrade.stay_Sail.GetHashCode())  && data1.HasBlockedUpgrade(eUpgrade.stay_Sail)) 
+			if (upgrade.Has(eUpgrade.stay_Sail.GetHashCode())  && data.HasBlockedUpgrade(eUpgrade.stay_Sail)) 
 				upgrade.Remove(eUpgrade.stay_Sail.GetHashCode());
 				
-			if (upgrade.Has(eUpgrade.yard_Sail.GetHashCode()) && data1.HasBlockedUpgrade(eUpgrade.yard_Sail))
+			if (upgrade.Has(eUpgrade.yard_Sail.GetHashCode()) && data.HasBlockedUpgrade(eUpgrade.yard_Sail))
 				upgrade.Remove(eUpgrade.yard_Sail.GetHashCode());
 
-			if (upgrade.Has(eUpgrade.cannonFront.GetHashCode()) && data1.HasBlockedUpgrade(eUpgrade.cannonFront))
+			if (upgrade.Has(eUpgrade.cannonFront.GetHashCode()) && data.HasBlockedUpgrade(eUpgrade.cannonFront))
 				upgrade.Remove(eUpgrade.cannonFront.GetHashCode());
 
-			if (upgrade.Has(eUpgrade.cannonBack.GetHashCode()) && data1.HasBlockedUpgrade(eUpgrade.cannonBack))
+			if (upgrade.Has(eUpgrade.cannonBack.GetHashCode()) && data.HasBlockedUpgrade(eUpgrade.cannonBack))
 				upgrade.Remove(eUpgrade.cannonBack.GetHashCode());
 		}
 			
