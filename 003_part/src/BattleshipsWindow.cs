@@ -133,8 +133,8 @@ public class BattleshipsWindow : MonoBehaviour {
 	public virtual void Switch1BoardMode(bool on) {
 		isMode1Board = on;
 		
-		mode2Boards.SetActive(isMode1Board ? false : true);
-		mode1Board.SetActive(isMode1Board ? true : false);
+		mode2Boards.SetActive(!isMode1Board);
+		mode1Board.SetActive(isMode1Board);
 		
 		if(isMode1Board) {
 			boardPlayer.gameObject.transform.parent = mode1Board.transform;

@@ -38,7 +38,7 @@ public class ChooseParty : MonoBehaviour
 		// Buying needs a town stop, no current home party, a party index from 1 to 13, and at
 		// least smuggler reputation with that party. A side quest can also lock the Portugal
 		// letter.
-		return (Player.IsInTown() && loc.type == eLoc.town && Player.homeParty == eParty.freelancer && (int)party > 0 && (int)party < 14 && Player.GetReputation(party) >= Reputation.smuggler && (party != eParty.portugal || !SideQuestsManager.IsLockedPortugalMarque())) ? true : false;
+		return (Player.IsInTown() && loc.type == eLoc.town && Player.homeParty == eParty.freelancer && (int)party > 0 && (int)party < 14 && Player.GetReputation(party) >= Reputation.smuggler && (party != eParty.portugal || !SideQuestsManager.IsLockedPortugalMarque()));
 	}
 
 	public virtual void OnEnable()

@@ -91,7 +91,7 @@ public class MissionManager : MonoBehaviour
 			else if (type [b] == 4)
 				m = Player.GenerateMission (eMission.smuggler);
 			else
-				m = Player.GenerateMission ((eMission)(1 + type [b] - 1));
+				m = Player.GenerateMission ((eMission)type [b]);
 			
 			if (m == null)
 				result.text = Trl.Get ("tNoRumorsCheat");

@@ -47,7 +47,7 @@ public class MissionManagerNew : MonoBehaviour
 		else if (b == 8)
 			return Player.GenerateMission (eMission.slaveShip);
 		else
-			return Player.GenerateMission ((eMission)(1 + b - 1));
+			return Player.GenerateMission ((eMission)b);
 	}
 	
 	public static bool AddMission ()
@@ -73,7 +73,7 @@ public class MissionManagerNew : MonoBehaviour
 				x = Random.Range(1, 4);
 			m = Rummors(x);
 		}
-		return m == null ? false : true;
+		return m != null;
 	}
 	
 	public virtual void Main ()

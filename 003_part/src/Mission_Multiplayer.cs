@@ -275,7 +275,7 @@ public class Mission_Multiplayer : MonoBehaviour {
 		
         // Seconds under 10 are zero-padded, so 65 s shows "1:05".
         string info = min.ToString() + ":" + (sec < 10 ? sec.ToString("D2") : sec.ToString());
-		Mission_UI.ShowTimeLimit(true, info, limitSec < 60 ? true : false);
+		Mission_UI.ShowTimeLimit(true, info, limitSec < 60);
 	}
 	
 	public virtual void CheckTimeLimitOver() {
