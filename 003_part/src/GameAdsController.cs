@@ -56,7 +56,7 @@ public static class GameAdsController
 		return false;
 	}
 
-	public static void ShowIronSkyOfferWall()
+	public static void ShowIronSourceOfferWall()
 	{
 		Debug.Log("GameAdsController: no offer wall");
 	}

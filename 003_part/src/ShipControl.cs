@@ -715,7 +715,7 @@ public class ShipControl : MonoBehaviour
 	public virtual void ShowOfferWallPromotionResultCallback(bool ret)
 	{
 		if (ret)
-			GameAdsController.ShowIronSkyOfferWall();
+			GameAdsController.ShowIronSourceOfferWall();
 	}
 
 	public virtual void SetDouble()
