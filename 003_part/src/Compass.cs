@@ -15,21 +15,21 @@ public class Compass : MonoBehaviour {
         if (spyglass && CameraMovement.t)
         {
             float new_rot = CameraMovement.t.eulerAngles.y;
-            Vector3 bbb = transform.eulerAngles;
+            Vector3 angles = transform.eulerAngles;
             // World yaw becomes the UI needle's z roll, so heading 90 turns the needle 90.
-            bbb.z = new_rot;
-            transform.eulerAngles = bbb;
+            angles.z = new_rot;
+            transform.eulerAngles = angles;
             return;
         }
 
-        Ship aaa = ShipControl.GetShip();
+        Ship ship = ShipControl.GetShip();
 		// With no ship the needle keeps its last angle.
-		if (aaa)
+		if (ship)
 		{
-			float new_rot = aaa.transform.eulerAngles.y;
-			Vector3 bbb = transform.eulerAngles;
-			bbb.z = new_rot;
-			transform.eulerAngles = bbb;
+			float new_rot = ship.transform.eulerAngles.y;
+			Vector3 angles = transform.eulerAngles;
+			angles.z = new_rot;
+			transform.eulerAngles = angles;
 		}
 	}
 }

@@ -10,9 +10,9 @@ public class Compass_Island : MonoBehaviour {
 		if (target)
 		{
 			float new_rot = target.eulerAngles.y;
-			Vector3 bbb = transform.eulerAngles;
-			bbb.z = new_rot;
-			transform.eulerAngles = bbb;
+			Vector3 angles = transform.eulerAngles;
+			angles.z = new_rot;
+			transform.eulerAngles = angles;
 		}
 	}
 }

@@ -37,19 +37,19 @@ public class GunFire : MonoBehaviour {
 	
 	public override void Update () {
 		// Driven by Time.deltaTime, so a zero timeScale freezes the flash.
-		float paused = Time.deltaTime;
+		float deltaTime = Time.deltaTime;
 
 		// timer flash
-		time += paused;
+		time += deltaTime;
 		// Fast growth for 0.15s, slow growth for 0.05s, then fading at 2 per second: full alpha
 		// reaches zero after 0.5s.
 		if(time < breakTime) {
-			scale += grow1 * paused;
+			scale += grow1 * deltaTime;
 		} else if (time < breakTime + 0.05f) {
-			scale += grow2 * paused;
+			scale += grow2 * deltaTime;
 		} else {
-			scale += grow2 * paused;
-			color.a -= fade * paused;
+			scale += grow2 * deltaTime;
+			color.a -= fade * deltaTime;
 			if(color.a < 0) color.a = 0;
 			tr.material.SetColor("_Color", color);
 			

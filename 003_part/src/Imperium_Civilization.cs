@@ -278,9 +278,9 @@ public class Ship_Info : MonoBehaviour
 	
 	 public virtual void  OnEnable (){
 		// Switching is offered only when this area has more than one ship.
-		var b = Player.GetNumberOfCreatedShipsInThisArea()>1;
-		nextButton.SetActive(b);
-		prevButton.SetActive(b);
+		var canSwitch = Player.GetNumberOfCreatedShipsInThisArea()>1;
+		nextButton.SetActive(canSwitch);
+		prevButton.SetActive(canSwitch);
 		cargoAnchor.GetComponent<Renderer>().enabled = false;
 		ship = ShipControl.GetShip();
 		textOpis.gameObject.SetActive(false);
@@ -618,14 +618,14 @@ public class Ship_Info : MonoBehaviour
 		{
 			// The parent is switched on for the TextChanged message and then restored to the state
 			// it had before.
-			var b = textHelpDeadAngle.transform.parent.gameObject.activeSelf;
+			var wasActive = textHelpDeadAngle.transform.parent.gameObject.activeSelf;
 			textHelpDeadAngle.transform.parent.gameObject.SetActive(true);
 			if(td.steamSpeed > 0)
 				textHelpDeadAngle.text = Trl.Get("tStatInfoSteamSpeed");
 			else
 				textHelpDeadAngle.text = Trl.Get("tStatInfoDeadAngle");
 			textHelpDeadAngle.SendMessage("TextChanged");
-			textHelpDeadAngle.transform.parent.gameObject.SetActive(b);
+			textHelpDeadAngle.transform.parent.gameObject.SetActive(wasActive);
 		}
 	}
 	

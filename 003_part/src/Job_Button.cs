@@ -24,13 +24,13 @@ public class Job_Button : MonoBehaviour {
             if (Player.job.Has())
                 if(Player.job.startArea != Player.area || ( Player.job.GetJobType() == eJob.sideQuest && SideQuestsManager.ActiveQuestJob_IsMissionSailToTown()) ){
 
-                    var ok = Player.job.Check();
+                    var message = Player.job.Check();
                     // A non-empty string from Check is shown as a message, and the panel and job
                     // button are removed.
-                    if (ok != string.Empty)
+                    if (message != string.Empty)
                     {
                         IngameUI.Hide();
-                        Mission_UI.MessageBox(ok, false, null);
+                        Mission_UI.MessageBox(message, false, null);
                         Destroy(jobButton);
                     }
                 }

@@ -57,9 +57,9 @@ public class MultiplayerClanInviteScreen : MonoBehaviour
         // is sent as a number instead.
         if (playerAccNameOrEmail.IndexOf("@", System.StringComparison.Ordinal) < 0)
         {
-            uint tmp = 0;
-            if (CloudSave_UserSession.GetAccountIDFromStringUID(playerAccNameOrEmail, ref tmp))
-                playerAccNameOrEmail = tmp.ToString();
+            uint accountId = 0;
+            if (CloudSave_UserSession.GetAccountIDFromStringUID(playerAccNameOrEmail, ref accountId))
+                playerAccNameOrEmail = accountId.ToString();
         }
         
         // Sending the same target twice in a row is ignored until the screen is enabled again.
