@@ -65,13 +65,13 @@ public class koloSterowe : MonoBehaviour
 	}
 	
 	public virtual void OnEnable () {
-		arrows[0].gameObject.SetActive((bool)MUI_data.Get(eCheck.mobileCompass));
-		arrows[1].gameObject.SetActive((bool)MUI_data.Get(eCheck.mobileCompass));
-		accelerometer.SetActive(Platform.mobile && (bool)MUI_data.Get(eCheck.mobileCompass));
+		arrows[0].gameObject.SetActive(MUI_data.Get(eCheck.mobileCompass));
+		arrows[1].gameObject.SetActive(MUI_data.Get(eCheck.mobileCompass));
+		accelerometer.SetActive(Platform.mobile && MUI_data.Get(eCheck.mobileCompass));
 	}
 	
 	public virtual void Update () {
-		bool mobileSteering = Platform.mobile && (bool)MUI_data.Get(eCheck.mobileSteering);
+		bool mobileSteering = Platform.mobile && MUI_data.Get(eCheck.mobileSteering);
 		if(LockGameInput.IsLockedInputKeys() || Player.IsInBaseOrTown())
 			return;
 		
@@ -133,11 +133,9 @@ public class koloSterowe : MonoBehaviour
 				angle = Mathf.Lerp(angle,0,Time.deltaTime*3);
 			}
 		}
-		var r = angle;
-		
-		var eler = kolo.localEulerAngles;
-		eler.z = r;
-		kolo.localEulerAngles = eler;
+		var euler = kolo.localEulerAngles;
+		euler.z = angle;
+		kolo.localEulerAngles = euler;
 		if(ShipControl.GetShip())
 			ShipControl.GetShip().SetStern(-angle*(90/maxAngle)/2.25f);
 	}
