@@ -13,12 +13,10 @@ public class BuildingsManager : MonoBehaviour
 		// schedules 4.
 		if (time > Time.time) return;
 		time = (int)Time.time + 1;
-		Manifest[] a;
 		int i = 0;
 		// All are hidden first, so only entries returned for this base stay visible.
 		for (GameObject[] all = building; i < all.Length; i++) all[i].SetActive(false);
-		a = Player.GetBuildingsInThisBase();
 		i = 0;
-		for (Manifest[] all1 = a; i < all1.Length; i++) if (all1[i] != null) building[all1[i].typeID].SetActive(true);
+		for (Manifest[] inBase = Player.GetBuildingsInThisBase(); i < inBase.Length; i++) if (inBase[i] != null) building[inBase[i].typeID].SetActive(true);
 	}
 }

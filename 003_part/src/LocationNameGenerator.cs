@@ -13,8 +13,7 @@ public class LocationNameGenerator : MonoBehaviour {
 		int n1x = i % n1.Length;
 		int n2x = i % n2.Length;
 		
-		string ret=n1[n1x]+" "+n2[n2x];
-		return ret;
+		return n1[n1x]+" "+n2[n2x];
 	}
 	
 }
