@@ -108,7 +108,6 @@ public class NameGenerator : MonoBehaviour
             return;
         // Set before loading, so a failed load is never retried.
         initialized = true;
-        string name = "";
         string resPath = "Localization/ShipNames";
         var textAsset = (TextAsset) Resources.Load(resPath, typeof(TextAsset));
         if(!textAsset)
@@ -116,45 +115,44 @@ public class NameGenerator : MonoBehaviour
             Debug.Log("Error cant load file :" + resPath);
             return;
         }
-        name = textAsset.text;
-        SetNamesFromText(name);
+        SetNamesFromText(textAsset.text);
     }
 
     public static void SetNamesFromText(string text)
     {
-            var fl = text.Split(new char[]{"@"[0]});
+            var sections = text.Split(new char[]{"@"[0]});
             // The text before the first "@" is ignored; each later section is one list.
-            names = new NamesList[fl.Length - 1];
+            names = new NamesList[sections.Length - 1];
             for(int i = 0; i < names.Length; i++)
             {
                 names[i] = new NamesList();
-                names[i].Init(fl[i + 1]);
+                names[i].Init(sections[i + 1]);
             }
-            int ind = 0;
+            int patternCount = 0;
             // At most 512 patterns fit; more throw an index error.
-            var names1 = new NameStructure[512];
+            var patterns = new NameStructure[512];
             // Patterns come from the header words after the first word; the last section is never
             // read for patterns.
-            for(int i = 1; i < fl.Length - 1; i++)
+            for(int i = 1; i < sections.Length - 1; i++)
             {
-                string[] lines = fl[i].Split(new char[]{"\n"[0]});
+                string[] lines = sections[i].Split(new char[]{"\n"[0]});
                 char[] delims = new char[]{" "[0], "\r"[0]};
                 lines[0]= lines[0].TrimEnd(delims);
-                var arr = lines[0].Split(new char[]{" "[0]});
-                if(arr.Length > 1)
+                var words = lines[0].Split(new char[]{" "[0]});
+                if(words.Length > 1)
                 {
-                    for(int j = 1; j < arr.Length; j++)
+                    for(int j = 1; j < words.Length; j++)
                     {
-                        names1[ind] = new NameStructure();
-                        names1[ind].Init(arr[j]);
-                        ind++;
+                        patterns[patternCount] = new NameStructure();
+                        patterns[patternCount].Init(words[j]);
+                        patternCount++;
                     }
                 }
             }
-            data = new NameStructure[ind];
-            for(int i = 0; i < ind; i++)
+            data = new NameStructure[patternCount];
+            for(int i = 0; i < patternCount; i++)
             {
-                data[i] = names1[i];
+                data[i] = patterns[i];
             }
     }
 
