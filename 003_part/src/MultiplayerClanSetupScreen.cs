@@ -121,17 +121,17 @@ public class MultiplayerClanSetupScreen : MonoBehaviour
 	/// </summary>
 	public virtual bool CheckClanTag(string tag)
 	{
-		int num;
+		int i;
 		if (tag.Length >= MultiplayerConfig.clanTagLengthMin && tag.Length <= MultiplayerConfig.clanTagLengthMax)
 		{
-			num = 0;
-			while (num < tag.Length)
+			i = 0;
+			while (i < tag.Length)
 			{
-				if (MultiplayerConfig.allowedClanTagCharacters.IndexOf(tag[num]) < 0)
+				if (MultiplayerConfig.allowedClanTagCharacters.IndexOf(tag[i]) < 0)
 				{
 					return false;
 				}
-				num++;
+				i++;
 			}
 			return true;
 		}
@@ -161,77 +161,77 @@ public class MultiplayerClanSetupScreen : MonoBehaviour
 		}
 		// Trimmed values are written back to the inputs so that what is sent matches what is
 		// shown.
-		string text = this.tagInput.text.Trim();
-		if (text != this.tagInput.text)
+		string clanTag = this.tagInput.text.Trim();
+		if (clanTag != this.tagInput.text)
 		{
-			this.tagInput.text = text;
+			this.tagInput.text = clanTag;
 		}
-		string text2 = this.nameInput.text.Trim();
-		if (text2 != this.nameInput.text)
+		string clanName = this.nameInput.text.Trim();
+		if (clanName != this.nameInput.text)
 		{
-			this.nameInput.text = text2;
+			this.nameInput.text = clanName;
 		}
-		string text3 = this.publicWWWInput.text.Trim();
-		if (text3 != this.publicWWWInput.text)
+		string publicLink = this.publicWWWInput.text.Trim();
+		if (publicLink != this.publicWWWInput.text)
 		{
-			this.publicWWWInput.text = text3;
+			this.publicWWWInput.text = publicLink;
 		}
-		string text4 = this.privateWWWInput.text.Trim();
-		if (text4 != this.privateWWWInput.text)
+		string privateLink = this.privateWWWInput.text.Trim();
+		if (privateLink != this.privateWWWInput.text)
 		{
-			this.privateWWWInput.text = text4;
+			this.privateWWWInput.text = privateLink;
 		}
 		// The tag is checked only when creating, because an existing clan's tag cannot be edited.
 		if (CloudSave_UserSession.logged_clan_id == 0u)
 		{
-			if (!this.CheckClanTag(text))
+			if (!this.CheckClanTag(clanTag))
 			{
 				this.session.ShowMessageBox(Trl.Get("tNetWrongClanTag"), MultiMessageBoxButtons.Close, null);
 				return;
 			}
-			if (!MultiplayerSession.FilterBadWordClanTag(text))
+			if (!MultiplayerSession.FilterBadWordClanTag(clanTag))
 			{
 				this.session.ShowMessageBox(Trl.Get("tNetInapropriateClanTag"), MultiMessageBoxButtons.Close, null);
 				return;
 			}
 		}
-		else if (text2 == this.currName && text3 == this.currPublicWWW && text4 == this.currPrivateWWW)
+		else if (clanName == this.currName && publicLink == this.currPublicWWW && privateLink == this.currPrivateWWW)
 		{
 			return;
 		}
-		if (!this.CheckClanName(text2))
+		if (!this.CheckClanName(clanName))
 		{
 			this.session.ShowMessageBox(Trl.Get("tNetWrongClanName"), MultiMessageBoxButtons.Close, null);
 			return;
 		}
 		// The clan name goes through the same bad-word filter as the tag.
-		if (!MultiplayerSession.FilterBadWordClanTag(text2))
+		if (!MultiplayerSession.FilterBadWordClanTag(clanName))
 		{
 			this.session.ShowMessageBox(Trl.Get("tNetInapropriateClanName"), MultiMessageBoxButtons.Close, null);
 			return;
 		}
 		// Both links are optional; an empty link skips its length and bad-word checks.
-		if (text3.Length > 0)
+		if (publicLink.Length > 0)
 		{
-			if (!this.CheckWWWLink(text3))
+			if (!this.CheckWWWLink(publicLink))
 			{
 				this.session.ShowMessageBox(Trl.Get("tNetWrongClanPublicWWW"), MultiMessageBoxButtons.Close, null);
 				return;
 			}
-			if (!MultiplayerSession.FilterBadWordClanWWW(text3))
+			if (!MultiplayerSession.FilterBadWordClanWWW(publicLink))
 			{
 				this.session.ShowMessageBox(Trl.Get("tNetInapropriateClanPublicWWW"), MultiMessageBoxButtons.Close, null);
 				return;
 			}
 		}
-		if (text4.Length > 0)
+		if (privateLink.Length > 0)
 		{
-			if (!this.CheckWWWLink(text4))
+			if (!this.CheckWWWLink(privateLink))
 			{
 				this.session.ShowMessageBox(Trl.Get("tNetWrongClanPrivateWWW"), MultiMessageBoxButtons.Close, null);
 				return;
 			}
-			if (!MultiplayerSession.FilterBadWordClanWWW(text4))
+			if (!MultiplayerSession.FilterBadWordClanWWW(privateLink))
 			{
 				this.session.ShowMessageBox(Trl.Get("tNetInapropriateClanPrivateWWW"), MultiMessageBoxButtons.Close, null);
 				return;
@@ -241,12 +241,12 @@ public class MultiplayerClanSetupScreen : MonoBehaviour
 		this.infoBoxId = this.session.ShowInfoBox(Trl.Get("tNetClanProcessingWWWRequest"));
 		if (CloudSave_UserSession.logged_clan_id == 0u)
 		{
-			// publicWWWInput.text was trimmed above, so it holds the same value as text3.
-			this.request = MultiplayerWWW.CreateClan(text, text2, this.publicWWWInput.text, text4, new Action<WWWReplyResult, ClanInfo>(this.CreateClanCallbackResult), new Action<MultiplayerWWWErrorCode>(this.CreateClanCallbackError));
+			// publicWWWInput.text was trimmed above, so it holds the same value as publicLink.
+			this.request = MultiplayerWWW.CreateClan(clanTag, clanName, this.publicWWWInput.text, privateLink, new Action<WWWReplyResult, ClanInfo>(this.CreateClanCallbackResult), new Action<MultiplayerWWWErrorCode>(this.CreateClanCallbackError));
 		}
 		else
 		{
-			this.request = MultiplayerWWW.ChangeClanConfig(text2, text3, text4, new Action<WWWReplyResult>(this.ChangeClanConfigCallbackResult), new Action<MultiplayerWWWErrorCode>(this.ChangeClanConfigCallbackError));
+			this.request = MultiplayerWWW.ChangeClanConfig(clanName, publicLink, privateLink, new Action<WWWReplyResult>(this.ChangeClanConfigCallbackResult), new Action<MultiplayerWWWErrorCode>(this.ChangeClanConfigCallbackError));
 		}
 	}
 
