@@ -92,8 +92,8 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 		this.blinkChatButtonTime = 0f;
 		for (int i = 0; i < this.showChatButtonItems.Length; i++)
 		{
-			GameObject gameObject = this.showChatButtonItems[i];
-			gameObject.GetComponent<Renderer>().enabled = true;
+			GameObject item = this.showChatButtonItems[i];
+			item.GetComponent<Renderer>().enabled = true;
 		}
 		// Kill button positions are saved only on the first enable. Battleships mode moves the
 		// buttons onto the team A slots, and these saved positions are what restores them in other
@@ -165,79 +165,79 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 				this.gameInfo2Text.text = string.Empty;
 				this.gameInfo2Text.gameObject.SendMessage("TextChanged");
 				this.gameInfoText.text = Trl.Get("tNetGameType_" + Enum.GetName(typeof(eMultiGameType), MultiplayerGame.instance.GetGameConfig().gameType)) + " - " + Trl.Get("tNetPlayersCountLabel") + " " + MultiplayerGame.instance.GetPlayers().Count + "/" + MultiplayerGame.instance.GetGameConfig().playersCount;
-				string text2 = Trl.Get("tNetTimeLimitShortLabel") + " " + ((MultiplayerGame.instance.GetGameConfig().timeLimit > 0) ? Trl.GetFormat("tNetTimeLimitBattleshipsFormat", MultiplayerGame.instance.GetGameConfig().timeLimit.ToString()) : Trl.Get("tNetTimeLimitNone"));
+				string timeLimitInfo = Trl.Get("tNetTimeLimitShortLabel") + " " + ((MultiplayerGame.instance.GetGameConfig().timeLimit > 0) ? Trl.GetFormat("tNetTimeLimitBattleshipsFormat", MultiplayerGame.instance.GetGameConfig().timeLimit.ToString()) : Trl.Get("tNetTimeLimitNone"));
 				if (MultiplayerGame.instance.GetGameConfig().reservedGame)
 				{
-					text2 = text2 + " - " + Trl.Get("tNetHostReservedLabel");
+					timeLimitInfo = timeLimitInfo + " - " + Trl.Get("tNetHostReservedLabel");
 				}
-				this.gameInfo2Text.text = text2;
+				this.gameInfo2Text.text = timeLimitInfo;
 				this.gameInfo2Text.gameObject.SendMessage("TextChanged");
 			}
 			else
 			{
-				string text3 = null;
+				string modeInfo = null;
 				if (MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypePvE)
 				{
-					text3 = Trl.GetFormat("tNetPlayerCountFormat", MultiplayerGame.instance.GetGameConfig().playersCount.ToString(), PlayerMulti.GetAIShipsCountForPlayersCount(MultiplayerGame.instance.GetGameConfig().gameType, MultiplayerGame.instance.GetGameConfig().playersCount).ToString());
+					modeInfo = Trl.GetFormat("tNetPlayerCountFormat", MultiplayerGame.instance.GetGameConfig().playersCount.ToString(), PlayerMulti.GetAIShipsCountForPlayersCount(MultiplayerGame.instance.GetGameConfig().gameType, MultiplayerGame.instance.GetGameConfig().playersCount).ToString());
 				}
 				else if (MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeRacing)
 				{
-					text3 = Trl.GetFormat("tNetMapNameRacing_" + MultiplayerGame.instance.GetGameConfig().map, MultiplayerGame.instance.GetGameConfig().racingLaps.ToString());
+					modeInfo = Trl.GetFormat("tNetMapNameRacing_" + MultiplayerGame.instance.GetGameConfig().map, MultiplayerGame.instance.GetGameConfig().racingLaps.ToString());
 				}
 				else
 				{
 					// Team games split the player count evenly. For example, 6 gives "3" and "3",
 					// and integer division turns 5 into "2" and "2".
-					text3 = Trl.GetFormat("tNetPlayerCountFormat", (MultiplayerGame.instance.GetGameConfig().playersCount / 2).ToString(), (MultiplayerGame.instance.GetGameConfig().playersCount / 2).ToString());
+					modeInfo = Trl.GetFormat("tNetPlayerCountFormat", (MultiplayerGame.instance.GetGameConfig().playersCount / 2).ToString(), (MultiplayerGame.instance.GetGameConfig().playersCount / 2).ToString());
 				}
-				this.gameInfoText.text = Trl.Get("tNetGameType_" + Enum.GetName(typeof(eMultiGameType), MultiplayerGame.instance.GetGameConfig().gameType)) + " - " + text3 + " - " + Trl.Get("tNetPlayersCountLabel") + " " + MultiplayerGame.instance.GetPlayers().Count + "/" + MultiplayerGame.instance.GetGameConfig().playersCount + " - " + Trl.Get("tNetTimeLimitShortLabel") + " " + ((MultiplayerGame.instance.GetGameConfig().timeLimit > 0) ? Trl.GetFormat("tNetTimeLimitFormat", MultiplayerGame.instance.GetGameConfig().timeLimit.ToString()) : Trl.Get("tNetTimeLimitNone"));
+				this.gameInfoText.text = Trl.Get("tNetGameType_" + Enum.GetName(typeof(eMultiGameType), MultiplayerGame.instance.GetGameConfig().gameType)) + " - " + modeInfo + " - " + Trl.Get("tNetPlayersCountLabel") + " " + MultiplayerGame.instance.GetPlayers().Count + "/" + MultiplayerGame.instance.GetGameConfig().playersCount + " - " + Trl.Get("tNetTimeLimitShortLabel") + " " + ((MultiplayerGame.instance.GetGameConfig().timeLimit > 0) ? Trl.GetFormat("tNetTimeLimitFormat", MultiplayerGame.instance.GetGameConfig().timeLimit.ToString()) : Trl.Get("tNetTimeLimitNone"));
 				this.gameInfoText.gameObject.SendMessage("TextChanged");
-				string text4 = string.Empty;
+				string options = string.Empty;
 				if (MultiplayerGame.instance.GetGameConfig().reservedGame || MultiplayerGame.instance.GetGameConfig().clansOnlyGame)
 				{
 					if (MultiplayerGame.instance.GetGameConfig().reservedGame)
 					{
-						text4 += Trl.Get("tNetHostReservedLabel");
+						options += Trl.Get("tNetHostReservedLabel");
 					}
 					if (MultiplayerGame.instance.GetGameConfig().clansOnlyGame)
 					{
-						if (text4.Length > 0)
+						if (options.Length > 0)
 						{
-							text4 += ", ";
+							options += ", ";
 						}
-						text4 += Trl.Get("tNetHostClansOnlyLabel");
+						options += Trl.Get("tNetHostClansOnlyLabel");
 					}
 				}
 				// The mortars label is always appended, so every later label needs a separator.
-				if (text4.Length > 0)
+				if (options.Length > 0)
 				{
-					text4 += ", ";
+					options += ", ";
 				}
 				if (MultiplayerGame.instance.GetGameConfig().useMortars)
 				{
-					text4 += Trl.Get("tNetMortarsOnLabel");
+					options += Trl.Get("tNetMortarsOnLabel");
 				}
 				else
 				{
-					text4 += Trl.Get("tNetMortarsOffLabel");
+					options += Trl.Get("tNetMortarsOffLabel");
 				}
 				if (MultiplayerGame.instance.GetGameConfig().speed2x)
 				{
-					if (text4.Length > 0)
+					if (options.Length > 0)
 					{
-						text4 += ", ";
+						options += ", ";
 					}
-					text4 += Trl.Get("tNetSpeed2xOnLabel");
+					options += Trl.Get("tNetSpeed2xOnLabel");
 				}
 				if (MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeRacing)
 				{
-					if (text4.Length > 0)
+					if (options.Length > 0)
 					{
-						text4 += ", ";
+						options += ", ";
 					}
-					text4 += ((!MultiplayerGame.instance.GetGameConfig().racingAmmoDrops) ? Trl.Get("tNetAmmoDropsOffLabel") : Trl.Get("tNetAmmoDropsOnLabel"));
+					options += ((!MultiplayerGame.instance.GetGameConfig().racingAmmoDrops) ? Trl.Get("tNetAmmoDropsOffLabel") : Trl.Get("tNetAmmoDropsOnLabel"));
 				}
-				this.gameInfo2Text.text = text4;
+				this.gameInfo2Text.text = options;
 				this.gameInfo2Text.gameObject.SendMessage("TextChanged");
 			}
 		}
@@ -250,9 +250,9 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 
 	public virtual void UpdatePlayers()
 	{
-		int num = 0;
-		int num2 = 0;
-		MultiplayerPlayer multiplayerPlayer = null;
+		int line = 0;
+		int index = 0;
+		MultiplayerPlayer localPlayer = null;
 		if (MultiplayerGame.instance)
 		{
 			// Pulls the scroll position back when the list has shrunk. For example, with 4 lines,
@@ -269,8 +269,8 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 			{
 				if (MultiplayerGame.instance.GetPlayers()[i].networkNum == MultiplayerGame.instance.LocalPlayerNum())
 				{
-					multiplayerPlayer = MultiplayerGame.instance.GetPlayers()[i];
-					this.currPlayers[num2++] = MultiplayerGame.instance.GetPlayers()[i];
+					localPlayer = MultiplayerGame.instance.GetPlayers()[i];
+					this.currPlayers[index++] = MultiplayerGame.instance.GetPlayers()[i];
 					break;
 				}
 			}
@@ -278,32 +278,32 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 			{
 				if (MultiplayerGame.instance.GetPlayers()[j].networkNum != MultiplayerGame.instance.LocalPlayerNum())
 				{
-					this.currPlayers[num2++] = MultiplayerGame.instance.GetPlayers()[j];
+					this.currPlayers[index++] = MultiplayerGame.instance.GetPlayers()[j];
 				}
 			}
-			num2 = this.firstVisibleIndex;
+			index = this.firstVisibleIndex;
 			for (int k = this.firstVisibleIndex; k < this.currPlayers.Length; k++)
 			{
-				this.UpdatePlayer(num, this.currPlayers[k]);
-				num++;
-				num2++;
-				if (num >= this.playersTexts.Length)
+				this.UpdatePlayer(line, this.currPlayers[k]);
+				line++;
+				index++;
+				if (line >= this.playersTexts.Length)
 				{
 					break;
 				}
 			}
 		}
 		// Lines left over past the last player are hidden.
-		while (num < this.playersTexts.Length)
+		while (line < this.playersTexts.Length)
 		{
-			this.UpdatePlayer(num, null);
-			num++;
+			this.UpdatePlayer(line, null);
+			line++;
 		}
-		if (multiplayerPlayer != null)
+		if (localPlayer != null)
 		{
 			// The checkbox mirrors the local player's stored ready flag, so it stays correct after
 			// a rebuild.
-			this.readyCheckbox.isChecked = multiplayerPlayer.isReady;
+			this.readyCheckbox.isChecked = localPlayer.isReady;
 		}
 		if (this.shopButton)
 		{
@@ -324,14 +324,14 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 		{
 			return;
 		}
-		int num = this.firstVisibleIndex;
-		int num2 = 0;
-		for (int i = num; i < this.currPlayers.Length; i++)
+		int index = this.firstVisibleIndex;
+		int line = 0;
+		for (int i = index; i < this.currPlayers.Length; i++)
 		{
-			this.UpdatePlayerPing(this.currPlayers[i], num2);
-			num2++;
-			num++;
-			if (num2 >= this.playersTexts.Length)
+			this.UpdatePlayerPing(this.currPlayers[i], line);
+			line++;
+			index++;
+			if (line >= this.playersTexts.Length)
 			{
 				return;
 			}
@@ -370,37 +370,37 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 				this.playersShipsTexts[idxLine].text = Trl.Get("tNetPlayerInfoShipsLabel") + " ";
 				// Groups selected ships by id and keeps first-seen order. Ids [a, a, b] show as
 				// "2x <a> ..., <b> ...".
-				List<MultiplayerShipInfo> list = new List<MultiplayerShipInfo>();
-				List<int> list2 = new List<int>();
-                for (int num = 0; num < player.selectedShips.Count; num++)
+				List<MultiplayerShipInfo> shipTypes = new List<MultiplayerShipInfo>();
+				List<int> counts = new List<int>();
+                for (int i = 0; i < player.selectedShips.Count; i++)
                 {
 					int j;
-					for (j = 0; j < list.Count; j++)
+					for (j = 0; j < shipTypes.Count; j++)
 					{
-						if (list[j].id == player.selectedShips[num].id)
+						if (shipTypes[j].id == player.selectedShips[i].id)
 						{
-							list2[j]++;
+							counts[j]++;
 							break;
 						}
 					}
-					if (j >= list.Count)
+					if (j >= shipTypes.Count)
 					{
-						list.Add(player.selectedShips[num]);
-						list2.Add(1);
+						shipTypes.Add(player.selectedShips[i]);
+						counts.Add(1);
 					}
 				}
-                for (int num = 0; num < list.Count; num++)
+                for (int i = 0; i < shipTypes.Count; i++)
                 {
-                    if (num > 0)
+                    if (i > 0)
                     {
                         this.playersShipsTexts[idxLine].text += ", ";
                     }
-                    if (list2[num] > 1)
+                    if (counts[i] > 1)
                     {
-                        this.playersShipsTexts[idxLine].text += list2[num] + "x ";
+                        this.playersShipsTexts[idxLine].text += counts[i] + "x ";
                     }
-                    this.playersShipsTexts[idxLine].text += Trl.Get("tShipType_" + Enum.GetName(typeof(eShipType), ShipData.Get(list[num].id).type)) + " - " + Trl.GetFormat("tNetTierInfoFormat", ShipData.GetTierName(ShipData.GetTierFromTypeID(list[num].id)));
-                    if (MultiplayerSession.IsCivilTier(list[num].id))
+                    this.playersShipsTexts[idxLine].text += Trl.Get("tShipType_" + Enum.GetName(typeof(eShipType), ShipData.Get(shipTypes[i].id).type)) + " - " + Trl.GetFormat("tNetTierInfoFormat", ShipData.GetTierName(ShipData.GetTierFromTypeID(shipTypes[i].id)));
+                    if (MultiplayerSession.IsCivilTier(shipTypes[i].id))
                     {
                         this.playersShipsTexts[idxLine].text += " " + Trl.Get("tNetCivilShipLabel");
                     }
@@ -523,16 +523,16 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 
 	public virtual void OnClickKill(int lineIdx)
 	{
-		int num = this.firstVisibleIndex + lineIdx;
+		int index = this.firstVisibleIndex + lineIdx;
 		// Ignores indices out of range and never offers to kick the local player.
-		if (num < 0 || num >= this.currPlayers.Length || (MultiplayerGame.instance && this.currPlayers[num].networkNum == MultiplayerGame.instance.LocalPlayerNum()))
+		if (index < 0 || index >= this.currPlayers.Length || (MultiplayerGame.instance && this.currPlayers[index].networkNum == MultiplayerGame.instance.LocalPlayerNum()))
 		{
 			return;
 		}
 		// The network number is stored instead of the list index, because the list can be rebuilt
 		// before confirmation. OnConfirmKillPlayer looks the player up again.
-		this.killPlayerNetworkNum = this.currPlayers[num].networkNum;
-		this.killPlayerConfirmText.text = Trl.GetFormat("tNetConfirmRemovePlayerMessage", MultiplayerGame.GetNameWithClan(this.currPlayers[num]));
+		this.killPlayerNetworkNum = this.currPlayers[index].networkNum;
+		this.killPlayerConfirmText.text = Trl.GetFormat("tNetConfirmRemovePlayerMessage", MultiplayerGame.GetNameWithClan(this.currPlayers[index]));
 		this.killPlayerConfirmWindow.SetActive(true);
 		this.killPlayerConfirmText.gameObject.SendMessage("TextChanged");
 		this.killPlayerBanCheckBox.isChecked = false;
@@ -547,27 +547,27 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 				// Players with account id 0 are removed without touching the ban list.
 				if (currPlayers[i].accountUID != 0L)
 				{
-                    string text = string.Empty;
+                    string bannedList = string.Empty;
 					// With the ban box ticked, the id is added to the stored ban list first and
 					// the list is then re-read. Without it, the id is only appended to the session
 					// parameter, separated by ';'.
 					if (this.killPlayerBanCheckBox.isChecked)
 					{
 						Player.AddNetBannedPlayerID(this.currPlayers[i].accountUID, this.currPlayers[i].name);
-						text = MultiplayerSession.GetBannedPlayersCustomParamsList();
+						bannedList = MultiplayerSession.GetBannedPlayersCustomParamsList();
 					}
 					else
 					{
-						text = MultiplayerSession.GetBannedPlayersCustomParamsList();
-						if (text.Length > 0)
+						bannedList = MultiplayerSession.GetBannedPlayersCustomParamsList();
+						if (bannedList.Length > 0)
 						{
-							text += ";";
+							bannedList += ";";
 						}
-						text += this.currPlayers[i].accountUID.ToString();
+						bannedList += this.currPlayers[i].accountUID.ToString();
 					}
 					if (session.GetNetSession() != null)
 					{
-						session.GetNetSession().UpdateCustomParams(3, text);
+						session.GetNetSession().UpdateCustomParams(3, bannedList);
 					}
 				}
 				MultiplayerGame.instance.RemovePlayerFromSessionByHost(this.killPlayerNetworkNum);
@@ -580,21 +580,21 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 
 	public virtual void UpdatePlayerPing(MultiplayerPlayer player, int idxLine)
 	{
-		int num = 0;
+		int ping = 0;
 		// The local player's RTT is never queried, so its ping text stays empty. Any RTT of 0 or
 		// less also leaves the text empty.
 		if (MultiplayerGame.instance && player.networkNum != MultiplayerGame.instance.LocalPlayerNum())
 		{
-			num = MultiplayerGame.instance.GetPlayerRTT(player.networkNum);
+			ping = MultiplayerGame.instance.GetPlayerRTT(player.networkNum);
 		}
-		if (num > 0)
+		if (ping > 0)
 		{
-			this.playersPingTexts[idxLine].text = Trl.GetFormat("tNetPingInfo", num.ToString());
-			if (num <= this.pingDisplayLow)
+			this.playersPingTexts[idxLine].text = Trl.GetFormat("tNetPingInfo", ping.ToString());
+			if (ping <= this.pingDisplayLow)
 			{
 				this.playersPingTexts[idxLine].color = this.pingColorLow;
 			}
-			else if (num <= this.pingDisplayMedium)
+			else if (ping <= this.pingDisplayMedium)
 			{
 				this.playersPingTexts[idxLine].color = this.pingColorMedium;
 			}
@@ -638,18 +638,17 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 		// seconds and the hidden phase 0.5 seconds.
 		if (this.blinkChatButtonCount > 0 && Time.time > this.blinkChatButtonTime)
 		{
-			bool flag = false;
+			bool shown = false;
 			for (int i = 0; i < this.showChatButtonItems.Length; i++)
 			{
-				GameObject gameObject = this.showChatButtonItems[i];
-				gameObject.GetComponent<Renderer>().enabled = !gameObject.GetComponent<Renderer>().enabled;
-				bool enabled = gameObject.GetComponent<Renderer>().enabled;
-				flag = enabled;
+				GameObject item = this.showChatButtonItems[i];
+				item.GetComponent<Renderer>().enabled = !item.GetComponent<Renderer>().enabled;
+				shown = item.GetComponent<Renderer>().enabled;
 			}
-			this.blinkChatButtonTime = Time.time + (flag ? 0.8f : 0.5f);
+			this.blinkChatButtonTime = Time.time + (shown ? 0.8f : 0.5f);
 			// The count drops only when the items become visible again, so the sequence always
 			// ends with them shown.
-			if (flag)
+			if (shown)
 			{
 				this.blinkChatButtonCount--;
 				if (this.blinkChatButtonCount == 0f)
