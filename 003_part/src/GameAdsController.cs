@@ -3,7 +3,7 @@ using System;
 
 /// <summary>
 /// The game's side of the ads: banner, reward videos and the offer wall. No ad network is part of
-/// this build (the service is not rebuilt): no video or wall is ever available, so no reward is
+/// this build: no video or wall is ever available, so no reward is
 /// given by them and no banner is shown; the game keeps the count of open banner-free windows.
 /// </summary>
 public static class GameAdsController
