@@ -177,17 +177,17 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 	/// </summary>
 	public virtual string CheckValidNameLetters(string name)
 	{
-		int num = 0;
-		string text = string.Empty;
-		for (num = 0; num < name.Length; num++)
+		int i = 0;
+		string invalid = string.Empty;
+		for (i = 0; i < name.Length; i++)
 		{
-			if ((name[num] >= 'a' && name[num] <= 'z') || (name[num] >= 'A' && name[num] <= 'Z') || (name[num] >= '0' && name[num] <= '9') || MultiplayerConfig.allowedCharactersInNames.IndexOf(name[num]) >= 0)
+			if ((name[i] >= 'a' && name[i] <= 'z') || (name[i] >= 'A' && name[i] <= 'Z') || (name[i] >= '0' && name[i] <= '9') || MultiplayerConfig.allowedCharactersInNames.IndexOf(name[i]) >= 0)
 			{
 				continue;
 			}
-			text = RuntimeServices.op_Addition(text, name[num]);
+			invalid = RuntimeServices.op_Addition(invalid, name[i]);
 		}
-		return text;
+		return invalid;
 	}
 
 	public virtual void OnResetBannedPlayers()
