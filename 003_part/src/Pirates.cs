@@ -41,7 +41,7 @@ public class Pirates : MonoBehaviour
 		// PrintOverview belongs to the pirate just printed.
 		state = 0;
 		// Pirate i maps to party 22 + i, so the seven pirates use parties 22 to 28.
-		if (Party.IsPirateAlive(((eParty)(22 + i))))
+		if (Party.IsPirateAlive(eParty.pirate1 + i))
 		{
 			s = RuntimeServices.op_Addition(s, RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tOperatesFrom"), ": "), Map.GetLocationName(GetPirateLocation(i))));
 		}

@@ -734,7 +734,7 @@ public static class Player
 	public static bool HaveFleetToAttackTown(bool activeOnly)
 	{
 		foreach (Manifest m in ShipsHere())
-			if (m.upgrade.Has(24) && (!activeOnly || m.activeShip))
+			if (m.upgrade.Has((int)eUpgrade.mortar1) && (!activeOnly || m.activeShip))
 				return true;
 		return false;
 	}

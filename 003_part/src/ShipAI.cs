@@ -42,8 +42,8 @@ public class ShipAI : MonoBehaviour {
 		StartCoroutine(CheckTarget());
 		StartCoroutine(CheckDistanceFromStartPoint());
 		if (type == eAI.escape && ship.manifest.GetCrew() > 0 && ship.party != eParty.player) {
-			if (Player.upgrade.Has(1)) ship.manifest.hold.Add(eCargo.barrelTrap, Random.Range(0, 7));
-			if (Player.upgrade.Has(25)) ship.manifest.hold.Add(eCargo.oil, Random.Range(0, 3));
+			if (Player.upgrade.Has((int)eSkill.barrel1)) ship.manifest.hold.Add(eCargo.barrelTrap, Random.Range(0, 7));
+			if (Player.upgrade.Has((int)eSkill.burningOil)) ship.manifest.hold.Add(eCargo.oil, Random.Range(0, 3));
 		}
 		ready = true;
 		PlayerAIChooseAmmo();
@@ -350,13 +350,13 @@ public class ShipAI : MonoBehaviour {
 								// successful throw, the wait is 7 to 15 s.
 								barrelTime = Time.time + 2;
 								if (Random.Range(0, 2) < 1) {
-									if (Player.upgrade.Has(1) && ship.manifest.hold.GetCount(eCargo.barrelTrap) > 0) {
+									if (Player.upgrade.Has((int)eSkill.barrel1) && ship.manifest.hold.GetCount(eCargo.barrelTrap) > 0) {
 										ship.ThrowBarrel();
 										barrelTime = Time.time + Random.Range(7f, 15f);
 									}
 								}
 								else {
-									if (Player.upgrade.Has(25) && ship.manifest.hold.GetCount(eCargo.oil) > 0) {
+									if (Player.upgrade.Has((int)eSkill.burningOil) && ship.manifest.hold.GetCount(eCargo.oil) > 0) {
 										ship.ThrowOil();
 										barrelTime = Time.time + Random.Range(7f, 15f);
 									}

@@ -898,7 +898,7 @@ public class ShipControl : MonoBehaviour
 			rangeIcon2.parent = ship.transform;
 			// hasMortar follows upgrade 24 of the ship's manifest. A multiplayer config with
 			// useMortars off overrides it.
-			hasMortar = ship.manifest.upgrade.Has(24);
+			hasMortar = ship.manifest.upgrade.Has((int)eUpgrade.mortar1);
 			if (((UnityEngine.Object)MultiplayerGame.instance)&& MultiplayerGame.instance.GetGameConfig() != null && !MultiplayerGame.instance.GetGameConfig().useMortars)
 				hasMortar = false;
 			mortarRange.SetActive(hasMortar);
@@ -958,7 +958,7 @@ public class ShipControl : MonoBehaviour
 		if ((hasMortar))
 		{
 			// Cargo 3 is also shown on the fifth counter when the ship has a mortar.
-			var c = ship.GetCargoCount(3);
+			var c = ship.GetCargoCount((int)eCargo.explball);
 			ammoText[4].text = string.Empty + c;
 			ammoText[4].gameObject.SetActive(true);
 		}
@@ -969,7 +969,7 @@ public class ShipControl : MonoBehaviour
 		buttonAmmoDoubleBall.SetActive(true);
 		// The free ammo offer applies only in single player, with no cargo 0 and no cargo 3 left
 		// and a reward video available.
-		if (ship.GetCargoCount(0)==0 && ship.GetCargoCount(3)==0 && (!ammoText[0].gameObject.activeSelf) && (!((UnityEngine.Object)MultiplayerGame.instance)) && CanAddFreeEmergencyAmmoForVideo())
+		if (ship.GetCargoCount((int)eCargo.ball)==0 && ship.GetCargoCount((int)eCargo.explball)==0 && (!ammoText[0].gameObject.activeSelf) && (!((UnityEngine.Object)MultiplayerGame.instance)) && CanAddFreeEmergencyAmmoForVideo())
 		{
 			// The offer is capped by free hold space and the config maximum. For example, 30 free
 			// space and a max of 50 offer 30.
@@ -986,8 +986,8 @@ public class ShipControl : MonoBehaviour
 		}
 		if ((extraText[0]))
 		{
-			var c = ship.GetCargoCount(7);
-			if ((c > 0 && Player.upgrade.Has(1)))
+			var c = ship.GetCargoCount((int)eCargo.barrelTrap);
+			if ((c > 0 && Player.upgrade.Has((int)eSkill.barrel1)))
 			{
 				extraText[0].gameObject.SetActive(true);
 				extraText[0].text = string.Empty + c;
@@ -997,8 +997,8 @@ public class ShipControl : MonoBehaviour
 		}
 		if ((extraText[1]))
 		{
-			var c = ship.GetCargoCount(8);
-			if ((c > 0 && Player.upgrade.Has(25)))
+			var c = ship.GetCargoCount((int)eCargo.oil);
+			if ((c > 0 && Player.upgrade.Has((int)eSkill.burningOil)))
 			{
 				extraText[1].gameObject.SetActive(true);
 				extraText[1].text = string.Empty + c;
@@ -1008,7 +1008,7 @@ public class ShipControl : MonoBehaviour
 		}
 		if ((extraText[5]))
 		{
-			var c = ship.GetCargoCount(9);   // rum
+			var c = ship.GetCargoCount((int)eCargo.rum);
 			if ((c > 0 && !ship.UsesRum()))
 			{
 				extraText[5].gameObject.SetActive(true);
@@ -1017,7 +1017,7 @@ public class ShipControl : MonoBehaviour
 			else
 				extraText[5].gameObject.SetActive(false);
 		}
-		extraText[2].text = string.Empty + ship.GetCargoCount(0);
+		extraText[2].text = string.Empty + ship.GetCargoCount((int)eCargo.ball);
 		if ((throwBarrelDirButton))
 			if (((extraText[0]) && extraText[0].gameObject.activeSelf) || ((extraText[1]) && extraText[1].gameObject.activeSelf))
 				throwBarrelDirButton.SetActive(true);

@@ -102,9 +102,9 @@ public IEnumerator Fight(int i){
   hit=(int)Random.Range(
   Mathf.Max(1,hit/(5-GetBroadsideRatio(myShip, aShip)*2))
   ,hit+1);
-  // Saber upgrades apply only to button 0 and always add at least 1.
-  if(i==0 &&   Player.upgrade.Has(10))hit+=Mathf.Max(1,hit/20);
-  if(i==0 &&   Player.upgrade.Has(9))hit+=Mathf.Max(1,hit/10);
+  // The leader skills apply only to button 0 and always add at least 1.
+  if(i==0 &&   Player.upgrade.Has((int)eSkill.leader2))hit+=Mathf.Max(1,hit/20);
+  if(i==0 &&   Player.upgrade.Has((int)eSkill.leader1))hit+=Mathf.Max(1,hit/10);
   aShip.HitCrew(hit,false,myShip.party);
   if(i==0)state.text=Trl.Get("tWeFight")+" "+hit;
   else if(i>2)state.text=Trl.Get("tFireFalconet")+" "+hit;
@@ -171,8 +171,8 @@ void Update(){
      }
     else{
      time=Time.time+0.7f+Random.Range(0, (0.9f-GetBroadsideRatio(aShip, myShip)*0.3f));
-    if(aShip.manifest.upgrade.Has(20))hit++;
-    if(aShip.manifest.upgrade.Has(21))hit++;
+    if(aShip.manifest.upgrade.Has((int)eUpgrade.weapon1))hit++;
+    if(aShip.manifest.upgrade.Has((int)eUpgrade.weapon2))hit++;
     state.text=Trl.Get("tEnemyFire")+" "+hit;
     myShip.HitCrew(hit,false,aShip.party);
      }
@@ -201,7 +201,7 @@ void Update(){
    
    
    // Manual boarding needs upgrade 24.
-   if(!Player.upgrade.Has(24))return;
+   if(!Player.upgrade.Has((int)eSkill.hooks))return;
    fightButton.SetActive(false);
    
    if(me && me.IsAlive()){
@@ -313,10 +313,10 @@ public   void StartFightMode(bool fromAI){
   fightDist=(aShip.sizeV.x+myShip.sizeV.x)*0.7f;
   
   showButton[0]=true;
-  showButton[1]=myShip.manifest.upgrade.Has(20);
-  showButton[2]=myShip.manifest.upgrade.Has(21);
-  showButton[3]=myShip.manifest.upgrade.Has(22);
-  showButton[4]=myShip.manifest.upgrade.Has(23);
+  showButton[1]=myShip.manifest.upgrade.Has((int)eUpgrade.weapon1);
+  showButton[2]=myShip.manifest.upgrade.Has((int)eUpgrade.weapon2);
+  showButton[3]=myShip.manifest.upgrade.Has((int)eUpgrade.falconet1);
+  showButton[4]=myShip.manifest.upgrade.Has((int)eUpgrade.falconet2);
 
   aShip.gameObject.SendMessage("StartFight");
 
@@ -328,8 +328,8 @@ public   void StartFightMode(bool fromAI){
   fight=true;
   falconetEnemy=0;
   
-  if(aShip.manifest.upgrade.Has(22))falconetEnemy++;
-  if(aShip.manifest.upgrade.Has(23))falconetEnemy++;
+  if(aShip.manifest.upgrade.Has((int)eUpgrade.falconet1))falconetEnemy++;
+  if(aShip.manifest.upgrade.Has((int)eUpgrade.falconet2))falconetEnemy++;
   UpdateText();
   SoundManager.Play (fromAI ? eSoundFX.hooks_incoming : eSoundFX.throw_hooks);
   StartCoroutine (RandomFightSounds ());

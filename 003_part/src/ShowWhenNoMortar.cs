@@ -30,7 +30,7 @@ public class ShowWhenNoMortar : UnityEngine.MonoBehaviour
         {
             time = UnityEngine.Time.time;
             show = false;
-            if (Player.task == 27 && Player.IsInBaseOrTown() && ShipControl.GetShip() && !ShipControl.GetShip().manifest.upgrade.Has(24))
+            if (Player.task == 27 && Player.IsInBaseOrTown() && ShipControl.GetShip() && !ShipControl.GetShip().manifest.upgrade.Has((int)eUpgrade.mortar1))
             {
                 show = true;
             }
