@@ -87,10 +87,10 @@ public class ShipControl : MonoBehaviour
 	private bool playersGiftsReceivedDone = false;
 	private bool playersGiftsDoneResult = false;
 	private bool acceptGiftResult = false;
-	private UnityEngine.Renderer rIr;
-	private UnityEngine.Renderer rI2r;
-	private UnityEngine.Renderer rRr;
-	private UnityEngine.Renderer rLr;
+	private UnityEngine.Renderer rangeIconRenderer;
+	private UnityEngine.Renderer rangeIcon2Renderer;
+	private UnityEngine.Renderer rangeRRenderer;
+	private UnityEngine.Renderer rangeLRenderer;
 	private bool battleshipsMinigame = false;
     [System.NonSerialized] private static int layerMask = 1 << 14;
     // 1 << 14 = ship
@@ -179,10 +179,10 @@ public class ShipControl : MonoBehaviour
 		deadAngleMeter[0].parent = null;
 		deadAngleMeter[1].parent = null;
 		deadAngleMeter[2].parent = null;
-		rIr = rangeIcon.GetComponent<Renderer>();
-		rI2r = rangeIcon2.GetComponent<Renderer>();
-		rRr = rangeR.GetComponent<Renderer>();
-		rLr = rangeL.GetComponent<Renderer>();
+		rangeIconRenderer = rangeIcon.GetComponent<Renderer>();
+		rangeIcon2Renderer = rangeIcon2.GetComponent<Renderer>();
+		rangeRRenderer = rangeR.GetComponent<Renderer>();
+		rangeLRenderer = rangeL.GetComponent<Renderer>();
 	}
     
 	public virtual IEnumerator Start()
@@ -211,10 +211,10 @@ public class ShipControl : MonoBehaviour
 			sailSpeedSlider.SetValChangedCallback(OnSailSpeedChangedCallback);
 		ready = true;
 		MUI_data.SetFloat(eSlider.sail_speed, 1.0f);
-		var go = ships;
-		var goLength = go.Length;
-		for (var m = 0; m < goLength; m++)
-			((GameObject)go[m].gameObject).SendMessage("SetBehaviour", go[m].manifest.aiType);
+		var startShips = ships;
+		var startShipsLength = startShips.Length;
+		for (var m = 0; m < startShipsLength; m++)
+			startShips[m].gameObject.SendMessage("SetBehaviour", startShips[m].manifest.aiType);
 		ActivateShip();
 		// Three more frames pass between activating the ship and choosing a battery.
 		yield return null;
@@ -229,11 +229,11 @@ public class ShipControl : MonoBehaviour
 		{
 			ship.Stop();
 			UpdateShipMode();
-			var goArray = ships;
-			var goArrayLength = goArray.Length;
-			for (var s = 0; s < goArrayLength; s++)
+			var portShips = ships;
+			var portShipsLength = portShips.Length;
+			for (var s = 0; s < portShipsLength; s++)
 			{
-				var ship = goArray[s];
+				var ship = portShips[s];
 				ship.SetSailState(eSailState.none);
 			}
 			Message.Hide();
@@ -1027,8 +1027,8 @@ public class ShipControl : MonoBehaviour
     
 	public virtual void UpdateThrowBarrelDir()
 	{
-		var flagsGoLength = throwBarrelDirIcons.Length;
-		for (var m = 0; m < flagsGoLength; m++)
+		var iconCount = throwBarrelDirIcons.Length;
+		for (var m = 0; m < iconCount; m++)
 			if ((throwBarrelDirIcons[m]))
 				if (((ship) && ship.GetThrowBarrelDir() == m))
 					throwBarrelDirIcons[m].SetActive(true);
@@ -1066,15 +1066,15 @@ public class ShipControl : MonoBehaviour
 				}
 				// Every other battery left with no ammo is also switched to ammo 0, not only the
 				// selected one.
-				for (var batLabeled = 0; batLabeled < 4; batLabeled++)
+				for (var otherDir = 0; otherDir < 4; otherDir++)
 				{
-					if (batLabeled == batteryDir)
+					if (otherDir == batteryDir)
 						continue;
-					if (((((UnityEngine.Object)ship.GetBattery((batteryDirection)batLabeled))) && ship.GetBattery((batteryDirection)batLabeled).NoAmmo()))
+					if (((((UnityEngine.Object)ship.GetBattery((batteryDirection)otherDir))) && ship.GetBattery((batteryDirection)otherDir).NoAmmo()))
 					{
-						ship.SetAmmo(batLabeled, 0);
-						ship.SetDouble(batLabeled, true);
-						ship.SetDouble(batLabeled, false);
+						ship.SetAmmo(otherDir, 0);
+						ship.SetDouble(otherDir, true);
+						ship.SetDouble(otherDir, false);
 					}
 				}
 			}
@@ -1535,8 +1535,8 @@ public class ShipControl : MonoBehaviour
 				ammoButton.material = ammoButtonMaterial[4];
 			else
 				ammoButton.material = ammoButtonMaterial[(int)battery.ammoType];
-			rIr.material = rangeIconMaterial[(int)battery.ammoType];
-			rI2r.material = rangeIconMaterial[(int)battery.ammoType];
+			rangeIconRenderer.material = rangeIconMaterial[(int)battery.ammoType];
+			rangeIcon2Renderer.material = rangeIconMaterial[(int)battery.ammoType];
 			rangeR.gameObject.SetActive(true);
 			rangeL.gameObject.SetActive(true);
 			if (batteryDir == 3)
@@ -1794,9 +1794,9 @@ public class ShipControl : MonoBehaviour
 			deadAngleCos = ship.deadAngleCos;
 			deadAngle = ship.deadAngle;
 			deadAngleMeter[2].position = ship.transform.position;
-			var an = Weather.windAngle + 180;
+			var windFromAngle = Weather.windAngle + 180;
 			var ea2 = deadAngleMeter[2].eulerAngles;
-			ea2.y = an;
+			ea2.y = windFromAngle;
 			deadAngleMeter[2].eulerAngles = ea2;
 			// Ships longer than 35 push the wind marker out by ElipseR(...) − 35. Ships of 35 or
 			// less stay centred on the ship.
@@ -1808,13 +1808,13 @@ public class ShipControl : MonoBehaviour
 			{
 				deadAngleMeter[0].position = ship.transform.position;
 				deadAngleMeter[1].position = ship.transform.position;
-				var number1 = Weather.windAngle + 180 + deadAngle;
+				var edgeAngle0 = Weather.windAngle + 180 + deadAngle;
 				var ea3 = deadAngleMeter[0].eulerAngles;
-				ea3.y = number1;
+				ea3.y = edgeAngle0;
 				deadAngleMeter[0].eulerAngles = ea3;
-				var number2 = Weather.windAngle + 180 - deadAngle;
+				var edgeAngle1 = Weather.windAngle + 180 - deadAngle;
 				var ea4 = deadAngleMeter[1].eulerAngles;
-				ea4.y = number2;
+				ea4.y = edgeAngle1;
 				deadAngleMeter[1].eulerAngles = ea4;
 				deadAngleMaterial[0].SetColor("_TintColor", new Color(0.5f, 0, 0, (cosAngle - deadAngleCos + 0.3f)));
 			}
@@ -1831,20 +1831,20 @@ public class ShipControl : MonoBehaviour
 		{
 			// When ready, the progress shows a fixed 0.02 and the arcs are brighter. While
 			// loading, the progress follows the load fraction plus 0.01.
-			rIr.material.SetFloat("_progress", 0.02f);
-			rI2r.material.SetFloat("_progress", 0.02f);
-			rRr.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.4f));
-			rLr.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.4f));
+			rangeIconRenderer.material.SetFloat("_progress", 0.02f);
+			rangeIcon2Renderer.material.SetFloat("_progress", 0.02f);
+			rangeRRenderer.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.4f));
+			rangeLRenderer.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.4f));
 			// Autofire is checked only while the selected battery is ready.
 			if ((MUI_data.Get(eCheck.autofire)))
 				CheckAutoFire();
 		}
 		else
 		{
-			rIr.material.SetFloat("_progress", battery.LoadPercent() + 0.01f);
-			rI2r.material.SetFloat("_progress", battery.LoadPercent() + 0.01f);
-			rRr.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.1f));
-			rLr.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.1f));
+			rangeIconRenderer.material.SetFloat("_progress", battery.LoadPercent() + 0.01f);
+			rangeIcon2Renderer.material.SetFloat("_progress", battery.LoadPercent() + 0.01f);
+			rangeRRenderer.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.1f));
+			rangeLRenderer.material.SetColor("_TintColor", new Color(0.2f, 0.2f, 0.2f, 0.1f));
 		}
 		UpdateKeyboard();
 		if (((Platform.mobile) && MUI_data.Get(eCheck.accelerometer) && (!LockGameInput.IsLockedInputKeys())))
