@@ -117,7 +117,7 @@ public class ShipControl : MonoBehaviour
 		// with the matching penalty text is shown first.
 		if (Player.IsInBaseOrTown())
 			StartCoroutine(ExitGameNow());
-		else if ((UnityEngine.Object)MultiplayerGame.instance)
+		else if (MultiplayerGame.instance)
 		{
 			if (MultiplayerGame.instance.IsExitGameWithoutWarning())
 				StartCoroutine(ExitGameNow());
@@ -130,8 +130,8 @@ public class ShipControl : MonoBehaviour
 					if (!MultiplayerGame.instance.IsExitGameWithoutFairnessPenalty())
 						t = t + "\n" + Trl.Get("tExitWarningMulti2FairnessRating");
 					exitWarning.SetActive(true);
-					exitWarningText.text = (System.String)(t);
-					((GameObject)((UnityEngine.TextMesh)exitWarningText).gameObject).SendMessage("TextChanged");
+					exitWarningText.text = t;
+					exitWarningText.gameObject.SendMessage("TextChanged");
 				}
 				else
 				{
@@ -139,8 +139,8 @@ public class ShipControl : MonoBehaviour
 					if (!MultiplayerGame.instance.IsExitGameWithoutFairnessPenalty())
 						t = t + "\n" + Trl.Get("tExitWarningMulti2FairnessRating");
 					exitWarning.SetActive(true);
-					exitWarningText.text = (System.String)(t);
-					((GameObject)((UnityEngine.TextMesh)exitWarningText).gameObject).SendMessage("TextChanged");
+					exitWarningText.text = t;
+					exitWarningText.gameObject.SendMessage("TextChanged");
 				}
 			}
 		}
@@ -148,13 +148,13 @@ public class ShipControl : MonoBehaviour
 		{
 			exitWarning.SetActive(true);
 			exitWarningText.text = Trl.Get("tExitWarning");
-			((GameObject)((UnityEngine.TextMesh)exitWarningText).gameObject).SendMessage("TextChanged");
+			exitWarningText.gameObject.SendMessage("TextChanged");
 		}
 	}
     
 	public virtual IEnumerator ExitGameNow()
 	{
-		if ((UnityEngine.Object)MultiplayerGame.instance)
+		if (MultiplayerGame.instance)
 			StartCoroutine(Mission_UI.Instance().BackFromMissionToBase(eBackFromMulti.Exit));
 		else
 		{
@@ -187,7 +187,7 @@ public class ShipControl : MonoBehaviour
     
 	public virtual IEnumerator Start()
 	{
-		if ((UnityEngine.Object)MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeBattleships)
+		if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeBattleships)
 			battleshipsMinigame = true;
 		// Seven frames pass before anything else, including the ship lookup.
 		for (var w = 0; w < 7; w++)
@@ -207,7 +207,7 @@ public class ShipControl : MonoBehaviour
 			yield return null;
 			ships = Player.GetSpawnedShipsInThisArea();
 		}
-		if ((UnityEngine.Object)sailSpeedSlider)
+		if (sailSpeedSlider)
 			sailSpeedSlider.SetValChangedCallback(OnSailSpeedChangedCallback);
 		ready = true;
 		MUI_data.SetFloat(eSlider.sail_speed, 1.0f);
@@ -264,7 +264,7 @@ public class ShipControl : MonoBehaviour
 			while (shipIndex < instance.ships.Length)
 			{
 				// If the current ship is still spawned, the selection stays as it is.
-				if ((UnityEngine.Object)instance.ships[shipIndex] == (UnityEngine.Object)instance.ship)
+				if (instance.ships[shipIndex] == instance.ship)
 					return;
 				shipIndex++;
 			}
@@ -278,7 +278,7 @@ public class ShipControl : MonoBehaviour
 	{
 		if (CloudSave_UserSession.add_player_gifts.Length == 0)
 			yield break;
-		if ((!((UnityEngine.Object)CloudSave_GameInterface.instance) || !(CloudSave_UserSession.IsLoggedIn())))
+		if ((!(CloudSave_GameInterface.instance) || !(CloudSave_UserSession.IsLoggedIn())))
 			yield break;
 		if (!Player.IsInBaseOrTown())
 			yield break;
@@ -294,7 +294,7 @@ public class ShipControl : MonoBehaviour
 		giftsFromPlayers.Clear();
 		playersGiftsIdsStr = string.Empty;
 		i = 0;
-		while (i < ((System.Array)arr).Length)
+		while (i < arr.Length)
 		{
 			var data = CloudSave_Utils.ParseKeysAssignedValues(arr[i], ',');
 			var item = new GiftItem();
@@ -365,7 +365,7 @@ public class ShipControl : MonoBehaviour
 				playersGiftsIdsStr = playersGiftsIdsStr + ";";
 			// Gift ids are joined with ';', for example "12;15;20", and sent in one call to mark
 			// them done.
-			playersGiftsIdsStr = (System.String)(playersGiftsIdsStr + item.gift_id.ToString());
+			playersGiftsIdsStr = playersGiftsIdsStr + item.gift_id.ToString();
 			i++;
 		}
 		Mission_UI.MessageBoxNoTranslate(Trl.Get("tGiftGiverReceivedProcessingMessage"), false, null);
@@ -392,13 +392,13 @@ public class ShipControl : MonoBehaviour
 					if (gifters.Length > 0)
 						gifters += "\n";
 					if (giftsFromPlayers[i].items[j].mode == eGiveGiftMode.gold)
-						gifters = (System.String)(gifters + (Trl.Get("tGiftGiverReceivedGold") + " " + giftsFromPlayers[i].items[j].goldValue));
+						gifters = gifters + (Trl.Get("tGiftGiverReceivedGold") + " " + giftsFromPlayers[i].items[j].goldValue);
 					else
 					{
 						Manifest sm = new Manifest();
-						sm.LoadFromString((System.String)(giftsFromPlayers[i].items[j].shipSave));
+						sm.LoadFromString(giftsFromPlayers[i].items[j].shipSave);
 						sm.area = Player.area;
-						gifters = (System.String)(gifters + (Trl.Get("tGiftGiverReceivedShip") + " " + sm.myName + " (" + ShipData.GetTypeName(sm.typeID) + ")"));
+						gifters = gifters + (Trl.Get("tGiftGiverReceivedShip") + " " + sm.myName + " (" + ShipData.GetTypeName(sm.typeID) + ")");
 					}
 				}
 				var userMessage = giftsFromPlayers[i].message;
@@ -406,7 +406,7 @@ public class ShipControl : MonoBehaviour
 				// A message equal to the raw key "tGiftGiverRefuseMessage" marks a gift sent back
 				// after a refusal. It is shown translated, with no question, and is accepted at
 				// once, because acceptGiftResult is set to true.
-				if ((System.String)userMessage == "tGiftGiverRefuseMessage")
+				if (userMessage == "tGiftGiverRefuseMessage")
 				{
 					userMessage = Trl.Get("tGiftGiverRefuseMessage");
 					yesNoResult = false;
@@ -414,9 +414,9 @@ public class ShipControl : MonoBehaviour
 				// For a normal gift the answer starts as "refuse" and only
 				// AcceptGiftResultCallback can turn it into "accept".
 				acceptGiftResult = !yesNoResult;
-				string t = (System.String)(Trl.GetFormat("tGiftGiverReceivedMessage", gifters, userMessage));
+				string t = Trl.GetFormat("tGiftGiverReceivedMessage", gifters, userMessage);
 				if (yesNoResult)
-					t = (System.String)(t + "\n\n" + Trl.Get("tGiftGiverReceivedMessageAcceptQuestion"));
+					t = t + "\n\n" + Trl.Get("tGiftGiverReceivedMessageAcceptQuestion");
 				if (yesNoResult)
 					Mission_UI.MessageBoxNoTranslate(t, true, AcceptGiftResultCallback);
 				else
@@ -451,7 +451,7 @@ public class ShipControl : MonoBehaviour
 						else
 						{
 							Manifest sm = new Manifest();
-							sm.LoadFromString((System.String)(giftsFromPlayers[i].items[j].shipSave));
+							sm.LoadFromString(giftsFromPlayers[i].items[j].shipSave);
 							sm.area = Player.area;
 							if (sm.inAppPurchaseInfo.Length > 0)
 								sm.inAppPurchaseInfo = CloudSave_Utils.EncodeBase64((System.String)(CloudSave_Utils.DecodeBase64(sm.inAppPurchaseInfo) + "|" + "GIVER:" + giftsFromPlayers[i].giver_id));
@@ -500,18 +500,18 @@ public class ShipControl : MonoBehaviour
 		msg = null;
 		msg = Trl.Get("tMerchantAutoTradedInfo");
 		var i = 0;
-		while (i < ((System.Array)Player.infoMerchantsAutoCargo).Length)
+		while (i < Player.infoMerchantsAutoCargo.Length)
 		{
 			if ((Player.infoMerchantsAutoCargo[i] > 0))
-				msg = (System.String)(msg + "\n" + Cargo.GetName((eCargo)(i)) + ": " + Player.infoMerchantsAutoCargo[i]);
+				msg = msg + "\n" + Cargo.GetName((eCargo)(i)) + ": " + Player.infoMerchantsAutoCargo[i];
 			i++;
 		}
-		msg = (System.String)(msg + "\n" + Trl.GetFormat("tMerchantAutoGoldEarnedFormat", Player.infoMerchantsAutoGold.ToString(), Player.infoMerchantsExtraAutoGold.ToString()));
+		msg = msg + "\n" + Trl.GetFormat("tMerchantAutoGoldEarnedFormat", Player.infoMerchantsAutoGold.ToString(), Player.infoMerchantsExtraAutoGold.ToString());
 		// The settings hint is appended only the first 5 times, counted in PlayerPrefs.
 		var infoCnt = PlayerPrefs.GetInt("MerchantAutoSettingsInfo", 0);
 		if (infoCnt < 5)
 		{
-			msg = (System.String)(msg + "\n" + "\n" + Trl.Get("tMerchantAutoSettingsInfo"));
+			msg = msg + "\n" + "\n" + Trl.Get("tMerchantAutoSettingsInfo");
 			PlayerPrefs.SetInt("MerchantAutoSettingsInfo", infoCnt + 1);
 		}
 		// Counters are cleared before the refresh_market check, so with that option off the report
@@ -519,7 +519,7 @@ public class ShipControl : MonoBehaviour
 		Player.infoMerchantsAutoGold = 0;
 		Player.infoMerchantsExtraAutoGold = 0;
 		i = 0;
-		while (i < ((System.Array)Player.infoMerchantsAutoCargo).Length)
+		while (i < Player.infoMerchantsAutoCargo.Length)
 		{
 			Player.infoMerchantsAutoCargo[i] = 0;
 			i++;
@@ -728,7 +728,7 @@ public class ShipControl : MonoBehaviour
 
 	public static Ship GetShip()
 	{
-		if ((UnityEngine.Object)instance)
+		if (instance)
 			return instance.ship;
 		else
 			return (null);
@@ -736,7 +736,7 @@ public class ShipControl : MonoBehaviour
 
 	public static Ship[] GetShips()
 	{
-		if ((UnityEngine.Object)instance)
+		if (instance)
 			return instance.ships;
 		else
 			return (null);
@@ -746,11 +746,11 @@ public class ShipControl : MonoBehaviour
 	{
 		// In guns mode the camera centres on the "Follow" child of the range icon, otherwise on
 		// the ship itself.
-		if (((((UnityEngine.Object)instance && (UnityEngine.Object)instance.ship)) && instance.ship.mode == eShipMode.guns && ((UnityEngine.Object)instance.follow)))
+		if ((((instance && instance.ship)) && instance.ship.mode == eShipMode.guns && (instance.follow)))
 			return instance.follow;
 		else
 		{
-			if ((UnityEngine.Object)instance && (UnityEngine.Object)instance.ship)
+			if (instance && instance.ship)
 				return instance.ship.transform;
 			else
 				return null;
@@ -760,8 +760,8 @@ public class ShipControl : MonoBehaviour
 	public virtual void NextShip()
 	{
 		ships = Player.GetSpawnedShipsInThisArea();
-		for (var i = 0; i < ((System.Array)ships).Length; i++)
-			if ((UnityEngine.Object)ships[i] == (UnityEngine.Object)ship)
+		for (var i = 0; i < ships.Length; i++)
+			if (ships[i] == ship)
 			{
 				index = i;
 				break;
@@ -772,8 +772,8 @@ public class ShipControl : MonoBehaviour
 	public virtual void PreviousShip()
 	{
 		ships = Player.GetSpawnedShipsInThisArea();
-		for (var i = 0; i < ((System.Array)ships).Length; i++)
-			if ((UnityEngine.Object)ships[i] == (UnityEngine.Object)ship)
+		for (var i = 0; i < ships.Length; i++)
+			if (ships[i] == ship)
 			{
 				index = i;
 				break;
@@ -784,17 +784,17 @@ public class ShipControl : MonoBehaviour
 	public virtual void ChangeShip(int i)
 	{
 		MUI_data.SetFloat(eSlider.sail_speed, 1.0f);
-		if ((bool)sailSpeedSlider)
+		if (sailSpeedSlider)
 			sailSpeedSlider.UpdateSquarePos();
 		CameraMovement.town = null;
 		if (((ships != null) && (ships.Length>0)))
 			if (i > 0)
-				index = (index + 1) % ((System.Array)ships).Length;
+				index = (index + 1) % ships.Length;
 			else
 			{
 				index--;
 				if (index<0)
-					index = ((System.Array)ships).Length - 1;
+					index = ships.Length - 1;
 			}
 		ActivateShip();
 		UpdateBattery();
@@ -806,8 +806,8 @@ public class ShipControl : MonoBehaviour
 	}
 	public virtual void SelectShipLocal(Ship s)
 	{
-		for (var i = 0; i < ((System.Array)ships).Length; i++)
-			if ((UnityEngine.Object)ships[i] == (UnityEngine.Object)s)
+		for (var i = 0; i < ships.Length; i++)
+			if (ships[i] == s)
 			{
 				index = i;
 				ActivateShip();
@@ -817,7 +817,7 @@ public class ShipControl : MonoBehaviour
     
 	public static void RemoveShip(Ship sr)
 	{
-		if ((!((UnityEngine.Object)instance)))
+		if ((!(instance)))
 			return;
 		instance.RemoveShipLocal(sr);
 	}
@@ -826,17 +826,17 @@ public class ShipControl : MonoBehaviour
 	{
 		// The current ship is switched away from first so that ship never points at the removed
 		// entry.
-		if ((UnityEngine.Object)sr == (UnityEngine.Object)ship)
+		if (sr == ship)
 			ChangeShip(1);
 		var found = false;
 		var i = 0;
-		while (i<((System.Array)ships).Length)
+		while (i<ships.Length)
 		{
-			if ((UnityEngine.Object)ships[i] == (UnityEngine.Object)sr)
+			if (ships[i] == sr)
 			{
 				// Swap-remove: the found entry is overwritten by the last one, then the last slot
 				// is dropped. [A,B,C] minus A gives [C,B], so order is not kept.
-				ships[i] = ships[((System.Array)ships).Length - 1];
+				ships[i] = ships[ships.Length - 1];
 				found = true;
 				break;
 			}
@@ -845,14 +845,14 @@ public class ShipControl : MonoBehaviour
 		if ((!(found)))
 			return;
 		var tempShips = ships;
-		ships = new Ship[((System.Array)tempShips).Length - 1];
+		ships = new Ship[tempShips.Length - 1];
 		for (i = 0; i < tempShips.Length - 1; i++)
 			ships[i] = tempShips[i];
 	}
     
 	public static bool HasShips() 
 	{
-		return ((((UnityEngine.Object)instance) && (instance.ships != null) && (((System.Array)instance.ships).Length > 0)       ));
+		return (((instance) && (instance.ships != null) && (instance.ships.Length > 0)       ));
 	}
 
 	public static void AddShip(Ship sa)
@@ -863,14 +863,14 @@ public class ShipControl : MonoBehaviour
 	{
 		var j = 0;
 		// A ship already in the list is not added twice.
-		while (j<((System.Array)ships).Length)
+		while (j<ships.Length)
 		{
-			if ((UnityEngine.Object)ships[j] == (UnityEngine.Object)sa)
+			if (ships[j] == sa)
 				return;
 			j++;
 		}
 		var tempShips = ships;
-		ships = new Ship[((System.Array)tempShips).Length + 1];
+		ships = new Ship[tempShips.Length + 1];
 		j = 0;
 		while (j < tempShips.Length)
 		{
@@ -884,12 +884,12 @@ public class ShipControl : MonoBehaviour
 	{
 		// Out-of-range or negative index, or no ships, leaves the current ship and the UI as they
 		// are.
-		if (((ships == null) || (ships.Length<=0) || ((System.Array)ships).Length <= index || index < 0))
+		if (((ships == null) || (ships.Length<=0) || ships.Length <= index || index < 0))
 			return;
 		ship = ships[index];
-		if ((UnityEngine.Object)ship)
+		if (ship)
 		{
-			if ((bool)sailSpeedSlider)
+			if (sailSpeedSlider)
 				sailSpeedSlider.UpdateSquarePos();
 			follow.rotation = ship.transform.rotation;
 			rangeR.parent = ship.transform;
@@ -899,7 +899,7 @@ public class ShipControl : MonoBehaviour
 			// hasMortar follows upgrade 24 of the ship's manifest. A multiplayer config with
 			// useMortars off overrides it.
 			hasMortar = ship.manifest.upgrade.Has((int)eUpgrade.mortar1);
-			if (((UnityEngine.Object)MultiplayerGame.instance)&& MultiplayerGame.instance.GetGameConfig() != null && !MultiplayerGame.instance.GetGameConfig().useMortars)
+			if ((MultiplayerGame.instance)&& MultiplayerGame.instance.GetGameConfig() != null && !MultiplayerGame.instance.GetGameConfig().useMortars)
 				hasMortar = false;
 			mortarRange.SetActive(hasMortar);
 			mortarRange.transform.parent = ship.transform;
@@ -929,7 +929,7 @@ public class ShipControl : MonoBehaviour
     
 	public static void UpdateUI()
 	{
-		if ((UnityEngine.Object)instance)
+		if (instance)
 			instance.UpdateAmmoText();
 	}
     
@@ -969,7 +969,7 @@ public class ShipControl : MonoBehaviour
 		buttonAmmoDoubleBall.SetActive(true);
 		// The free ammo offer applies only in single player, with no cargo 0 and no cargo 3 left
 		// and a reward video available.
-		if (ship.GetCargoCount((int)eCargo.ball)==0 && ship.GetCargoCount((int)eCargo.explball)==0 && (!ammoText[0].gameObject.activeSelf) && (!((UnityEngine.Object)MultiplayerGame.instance)) && CanAddFreeEmergencyAmmoForVideo())
+		if (ship.GetCargoCount((int)eCargo.ball)==0 && ship.GetCargoCount((int)eCargo.explball)==0 && (!ammoText[0].gameObject.activeSelf) && (!(MultiplayerGame.instance)) && CanAddFreeEmergencyAmmoForVideo())
 		{
 			// The offer is capped by free hold space and the config maximum. For example, 30 free
 			// space and a max of 50 offer 30.
@@ -1038,7 +1038,7 @@ public class ShipControl : MonoBehaviour
     
 	public virtual bool CanAddFreeEmergencyAmmoForVideo()
 	{
-		return (((!((UnityEngine.Object)MultiplayerGame.instance)) && GameAdsController.IsWatchVideoRewardPossible(GameAdsController.eVideoAdRewardType.missionEmergencyAmmo) && GameAdsController.IsAvailableRewardVideoAd()));
+		return (((!(MultiplayerGame.instance)) && GameAdsController.IsWatchVideoRewardPossible(GameAdsController.eVideoAdRewardType.missionEmergencyAmmo) && GameAdsController.IsAvailableRewardVideoAd()));
 	}
     
 	public virtual void OnResultEmergencyAmmoForVideoAd(bool yes)
@@ -1051,14 +1051,14 @@ public class ShipControl : MonoBehaviour
 	public virtual void RewardVideoAdWatchedCallback()
 	{
 		GameAdsController.SetVideoRewardLastWatchTime(GameAdsController.eVideoAdRewardType.missionEmergencyAmmo);
-		if (((UnityEngine.Object)ship))
+		if ((ship))
 		{
 			// The reward amount is taken from the offer computed at refresh time, then cleared.
 			ship.AddAmmo(0, freeEmergencyAmmoForVideoCurrCount);
 			freeEmergencyAmmoForVideoCurrCount = 0;
-			if (((UnityEngine.Object)battery))
+			if ((battery))
 			{
-				if (((((UnityEngine.Object)ship.GetBattery((batteryDirection)batteryDir))) && ship.GetBattery((batteryDirection)batteryDir).NoAmmo()))
+				if ((((ship.GetBattery((batteryDirection)batteryDir))) && ship.GetBattery((batteryDirection)batteryDir).NoAmmo()))
 				{
 					ship.SetAmmo(batteryDir, 0);
 					ship.SetDouble(batteryDir, true);
@@ -1070,7 +1070,7 @@ public class ShipControl : MonoBehaviour
 				{
 					if (otherDir == batteryDir)
 						continue;
-					if (((((UnityEngine.Object)ship.GetBattery((batteryDirection)otherDir))) && ship.GetBattery((batteryDirection)otherDir).NoAmmo()))
+					if ((((ship.GetBattery((batteryDirection)otherDir))) && ship.GetBattery((batteryDirection)otherDir).NoAmmo()))
 					{
 						ship.SetAmmo(otherDir, 0);
 						ship.SetDouble(otherDir, true);
@@ -1173,7 +1173,7 @@ public class ShipControl : MonoBehaviour
 	public virtual IEnumerator SetShipMode(int m)
 	{
 		// Before a multiplayer game lets ships sail, the mode stays unchanged.
-		if ((UnityEngine.Object)MultiplayerGame.instance && !MultiplayerGame.instance.IsGameStartedCanSail())
+		if (MultiplayerGame.instance && !MultiplayerGame.instance.IsGameStartedCanSail())
 		{
 			yield return null;
 			yield break;
@@ -1212,7 +1212,7 @@ public class ShipControl : MonoBehaviour
     
 	public virtual void SetSail(float f)
 	{
-		if ((UnityEngine.Object)MultiplayerGame.instance && !MultiplayerGame.instance.IsGameStartedCanSail())
+		if (MultiplayerGame.instance && !MultiplayerGame.instance.IsGameStartedCanSail())
 			return;
 		if ((!(ship)))
 			return;
@@ -1249,7 +1249,7 @@ public class ShipControl : MonoBehaviour
     
 	public virtual void SetSailBack(float f)
 	{
-		if ((UnityEngine.Object)MultiplayerGame.instance && !MultiplayerGame.instance.IsGameStartedCanSail())
+		if (MultiplayerGame.instance && !MultiplayerGame.instance.IsGameStartedCanSail())
 			return;
 		if ((!(ship)))
 			return;
@@ -1307,7 +1307,7 @@ public class ShipControl : MonoBehaviour
     
 	public virtual bool SetBattery(int a, bool selectActive)
 	{
-		if ((UnityEngine.Object)MultiplayerGame.instance  && !MultiplayerGame.instance.IsGameStartedCanSail())
+		if (MultiplayerGame.instance  && !MultiplayerGame.instance.IsGameStartedCanSail())
 			return false;
 		if ((!(ship)))
 			return false;
@@ -1386,11 +1386,11 @@ public class ShipControl : MonoBehaviour
 		Trl.Get("tReload") + " +"})
 		);
 		yield return new WaitForSeconds(1.0f);
-		System.Int32 dist;
+		int dist;
 		while ((true))
 		{
 			yield return new WaitForSeconds(0.42f);
-			dist = default(System.Int32);
+			dist = 0;
 			Manifest m = null;
 			if ((ship))
 			{
@@ -1412,7 +1412,7 @@ public class ShipControl : MonoBehaviour
 						// The distance is the world distance times 1.0936133, the metres-to-yards
 						// factor, to match the "tYards" label. For example, 200 units shows as 218
 						// yards after truncation to int.
-						dist = (System.Int32)((enemy.transform.position - ship.transform.position).magnitude * 1.0936133f);
+						dist = (int)((enemy.transform.position - ship.transform.position).magnitude * 1.0936133f);
 						// Cargo ships show only type and distance.
 						if (ShipData.IsCargo(m.typeID))
 						{
@@ -1429,7 +1429,7 @@ public class ShipControl : MonoBehaviour
 							infoLuneta.text = infoLuneta.text + (text[2] + m.hullLeft + " + " + m.hull);
 							// Captain rank is shown only in single player, for non-player ships
 							// that still have crew.
-							if ((enemy.party != eParty.player && !((UnityEngine.Object)MultiplayerGame.instance)&& enemy.manifest.GetCrew()>0))
+							if ((enemy.party != eParty.player && !(MultiplayerGame.instance)&& enemy.manifest.GetCrew()>0))
 							{
 								infoLuneta.text = infoLuneta.text + ("\n" + "\n" + text[6] + "\n");
 								infoLuneta.text = infoLuneta.text + (Trl.Get("tCaptainRank" + enemy.rank));
@@ -1609,7 +1609,7 @@ public class ShipControl : MonoBehaviour
 		// close their open windows.
 		if ((!LockGameInput.IsLockedInputKeys()) && IngameUI.IsVisible())
 		{
-			if (((!((UnityEngine.Object)MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
+			if (((!(MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
 			{
 				if (KeyboardShortcuts.GetKeyDown(KbdShortcut.NextShip))
 					ChangeShip(1);
@@ -1707,7 +1707,7 @@ public class ShipControl : MonoBehaviour
 					// The map opens only when none of the map-off buttons is active.
 					GameObject anyMapOffButton = null;
 					int i = 0;
-					while (i <((System.Array)mapOffButtons).Length)
+					while (i <mapOffButtons.Length)
 					{
 						if ((mapOffButtons[i]) && mapOffButtons[i].activeInHierarchy)
 							anyMapOffButton = mapOffButtons[i];
@@ -1732,14 +1732,14 @@ public class ShipControl : MonoBehaviour
 		}
 		else if ((!LockGameInput.IsLockedInputKeys()) && (!IngameUI.IsVisible()))
 		{
-			if (((!((UnityEngine.Object)MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
+			if (((!(MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
 			{
 				if (KeyboardShortcuts.GetKeyDown(KbdShortcut.ZoomOnOff) && (hideSpyglassButton) && hideSpyglassButton.activeInHierarchy)
 					hideSpyglassButton.SendMessage("Click");
 			}
 		}
 		else if ((LockGameInput.IsLockedInputKeys()))
-			if (((!((UnityEngine.Object)MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
+			if (((!(MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
 			{
 				if (KeyboardShortcuts.GetKeyDown(KbdShortcut.KeyboardHelp) && (keyboardHelpScreen) && keyboardHelpScreen.activeSelf)
 				{
@@ -1848,7 +1848,7 @@ public class ShipControl : MonoBehaviour
 		}
 		UpdateKeyboard();
 		if (((Platform.mobile) && MUI_data.Get(eCheck.accelerometer) && (!LockGameInput.IsLockedInputKeys())))
-			if (((!((UnityEngine.Object)MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
+			if (((!(MultiplayerGame.instance)) || MultiplayerGame.instance.IsGameStartedCanSail()))
 				ship.SternAdd(40 * Mathf.Clamp(Input.acceleration.x * 5 * MUI_data.GetAccelerometerSensitivity(), -1.0f, 1.0f));
 		UpdateSailsUIPos();
 	}
@@ -1919,7 +1919,7 @@ public class ShipControl : MonoBehaviour
 			return;
 		// The direction cycles through as many values as there are icons. With 3 icons, 2 wraps to
 		// 0.
-		ship.SetThrowBarrelDir((ship.GetThrowBarrelDir() + 1) % ((System.Array)throwBarrelDirIcons).Length);
+		ship.SetThrowBarrelDir((ship.GetThrowBarrelDir() + 1) % throwBarrelDirIcons.Length);
 		UpdateThrowBarrelDir();
 	}
     
@@ -1940,7 +1940,7 @@ public class ShipControl : MonoBehaviour
 		// The looker is created on first use and kept parented to the current ship.
 		if ((!(looker)))
 			looker = new GameObject().transform;
-		if ((ship) && ((UnityEngine.Object)looker.parent != (UnityEngine.Object)ship.transform))
+		if ((ship) && (looker.parent != ship.transform))
 			looker.parent = ship.transform;
 		return looker;
 	}
@@ -1996,9 +1996,9 @@ public class ShipControl : MonoBehaviour
 	/// </summary>
 	public virtual void LunetaLooker(UnityEngine.Vector3 dir)
 	{
-		System.Single zcos;
-		System.Single xcos;
-		System.Single fromCenter;
+		float zcos;
+		float xcos;
+		float fromCenter;
 		UnityEngine.Vector3 to;
 		to = ship.transform.position;
 		zcos = Vector3.Dot(ship.transform.forward, dir);
@@ -2104,7 +2104,7 @@ public class ShipControl : MonoBehaviour
 		var hit = new RaycastHit();
 		if ((Physics.SphereCast(l + p, (float)radius, rayDir, out hit, (float)battery.GetRange(), layerMask)))
 			if ((hit.collider.transform.parent) && (hit.collider.transform.parent.parent) && (((Ship)hit.collider.transform.parent.parent.GetComponent(typeof(Ship))))
-			&& ((!((UnityEngine.Object)MultiplayerGame.instance)) || MultiplayerGame.instance.ArePartiesEnemies(ship.party, ((Ship)hit.collider.transform.parent.parent.GetComponent(typeof(Ship))).party))
+			&& ((!(MultiplayerGame.instance)) || MultiplayerGame.instance.ArePartiesEnemies(ship.party, ((Ship)hit.collider.transform.parent.parent.GetComponent(typeof(Ship))).party))
 			)
 			{
 				var s = ((Ship)hit.collider.transform.parent.parent.GetComponent(typeof(Ship)));
