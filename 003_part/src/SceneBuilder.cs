@@ -305,7 +305,7 @@ public class SceneBuilder : MonoBehaviour
         int angle = Random.Range (0, 360);
         int numC = 0;  
         // 2 to 6 cirrus clouds.
-        numC = (int)Random.Range (2, 7);
+        numC = Random.Range (2, 7);
         for (int i = 0; i < numC; i++) {
             Vector3 pos = new Vector3 (Random.Range (-dist, dist), 350, Random.Range (-dist, dist));
 

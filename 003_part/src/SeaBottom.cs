@@ -15,11 +15,11 @@ public class SeaBottom : MonoBehaviour
 	{
 		Ship ship = ShipControl.GetShip();
 		// Only an observer with no own ship follows another team's ship.
-		if (!(bool)(Object)ship && MultiplayerGame.instance && MultiplayerGame.instance.IsLocalPlayerObserver())
+		if (!ship && MultiplayerGame.instance && MultiplayerGame.instance.IsLocalPlayerObserver())
 		{
 			ship = MultiplayerGame.instance.GetOtherTeamShipToFollow();
 		}
-		if ((bool)(Object)ship)
+		if (ship)
 		{
 			float x = ship.transform.position.x;
 			Vector3 position = transform.position;

@@ -139,7 +139,7 @@ public class ShipAudioAmbient : MonoBehaviour
             // Runs only from inside the Update tick, so each check falls on the first tick at
             // least 1.1 s after the last.
             wTime = Time.unscaledTime + 1.1f;
-            if (MUI_data.Get(eCheck.EC_AMBIENT_SOUND) && (bool)ship && !(ship.GetSpeed() <= 2f))
+            if (MUI_data.Get(eCheck.EC_AMBIENT_SOUND) && ship && !(ship.GetSpeed() <= 2f))
             {
                 float f = MUI_data.GetFloat(eSlider.ES_AMBIENT_SOUND);
                 if (waterAudio.volume != f)
@@ -181,7 +181,7 @@ public class ShipAudioAmbient : MonoBehaviour
     /// </summary>
     public static void OpenSails()
     {
-        if (MUI_data.Get(eCheck.EC_AMBIENT_SOUND) && (bool)instance)
+        if (MUI_data.Get(eCheck.EC_AMBIENT_SOUND) && instance)
         {
             instance.OpenSailsInt();
         }

@@ -23,7 +23,7 @@ public class Tangent : UnityEngine.MonoBehaviour
         UnityEngine.Vector2[] uvs = theMesh.uv;
         int[] triangles = theMesh.triangles;
         // Assumes a triangle list, with uv and normals as long as vertices.
-        int triangleCount = UnityScript.Lang.Extensions.get_length((System.Array)(triangles)) / 3;
+        int triangleCount = triangles.Length / 3;
         UnityEngine.Vector4[] tangents = new UnityEngine.Vector4[vertexCount];
         UnityEngine.Vector3[] tan1 = new UnityEngine.Vector3[vertexCount];
         UnityEngine.Vector3[] tan2 = new UnityEngine.Vector3[vertexCount];

@@ -63,13 +63,13 @@ public class TimeManager : UnityEngine.MonoBehaviour
         {
             // Pausing is refused during a fade, but unpausing is not.
             if (MUI_Fade.IsFading()) return;
-            timeScaleBeforePause = (float) UnityEngine.Time.timeScale;
+            timeScaleBeforePause = UnityEngine.Time.timeScale;
             UnityEngine.Time.timeScale = 0;
             Message.Show(Trl.Get("tTimePaused"), 1f);
         }
         else
         {
-            UnityEngine.Time.timeScale = (float) timeScaleBeforePause;
+            UnityEngine.Time.timeScale = timeScaleBeforePause;
             // Message durations grow with speed: 3, 9 and 15 for x1, x3 and x5.
             if (timeScaleBeforePause == 1f)
                 Message.Show(Trl.GetFormat("tTimeX", "1"), 3f);
@@ -87,7 +87,7 @@ public class TimeManager : UnityEngine.MonoBehaviour
         // speed. One press can therefore show two messages.
         if (UnityEngine.Time.timeScale == 0)
         {
-            UnityEngine.Time.timeScale = (float) timeScaleBeforePause;
+            UnityEngine.Time.timeScale = timeScaleBeforePause;
             if (timeScaleBeforePause == 1f)
                 Message.Show(Trl.GetFormat("tTimeX", "1"), 3f);
             else if (timeScaleBeforePause == x3speed)
@@ -202,14 +202,14 @@ public class TimeManager : UnityEngine.MonoBehaviour
             if (UnityEngine.Time.timeScale > 0)
             {
                 pausedBySteamOverlay = true;
-                timeScaleBeforeSteamOverlay = (float) UnityEngine.Time.timeScale;
+                timeScaleBeforeSteamOverlay = UnityEngine.Time.timeScale;
                 UnityEngine.Time.timeScale = 0;
             }
         }
         else if (pausedBySteamOverlay)
         {
             pausedBySteamOverlay = false;
-            UnityEngine.Time.timeScale = (float) timeScaleBeforeSteamOverlay;
+            UnityEngine.Time.timeScale = timeScaleBeforeSteamOverlay;
         }
         UpdateMaterial();
     }

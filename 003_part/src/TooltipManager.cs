@@ -34,7 +34,7 @@ public partial class TooltipManager : MonoBehaviour
             return;
         }
         TooltipText mouseTarget = GetTooltipUnderMouse();
-        if (!(bool)mouseTarget)
+        if (!mouseTarget)
         {
             if (tooltipObject.activeSelf)
             {
