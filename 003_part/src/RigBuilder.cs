@@ -25,13 +25,13 @@ public class RigBuilder : MonoBehaviour
 		yield return null;
 				
 						{
-				RigElement[] tmp3 = part;
+				RigElement[] registered = part;
 				
 			
 							
 						// Only the leading run of non-null entries is kept. Register fills the
 						// first free slot, so with 8 parts the array shrinks from 256 to 8.
-						System.Int32 i = 0;
+						int i = 0;
 						for(;
 						i < part.Length;
 						++i)
@@ -46,12 +46,12 @@ public class RigBuilder : MonoBehaviour
 						
 						
 							
-						System.Int32 i1 = 0;
+						int j = 0;
 						for(;
-						i1 < part.Length;
-						++i1)
+						j < part.Length;
+						++j)
 						{
-							part[i1] = tmp3[i1];							
+							part[j] = registered[j];							
 						}
 								}
 		
@@ -95,8 +95,7 @@ public class RigBuilder : MonoBehaviour
     /// </summary>
     public virtual RigElement GetParent(RigElement r)
     {
-        foreach (RigElement tmp_3 in part){
-            RigElement o = (RigElement)tmp_3;
+        foreach (RigElement o in part){
             if (o) if(o.IsParentOf(r)) return o;
         }
         return null;
@@ -136,8 +135,7 @@ public class RigBuilder : MonoBehaviour
 	public virtual Transform FindHook(RigSegment s1, RigLevel l1, RigType t1, RopeHook h1)
 	{
 		// IsEqualHook has already checked that index h1 is in range and non-null.
-		foreach (RigElement tmp_4 in part){
-				RigElement o = (RigElement)tmp_4;
+		foreach (RigElement o in part){
 				if(o && o.IsEqualHook(s1, l1, t1, h1))return o.hook[(int)h1].transform;
 		}
         return null;
@@ -145,9 +143,8 @@ public class RigBuilder : MonoBehaviour
 	
 	public virtual RigElement FindElement(RigSegment s1, RigLevel l1, RigType t1, SailType st)
 	{
-		foreach (RigElement tmp_5 in part)
+		foreach (RigElement o in part)
 		{
-            RigElement o = (RigElement)tmp_5;
             if (o && o.IsEqual(s1, l1, t1, st)) return o;
 		}
         return null;
