@@ -259,18 +259,18 @@ public class SceneBuilder : MonoBehaviour
         GameObject par = new GameObject ();
         Destroy (par, 0.01f);
         // A fractional count rounds up in the loop below, e.g. 12.3 gives 13 groups.
-        float num = Random.Range(cloudsGroups.x, cloudsGroups.y);
+        float groupCount = Random.Range(cloudsGroups.x, cloudsGroups.y);
         if (amb.heavyClouds)
-            num = 44;
-        for (int i = 0; i < num; i++) {
+            groupCount = 44;
+        for (int i = 0; i < groupCount; i++) {
             GameObject parsub;
             Vector3 pos = new Vector3 (Random.Range (-cloudsGroupPos.x, cloudsGroupPos.x), Random.Range (cloudsGroupPos.y, cloudsGroupPos.y), Random.Range (-cloudsGroupPos.z, cloudsGroupPos.z));
             parsub = new GameObject ();
             parsub.transform.position = cubemap.transform.position + pos;
             parsub.transform.parent = par.transform;
 
-            float num2 = Random.Range (cloudsNum.x, cloudsNum.y);
-            for (int j = 0; j < num2; j++) {
+            float cloudCount = Random.Range (cloudsNum.x, cloudsNum.y);
+            for (int j = 0; j < cloudCount; j++) {
                 Vector3 locpos = new Vector3 (Random.Range (-cloudsGroupSize.x, cloudsGroupSize.x), Random.Range (-cloudsGroupSize.y, cloudsGroupSize.y), Random.Range (-cloudsGroupSize.z, cloudsGroupSize.z));
 
                 GameObject cloud = (GameObject)Instantiate (cloudsPrefab, parsub.transform.position + locpos, Quaternion.identity);

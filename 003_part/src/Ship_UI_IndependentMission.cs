@@ -94,8 +94,7 @@ public class Ship_UI_IndependentMission : MonoBehaviour
 
 		// The first format argument is the weekly earnings computed with false, the second with
 		// true, so the placeholders in each description string must follow that order.
-		string text2 = Trl.GetFormat(text, Player.GetIndependentMissionEarningsWeekly(ShipControl.GetShip().manifest, type, false).ToString(), Player.GetIndependentMissionEarningsWeekly(ShipControl.GetShip().manifest, type, true).ToString());
-		infoText.text = text2;
+		infoText.text = Trl.GetFormat(text, Player.GetIndependentMissionEarningsWeekly(ShipControl.GetShip().manifest, type, false).ToString(), Player.GetIndependentMissionEarningsWeekly(ShipControl.GetShip().manifest, type, true).ToString());
 		// DontRequireReceiver keeps this from logging an error when nothing on the text object
 		// handles TextChanged.
 		infoText.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);

@@ -69,7 +69,7 @@ public class ShowLanguageCondition : ShowGameCondition
     {
         UnityEngine.BoxCollider boxCollider = null;
         UnityEngine.Renderer renderer = null;
-        int num = 0;
+        int i = 0;
         // currEnabled starts true, so a first call with true does nothing. Only a disable records
         // components.
         if (enable == currEnabled)
@@ -83,9 +83,9 @@ public class ShowLanguageCondition : ShowGameCondition
             // and not ones that were already off.
             disabledColliders.Clear();
             UnityEngine.Component[] components = GetComponents(typeof(UnityEngine.BoxCollider));
-            foreach (object obj in components)
+            foreach (object component in components)
             {
-                boxCollider = (UnityEngine.BoxCollider)((!(obj is UnityEngine.BoxCollider)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(UnityEngine.BoxCollider)) : obj);
+                boxCollider = (UnityEngine.BoxCollider)((!(component is UnityEngine.BoxCollider)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(component, typeof(UnityEngine.BoxCollider)) : component);
                 boxCollider.enabled = false;
                 disabledColliders.Add(boxCollider);
             }
@@ -95,8 +95,8 @@ public class ShowLanguageCondition : ShowGameCondition
             IEnumerator enumerator = components.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                object obj2 = enumerator.Current;
-                boxCollider = (UnityEngine.BoxCollider)((!(obj2 is UnityEngine.BoxCollider)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(obj2, typeof(UnityEngine.BoxCollider)) : obj2);
+                object component = enumerator.Current;
+                boxCollider = (UnityEngine.BoxCollider)((!(component is UnityEngine.BoxCollider)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(component, typeof(UnityEngine.BoxCollider)) : component);
                 if (boxCollider.gameObject.GetComponent(typeof(ShowGameCondition)) == null)
                 {
                     boxCollider.enabled = false;
@@ -108,8 +108,8 @@ public class ShowLanguageCondition : ShowGameCondition
             IEnumerator enumerator2 = components.GetEnumerator();
             while (enumerator2.MoveNext())
             {
-                object obj3 = enumerator2.Current;
-                renderer = (UnityEngine.Renderer)((!(obj3 is UnityEngine.Renderer)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(obj3, typeof(UnityEngine.Renderer)) : obj3);
+                object component = enumerator2.Current;
+                renderer = (UnityEngine.Renderer)((!(component is UnityEngine.Renderer)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(component, typeof(UnityEngine.Renderer)) : component);
                 renderer.enabled = false;
                 disabledRenderers.Add(renderer);
             }
@@ -117,8 +117,8 @@ public class ShowLanguageCondition : ShowGameCondition
             IEnumerator enumerator3 = components.GetEnumerator();
             while (enumerator3.MoveNext())
             {
-                object obj4 = enumerator3.Current;
-                renderer = (UnityEngine.Renderer)((!(obj4 is UnityEngine.Renderer)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(obj4, typeof(UnityEngine.Renderer)) : obj4);
+                object component = enumerator3.Current;
+                renderer = (UnityEngine.Renderer)((!(component is UnityEngine.Renderer)) ? Boo.Lang.Runtime.RuntimeServices.Coerce(component, typeof(UnityEngine.Renderer)) : component);
                 if (renderer.gameObject.GetComponent(typeof(ShowGameCondition)) == null)
                 {
                     renderer.enabled = false;
@@ -127,25 +127,25 @@ public class ShowLanguageCondition : ShowGameCondition
             }
             return;
         }
-        num = 0;
-        while (num < disabledColliders.Count)
+        i = 0;
+        while (i < disabledColliders.Count)
         {
             // Unity's null check skips components destroyed while hidden.
-            if (disabledColliders[num])
+            if (disabledColliders[i])
             {
-                disabledColliders[num].enabled = true;
+                disabledColliders[i].enabled = true;
             }
-            num++;
+            i++;
         }
         disabledColliders.Clear();
-        num = 0;
-        while (num < disabledRenderers.Count)
+        i = 0;
+        while (i < disabledRenderers.Count)
         {
-            if (disabledRenderers[num])
+            if (disabledRenderers[i])
             {
-                disabledRenderers[num].enabled = true;
+                disabledRenderers[i].enabled = true;
             }
-            num++;
+            i++;
         }
         disabledRenderers.Clear();
     }

@@ -39,18 +39,18 @@ public class ShowWhenTasks : UnityEngine.MonoBehaviour
         {
             time = UnityEngine.Time.time;
             show = false;
-            int num = 0;
-            eTask[] array = task;
-            int num2 = array.Length;
+            int i = 0;
+            eTask[] tasks = task;
+            int count = tasks.Length;
             // Any listed task shows the marker. An empty array never shows it.
-            while (num < num2)
+            while (i < count)
             {
-                if (Player.task == (int)array[num])
+                if (Player.task == (int)tasks[i])
                 {
                     show = true;
                     break;
                 }
-                num++;
+                i++;
             }
             // During task 16, a marker under the CargoShop object stays hidden in area 0.
             if (show && Player.task == 16 && transform.parent && transform.parent.gameObject.name == "CargoShop" && Player.area == 0)
