@@ -4,10 +4,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using LookupGroupAndNumberMapping = System.Collections.Generic.IDictionary<int,int>;
-using Flips = System.Collections.Generic.IDictionary<int,int>;
-using LookupNumber = System.Collections.Generic.IList<int>;
-
 /// <summary>
 /// _none_ is 0 and num counts the entries, so real presets run from 1 to num minus 1.
 /// </summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using System;
-using System.Dynamic;
 using Object = UnityEngine.Object;
 using ClanMemberInfo = PlayerMemberInfo;
 
