@@ -7,9 +7,8 @@ public class SceneFogMove : MonoBehaviour
 	{
 		// Copies the camera position, then pins y to sea level.
 		transform.position = CameraMovement.t.position;
-		int height = 0;
 		Vector3 position = transform.position;
-		position.y = height;
+		position.y = 0;
 		transform.position = position;
 	}
 }

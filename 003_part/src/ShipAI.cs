@@ -135,8 +135,7 @@ public class ShipAI : MonoBehaviour {
 		// Only true when the first ship collider along the cast has the target as its grandparent,
 		// so another ship in the line of fire blocks the shot. The caller must ensure target is
 		// not null.
-		bool result = Physics.SphereCast(pos + dx, r, dir, out hit, dist, layerMaskShip) && hit.collider.transform.parent && hit.collider.transform.parent.parent && hit.collider.transform.parent.parent.gameObject == target.gameObject;
-		return result;
+		return Physics.SphereCast(pos + dx, r, dir, out hit, dist, layerMaskShip) && hit.collider.transform.parent && hit.collider.transform.parent.parent && hit.collider.transform.parent.parent.gameObject == target.gameObject;
 	}
 	
 	public IEnumerator CheckDistanceFromStartPoint() {

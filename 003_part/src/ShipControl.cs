@@ -1157,9 +1157,8 @@ public class ShipControl : MonoBehaviour
 			{
 				// The mortar marker is placed 170 units ahead of the mortar, at height 0.
 				mortarRange.transform.position = ship.GetMortar().transform.position + ship.GetMortar().transform.forward * 170;
-				float terrainHeight = 0;
 				var newPosition = mortarRange.transform.position;
-				newPosition.y = terrainHeight;
+				newPosition.y = 0;
 				mortarRange.transform.position = newPosition;
 			}
 		}

@@ -666,7 +666,7 @@ public class ShipsManager : MonoBehaviour
 		if (!ship)
 			return null;
 
-		float val = range * range;
+		float bestSqrDist = range * range;
 		Ship retShip = null;
 		Vector3 pos = ship.transform.position;
 
@@ -678,16 +678,16 @@ public class ShipsManager : MonoBehaviour
 				{
 					if (it.IsAlive())
 					{
-						float item = (it.transform.position - pos).sqrMagnitude;
+						float sqrDist = (it.transform.position - pos).sqrMagnitude;
 						if (it.party == ship.party)
 						{
 							// Same-party ships must also be closer than 50 units (2500 squared).
 							// White-flag ships need only be within range.
-							if (val <= item || item >= 2500)
+							if (bestSqrDist <= sqrDist || sqrDist >= 2500)
 								continue;
 
 						}
-						else if (val <= item)
+						else if (bestSqrDist <= sqrDist)
 						{
 							continue;
 						}
@@ -696,7 +696,7 @@ public class ShipsManager : MonoBehaviour
 						if (it.GetSpeed() >= 2.0f)
 							continue;
 
-						val = item;
+						bestSqrDist = sqrDist;
 						retShip = it;
 					}
 				}

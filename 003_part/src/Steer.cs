@@ -38,8 +38,7 @@ public class Steer : UnityEngine.MonoBehaviour
     {
         UnityEngine.Vector3 angles = this.transform.localEulerAngles;
         // The wheel's yaw is the negated stern value, reapplied every frame.
-        float stern = -ship.stern;
-        angles.y = stern;
+        angles.y = -ship.stern;
         this.transform.localEulerAngles = angles;
     }
 
