@@ -51,7 +51,7 @@ public class RigElement : MonoBehaviour
 			
 			// A missing Ship or upgrade destroys the whole object before it registers, so no rope
 			// or child can attach to it.
-			if (!ship || !ship.manifest.upgrade.Has(0+(int)upgrade))
+			if (!ship || !ship.manifest.upgrade.Has((int)upgrade))
 			{				
                 Destroy(gameObject);
 				yield break;

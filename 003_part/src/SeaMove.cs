@@ -18,7 +18,6 @@ public class SeaMove : MonoBehaviour {
 	
 	public void Update()
 	{
-		float id = 1;
 		
 		
 		// Unscaled time keeps waves moving in slow motion; a zero scale yields zero to avoid
@@ -44,8 +43,8 @@ public class SeaMove : MonoBehaviour {
 			}
 			else
 			{
-				mulx = (int)id;
-				mulz = (int)id;
+				mulx = 1;
+				mulz = 1;
 			}
 			// Height swings between 3/7 and 5/7 of mulz times yMul.
 			transform.localScale = new Vector3(1.5f*mulx, mulz*yMul * (4+Mathf.Sin(time))/7, 1.5f*mulx);
