@@ -190,14 +190,14 @@ public class RigBuilder : MonoBehaviour
             for (int i=0; i<3; i++)
             {
                 // shrouds 
-                AddLineAndFok((RigSegment)((int)RigSegment.bow +i + 1), RigLevel.deck, RigType.mast, RopeHook.top,
-					(RigSegment)((int)RigSegment.bow +i), RigLevel.deck, RigType.mast, RopeHook.center, 0.06f, 0.15f);                                        
+                AddLineAndFok(RigSegment.bow +i + 1, RigLevel.deck, RigType.mast, RopeHook.top,
+					RigSegment.bow +i, RigLevel.deck, RigType.mast, RopeHook.center, 0.06f, 0.15f);                                        
             
 
                 // sails
                 for (int j=1; j<4; j++)
-					AddLineAndFok((RigSegment)((int)RigSegment.bow +i + 1), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.top,
-						(RigSegment)((int)RigSegment.bow +i), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.bottom, 0.06f-j*(0.01f), 0.15f);                                        			
+					AddLineAndFok(RigSegment.bow +i + 1, RigLevel.deck +j, RigType.mast, RopeHook.top,
+						RigSegment.bow +i, RigLevel.deck +j, RigType.mast, RopeHook.bottom, 0.06f-j*(0.01f), 0.15f);                                        			
 			}
 			
             AddLine(RigSegment.bow + 2, RigLevel.deck, RigType.mast, RopeHook.bottom,
@@ -212,31 +212,31 @@ public class RigBuilder : MonoBehaviour
 			// other           
             for (int i=0; i<4; i++)
             {            
-             AddLine((RigSegment)(RigSegment.bow + i), RigLevel.first, RigType.yard, RopeHook.right,
-					(RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.backyard, RopeHook.top, 0.03f, true);                    
-             AddLine((RigSegment)(RigSegment.bow + i), RigLevel.first, RigType.yard, RopeHook.left,
-					(RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.backyard, RopeHook.top, 0.03f, true);                                         
-             AddLine((RigSegment)(RigSegment.bow + i), RigLevel.first, RigType.mast, RopeHook.top,
-					(RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.backyard, RopeHook.top, 0.04f, true);                
-             AddLine((RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.backyard, RopeHook.top,
-					(RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.backyard, RopeHook.bottom, 0.04f, true);
+             AddLine(RigSegment.bow + i, RigLevel.first, RigType.yard, RopeHook.right,
+					RigSegment.bow + i, RigLevel.deck, RigType.backyard, RopeHook.top, 0.03f, true);                    
+             AddLine(RigSegment.bow + i, RigLevel.first, RigType.yard, RopeHook.left,
+					RigSegment.bow + i, RigLevel.deck, RigType.backyard, RopeHook.top, 0.03f, true);                                         
+             AddLine(RigSegment.bow + i, RigLevel.first, RigType.mast, RopeHook.top,
+					RigSegment.bow + i, RigLevel.deck, RigType.backyard, RopeHook.top, 0.04f, true);                
+             AddLine(RigSegment.bow + i, RigLevel.deck, RigType.backyard, RopeHook.top,
+					RigSegment.bow + i, RigLevel.deck, RigType.backyard, RopeHook.bottom, 0.04f, true);
 
             // shrouds || backyard
             for (int j=0; j<4; j++)
             {
                 // With i=3 this names segment bow+4; hooks that match no registered part make
                 // AddLine skip the rope.
-                AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.yard, RopeHook.right,
-					(RigSegment)(RigSegment.bow + i + 1), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.bottom, 0.03f, true);
+                AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.yard, RopeHook.right,
+					RigSegment.bow + i + 1, RigLevel.deck +j, RigType.mast, RopeHook.bottom, 0.03f, true);
 
-                AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.yard, RopeHook.left,
-					(RigSegment)(RigSegment.bow + i + 1), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.bottom, 0.03f, true);
+                AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.yard, RopeHook.left,
+					RigSegment.bow + i + 1, RigLevel.deck +j, RigType.mast, RopeHook.bottom, 0.03f, true);
 
-                        AddLine((RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.shrouds, RopeHook.right,
-						    (RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.top, 0.03f, false);
+                        AddLine(RigSegment.bow + i, RigLevel.deck, RigType.shrouds, RopeHook.right,
+						    RigSegment.bow + i, RigLevel.deck +j, RigType.mast, RopeHook.top, 0.03f, false);
 
-					AddLine((RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.shrouds, RopeHook.left,
-						    (RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.top, 0.03f, false);
+					AddLine(RigSegment.bow + i, RigLevel.deck, RigType.shrouds, RopeHook.left,
+						    RigSegment.bow + i, RigLevel.deck +j, RigType.mast, RopeHook.top, 0.03f, false);
           
 
                // hard balestron lina
@@ -246,27 +246,27 @@ public class RigBuilder : MonoBehaviour
                     // Reached when j>0 and i>0. The two else branches below pair with i>0 and then
                     // with j>0, so the first segment (i==0) always ties its sail top to its own
                     // deck mast bottom.
-                    AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.sail, RopeHook.bottom,
-						(RigSegment)(RigSegment.bow + i -1), (RigLevel)((int)RigLevel.deck +j -1), RigType.mast, RopeHook.center, 0.03f, true);
+                    AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.sail, RopeHook.bottom,
+						RigSegment.bow + i -1, RigLevel.deck +j -1, RigType.mast, RopeHook.center, 0.03f, true);
 
-               AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.sail, RopeHook.top,
-						(RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j -1), RigType.mast, RopeHook.center, 0.03f, true);
+               AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.sail, RopeHook.top,
+						RigSegment.bow + i, RigLevel.deck +j -1, RigType.mast, RopeHook.center, 0.03f, true);
                 }
                 else
-                    AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.sail, RopeHook.top,
-						(RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.mast, RopeHook.bottom, 0.03f, true);
+                    AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.sail, RopeHook.top,
+						RigSegment.bow + i, RigLevel.deck, RigType.mast, RopeHook.bottom, 0.03f, true);
                 else
                 if (i > 0)
                 {
-                    AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.sail, RopeHook.bottom,
-						(RigSegment)(RigSegment.bow + i -1), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.bottom, 0.03f, true);
+                    AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.sail, RopeHook.bottom,
+						RigSegment.bow + i -1, RigLevel.deck +j, RigType.mast, RopeHook.bottom, 0.03f, true);
 
-                    AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.sail, RopeHook.top,
-						(RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.mast, RopeHook.bottom, 0.03f, true);
+                    AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.sail, RopeHook.top,
+						RigSegment.bow + i, RigLevel.deck +j, RigType.mast, RopeHook.bottom, 0.03f, true);
                 }
                 else
-                    AddLine((RigSegment)(RigSegment.bow + i), (RigLevel)((int)RigLevel.deck +j), RigType.sail, RopeHook.top,
-						(RigSegment)(RigSegment.bow + i), RigLevel.deck, RigType.mast, RopeHook.bottom, 0.03f, true);
+                    AddLine(RigSegment.bow + i, RigLevel.deck +j, RigType.sail, RopeHook.top,
+						RigSegment.bow + i, RigLevel.deck, RigType.mast, RopeHook.bottom, 0.03f, true);
             }
             }
 
