@@ -6,5 +6,5 @@ public static class CompilerGenerated
 	/// <summary>
 	/// Answer of a yes/no box: true for yes.
 	/// </summary>
-	public delegate void pf(bool yes);
+	public delegate void MessageBoxAnswer(bool yes);
 }

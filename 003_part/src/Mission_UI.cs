@@ -75,7 +75,7 @@ public class Mission_UI : MonoBehaviour
 		public string text;
 		public bool yesNo;
 		public Boo.Lang.ICallable callable;
-		public CompilerGenerated.pf pf;
+		public CompilerGenerated.MessageBoxAnswer answer;
 		public bool[] options;
 		public bool answered;
 	}
@@ -135,7 +135,7 @@ public class Mission_UI : MonoBehaviour
 		Add(text, yesNo, callback, null, new bool[0]);
 	}
 
-	public static void MessageBoxNoTranslate(string text, bool yesNo, CompilerGenerated.pf callback, bool option0 = false, bool option1 = false)
+	public static void MessageBoxNoTranslate(string text, bool yesNo, CompilerGenerated.MessageBoxAnswer callback, bool option0 = false, bool option1 = false)
 	{
 		Add(text, yesNo, null, callback, new bool[] { option0, option1 });
 	}
@@ -143,7 +143,7 @@ public class Mission_UI : MonoBehaviour
 	/// <summary>
 	/// Shows the box in its turn and runs until it is answered.
 	/// </summary>
-	public virtual IEnumerator MessageBoxNoTranslate3(string text, bool yesNo, CompilerGenerated.pf callback, bool option0, bool option1, bool option2, bool option3, bool option4)
+	public virtual IEnumerator MessageBoxNoTranslate3(string text, bool yesNo, CompilerGenerated.MessageBoxAnswer callback, bool option0, bool option1, bool option2, bool option3, bool option4)
 	{
 		Box b = Add(text, yesNo, null, callback, new bool[] { option0, option1, option2, option3, option4 });
 		while (b != null && !b.answered)
@@ -153,7 +153,7 @@ public class Mission_UI : MonoBehaviour
 	/// <summary>
 	/// Without a Mission_UI in the scene the text goes to the log and no callback comes.
 	/// </summary>
-	private static Box Add(string text, bool yesNo, Boo.Lang.ICallable callable, CompilerGenerated.pf pf, bool[] options)
+	private static Box Add(string text, bool yesNo, Boo.Lang.ICallable callable, CompilerGenerated.MessageBoxAnswer answer, bool[] options)
 	{
 		if (!instance)
 		{
@@ -164,7 +164,7 @@ public class Mission_UI : MonoBehaviour
 		b.text = text;
 		b.yesNo = yesNo;
 		b.callable = callable;
-		b.pf = pf;
+		b.answer = answer;
 		b.options = options;
 		instance.boxes.Add(b);
 		if (instance.boxes.Count == 1)
@@ -206,8 +206,8 @@ public class Mission_UI : MonoBehaviour
 		bool result = yes != 0;
 		if (b.callable != null)
 			b.callable.Call(new object[] { result });
-		if (b.pf != null)
-			b.pf(result);
+		if (b.answer != null)
+			b.answer(result);
 	}
 
 	/// <summary>

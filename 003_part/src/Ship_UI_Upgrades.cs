@@ -142,7 +142,7 @@ public class Ship_UI_Upgrades : MonoBehaviour
 		Mission_UI.MessageBoxNoTranslate(
             Trl.Get("tFreeShipUpgradeForVideoQuestion"),
 			true,
-			new CompilerGenerated.pf(this.OnResultFreeUpgradeForVideoAd),
+			new CompilerGenerated.MessageBoxAnswer(this.OnResultFreeUpgradeForVideoAd),
 			false,
 			false);
 
